@@ -1,0 +1,816 @@
+public partial class gameSystem{
+
+	private int[] top_msg_col_tbl;
+	private short[][] skill_data_tbl;
+	private int[,]    skill_icon_idx_tbl;
+	private string[]  otomon_name;
+	private string[]  e_otomon_name;
+
+	public	static  bool  japan;
+
+	private static readonly string[] skill_name_tbl;
+	private static readonly string[] e_skill_name_tbl;
+	private static readonly string[] skill_setumei_tbl;
+	private static readonly string[] e_skill_setumei_tbl;
+
+	/// <summary>
+	/// Draws and ages each notice slot. Row layout as read here: [0] x, with 9999 marking a free
+	/// slot; [1] y; [2] message index; [3] colour index; [4] outline flags; [5] start delay; [6]
+	/// frames left; [7] frame count the fade is measured from; [8] font size, 0 for default.
+	/// </summary>
+	void top_msg_draw(GameLib app)
+	{
+		int i, j, col_chg, rd, gr, bl, cnt;
+
+		app.not_key_zero_cnt_time = 3;
+		app.key_zero_cnt_time = 0;
+		app.scr_msg_draw_cnt_old = app.scr_msg_draw_cnt = 0;
+		for(i = 0; i < KEY_DIR_16; i++){
+			if(app.top_msg_tbl[i][0] != 9999){
+				if	  (app.top_msg_tbl[i][5] > 0)	{
+					// Timers hold while rireki_disp_flg is non-zero, so notices neither start nor
+					// run out while the history is open.
+					if(app.rireki_disp_flg == 0) app.top_msg_tbl[i][5]--;
+				}
+				else{
+					if(app.top_msg_tbl[i][6] > 0){
+						cnt = 4;
+						setHutiColor(app, 0);
+						if((app.top_msg_tbl[i][4] & 2) != 0) cnt = 0;
+						if((app.top_msg_tbl[i][4] & 1) == 1){
+							cnt |= 1;
+							setHutiColor(app, 0);
+						}
+
+						gr = 96;
+						// Fade in and out in 3-frame steps, measured from [7]: the first and last
+						// 3 frames use KEY_DIR_19 percent, the next 3 at each end use 66 percent.
+						// Example with [7] = 60: frames left 60..58 and 3..1 are dimmest, 57..55
+						// and 6..4 are at 66 percent. gr takes the band value for the same step.
+						if((app.top_msg_tbl[i][7] - app.top_msg_tbl[i][6]) / 3 == 0 || app.top_msg_tbl[i][6] <= 3){
+							rd = (top_msg_col_tbl[(int)app.top_msg_tbl[i][3]] >> KEY_DIR_2 & 0xff) * KEY_DIR_19 / 100;
+							gr = (top_msg_col_tbl[(int)app.top_msg_tbl[i][3]] >> 8 & 0xff) * KEY_DIR_19 / 100;
+							bl = (top_msg_col_tbl[(int)app.top_msg_tbl[i][3]] & 0xff) * KEY_DIR_19 / 100;
+							__setColor(app, rd << KEY_DIR_2 | gr << 8 | bl);
+							gr = KEY_DIR_17;
+						}
+						else if((app.top_msg_tbl[i][7] - app.top_msg_tbl[i][6]) / 3 == 1 || app.top_msg_tbl[i][6] <= 6){
+							rd = (top_msg_col_tbl[(int)app.top_msg_tbl[i][3]] >> KEY_DIR_2 & 0xff) * 66 / 100;
+							gr = (top_msg_col_tbl[(int)app.top_msg_tbl[i][3]] >> 8 & 0xff) * 66 / 100;
+							bl = (top_msg_col_tbl[(int)app.top_msg_tbl[i][3]] & 0xff) * 66 / 100;
+							__setColor(app, rd << KEY_DIR_2 | gr << 8 | bl);
+							gr = 63;
+						}
+						else{
+							__setColor(app, top_msg_col_tbl[(int)app.top_msg_tbl[i][3]]);
+						}
+						if(app.scr_flg[179] == 1)
+						{
+							col_chg = 0;
+							rd = 960;
+							if(screen_ofx != 0){
+								col_chg = screen_ofx;
+								rd = screen_width;
+							}
+							// The band spans the whole width: 960 from x 0, or screen_width from
+							// -screen_ofx when the screen is offset. Its height grows with any
+							// font size above KEY_DIR_16.
+							fillRectRGB(-col_chg, app.top_msg_tbl[i][1] - 4, rd, KEY_DIR_30 + ((app.top_msg_tbl[i][8] == 0)? 0 : (app.top_msg_tbl[i][8] - KEY_DIR_16)),
+										0 | (gr & 0xff) << KEY_DIR_10 | 0, 0, 1);
+						}
+						if(app.top_msg_tbl[i][8] == 0) setFont(0, KEY_DIR_16);
+						else setFont(0, app.top_msg_tbl[i][8]);
+						drawString_sub(app, get_pname_chg(app, app.top_msg[(int)app.top_msg_tbl[i][2]]), (int)app.top_msg_tbl[i][0], (int)app.top_msg_tbl[i][1], cnt);
+						setFont(0, KEY_DIR_16);
+
+						if(app.rireki_disp_flg == 0) app.top_msg_tbl[i][6]--;
+					}
+
+					// At zero frames the notice goes to the history and its slot is freed;
+					// top_msg_tbl_cnt is decreased here.
+					if(app.top_msg_tbl[i][6] == 0)
+					{
+					   	app.keep_scr_name = string.Empty; app.keep_scr_name_idx = -1;
+					   	app.save_now_scr_msg[0] = string.Empty;
+					   	app.save_now_scr_msg[1] = get_pname_chg(app, app.top_msg[i]);
+					   	for(j = 2; j < 4; j++){
+					   		app.save_now_scr_msg[j] = string.Empty;
+					   	}
+
+						// 履歴保存
+						msg_rireki_set(app);
+
+						app.not_key_zero_cnt_time = 300;
+						app.key_zero_cnt_time = 0;
+						app.top_msg_tbl[i][0] = 9999;
+						app.top_msg[i] = string.Empty;
+						app.top_msg_tbl_cnt--;
+					}
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// Finds chr among the six party slots scr_hensu[430..435]. Returns 0 when it is absent, the
+	/// same as slot 0; btl_narabi_idx_get2 returns -1 instead.
+	/// </summary>
+	int  btl_narabi_idx_get(GameLib app, int chr)
+	{
+		int idx, ret_idx;
+
+		ret_idx = 0;
+		for(idx = 0; idx < 6; idx++){
+			if(app.scr_hensu[430 + idx] == chr){
+				{
+					ret_idx = idx;
+					break;
+				}
+			}
+		}
+		return ret_idx;
+	}
+
+	int  btl_narabi_idx_get2(GameLib app, int chr)
+	{
+		int idx, ret_idx;
+
+		ret_idx = -1;
+		for(idx = 0; idx < 6; idx++){
+			if(app.scr_hensu[430 + idx] == chr){
+				{
+					ret_idx = idx;
+					break;
+				}
+			}
+		}
+		return ret_idx;
+	}
+
+	/// <summary>
+	/// Same search over formation slots scr_hensu[1211..1216]; not found also returns 0, unlike
+	/// btl_tairetu_idx_get2.
+	/// </summary>
+	int  btl_tairetu_idx_get(GameLib app, int chr)
+	{
+		int idx, ret_idx;
+
+		ret_idx = 0;
+		for(idx = 0; idx < 6; idx++){
+			if(app.scr_hensu[1211 + idx] == chr){
+				ret_idx = idx;
+				break;
+			}
+		}
+
+		return ret_idx;
+	}
+
+	int  btl_tairetu_idx_get2(GameLib app, int chr)
+	{
+		int idx, ret_idx;
+
+		ret_idx = -1;
+		for(idx = 0; idx < 6; idx++){
+			if(app.scr_hensu[1211 + idx] == chr){
+				ret_idx = idx;
+				break;
+			}
+		}
+
+		return ret_idx;
+	}
+
+	/// <summary>
+	/// idx is a formation slot, turned into the character number stored there. The action goes to
+	/// scr_hensu[1145 + chr] and its data to [1153 + chr]; the blocks are 8 apart, so character
+	/// numbers above 7 land in the next block.
+	/// </summary>
+	void semi_auto_dat_set(GameLib app, int idx, int koudou, int dat)
+	{
+		app.scr_hensu[1145 + app.scr_hensu[1211 + idx]] = (short)koudou;
+		app.scr_hensu[1153 + app.scr_hensu[1211 + idx]] = (short)dat;
+	}
+
+	/// <summary>
+	/// Same per-character layout as semi_auto_dat_set, with blocks at 945 and 937, also 8 apart.
+	/// </summary>
+	void skl_pos_dat_set(GameLib app, int idx, int itemidx, int c_idx)
+	{
+		app.scr_hensu[945 + app.scr_hensu[1211 + idx]] = (short)itemidx;
+		app.scr_hensu[937 + app.scr_hensu[1211 + idx]] = (short)c_idx;
+	}
+
+	/// <summary>
+	/// Restores the remembered menu position for the character in formation slot idx. Below
+	/// KEY_DIR_4 it opens the own-skill list; from KEY_DIR_4 up to KEY_DIR_7 it lists only burst
+	/// skill KEY_DIR_4 + character; anything else opens companion group zoku.
+	/// </summary>
+	void skl_pos_dat_get(GameLib app, int idx, int mode)
+	{
+		int koudou, zoku, s;
+
+		idx = app.scr_hensu[1211 + idx];
+		app.selGrp = 0;
+		koudou = app.scr_hensu[945 + idx];
+		zoku = app.scr_hensu[937 + idx];
+		if(koudou < KEY_DIR_4){
+			use_skill_list_set(app, 0, idx, 5);
+			app.selGrp = app.use_zoku_max;
+			app.item_show_mode = 3;
+		}
+		else if(koudou < KEY_DIR_7){
+			app.have_item_list_max = 0;
+			app.have_item_list[app.have_item_list_max++] = (short)(KEY_DIR_4 + idx);
+			app.selGrp = app.use_zoku_max + nakama_kazu_get(app, idx) + 1;
+			app.item_show_mode = 3;
+		}
+		else{
+			use_skill_list_set(app, zoku - 1, idx, 14);  
+			app.selGrp = app.use_zoku_max + zoku;
+		}
+
+		// If the remembered item is not in the built list, the first group is shown and no cursor
+		// item is restored.
+		if(have_item_list_idx_get(app, app.scr_hensu[1153 + idx]) == -1){
+			koudou = 0;
+			app.selGrp = 0;
+			if(app.use_zoku_max == 0){
+				app.selSys = 1;
+				use_skill_list_set(app, 0, idx, 5);
+				app.item_show_mode = 3;
+			}
+			else{
+				use_skill_list_set(app, 1 << app.use_zoku_tbl[0], idx, 1);
+				app.item_show_mode = 2;
+			}
+		}
+
+		// The group count is attribute groups + system button + companions of the first queued
+		// actor, plus one for the remote unit.
+		zoku = 1 + nakama_kazu_get(app, app.scr_hensu[1211 + app.btl_act_que_tbl[0]]);
+		if(app.scr_hensu[1] >= 90){ // [遠隔操作機構]持ち仲間をくわえる
+			zoku++;
+		}
+		sel_ctrl_init(app, 1, app.selGrp, app.use_zoku_max + zoku);
+
+		s = have_item_list_idx_get(app, koudou);
+		if(s != -1){
+			app.itemIdx    = s;
+			app.itemIdxSta = bitem_idx_start_get(app, app.selBtl);
+		}
+	}
+
+	void ace_soubi_hensu_chk(GameLib app)
+	{
+	}
+
+	/// <summary>
+	/// 8 items per page: itemIdx 13 gives start 8, and 0..7 give 0.
+	/// </summary>
+	int  bitem_idx_start_get(GameLib app, int mode)
+	{
+		int ret = 0;
+		int pages = 8;
+
+		if(app.itemIdx >= pages){
+			ret = (app.itemIdx / pages) * pages;
+		}
+		return ret;
+	}
+
+	int  heel_hp_damage_get(GameLib app, int use_chr_mnd, int skl_no, int idx, int n_idx = 0 /* 0:初回 1:2回目 */)
+	{
+		int dmg, sub_value, kouka;
+		int skl_pw, n_chr;
+
+
+		skl_pw = skill_data_tbl[skl_no][8];
+
+		sub_value = 0;
+		if(app.battle_flg == true && idx < app.btl_ply_max){
+			n_chr = app.scr_hensu[1211 + idx];
+			skl_pw = bskill_pw_get(app, n_chr, skl_no, skl_pw, 0);
+
+			// For a second application, companion n_idx - 1 supplies the stat. During a burst
+			// combo it replaces mnd; otherwise a tenth is added, e.g. 50 + 37 / 10 = 53.
+			if(n_idx != 0){
+				if(app.bcombo_ply_flg2 == true){ // バーストストライク覚知済み
+					use_chr_mnd = otomon_para_get(app, nakama_no_get(app, n_chr, n_idx - 1, 0), KEY_DIR_5, 0);
+				}
+				else{
+					use_chr_mnd += otomon_para_get(app, nakama_no_get(app, n_chr, n_idx - 1, 0), KEY_DIR_5, 0) / 10;
+				}
+			}
+
+			kouka = soubi_kouka_chk(app, idx, 231); // 基本回復力
+			// The equipment and formation bonuses compound: power 100 with +10 then +20 gives 110,
+			// then 132.
+			if(kouka != 0) skl_pw += skl_pw * kouka / 100;
+			
+			kouka = jinkei_kouka_chk(app, idx, 1, 0); // 回復量＋
+			if(kouka != 0) skl_pw += skl_pw * kouka / 100;
+		}
+		else if(app.battle_flg == false){ // E_SET
+			// Outside battle, idx is first mapped through btl_tidx_get2.
+			n_chr = app.scr_hensu[1211 + btl_tidx_get2(app, idx)]; // E_SETを行う前に必ずtairetu構築されている前提
+			skl_pw = bskill_pw_get(app, n_chr, skl_no, skl_pw, 0);
+		}
+		
+		// Integer division truncates: power 120 with mnd 50 gives 60.
+		dmg = (skl_pw * use_chr_mnd) / 100;
+		if(skill_data_tbl[skl_no][KEY_DIR_SC_UP] != -1 && dmg < sub_value) dmg = sub_value; // 固定値
+		
+		return dmg;
+	}
+
+	string skl_setumei_chk(GameLib app, int chr, string str, int skl_no)
+	{
+		string skl_setumei;
+
+		try
+		{
+			skl_setumei = skl_setumei_chk_sub(app, chr, str, skl_no);
+			// Each pass of skl_setumei_chk_sub replaces at most one "&number" marker, so this
+			// second pass handles a second marker in the same text. If either pass throws, the
+			// error is logged and one pass is run on the original text; an exception from that
+			// retry is not caught here.
+			return (skl_setumei_chk_sub(app, chr, skl_setumei, skl_no));
+		}
+		catch(System.Exception e)
+		{
+			UnityEngine.Debug.LogError("#### skl_setumei_chk=" + str);
+		}
+
+		return (skl_setumei_chk_sub(app, chr, str, skl_no));
+	}
+
+	string skl_setumei_chk_sub(GameLib app, int chr, string str, int skl_no)
+	{
+		int	i,		/* 次 */
+			mark_idx,	/* 変数指定マーク「&」初期化 */
+			len;		/* 文字列長 */
+		string org_strng;	/* 元の文字列 */
+		string after_str;
+		int	p1;
+
+		// 変数文字列 ⇒ 数値
+		org_strng = string.Empty;
+		// With no marker the loop ends with mark_idx 0, so the whole string is copied and only
+		// get_pname_chg changes it.
+		mark_idx = 0;
+		len = str.Length;
+		// A marker is '&' followed by a digit. It is only taken while org_strng is still empty, so
+		// once text has been built, every later '&' is copied as is. The digits run to the next
+		// '&' or to the end, and the closing '&' is dropped. Example: "Heals &30& HP" gives "Heals
+		// " + get_str_large_num of the value for 30 + " HP".
+		for (i = 0; i < len; i++) {
+			/* 渡された文字が'&'で居れば */
+			if (str[i] == '&' && org_strng == string.Empty && i + 1 < len && (str[i + 1] >= '0' && str[i + 1] <= '9'))
+			{
+				/* 取得した文字列レングス数をゼロでないならば結合 */
+				if (mark_idx != 0) org_strng += str.Substring(mark_idx, i - mark_idx);
+				else if(i != 0) org_strng = str.Substring(0, i);
+				mark_idx = 1;
+				/* 文字列の長さが取得位置を超えず次の'&'またはEOFであれば */
+				for (; i + mark_idx < len && str[i + mark_idx] != '&';) mark_idx++;
+				/* 変数の数値化 */
+				if(chr == -1) p1 = int.Parse(str.Substring(i + 1, mark_idx - 1)); // 特殊
+				else          p1 = bskill_pw_get(app, chr, skl_no, int.Parse(str.Substring(i + 1, mark_idx - 1)), 0);
+
+				// With chr -1 the written number is used as is; otherwise it is the value
+				// bskill_pw_get returns for this character and skill. int.Parse throws when the
+				// text before the next '&' is not all digits, as in "&3a&".
+				org_strng += get_str_large_num(app, p1, 1); // ロングビットへ変換
+				// mark_idx, not i, marks where the copied tail begins. Without a closing '&' both
+				// end past the string, so no tail is added.
+				i += (mark_idx + 1);
+				mark_idx = i;
+			}
+		}
+		/* 固定文字列の長さが取得位置を超えていなければ結合 */
+		if (mark_idx < len) org_strng += str.Substring(mark_idx, i - mark_idx);
+
+		after_str = get_pname_chg(app, org_strng);
+		return (after_str);
+	}
+
+	void chr_skill_draw(GameLib app, int m_mode)
+	{
+		int i, col, sx, sy, chr, item_idx, char_pos, col_max, soubi_chk_mode, skl_no;
+		int rgn_x = 0, rgn_y = 0;
+		int jp_max = 6;
+		int col_fuhei4 = 1, p_view_mode = 0, m_add_x = 0;
+		int hutiCol;
+
+		chr = app.scr_hensu[1211 + app.show_chr];
+
+		item_idx    = app.itemIdxSta; // 開始項目コマ
+
+		if(m_mode == 0 || m_mode == 1 || m_mode == KEY_DIR_3)
+		{  // Ｚボタン選択、Ｂボタン選択、Ｗｉｋｉ選択時のみＺ選択
+			p_view_mode = 1;
+			if	  (m_mode == 0){ // Ｚ選択時
+				col_fuhei4 = 2;
+				if((app.mnuFlg & 8192) != 0) p_view_mode = 0;
+			}
+			else if(m_mode == 1){ // Ｂ選択時
+				m_add_x = 1;
+				if(app.selGrp < app.use_zoku_max) col_fuhei4 = 2;
+			}
+			else if(m_mode == KEY_DIR_3){ // Ｗｉｋｉ選択時
+				col_fuhei4 = KEY_DIR_6;
+			}
+		}
+		else if(m_mode == KEY_DIR_2){ // 調合アイテムリスト表示
+			jp_max = 6;
+			col_fuhei4 = 3;
+			p_view_mode = 1;
+			if((app.mnuFlg & 8192) != 0) p_view_mode = 0;
+		}
+		else if(m_mode == 4){ // スキル付け替え
+			jp_max = 6;
+			col_fuhei4 = 3;
+			p_view_mode = 1;
+			if((app.mnuFlg & 8192) != 0) p_view_mode = 0;
+		}
+
+		if(app.scr_hensu[1] >= 90){ // [遠隔操作機構]持ち仲間をくわえる
+			if(app.selGrp == app.use_zoku_max + 1 + nakama_kazu_get(app, chr) || (app.battle_flg == true && app.bcombo_ply_flg2 == true  && app.selGrp == 1)){ // 遠隔操作機構選択時ウインドサイズ変更
+				// The remote-unit list moves by (216, 110) and shows one item per page.
+				rgn_x = 216;
+				rgn_y = 110;
+				jp_max = 1;
+			}
+		}
+
+		if(app.battle_flg == false){
+			window_draw(app, 0, 0, 960, 640, 1, 0, 100, 100);
+		}
+
+		// 一番大きいウインドウ表示
+		window_draw(app, KEY_DIR_2, 8, 928, 92, KEY_DIR_18, 0, 100, 100);
+		window_draw(app, KEY_DIR_30, 104, 868, 368, 1, 0, 100, 100);
+		drag_area_set(0, -screen_ofx, -screen_ofy, screen_width, screen_height, 0, 0, 0, 0, 0, 0, 0, 0);
+
+		// 伝心ボタン表示
+		// 仲魔を使えるかどうかの判定は危ういかも。
+		if(m_mode == 1){
+			int chr_box_wx;
+			int max;
+			chr_box_wx = 156;
+			max = 1 + app.use_zoku_max + nakama_kazu_get(app, chr);
+
+			// バーストストライク発動中は意思の疎通が得られるのは、劔巻、遠隔操作機構、他の怪魔のうち一種類のみ
+			if(app.bcombo_ply_flg2 == true) {
+				max = 1;
+				if(nakama_kazu_get(app, chr) != app.koudou_nyuuryoku_idx) { // 意思疎通コマンド入力キャラが自分以外
+					chr_box_wx = 332;
+				} else {
+					if(app.scr_hensu[1] >= 90){ // 仲魔を持っていた場合
+						max++;
+					}
+				}
+			}
+			else if(app.scr_hensu[1] >= 90){ // 仲魔を持っていた場合
+				max++;
+			}
+
+			for(i = 0; i < max; i++){ // max = FBシステム分 + 1キャラ分 + 仲魔人数
+				col = 100;
+				hutiCol = USER_KEY_BUTTON_MAX;
+				// Centres max buttons on x 480 with 16 px gaps. Width 156 with three buttons gives
+				// 230, 402 and 574; a single 332-wide button starts at 314.
+				sx = 480 - chr_box_wx / 2 - ((max - 1) * (chr_box_wx + 16)) / 2 + i * (chr_box_wx + 16);
+				sy = 468;
+				if(i == app.selGrp){
+					if(app.sys_save[31] != 0 && app.selSys == 0) hutiCol |= 16384;
+					else hutiCol |= 33554432;
+				}
+				window_draw(app, sx, sy, chr_box_wx, 56, hutiCol, 0, col, 100);
+				if(chr_box_wx == 332){
+					var nakama_idx = nakama_no_get(app, chr, app.koudou_nyuuryoku_idx, 0);
+					int name_len;
+					if(japan) name_len = chr_box_wx / 2 - (str_getWidth(otomon_name[nakama_idx]) + 53) / 2;
+					else      name_len = chr_box_wx / 2 - (str_getWidth(e_otomon_name[nakama_idx]) + 53) / 2;
+					draw_ptn_sub2(app, 370 + nakama_idx, sx + name_len, sy + 4, 100, 100, 0, 100, col, 0, 0, 0, 0, 0, 0);
+					__setColor(app, 0xffffff);
+					if(japan) _drawString(otomon_name[nakama_idx], sx + name_len + 53, sy + 13);
+					else      _drawString(e_otomon_name[nakama_idx], sx + name_len + 53, sy + 13);
+				}
+				else if(app.use_zoku_max == i){ // 最後の１つはBSシステム
+					// sysIcon has three entries, so chr must be 0..2 here.
+					var sysIcon = new int[]{27, 29, 28}; draw_ptn_sub2(app, sysIcon[chr], sx + 54, sy + 4, 100, 100, 0, 100, col, 0, 0, 0, 0, 0, 0);
+				}
+				else{
+					if(app.scr_hensu[1] >= 90 && (i == app.use_zoku_max + 1 + nakama_kazu_get(app, chr) || app.bcombo_ply_flg2 == true)){ // 遠隔操作機構ボタン作成時
+						draw_ptn_sub2(app, 320 + chr, sx + 54, sy + 4, 100, 100, 0, 100, col, 0, 0, 0, 0, 0, 0);
+					}
+					else{
+						draw_ptn_sub2(app, 370 + nakama_no_get(app, chr, i - (app.use_zoku_max + 1), 0), sx + 54, sy + 4, 100, 100, 0, 100, col, 0, 0, 0, 0, 0, 0);
+					}
+				}
+
+				sys_key_req(14 + i, sx, sy, chr_box_wx, 56, 1, 2);
+			}
+
+			if(app.have_item_list_max != 0) soubi_chk_mode = app.have_item_list[app.itemIdx];
+
+			draw_ptn(app, KEY_DIR_30, 24, 560);
+		}
+
+		// 意思疎通ボタン表示
+		else if(m_mode == KEY_DIR_2){
+			int chr_box_wx = 156;
+			col = 100;
+			hutiCol = 16448;
+			sx = 402;
+			sy = 468;
+			window_draw(app, sx, sy, chr_box_wx, 56, hutiCol, 0, col, 100);
+			draw_ptn_sub2(app, 370 + app.otomon_keep_idx, sx + 54, sy + 4, 100, 100, 0, 100, col, 0, 0, 0, 0, 0, 0);
+			draw_ptn(app, KEY_DIR_30, 24, 560);
+		}
+
+		// 付け替え画面の左上のボタン表示。キャラ数分表示。
+		else if(m_mode == 4 && app.selSys >= 2){ // 入力順変更時非表示
+		}
+		else if(m_mode == 14 || m_mode == KEY_DIR_3){
+		}
+		else {
+			int chr_box_wx = 156;
+			int max = app.use_zoku_max;
+			if(m_mode == 4){
+				if (app.genFlg != 0) max = 1;
+				else {
+					max = app.use_zoku_max + 1 + nakama_kazu_get(app, chr);
+					if(app.scr_hensu[1] >= 90) max++; // 仲魔を持っていた場合
+				}
+			}
+			else if(m_mode == 0){
+				max = app.use_zoku_max;
+				if(app.scr_hensu[1] >= 90){ // 仲魔を持っていた場合
+					max++;
+				}
+			}
+
+			if(chr < 5){
+				for(i = 0; i < max; i++){ // max = 属性数 + 1キャラ0体目分 + 仲魔人数
+					col = 100;
+					hutiCol = USER_KEY_BUTTON_MAX;
+					// 4体分を最大として、そこから先は同じ幅でずらして置いていると思われる。
+					sx = 402 - ((max - 1) * 86) + i * 172; // 属性0がidx0となるように
+					sy = 468;
+
+					if(i == app.selGrp){
+						if(app.sys_save[31] != 0){
+							if((m_mode != 4 && app.selSys == 0) || (m_mode == 4 && app.selPos == 2)) hutiCol |= 16384;
+							else 															          hutiCol |= 33554432;
+						}
+						else{
+							hutiCol |= 33554432;
+						}
+					}
+
+					window_draw(app, sx, sy, chr_box_wx, 56, hutiCol, 0, col, 100);
+					if				(app.genFlg != 0){ // 付け替え画面中、ジョーカーアイコン表示
+						draw_ptn_sub2(app, 323, sx + 54, sy + 4, 100, 100, 0, 100, col, 0, 0, 0, 0, 0, 0);
+					}
+					else if		(i < app.use_zoku_max){ // 自分のスキル０
+						// Own-skill groups get only the frame; continue skips the icon and the
+						// sys_key_req touch area.
+						continue;
+					}
+					else{
+						if        (i == app.use_zoku_max){ // 最後の１つはBSシステム
+							var sysIcon = new int[]{27, 29, 28}; draw_ptn_sub2(app, sysIcon[chr], sx + 54, sy + 4, 100, 100, 0, 100, col, 0, 0, 0, 0, 0, 0);
+						}
+						else if(app.scr_hensu[1] >= 90 && i == app.use_zoku_max + 1 + nakama_kazu_get(app, chr)){ // 遠隔操作機構ボタン作成時
+							draw_ptn_sub2(app, 320 + chr, sx + 54, sy + 4, 100, 100, 0, 100, col, 0, 0, 0, 0, 0, 0);
+						}
+						else{ // スキル１のボタン表示
+							draw_ptn_sub2(app, 370 + nakama_no_get(app, chr, i - (app.use_zoku_max + 1), 0), sx + 54, sy + 4, 100, 100, 0, 100, col, 0, 0, 0, 0, 0, 0);
+						}
+						// Touch areas are registered only when no listed menu flag, dialog or
+						// horizontal slide is active.
+						if((app.mnuFlg & 0x08102080) == 0 && app.dialogFlg == 0 && app.menu_pos_spd_x == 0){
+							sys_key_req(14 + i, sx, sy, chr_box_wx, 56, 1, 2);
+						}
+					}
+				}
+			}
+			draw_ptn(app, KEY_DIR_30, 24, 560);
+		}
+
+		// 意思疎通の時のみ
+		if(m_mode == KEY_DIR_2){
+			if(app.menu_flick_jump_idx >= 0){
+				// The page count is the ceiling of items / jp_max: 13 items at 6 per page gives 3
+				// pages.
+				page_window_draw(app, 480, 442, 22, 36, (app.have_item_list_max2 + jp_max - 1) / jp_max, app.menu_flick_jump_idx / jp_max, 0, 960);
+			}
+			else{
+				page_window_draw(app, 480, 442, 22, 36, (app.have_item_list_max2 + jp_max - 1) / jp_max, app.itemIdxSta / jp_max, app.menu_pos_add_x, 960);
+			}
+
+		}
+		else if(m_mode == 4 && app.selSys >= 2){ // 入力順変更時非表示
+		}
+		else if(m_mode != 14){
+			// バースト選択時も同様に	"item_list_max2" から "item_list_max" に変更
+			if(!(m_mode == 1 && app.selBtl == 99)) // エインヘリアルが死亡した時はボタン項目が残っているので
+			{
+				if(m_mode == 1){
+					if(app.menu_flick_jump_idx >= 0){
+						page_window_draw(app, 480, 442, 22, 36, (app.have_item_list_max + jp_max - 1) / jp_max, app.menu_flick_jump_idx / jp_max, 0, 960);
+					}
+					else{
+						page_window_draw(app, 480, 442, 22, 36, (app.have_item_list_max + jp_max - 1) / jp_max, app.itemIdxSta / jp_max, app.menu_pos_add_x, 960);
+					}
+				}
+				else{
+					if(app.menu_flick_jump_idx >= 0){
+						page_window_draw(app, 480, 442, 22, 36, (app.have_item_list_max + jp_max - 1) / jp_max, app.menu_flick_jump_idx / jp_max, 0, 960);
+					}
+					else{
+						page_window_draw(app, 480, 442, 22, 36, (app.have_item_list_max + jp_max - 1) / jp_max, app.itemIdxSta / jp_max, app.menu_pos_add_x, 960);
+					}
+				}
+			}
+		}
+
+		// 意思疎通の時のみ
+		if(m_mode == KEY_DIR_2){
+			__setColor(app, 0xffffff);
+			setShadowColor(app, 0);
+			if(app.selGrp != 1)item_idx = app.itemIdx;
+			else						  item_idx = 0;
+			if		(app.have_item_list2[app.itemIdx] < 0){ // カーソル位置が「はい」
+			}
+			else if(app.have_item_list2[app.itemIdx] >= 500){ // 未把握項目
+				if(japan) drawString_sub(app, "？？？？？？？？？？？？", 480, KEY_DIR_25, 1);
+				else      drawString_sub(app, "???", 480, KEY_DIR_25, 1);
+			}
+			else{
+				// Each skill has two description lines, at skl_no * 2 and skl_no * 2 + 1.
+				if(japan) for(i = 0; i < 2; i++) drawString_sub(app, skl_setumei_chk(app, chr, skill_setumei_tbl[(int)app.have_item_list2[item_idx] * 2 + i], app.have_item_list2[item_idx]), 480, KEY_DIR_6 + i * KEY_DIR_24, 1); 
+				else      for(i = 0; i < 2; i++) drawString_sub(app, skl_setumei_chk(app, chr, e_skill_setumei_tbl[(int)app.have_item_list2[item_idx] * 2 + i], app.have_item_list2[item_idx]), 480, KEY_DIR_6 + i * KEY_DIR_24, 1);  
+			}
+		}
+		else if(app.have_item_list_max > 0 && app.menu_pos_spd_x == 0){
+			if((m_mode != 4 && app.selSys == 1) || (m_mode == 4 && app.selPos == 1)){
+				__setColor(app, 0xffffff);
+				setShadowColor(app, 0);
+				if       (app.have_item_list[app.itemIdx] < 500){ //  500：不把握スキル     501：特殊不把握スキル(キャラ)                    502：〃     (悪魔)
+					skl_no = app.have_item_list[app.itemIdx];
+					if(skl_no >= 0 && skl_no < 0 && app.scr_hensu[4238 + skl_no] == 0){ // 未把握システムスキル表示チェック
+						if(japan) drawString_sub(app, "？？？？？？？？？？？？", 480, KEY_DIR_25, 1);
+						else      drawString_sub(app, "???", 480, KEY_DIR_25, 1);
+					}
+					else if(japan){
+						// Skills from KEY_DIR_4 up to KEY_DIR_7 are burst-only, so in battle
+						// outside a burst this notice replaces the description.
+						if(app.battle_flg == true && skl_no >= KEY_DIR_4 && skl_no < KEY_DIR_7 && app.bcombo_ply_flg2 != true){
+							drawString_sub(app, "このスキルはバーストストライク発動時専用です。", 480, KEY_DIR_25, 1);
+						}
+						else{
+							for(i = 0; i < 2; i++) drawString_sub(app, skl_setumei_chk(app, chr, skill_setumei_tbl[(int)skl_no * 2 + i], skl_no), 480, KEY_DIR_6 + i * KEY_DIR_24, 1); 
+						}
+					}
+		            else{
+						if(app.battle_flg == true && skl_no >= KEY_DIR_4 && skl_no < KEY_DIR_7 && app.bcombo_ply_flg2 != true){
+							drawString_sub(app, "This skill is only usable during a burst strike.", 480, KEY_DIR_25, 1);
+						}
+						else{
+							for(i = 0; i < 2; i++) drawString_sub(app, skl_setumei_chk(app, chr, e_skill_setumei_tbl[(int)skl_no * 2 + i], skl_no), 480, KEY_DIR_6 + i * KEY_DIR_24, 1);  
+						}
+					}
+				}
+				else{
+					if(m_mode == KEY_DIR_3);
+					else if        (japan) drawString_sub(app, "？？？？？？？？？？？？", 480, KEY_DIR_25, 1);
+					else				   drawString_sub(app, "???", 480, KEY_DIR_25, 1);
+				}
+			}
+		}
+
+
+
+		// 2 when stars are hidden, 1 when they are shown, otherwise 0.
+		col_max = 0;
+
+		// 戦闘選択、キーワード選択時（Ｚ・Ｂボタン選択）、Ｗｉｋｉ選択時のみ
+		if(p_view_mode == 0) // 星を表示しない
+		{
+		    col_max = 2;
+		}
+		else{
+			if((m_mode != 4 && m_mode != 14 && app.selSys != 1) || (m_mode == 4 && app.selPos != 1) || (m_mode == 14 && app.selOptSta != 0)){
+			    col_max = 1;  // 星を表示する
+			}
+		}
+
+		// 意思疎通の時のみ
+		if(m_mode == KEY_DIR_2){
+			char_pos = (app.selPos != 0) ? app.itemIdx : -1;
+						
+			if(japan) item_list_draw2(app, 60 + rgn_x, 114 + rgn_y, 408, 104, 432, 110, app.have_item_list2, skill_name_tbl, app.itemIdxSta, jp_max, app.have_item_list_max2, 2, char_pos, 0, col_fuhei4, m_add_x, KEY_DIR_7);
+			else      item_list_draw2(app, 60 + rgn_x, 114 + rgn_y, 408, 104, 432, 110, app.have_item_list2, e_skill_name_tbl, app.itemIdxSta, jp_max, app.have_item_list_max2, 2, char_pos, 0, col_fuhei4, m_add_x, KEY_DIR_7);
+		}
+		else if(m_mode == 1 && app.selBtl == 99){ // エインヘリアルが死亡した時
+			if(japan) item_list_draw2(app, 60 + rgn_x, 114 + rgn_y, 408, 104, 432, 110, app.have_item_list, skill_name_tbl, app.itemIdxSta, jp_max, app.have_item_list_max, 2, app.itemIdx, col_max, col_fuhei4, m_add_x, KEY_DIR_7);
+			else      item_list_draw2(app, 60 + rgn_x, 114 + rgn_y, 408, 104, 432, 110, app.have_item_list, e_skill_name_tbl, app.itemIdxSta, jp_max, app.have_item_list_max, 2, app.itemIdx, col_max, col_fuhei4, m_add_x, KEY_DIR_7);
+		}
+		else{ // E_SKIL
+			if(japan) item_list_draw2(app, 60 + rgn_x, 114 + rgn_y, 408, 104, 432, 110, app.have_item_list, skill_name_tbl, app.itemIdxSta, jp_max, app.have_item_list_max, 2, app.itemIdx, col_max, col_fuhei4, m_add_x, KEY_DIR_7);
+			else      item_list_draw2(app, 60 + rgn_x, 114 + rgn_y, 408, 104, 432, 110, app.have_item_list, e_skill_name_tbl, app.itemIdxSta, jp_max, app.have_item_list_max, 2, app.itemIdx, col_max, col_fuhei4, m_add_x, KEY_DIR_7);
+		}
+
+
+		// 意思疎通の時のみ
+		if(m_mode == KEY_DIR_2 && app.have_item_list_max2 > jp_max || m_mode != KEY_DIR_2 && app.have_item_list_max > jp_max){
+			if(((m_mode == 14) && (app.selAsk != 0 || app.selEqu != 0)) || 
+				((m_mode == 0) && app.selSys == 1) || 
+				((m_mode == 4) && app.selPos == 1) || 
+				((m_mode == 1) && app.selSys == 1) || m_mode == KEY_DIR_2 || m_mode == KEY_DIR_3)
+			{ // 意思疎通システム選択(bSystemCtrl=1)、攻撃指定
+				menu_allow_draw(app, KEY_DIR_2, 920, 256);
+			}
+		}
+	}
+
+	/// <summary>
+	/// Category values 1, 2, 8 and 4 in field [2] decide first. Otherwise the first
+	/// skill_icon_idx_tbl row whose [start, end) range holds skill_no gives the icon; -1 if none
+	/// matches.
+	/// </summary>
+	int  get_skill_icon(GameLib app, int skill_no)
+	{
+		int i, icon;
+		icon = -1;
+		if(skill_data_tbl[skill_no][2] == 1){ icon = 75; }
+		else if(skill_data_tbl[skill_no][2] == 2){ icon = 76; }
+		else if(skill_data_tbl[skill_no][2] == 8){ icon = 78; }
+		else if(skill_data_tbl[skill_no][2] == 4){ icon = 77; }
+		else if(btl_com_dat_get(app, skill_no) == 2 && !(skill_no >= KEY_DIR_4 && skill_no < KEY_DIR_7))
+		{
+			icon = 348;
+		}
+		else if(btl_com_dat_get(app, skill_no) == 9 && skill_no >= KEY_DIR_7)
+		{
+			icon = 65;
+		}
+		else
+		{
+			for (i = 0; i < skill_icon_idx_tbl.GetLength(0); i++){
+				if(skill_no >= skill_icon_idx_tbl[i, 1] && skill_no < skill_icon_idx_tbl[i, 2]){
+					icon = skill_icon_idx_tbl[i, 0];
+					break;
+				}
+			}
+		}
+
+		return icon;
+	}
+
+	/// <summary>
+	/// Counts the six party slots holding a value of 0 or more.
+	/// </summary>
+	int  player_num_get(GameLib app)
+	{
+		int i, cnt;
+		cnt = 0;
+		for (i = 0; i < 6; i++){
+			if(app.scr_hensu[430 + i] >= 0) cnt++;
+		}
+		return cnt; // 6体埋まっているかどうか
+	}
+
+	int  tairetu_num_get(GameLib app)
+	{
+		int i, cnt;
+		cnt = 0;
+		for (i = 0; i < 6; i++){
+			if(app.scr_hensu[1211 + i] >= 0) cnt++;
+		}
+		return cnt; // 6体埋まっているかどうか
+	}
+
+	/// <summary>
+	/// Counts the first three formation slots that are not -1.
+	/// </summary>
+	int  leader_num_get(GameLib app)
+	{
+		int i, cnt;
+		cnt = 0;
+		for (i = 0; i < 3; i++){
+			if(app.scr_hensu[1211 + i] != -1) cnt++;
+		}
+		return cnt;
+	}
+
+	int  sub_num_get(GameLib app)
+	{
+		int cnt = 0;
+		return cnt; // フォメーション機能削除のため常時０
+	}
+}
