@@ -14,14 +14,14 @@ public partial class gameSystem
             int fileNo;
             if (index1 < 3)
             {
-                app.menu_one_page_data[index1] = !this.japan ? string.Format("File {0}", (object) this.get_str_large_num(app, index1 + 1, 1)) : string.Format("データ．{0}", (object) this.get_str_large_num(app, index1 + 1, 1));
+                app.menu_one_page_data[index1] = !japan ? string.Format("File {0}", (object) this.get_str_large_num(app, index1 + 1, 1)) : string.Format("データ．{0}", (object) this.get_str_large_num(app, index1 + 1, 1));
                 // Menu rows 0..2 read files 0..2, and rows 3..4 read files 5..6; the stored index
                 // adds 2, so record 0 is never a slot (game_end_chk writes sys_save there).
                 fileNo = slotBase[0] + index1;
             }
             else
             {
-                app.menu_one_page_data[index1] = !this.japan ? string.Format("File {0}", (object) this.get_str_large_num(app, index1 + 1, 1)) : string.Format("データ．{0}", (object) this.get_str_large_num(app, index1 + 1, 1));
+                app.menu_one_page_data[index1] = !japan ? string.Format("File {0}", (object) this.get_str_large_num(app, index1 + 1, 1)) : string.Format("データ．{0}", (object) this.get_str_large_num(app, index1 + 1, 1));
                 fileNo = slotBase[1] + (index1 - 3);
             }
             // Each record is 19000 bytes: 7000 flag bytes at offset 0, then 6000 shorts (12000
@@ -149,11 +149,11 @@ public partial class gameSystem
             this.window_draw(app, x1, y1, width, height, frameType, 0, brightness, 100);
             string str;
             if (app.selSys == 1)
-                str = !this.japan ? "Load" : "ロードする";
+                str = !japan ? "Load" : "ロードする";
             else if (this.isKakinShop(app))
-                str = !this.japan ? "Auto-save" : "ここに自動セーブ";
+                str = !japan ? "Auto-save" : "ここに自動セーブ";
             else
-                str = !this.japan ? "Save" : "セーブする";
+                str = !japan ? "Save" : "セーブする";
             this.drawString_sub_font(app, str, x1 + width / 2, y1 + 14, 1, scale);
             if (scale == 100)
                 app.push_button_mode[0] = false;
@@ -205,26 +205,26 @@ public partial class gameSystem
                     if (((int) app.sav_tmp_dat[idx][0] & 6) >> 1 == 1 || ((int) app.sav_tmp_dat[idx][0] & 6) >> 1 == 3)
                     {
                         pos2Int = pos2IntArray[0];
-                        if (this.japan)
-                            this.drawString_sub(app, "◆ " + app.menu_one_page_data[idx] + "\u3000" + this.map_str[(int) app.sav_tmp_dat[idx][1]] + " " + this.map_str_sub[(int) app.sav_tmp_dat[idx][1]][(int) app.sav_tmp_dat[idx][105]], 480, pos2Int.y + KEY_DIR_6 - 8 + KEY_DIR_SC_UP, 1);
+                        if (japan)
+                            this.drawString_sub(app, "◆ " + app.menu_one_page_data[idx] + "\u3000" + map_str[(int) app.sav_tmp_dat[idx][1]] + " " + map_str_sub[(int) app.sav_tmp_dat[idx][1]][(int) app.sav_tmp_dat[idx][105]], 480, pos2Int.y + KEY_DIR_6 - 8 + KEY_DIR_SC_UP, 1);
                         else
-                            this.drawString_sub(app, "◆ " + app.menu_one_page_data[idx] + "\u3000" + this.e_map_str[(int) app.sav_tmp_dat[idx][1]] + " " + this.map_str_sub[(int) app.sav_tmp_dat[idx][1]][(int) app.sav_tmp_dat[idx][105]], 480, pos2Int.y + KEY_DIR_6 - 8 + KEY_DIR_SC_UP, 1);
+                            this.drawString_sub(app, "◆ " + app.menu_one_page_data[idx] + "\u3000" + e_map_str[(int) app.sav_tmp_dat[idx][1]] + " " + map_str_sub[(int) app.sav_tmp_dat[idx][1]][(int) app.sav_tmp_dat[idx][105]], 480, pos2Int.y + KEY_DIR_6 - 8 + KEY_DIR_SC_UP, 1);
                     }
                     else if (((int) app.sav_tmp_dat[idx][0] & 6) >> 1 == 2)
                     {
                         pos2Int = pos2IntArray[0];
-                        if (this.japan)
-                            this.drawString_sub(app, "■ " + app.menu_one_page_data[idx] + "\u3000" + this.map_str[(int) app.sav_tmp_dat[idx][1]] + " " + this.map_str_sub[(int) app.sav_tmp_dat[idx][1]][(int) app.sav_tmp_dat[idx][105]], 480, pos2Int.y + KEY_DIR_6 - 8 + KEY_DIR_SC_UP, 1);
+                        if (japan)
+                            this.drawString_sub(app, "■ " + app.menu_one_page_data[idx] + "\u3000" + map_str[(int) app.sav_tmp_dat[idx][1]] + " " + map_str_sub[(int) app.sav_tmp_dat[idx][1]][(int) app.sav_tmp_dat[idx][105]], 480, pos2Int.y + KEY_DIR_6 - 8 + KEY_DIR_SC_UP, 1);
                         else
-                            this.drawString_sub(app, "■ " + app.menu_one_page_data[idx] + "\u3000" + this.e_map_str[(int) app.sav_tmp_dat[idx][1]] + " " + this.map_str_sub[(int) app.sav_tmp_dat[idx][1]][(int) app.sav_tmp_dat[idx][105]], 480, pos2Int.y + KEY_DIR_6 - 8 + KEY_DIR_SC_UP, 1);
+                            this.drawString_sub(app, "■ " + app.menu_one_page_data[idx] + "\u3000" + e_map_str[(int) app.sav_tmp_dat[idx][1]] + " " + map_str_sub[(int) app.sav_tmp_dat[idx][1]][(int) app.sav_tmp_dat[idx][105]], 480, pos2Int.y + KEY_DIR_6 - 8 + KEY_DIR_SC_UP, 1);
                     }
                     else
                     {
                         pos2Int = pos2IntArray[0];
-                        if (this.japan)
-                            this.drawString_sub(app, app.menu_one_page_data[idx] + "\u3000" + this.map_str[(int) app.sav_tmp_dat[idx][1]] + " " + this.map_str_sub[(int) app.sav_tmp_dat[idx][1]][(int) app.sav_tmp_dat[idx][105]], 480, pos2Int.y + KEY_DIR_6 - 8 + KEY_DIR_SC_UP, 1);
+                        if (japan)
+                            this.drawString_sub(app, app.menu_one_page_data[idx] + "\u3000" + map_str[(int) app.sav_tmp_dat[idx][1]] + " " + map_str_sub[(int) app.sav_tmp_dat[idx][1]][(int) app.sav_tmp_dat[idx][105]], 480, pos2Int.y + KEY_DIR_6 - 8 + KEY_DIR_SC_UP, 1);
                         else
-                            this.drawString_sub(app, app.menu_one_page_data[idx] + "\u3000" + this.e_map_str[(int) app.sav_tmp_dat[idx][1]] + " " + this.map_str_sub[(int) app.sav_tmp_dat[idx][1]][(int) app.sav_tmp_dat[idx][105]], 480, pos2Int.y + KEY_DIR_6 - 8 + KEY_DIR_SC_UP, 1);
+                            this.drawString_sub(app, app.menu_one_page_data[idx] + "\u3000" + e_map_str[(int) app.sav_tmp_dat[idx][1]] + " " + map_str_sub[(int) app.sav_tmp_dat[idx][1]][(int) app.sav_tmp_dat[idx][105]], 480, pos2Int.y + KEY_DIR_6 - 8 + KEY_DIR_SC_UP, 1);
                     }
                 }
                 // Filled slots pass 2 + row and the empty case passes 1.
@@ -239,7 +239,7 @@ public partial class gameSystem
                     // IndexOf gives -1 when the quest is not in quest_narabi_tbl, which shows as
                     // story number 0.
                     int index = Array.IndexOf<short>(this.quest_narabi_tbl, app.sav_tmp_dat[idx][4]);
-                    if (this.japan)
+                    if (japan)
                     {
                         this.drawString_sub(app, "メインストーリー" + this.get_str_large_num(app, index + 1, 1), x + pos2Int.x + 424, y + pos2Int.y + KEY_DIR_6, 1);
                         for (int line = 0; line < this.quest_setumei_tbl[(int) app.sav_tmp_dat[idx][4]].Length; ++line)
@@ -252,7 +252,7 @@ public partial class gameSystem
                             this.drawString_sub(app, this.get_sav_pname_chg(app, this.e_quest_setumei_tbl[(int) app.sav_tmp_dat[idx][4]][line], idx), x + pos2Int.x + 424, y + pos2Int.y + 126 - 14 + line * KEY_DIR_26, 1);
                     }
                     this.__setColor(app, 16776960);
-                    if (this.japan)
+                    if (japan)
                         this.drawString_sub(app, this.get_sav_pname_chg(app, this.quest_name_tbl[(int) app.sav_tmp_dat[idx][4]], idx), x + pos2Int.x + 424, y + pos2Int.y + 80 - 8, 1);
                     else
                         this.drawString_sub(app, this.get_sav_pname_chg(app, this.e_quest_name_tbl[(int) app.sav_tmp_dat[idx][4]], idx), x + pos2Int.x + 424, y + pos2Int.y + 80 - 8, 1);
@@ -264,10 +264,10 @@ public partial class gameSystem
             if (app.menu_pos_add_x == 0 && app.menu_pos_spd_x == 0)
             {
                 gameSystem.Pos2Int pos2Int = pos2IntArray[0];
-                if (this.japan)
-                    this.drawString_sub(app, app.menu_one_page_data[idx] + "\u3000" + this.map_str[(int) app.sav_tmp_dat[idx][1]] + this.map_str_sub[(int) app.sav_tmp_dat[idx][1]][(int) app.sav_tmp_dat[idx][105]], 480, pos2Int.y + KEY_DIR_6 - 8 + KEY_DIR_SC_UP, 1);
+                if (japan)
+                    this.drawString_sub(app, app.menu_one_page_data[idx] + "\u3000" + map_str[(int) app.sav_tmp_dat[idx][1]] + map_str_sub[(int) app.sav_tmp_dat[idx][1]][(int) app.sav_tmp_dat[idx][105]], 480, pos2Int.y + KEY_DIR_6 - 8 + KEY_DIR_SC_UP, 1);
                 else
-                    this.drawString_sub(app, app.menu_one_page_data[idx] + "\u3000" + this.e_map_str[(int) app.sav_tmp_dat[idx][1]] + this.map_str_sub[(int) app.sav_tmp_dat[idx][1]][(int) app.sav_tmp_dat[idx][105]], 480, pos2Int.y + KEY_DIR_6 - 8 + KEY_DIR_SC_UP, 1);
+                    this.drawString_sub(app, app.menu_one_page_data[idx] + "\u3000" + e_map_str[(int) app.sav_tmp_dat[idx][1]] + map_str_sub[(int) app.sav_tmp_dat[idx][1]][(int) app.sav_tmp_dat[idx][105]], 480, pos2Int.y + KEY_DIR_6 - 8 + KEY_DIR_SC_UP, 1);
             }
             this.menu_time_gold_draw(app, offsetX, offsetY + 470 - 90, 1);
         }
@@ -385,7 +385,7 @@ public partial class gameSystem
                 app.gamPha = 5;
             else if ((int) app.scr_hensu[257] == 2)
             {
-                this.GSYS.route_ctrl_init(1);
+                GSYS.route_ctrl_init(1);
                 zoom_tx = zoom_ty = -1;
                 app.worpWalk = (sbyte) 4;
                 app.gamPha = 11;
@@ -399,7 +399,7 @@ public partial class gameSystem
                 if ((int) app.scr_hensu[421] <= KEY_DIR_19 && (int) app.scr_hensu[421] > 0)
                     app.scr_hensu[1248] = app.scr_hensu[421];
                 this.worp_char_make_set(app);
-                this.GSYS.route_ctrl_init(1);
+                GSYS.route_ctrl_init(1);
                 zoom_tx = zoom_ty = -1;
                 this.image_delete(app, 1);
                 this.image_delete(app, KEY_DIR_13);
@@ -632,7 +632,7 @@ public partial class gameSystem
             this.__setColor(app, 0);
             this._fillRect(0, 0, 960, 640);
             this.__setColor(app, 16777215);
-            if (this.japan)
+            if (japan)
                 this.drawStringCenter("Wait a minute.", 480, 320);
             else
                 this.drawStringCenter("Please wait...", 480, 320);

@@ -3,11 +3,9 @@ using UnityEngine.UI;
 
 public partial class gameSystem
 {
-    private short[][] skill_data_tbl;
     private int[] stat_taisei_darw_list;
     private int[] mon_taisei_set;
     private sbyte[][] zoku_pw_chk;
-    public static bool japan;
 
     // 特技チェック
     private void jskill_chk(gameSystem.GameLib app, int idx, int mode = 0)

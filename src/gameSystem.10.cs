@@ -8,7 +8,6 @@ public partial class gameSystem
 
         private int gchr_rinsetu_idx;
 
-	        private SHARED_DATA shared_data;
 
         
         //001C5C70

@@ -4,8 +4,6 @@ using UnityEngine;
 
 public partial class gameSystem {
     private GameObject[] gcam_tbl;
-    private GameObject[] gobj2d_tbl;
-    public Texture2D[] tex_tbl;
     private int[] req_tno;
     private Vector3[][] req_vert;
     private Vector2[][] req_uv;
@@ -14,9 +12,6 @@ public partial class gameSystem {
     private int[] req_flg;
     private Font[] tex_font_res;
     private int[][] save_clip;
-    public GameLib gameLibWork;
-    private gameSystem.SHARED_DATA shared_data;
-    public static bool japan;
     /// <summary>
     /// Insets each edge by pofs texels and flips v, since v runs bottom-up. Corners follow set_vert
     /// order: top-left, top-right, bottom-right, bottom-left. hanten swaps u0 and u1 for a

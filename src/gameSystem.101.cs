@@ -445,9 +445,9 @@ public partial class gameSystem
                                     this.key_flgp[num4] = 1;
                                 }
                             }
-                            if (this.sys_key_old_cnt < 0L)
+                            if (sys_key_old_cnt < 0L)
                             {
-                                this.sys_key_old_cnt = 0L;
+                                sys_key_old_cnt = 0L;
                             }
                             for (num4 = 0; num4 < 3; num4++)
                             {
@@ -456,7 +456,7 @@ public partial class gameSystem
                                 if ((this.key_flgp[num4] != 0) && (this.old_mv_x[this.key_newidx[num4]] == -1))
                                 {
                                     this.onTouchEventSub(this.key_newidx[num4], this.key_newx[num4], this.key_newy[num4], 0);
-                                    this.sys_key_old_cnt += 1L;
+                                    sys_key_old_cnt += 1L;
                                 }
                             }
                             if ((i < 2) && (this.gameLibWork.sys_save[KEY_DIR_MENU] != 0))
@@ -481,7 +481,7 @@ public partial class gameSystem
                             // All flags start set, present touches clear theirs, and the ending
                             // touch's slot is set again. Every flagged, held slot is then
                             // released, which also covers slots whose touch has gone.
-                            if (this.sys_key_old_cnt >= touchCount)
+                            if (sys_key_old_cnt >= touchCount)
                             {
                                 for (num4 = 0; num4 < 3; num4++)
                                 {
@@ -521,7 +521,7 @@ public partial class gameSystem
                             this.set_last_touch_pos(this.key_newidx[i], this.key_newx[i], this.key_newy[i]);
                             // The down count becomes the number of touches still held. touchCount
                             // is restored so the move pass below covers every touch.
-                            this.sys_key_old_cnt = touchCount;
+                            sys_key_old_cnt = touchCount;
                             touchCount = num12;
                             break;
                         }
@@ -669,16 +669,16 @@ public partial class gameSystem
                         this.key_flgp[num9] = 1;
                     }
                 }
-                if (this.sys_key_old_cnt < 0L)
+                if (sys_key_old_cnt < 0L)
                 {
-                    this.sys_key_old_cnt = 0L;
+                    sys_key_old_cnt = 0L;
                 }
                 for (i = 0; i < 3; i++)
                 {
                     if ((this.key_flgp[i] != 0) && (this.old_mv_x[i] == -1))
                     {
                         this.onTouchEventSub(i, this.key_newx[i], this.key_newy[i], 0);
-                        this.sys_key_old_cnt += 1L;
+                        sys_key_old_cnt += 1L;
                     }
                 }
                 if (this.gameLibWork.sys_save[KEY_DIR_MENU] != 0)
@@ -694,7 +694,7 @@ public partial class gameSystem
             else if (Input.GetMouseButtonUp(0))
             {
                 int num15 = touchCount;
-                if (this.sys_key_old_cnt >= touchCount)
+                if (sys_key_old_cnt >= touchCount)
                 {
                     i = 0;
                     while (i < 3)
@@ -734,7 +734,7 @@ public partial class gameSystem
                     }
                 }
                 this.set_last_touch_pos(this.key_newidx[0], this.key_newx[0], this.key_newy[0]);
-                this.sys_key_old_cnt = touchCount;
+                sys_key_old_cnt = touchCount;
                 touchCount = num15;
             }
             if (Input.GetMouseButton(0))
@@ -823,25 +823,25 @@ public partial class gameSystem
         y = (int)(y / this.canvas_scale);
         this.old_mv_x2[idx] = x;
         this.old_mv_y2[idx] = y;
-        int num3 = this.sys_touch_on_cnt[this.sys_touch_swap];
+        int num3 = sys_touch_on_cnt[sys_touch_swap];
         // The slot is taken before the increment and wraps at SYS_TOUCH_MAX. With a limit of 16,
         // the 17th event in this half lands in slot 0 again and overwrites the first.
-        this.sys_touch_on_cnt[this.sys_touch_swap] = (this.sys_touch_on_cnt[this.sys_touch_swap] + 1) % SYS_TOUCH_MAX;
+        sys_touch_on_cnt[sys_touch_swap] = (sys_touch_on_cnt[sys_touch_swap] + 1) % SYS_TOUCH_MAX;
         switch (ev)
         {
             case 0:
                 this.shared_data.touch_sensor_flg = 1;
-                this.sys_touch_on_buff[this.sys_touch_swap, num3, 0] = 0;
-                this.sys_touch_on_buff[this.sys_touch_swap, num3, 1] = x;
-                this.sys_touch_on_buff[this.sys_touch_swap, num3, 2] = y;
+                sys_touch_on_buff[sys_touch_swap, num3, 0] = 0;
+                sys_touch_on_buff[sys_touch_swap, num3, 1] = x;
+                sys_touch_on_buff[sys_touch_swap, num3, 2] = y;
                 break;
 
             case 1:
                 // Stored codes differ from the ev numbers: a release (ev 1) is buffered as 2 and a
                 // move (ev 2) as 1 further down. A down event is 0 in both.
-                this.sys_touch_on_buff[this.sys_touch_swap, num3, 0] = 2;
-                this.sys_touch_on_buff[this.sys_touch_swap, num3, 1] = x;
-                this.sys_touch_on_buff[this.sys_touch_swap, num3, 2] = y;
+                sys_touch_on_buff[sys_touch_swap, num3, 0] = 2;
+                sys_touch_on_buff[sys_touch_swap, num3, 1] = x;
+                sys_touch_on_buff[sys_touch_swap, num3, 2] = y;
                 // -1 in old_mv_x marks the slot as not held. onTouchEvent sends a down event only
                 // for slots in this state.
                 this.old_mv_x[idx] = -1;
@@ -851,9 +851,9 @@ public partial class gameSystem
                 break;
 
             case 2:
-                this.sys_touch_on_buff[this.sys_touch_swap, num3, 0] = 1;
-                this.sys_touch_on_buff[this.sys_touch_swap, num3, 1] = x;
-                this.sys_touch_on_buff[this.sys_touch_swap, num3, 2] = y;
+                sys_touch_on_buff[sys_touch_swap, num3, 0] = 1;
+                sys_touch_on_buff[sys_touch_swap, num3, 1] = x;
+                sys_touch_on_buff[sys_touch_swap, num3, 2] = y;
                 break;
         }
     }
@@ -962,7 +962,7 @@ public partial class gameSystem
             this.onTouchEvent();
             this.double_touch_ctrl();
         }
-        this.Slb.SndDrv.snd_drv_ctrl();
+        Slb.SndDrv.snd_drv_ctrl();
         this.sys_touch_ctrl();
         this.key_ctrl();
         this.icade_key_ctrl();
@@ -1019,7 +1019,7 @@ public partial class gameSystem
         this.jingle_play_chk();
         // Startup advances one mode per call: 0 to 1, then 3, then 4. The default branch therefore
         // first runs on the fourth call.
-        switch (this.gameWork.gameMode)
+        switch (gameWork.gameMode)
         {
             case 0:
                 {
@@ -1033,11 +1033,11 @@ public partial class gameSystem
                         {
                             if (num2 == 0)
                             {
-                                this.japan = true;
+                                japan = true;
                             }
                             else
                             {
-                                this.japan = false;
+                                japan = false;
                             }
                         }
                     }
@@ -1048,17 +1048,17 @@ public partial class gameSystem
                     this.xplay_ctrl_init();
                     this.notify_ctrl_init();
                     this.priritec_kakin_init();
-                    this.gameWork.gameMode = 1;
+                    gameWork.gameMode = 1;
                     break;
                 }
             case 1:
             case 2:
-                this.gameWork.gameMode = 3;
+                gameWork.gameMode = 3;
                 break;
 
             case 3:
                 this.gameLibWork.not_flip_cnt = 2;
-                this.gameWork.gameMode = 4;
+                gameWork.gameMode = 4;
                 break;
 
             default:

@@ -16,48 +16,20 @@ public partial class gameSystem
     // テクスチャを消したかどうか
     public bool[] cobj_tex_del_flg;
 
-    public GameLib gameLibWork;
 
-    /// <summary>
-    /// volatile applies to the array reference, not to its elements.
-    /// </summary>
-    public volatile int[] old_mv_x;
-    public volatile int[] old_mv_y;
 
-    SHARED_DATA shared_data;
 
-    int[] flick_start_x;
-    int[] flick_start_y;
-    int[] flick_time;
 
     static string[] ama_key;
     static int sys_key_clr_time;
     static long l2r2_flg;
-    /// <summary>
-    /// One bit mask per key slot. The key buffers are ORs of these masks.
-    /// </summary>
-    static long[] key_idx_flg_tbl;
 
     public static readonly int TOUCH_CTRL_MAX;
-    public static long[,] touch_posi_work;
-    public static bool japan;
     public static GameWork gameWork;
 
-    public static long[] sys_on_key_buff;
-    public static long[] sys_off_key_buff;
-    public static long[] last_sys_key_buff;
-    public static long[] up_sys_key_buff;
-    public static long[,] sys_button_key;
     public static long[] sys_req_release_req;
-    public static int[,] sys_key_ana;
-    public static int[] sys_button_set_idx;
-    public static int[,,] sys_button_set_move;
     public static int[,] sys_buton_old_posi;
-    public static int[] sys_key_proc;
-    public static int[] sys_key_draw_proc;
     public static long old_ev_time;
-    public static long sys_key_old_cnt;
-    public static long sys_key_old_cnt_w;
 
     /// <summary>
     /// A pending not_flip_cnt of N moves into not_flip_cnt_w as N+1 and is decremented in this same

@@ -4,14 +4,6 @@ using UnityEngine;
 public partial class gameSystem
 {
 	// タッチ指別判定用
-	public volatile int[] old_mv_x;	// 左上
-	/// <summary>
-	/// Three finger slots. An old_mv_x value of -1 marks a slot as free for getPointerId and
-	/// last_move_chk.
-	/// </summary>
-	public volatile int[] old_mv_y;
-	public volatile int[] old_mv_x2;	// 右下
-	public volatile int[] old_mv_y2;
 
 	private SHARED_DATA shared_data = new SHARED_DATA ();
 	/// <summary>
@@ -152,9 +144,7 @@ public partial class gameSystem
 	public static readonly int E_DIR_4DIR = (int)(4096 * 0.5f / 4.0f);
 	public static readonly int E_DIR_8DIR = (int)(4096 * 0.5f / 4.0f);
 	public static long[,] touch_posi_work = new long[ 10, 5 ];
- 	public static bool japan = true;
 	public static long old_key;
-	public static GameWork gameWork;
 
 	// 傾けキー関連
 	public static KATAMUKI_KEY _katamuki_key_work;
@@ -167,19 +157,9 @@ public partial class gameSystem
 	public static int[] sys_touch_on_cnt;
 	public static int[] sys_touch_off_cnt;
 
-	public static long[] sys_on_key_buff;
-	public static long[] sys_off_key_buff;
-	public static long[] last_sys_key_buff;
-	public static long[] up_sys_key_buff;
 
-	public static long[,] sys_button_key;	// 押されたボタン
 
-	public static int[] sys_button_set_idx;	// 押されたボタン
-	public static int[,,] sys_button_set_move;	// スタート座標	0.固定値 1.暫定 2.押されている
-	public static int[,] sys_buton_old_posi;	// スタート座標	0.固定値 1.暫定 2.押されている
-	public static int[] sys_key_proc;		// 処理内容
 
-	public static long old_ev_time;
 	
 	public static int key_up_down_flg = 0;
 	

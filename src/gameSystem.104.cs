@@ -1,8 +1,6 @@
 public partial class gameSystem
 {
-	public gameSystem.GameLib gameLibWork;
 
-	private gameSystem.SHARED_DATA shared_data;
 
 	private int[] flick_time = new int[3];
 
@@ -112,9 +110,7 @@ public partial class gameSystem
 
 	private int[] drag_btn_add_posy = new int[3];
 
-	public static long old_key;
 
-	public static gameSystem.GameWork gameWork;
 
 	private void key_ctrl()
 	{

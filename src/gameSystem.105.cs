@@ -8,48 +8,13 @@ public partial class gameSystem
 	public const int KEY_DIR_5 = 19;
 	public const int KEY_DIR_6 = 20;
 
-	public gameSystem.GameLib gameLibWork;
 //dorag	ドラッグ
-	int[]	drag_set_flg;		//	ドラッグコントロールの登録フラグ
-	int[]	drag_start_x;		//	ドラッグ開始座標
-	int[]	drag_start_y;		//	ドラッグ開始座標
-	int[]	drag_mode;			//	ドラッグコントロールの稼動モード
-	int[]	drag_btn_mode;		//	ボタンドラッグモード
-	int[]	drag_btn_stat;		//	ボタンドラッグの制御ステータス
-	int[]	drag_btn_width;		//	ボタンの横幅
-	int[]	drag_btn_height;	//	ボタンの高さ
-	int[]	drag_btn_list_all_num;	//	表示するボタンの総数
-	int[]	drag_btn_retu;		//	ボタンの列数
-	int[]	drag_btn_gyo;		//	ボタンの行数
-	int[]	drag_btn_idx;		//	ボタンドラッグ開始時点での先頭文字の表示位置
-	int[]	drag_btn_add_idx;	//	ボタンドラッグでの表示位置の加算値
-	/// <summary>
-	/// Speeds are fixed point scaled by 65535. Dividing by 65535 gives the whole pixels moved per
-	/// frame.
-	/// </summary>
-	int[]	drag_btn_spdx;		//	ボタンオートドラッグの横方向スピード
-	int[]	drag_btn_spdy;		//	ボタンオートドラッグの縦方向スピード
-	int[]	drag_btn_addx;		//	ボタンオートドラッグの横方向移動量
-	int[]	drag_btn_addy;		//	ボタンオートドラッグの縦方向移動量
-	/// <summary>
-	/// This is the leftover pixel offset that is still being eased to zero after the list has
-	/// snapped to a whole item.
-	/// </summary>
-	int[]	drag_btn_hoseix;	//	ボタンを移動量に合わせるための補正値X軸
-	int[]	drag_btn_hoseiy;	//	ボタンを移動量に合わせるための補正値Y軸
-	int[]	drag_btn_hosei_addx;//	ボタンを移動量に合わせるための補正値のX軸移動量
-	int[]	drag_btn_hosei_addy;//	ボタンを移動量に合わせるための補正値のY軸移動量
-	int[]	drag_btn_add_posx;	//	現在ドラッグしているボタンを位置合わせするための、画面上に表示するX座標オフセット値
-	int[]	drag_btn_add_posy;	//	現在ドラッグしているボタンを位置合わせするための、画面上に表示するY座標オフセット値
-	int[]	drag_btn_select_idx;//	現在選択しているボタンの番号
-	int[]	drag_btn_select_roll_cnt;	//	フォーカスしているボタンが強調表現される制御値
 
 	short[][] dram_roll_list;		//	ドラムロール文字列リスト
 	string[][] dram_roll_str_list;	//	ドラムロール文字列リスト(オプション：std_txt文字列)
 	short[][] dram_roll_icon_list;	//	ドラムロールアイコ(オプション：std_txt文字列)
 	int[] dram_roll_width;		//	ドラムロール枠の横サイズ
 	int[] dram_roll_height;		//	ドラムロール枠の縦サイズ
-	sbyte[] dram_roll_move_flg;		//	ボタンドラッグモードが０の場合、1に設定されるとカーソル移動に沿ってドラムロール文字列左式ドラムロールに変更する
 
 	////***********UI関連****************************************
 

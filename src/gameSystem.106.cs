@@ -8,36 +8,14 @@ using UnityEngine.UI;
 /// </summary>
 public partial class gameSystem {
 	/* 共有データ領域 */
-	public class SHARED_DATA {
-		public long analog_key_dir_flg;
-		public long analog_key_dir_flg_old;
-		public int analog_key_dir_idx_old;
+	private partial class SHARED_DATA {
 	}
-	private SHARED_DATA shared_data = new SHARED_DATA();
-    public GameLib gameLibWork = null;
     public volatile int[] old_mv_x = new int[3], old_mv_y = new int[3];
     public volatile int[] old_mv_x2 = new int[3], old_mv_y2 = new int[3];
 
     private int[]  flick_start_x = new int[3], flick_start_y = new int[3];
-    private int[]  flick_time = new int[3];
-    private int[] touch_pos_x = new int[GameLib.TOUCH_MAX], touch_pos_y = new int[GameLib.TOUCH_MAX];
-    private int[] last_touch_pos_x = new int[GameLib.TOUCH_MAX], last_touch_pos_y = new int[GameLib.TOUCH_MAX];
     private float[] double_touch_chk_time = new float[3];
     private byte[] double_touch_stat = new byte[3];
-	private int[] drag_set_flg = new int[3];
-	private int[] drag_start_x = new int[3], drag_start_y = new int[3];
-	private int[]  drag_mode = new int[3];
-	private int[]  drag_btn_mode = new int[3];				// 横か縦か
-	private int[]  drag_btn_stat = new int[3];				// 動作状態フラグ
-	private int[] drag_btn_width = new int[3], drag_btn_height = new int[3];
-	private int[] drag_btn_list_all_num = new int[3];		// 表示対象アイテムの総数
-	private int[] drag_btn_retu= new int[3], drag_btn_gyo= new int[3];			// 表示可能数
-	private int[] drag_btn_idx= new int[3], drag_btn_add_idx= new int[3];		// 表示位置のオフセット,補正時の戻る個数
-	private int[] drag_btn_spdx= new int[3], drag_btn_spdy= new int[3];			// 連続移動補正位置
-	private int[] drag_btn_addx= new int[3], drag_btn_addy= new int[3];			// 座標オフセット
-	private int[] drag_btn_hoseix= new int[3], drag_btn_hoseiy= new int[3];		// 連続移動座標オフセット
-	private int[] drag_btn_hosei_addx= new int[3], drag_btn_hosei_addy= new int[3];	// 連続移動足し算
-	private int[] drag_btn_add_posx= new int[3], drag_btn_add_posy= new int[3];	// 移動補正位置
 	private int[] drag_btn_select_idx= new int[3];		// 選択位置の取得
     private int[] drag_btn_select_roll_cnt= new int[3];	// 選択位置の連続カウント数
 

@@ -8,8 +8,7 @@ public partial class gameSystem {
     //--------------------------------------------------------------------------------------
 
 	//HTML側の共有メモリ
-	private struct SHARED_DATA {
-		public int  _selNum;			    //選択された項目
+	private partial class SHARED_DATA {
 		public int  _beforeSelNum;			//直前選択された内容(選択し直した時に使う)
 	};
 
@@ -231,8 +230,6 @@ public partial class gameSystem {
 		check_dem_key_csr_pos_set(csr,-1);
 	}
 
-	public GameLib gameLibWork;
-	private SHARED_DATA shared_data;
 
 	private void icade_init() {
 		//一旦ここに収める icadeに特化

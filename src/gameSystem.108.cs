@@ -3,7 +3,7 @@ using UnityEngine;
 public partial class gameSystem
 {	//	ゲーム主要データ
 
-	private class SHARED_DATA
+	private partial class SHARED_DATA
 	{
 		public long menuKeyChk;
 		public long analog_key_dir_flg;

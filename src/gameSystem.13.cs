@@ -901,20 +901,20 @@ public partial class gameSystem
 														{
 															if (string.Compare(subMsg, string.Empty) != 0)
 															{
-																app.dia_sub_str[0] = string.Format("{0}を使い切りました。", this.item_nam_tbl[(int)app.use_item_num]);
+																app.dia_sub_str[0] = string.Format("{0}を使い切りました。", item_nam_tbl[(int)app.use_item_num]);
 															}
 															else
 															{
-																app.diaSubStr = string.Format("{0}を使い切りました。", this.item_nam_tbl[(int)app.use_item_num]);
+																app.diaSubStr = string.Format("{0}を使い切りました。", item_nam_tbl[(int)app.use_item_num]);
 															}
 														}
 														else if (string.Compare(subMsg, string.Empty) != 0)
 														{
-															app.dia_sub_str[0] = string.Format("{0} used up.", this.e_item_nam_tbl[(int)app.use_item_num]);
+															app.dia_sub_str[0] = string.Format("{0} used up.", e_item_nam_tbl[(int)app.use_item_num]);
 														}
 														else
 														{
-															app.diaSubStr = string.Format("{0} used up.", this.e_item_nam_tbl[(int)app.use_item_num]);
+															app.diaSubStr = string.Format("{0} used up.", e_item_nam_tbl[(int)app.use_item_num]);
 														}
 													}
 													this.dialog(app, msg);
@@ -1089,12 +1089,12 @@ public partial class gameSystem
 													{
 														if (this.get_have_item_num(app, app.use_item_num, 0) - usedCnt <= 0)
 														{
-															app.diaSubStr = string.Format("{0}を使い切りました。", this.item_nam_tbl[(int)app.use_item_num]);
+															app.diaSubStr = string.Format("{0}を使い切りました。", item_nam_tbl[(int)app.use_item_num]);
 														}
 													}
 													else if (this.get_have_item_num(app, app.use_item_num, 0) - usedCnt <= 0)
 													{
-														app.diaSubStr = string.Format("{0} used up.", this.e_item_nam_tbl[(int)app.use_item_num]);
+														app.diaSubStr = string.Format("{0} used up.", e_item_nam_tbl[(int)app.use_item_num]);
 													}
 													this.dialog(app, msg);
 												}
@@ -1234,11 +1234,11 @@ public partial class gameSystem
 													{
 														if (japan)
 														{
-															app.diaSubStr = string.Format("{0}を使い切りました。", this.item_nam_tbl[(int)app.use_item_num]);
+															app.diaSubStr = string.Format("{0}を使い切りました。", item_nam_tbl[(int)app.use_item_num]);
 														}
 														else
 														{
-															app.diaSubStr = string.Format("{0} used up.", this.e_item_nam_tbl[(int)app.use_item_num]);
+															app.diaSubStr = string.Format("{0} used up.", e_item_nam_tbl[(int)app.use_item_num]);
 														}
 													}
 													this.dialog(app, msg);
@@ -1634,9 +1634,9 @@ public partial class gameSystem
 			app.cptDrw |= 2;
 			// Backing out needs the back key or menu_ret_req_flg, no menu_ret_cancel_flg, and a
 			// menu that is not sliding.
-			if (((app.joyTrg & 16777216L) != 0L || gameSystem.menu_ret_req_flg != 0) && gameSystem.menu_ret_cancel_flg == 0 && app.menu_pos_spd_x == 0)
+			if (((app.joyTrg & 16777216L) != 0L || menu_ret_req_flg != 0) && menu_ret_cancel_flg == 0 && app.menu_pos_spd_x == 0)
 			{
-				gameSystem.menu_ret_req_flg = 0;
+				menu_ret_req_flg = 0;
 				// Bit 64 is an inner layer and is closed first. In gamPha 20 closing it resumes
 				// the battle.
 				if ((app.mnuFlg & 64) != 0)
@@ -1655,14 +1655,14 @@ public partial class gameSystem
 						app.cptDrw |= 8;
 					}
 					this.menu_exec(app, 2);
-					if (gameSystem.menu_ret_snd_cancel_flg == 0)
+					if (menu_ret_snd_cancel_flg == 0)
 					{
 						snd_req_sub(app, 10, 1);
 					}
 					else
 					{
 						// menu_ret_snd_cancel_flg suppresses the back sound once and then resets.
-						gameSystem.menu_ret_snd_cancel_flg = 0;
+						menu_ret_snd_cancel_flg = 0;
 					}
 					if (this.delegate_idx == 0)
 					{
@@ -1748,7 +1748,7 @@ public partial class gameSystem
 					// A tap on a plain menu button selects it and clears the shortcut highlights.
 					// touchAct stays 0, so the same tap also opens that menu.
 					var keyIdx = this.get_sc_key_idx(app.joyOldOffTrg & 4026531840L);
-					gameSystem.twitter_button_flg = 0;
+					twitter_button_flg = 0;
 					app.top_change_menu_flg = 0;
 					app.trophy_menu_flg = 0;
 					if (app.selMnu != keyIdx)
@@ -1768,7 +1768,7 @@ public partial class gameSystem
 					if (app.show_chr != keyIdx)
 					{
 						app.show_chr = (sbyte)keyIdx;
-						if (gameSystem.touch_mode == 0)
+						if (touch_mode == 0)
 						{
 							snd_req_sub(app, 9, 1);
 							touchAct = 1;
@@ -1784,7 +1784,7 @@ public partial class gameSystem
 						app.selMnu = keyIdx;
 						this.sel_ctrl_sub_init(app, 2, app.selMnu, 10, 5, 1);
 						app.show_chr_sel = 0;
-						if (gameSystem.touch_mode == 0)
+						if (touch_mode == 0)
 						{
 							touchAct = 1;
 							snd_req_sub(app, 9, 1);
@@ -1817,7 +1817,7 @@ public partial class gameSystem
 				{
 					// The shortcut buttons are checked first. touchAct 0 with a highlight flag set
 					// means the confirm key was pressed on that shortcut.
-					if ((gameSystem.twitter_button_flg != 0 && touchAct == 0) || touchAct == 2)
+					if ((twitter_button_flg != 0 && touchAct == 0) || touchAct == 2)
 					{
 						snd_req_sub(app, 10, 1);
 						this.twitter_req(app, 0);
@@ -1864,7 +1864,7 @@ public partial class gameSystem
 					}
 					else if ((app.trophy_menu_flg == 2 && touchAct == 0) || touchAct == 5)
 					{
-						if (gameSystem.reward_req_stat == 0)
+						if (reward_req_stat == 0)
 						{
 							snd_req_sub(app, 10, 1);
 							this.reward_req(app);
@@ -1916,31 +1916,31 @@ public partial class gameSystem
 		}
 		else if (app.show_chr_sel == 0 && app.menu_act_time == 0)
 		{
-			if (gameSystem.twitter_button_flg != 0)
+			if (twitter_button_flg != 0)
 			{
 				if ((app.joyCnt & 1L) != 0L)
 				{
 					snd_req_sub(app, 9, 1);
 					app.selMnu = 7;
 					this.sel_ctrl_sub_init(app, 2, app.selMnu, 10, 5, 1);
-					gameSystem.twitter_button_flg = 0;
+					twitter_button_flg = 0;
 				}
 				else if ((app.joyCnt & 8L) != 0L)
 				{
 					snd_req_sub(app, 9, 1);
-					gameSystem.twitter_button_flg = 0;
+					twitter_button_flg = 0;
 					app.top_change_menu_flg = 1;
 				}
 				else if ((app.joyTrg & 64L) != 0L)
 				{
 					snd_req_sub(app, 9, 1);
-					gameSystem.twitter_button_flg = 0;
+					twitter_button_flg = 0;
 					app.trophy_menu_flg = 1;
 				}
 				else if ((app.joyTrg & 128L) != 0L)
 				{
 					snd_req_sub(app, 9, 1);
-					gameSystem.twitter_button_flg = 0;
+					twitter_button_flg = 0;
 					app.trophy_menu_flg = 2;
 				}
 			}
@@ -1995,7 +1995,7 @@ public partial class gameSystem
 						{
 							app.trophy_menu_flg = 1;
 						}
-						gameSystem.twitter_button_flg = 0;
+						twitter_button_flg = 0;
 					}
 				}
 				else if ((app.joyTrg & 64L) != 0L)
@@ -2004,7 +2004,7 @@ public partial class gameSystem
 					if (app.trophy_menu_flg == 2)
 					{
 						app.trophy_menu_flg = 0;
-						gameSystem.twitter_button_flg = 1;
+						twitter_button_flg = 1;
 					}
 					else
 					{
@@ -2017,7 +2017,7 @@ public partial class gameSystem
 					if (app.trophy_menu_flg == 1)
 					{
 						app.trophy_menu_flg = 0;
-						gameSystem.twitter_button_flg = 1;
+						twitter_button_flg = 1;
 					}
 					else
 					{
@@ -2050,7 +2050,7 @@ public partial class gameSystem
 						}
 						else
 						{
-							gameSystem.twitter_button_flg = 1;
+							twitter_button_flg = 1;
 						}
 					}
 					else

@@ -4,9 +4,7 @@ using RdStd = gameSystem;
 
 public partial class gameSystem
 {
-    public float[] layer_zoom;
 
-    private SHARED_DATA shared_data;
 
 
     //システム
@@ -333,34 +331,9 @@ public partial class gameSystem
         }
         return bdat_get2(app, app.scr_flg, idx_box, idx_num);
     }
-    /// <summary>
-    /// Selects item_nam_tbl when true and e_item_nam_tbl otherwise.
-    /// </summary>
-    public static bool japan = true;
 
 
-    static string[] item_nam_tbl =   {
-                                "アイテム名テストー１１１２２２３３３４４４５５５６６６７７７"
-                                ,"アイテム名テストー２"
-                                ,"アイテム名テストー３"
-                                ,"アイテム名テストー４"
-                                ,"アイテム名テストー地図"
-                                ,"書　類"
-                                ,"第11空挺書類"
-                                ,"アイテム名テストー７"
-                                ,"アイテム名テスト防弾チョッキ"
-                                };
 
-    static string[] e_item_nam_tbl = { "通常アイテム"
-                                        ,"通常アイテム"
-                                        ,"通常アイテム"
-                                        ,"爆弾有"
-                                        ,"爆弾有"
-                                        ,"中型の機械の基盤"
-                                        ,"小型の機械の基盤"
-                                        ,"宇宙のランチキ粉"
-                                        ,"防弾チョッキ"
-                                };
 
     int get_item_group(GameLib app, int item_no)
     {

@@ -5,11 +5,9 @@ using UnityEngine.UI;
 
 public partial class gameSystem {
 
-	private SHARED_DATA shared_data;
 	private short[][] chr_ptn_idx_tbl = new short[][] {
 	new short[] {	0,	0x1C,	0x20,	0 },new short[] {	0,	0x1F,	0x24,	0 },new short[] {	0,	0x22,	0x28,	0 },new short[] {	0,	0x25,	0x2c,	0 },new short[] {	0,	0x28,	0x30,	0 },new short[] {	0,	0x2B,	0x34,	0 },new short[] {	0,	0x2E,	0x38,	0 },new short[] {	0,	0x31,	0x3C,	0 },new short[] {	0,	0x34,	0x40,	0 },new short[] {	0,	0x37,	0x44,	0 },new short[] {	0,	0x3A,	0x48,	0 },new short[] {	0,	0x3D,	0x4c,	0 },new short[] {	0,	0x40,	0x50,	0 },new short[] {	0,	0x43,	0x54,	0 },new short[] {	0,	0x46,	0x58,	0 },new short[] {	0,	0x49,	0x5c,	0 },new short[] {	0,	0x4C,	0x60,	0 },new short[] {	0,	0x4F,	0x64,	0 },new short[] {	0,	0x52,	0x68,	0 },new short[] {	0,	0x55,	0x6c,	0 },new short[] {	0,	0x58,	0x70,	0 },new short[] {	0,	0x5B,	0x74,	0 },new short[] {	0,	0x5E,	0x78,	0 },new short[] {	0,	0x61,	0x7c,	0 },new short[] {	0,	0x64,	0x80,	0 },new short[] {	0,	0x67,	0x84,	0 },new short[] {	0,	0x6A,	0x88,	0 },new short[] {	0,	0x6D,	0x8c,	0 }
 	};
-	private int[] soubi_idx_tbl = new int[] {1861, 1861, 1866, 1871, 1876};
 	private int[] soubi_type_tbl = new int[] {0, 6, 7, 7, 8};
 	private int[] item_type_tbl = new int[] {0x1, 0x2, 0x4, 0x8, 0x10, 0x20, 0x40, 0x80, 0x100, 0x200};
 	private int[][] item_dat_tbl = new int[][] {

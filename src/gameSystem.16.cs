@@ -1,5 +1,4 @@
 public partial class gameSystem {
-    gameSystem.SHARED_DATA shared_data;
     short[][] map_jump_pos_tbl;
     short[][] ship_jump_pos_tbl;
     short[][] air_ship_jump_pos_tbl;
@@ -10,18 +9,6 @@ public partial class gameSystem {
     sbyte[][] encount_hosuu_tbl;
     string[] seisoku_point_name;
     string[] e_seisoku_point_name;
-    string[][] menu_sel_str_tbl;
-    string[][] e_menu_sel_str_tbl;
-    string[][] menu_sel_ans_str_tbl;
-    string[][] e_menu_sel_ans_str_tbl;
-    /// <summary>
-    /// Indexed by hard_key_now in world_map_ctrl.
-    /// </summary>
-    static long[] sc_key_tbl;
-    /// <summary>
-    /// Selects the Japanese tables, or the e_ English tables when false.
-    /// </summary>
-    public static bool japan;
     static readonly string[] mini_map_str;
     static readonly string[] e_mini_map_str;
     /// <summary>

@@ -2,8 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 #if UNITY_ANDROID
-using GooglePlayGames;
-using GooglePlayGames.BasicApi;
 using UnityEngine.Analytics;
 #elif UNITY_IPHONE
 #elif UNITY_WP8
@@ -16,14 +14,10 @@ using UnityEngine.Analytics;
 public partial class gameSystem
 {
     short[][] map_monster_group_tbl;
-    short[] map_mayose_dat_tbl;
     short[][] map_area_name_tbl;
-    short[] item_base_tbl;
-	int[][] item_dat_tbl;
     int[] map_item_max_tbl;
     static int screen_shot_timer;
 	static int screen_shot_timer2;
-	public static bool japan;
     static string[] map_str;
     static string[] e_map_str;
     static string[][] map_str_sub;

@@ -1,12 +1,8 @@
 public partial class gameSystem{
 
 	private int[] top_msg_col_tbl;
-	private short[][] skill_data_tbl;
 	private int[,]    skill_icon_idx_tbl;
-	private string[]  otomon_name;
-	private string[]  e_otomon_name;
 
-	public	static  bool  japan;
 
 	private static readonly string[] skill_name_tbl;
 	private static readonly string[] e_skill_name_tbl;

@@ -1,19 +1,13 @@
 public partial class gameSystem {
-	private gameSystem.SHARED_DATA shared_data;
 	private int[] lvup_par_tbl;
 	private int[][] chr_up_rank;
 	private int[][] chr_stat_hosei;
 	private short[][] stat_tbl;
 	private short[] map_monster_lv_tbl;
 	private short[][] metal_set_tbl;
-	private int[] ply_next_lv;
-	private int[] ply_next_lv2;
-	private int[] soubi_idx_tbl;
 	private int[] slv_late;
 	private short[][] equ_up_stat_tbl;
-	private short[] amr_def_tbl;
 	private int[][] soubi_kouka_tbl;
-	public static bool japan;
 	private void id_drawImageNum(gameSystem.GameLib app, int idx, int x, int y) {
 		if(idx >= 256) {
 			return;

@@ -3,10 +3,6 @@ using UnityEngine;
 public partial class gameSystem
 {
 	private short[][] chr_ptn_tbl;
-	private short[][] MyukaTbl;
-	private sbyte[][] KyukaTbl;
-	private short[] amr_def_tbl;
-	public static bool japan;
 
 	private void jidou_yuka_mov_chk_sub(GameLib app, int cidx, int midx)
 	{

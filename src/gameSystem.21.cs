@@ -16,15 +16,7 @@ public partial class gameSystem
     /// </summary>
     private short[] rank_slot_price_tbl;
 
-    /// <summary>
-    /// Base offset per item group for the 239 condition.
-    /// </summary>
-    private short[] item_base_tbl;
 
-    /// <summary>
-    /// Column 0 holds the flag bits tested by the shop filters.
-    /// </summary>
-    private System.Int32[][] item_dat_tbl;
 
     /// <summary>
     /// Bit shop_no set means the item is stocked by that shop.
@@ -36,16 +28,10 @@ public partial class gameSystem
     /// </summary>
     private System.Int32[] item_price_tbl;
 
-    /// <summary>
-    /// Selects item_nam_tbl over e_item_nam_tbl for menu names.
-    /// </summary>
-    public static bool japan = false;
 
     private static short[,] kakin_item_para;
 
-    private static string[] item_nam_tbl;
 
-    private static string[] e_item_nam_tbl;
 
     /// <summary>
     /// Walks a chain of condition blocks starting at start_idx; each block is a base_size-byte

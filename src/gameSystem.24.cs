@@ -15,7 +15,6 @@ using System.Resources;
 public partial class gameSystem
 {
     //----　ユーザー変数、ワークの文字列 --------
-    private gameSystem.SHARED_DATA shared_data;
 
     //---　クエスト名 リスト　-----
     private string[] quest_name_tbl;
@@ -39,7 +38,6 @@ public partial class gameSystem
 
     //歴史向けで並び替えが必要になる項目のリスト
 
-    private short[] quest_narabi_tbl;
 
     //---------------------------------
 
@@ -76,11 +74,6 @@ public partial class gameSystem
     /// change comes from that _code_drawString call.
     /// </summary>
     private static int all_msg_put_cnt;
-    /// <summary>
-    /// Selects the Japanese or English tables and labels. English layout also draws text rows a few
-    /// pixels lower and widens row steps when font_size differs from KEY_DIR_16.
-    /// </summary>
-    public static bool japan;
     /********************************************************/
     /*		メッセージウィンドウ(人名ウィンドウ)の描画				*/
     /********************************************************/

@@ -10,7 +10,6 @@ using UnityEngine.SceneManagement;
 public partial class gameSystem
 {
     // システム処理用共有エリア
-    private gameSystem.SHARED_DATA shared_data;
 
     private int _code_drawString2(gameSystem.GameLib app, string base_str, int x, int y, int col_num, int cen_flg, int bold_num)
     {

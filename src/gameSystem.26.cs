@@ -2680,7 +2680,7 @@ public partial class gameSystem
 									app.wk_move_pos_y[pointCnt] = scrY;
 									app.view_object_y = scrY;
 									app.view_y = scrY;
-									app.wk_move_spd[pointCnt] = (short)(60 / this.cel_move_cnt);
+									app.wk_move_spd[pointCnt] = (short)(60 / cel_move_cnt);
 								}
 								else
 								{

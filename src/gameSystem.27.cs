@@ -5,15 +5,9 @@ using System;
 
 public partial class gameSystem
 {
-    private int[] itemNumTbxTbl;
-    public gameSystem.GameLib gameLibWork;
-    private gameSystem.SHARED_DATA shared_data;
     private int[] tbl_make_base;
     private int[] tbl_make_makFlg;
-    private int[] col_tbl;
     private short[] tbox_data;
-    private static int gchr_tbox_flg;
-    private static int all_msg_put_cnt;
     private int getItemIconSize()
     {
         gameSystem.GameLib a = this.gameLibWork;

@@ -8,16 +8,13 @@ public partial class gameSystem {
     public const int KEY_DIR_ANA_ALL4 = 53; // 着地ビジョンイベント
 
     // キャラメイク用
-    private int[] tbl_make_base;
 
     // キャラメイク用
-    private int[] tbl_make_makFlg;
 
     // イベントでセットしないフラグ番号の一覧
     private short[] flg_eve_sys_set_cancel_tbl;
 
     // 課金商品リスト 0・・・商品価格 1・・・サポートアイテム標準個数 2・・・サポートアイテム個数|（サポートアイテムレア度ビットシフト+サポートアイテムレア度）
-    private static short[,] kakin_item_para;
 
     // ************************************************
     // キャラメイク表示チェック

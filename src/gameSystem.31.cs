@@ -2,15 +2,8 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-    public float[] layer_zoom;
 
-    SHARED_DATA shared_data;
 
-    int[] flick_start_x;
-    int[] touch_pos_x;
-    int[] touch_pos_y;
-    int[] last_touch_pos_x;
-    int[] last_touch_pos_y;
 
     short[] st_bup00_ptn;
     short[] st_bup01_ptn;
@@ -367,7 +360,6 @@ public partial class gameSystem
         return ofs;
     }
 
-    static long[] sc_key_tbl;
 
     /// <summary>
     /// Returns the lowest table index whose mask shares a bit with key, or -1 when none does.

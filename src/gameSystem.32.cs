@@ -9,19 +9,6 @@ using Debug = UnityEngine.Debug;
 public partial class gameSystem
 {
     private string[] checkName;
-    public float[] layer_zoom;
-    private SHARED_DATA shared_data;
-    private int[] flick_start_x;
-    private int[] touch_pos_x;
-    private int[] touch_pos_y;
-    private int[] last_touch_pos_x;
-    private int[] last_touch_pos_y;
-    private byte touch_mode;
-    private string[][] menu_sel_str_tbl;
-    private string[][] e_menu_sel_str_tbl;
-    private string[][] menu_sel_ans_str_tbl;
-    private string[][] e_menu_sel_ans_str_tbl;
-    public static bool japan;
 
     /// <summary>
     /// Moves the target and its marker by the same offset so they stay together. Values are cut to

@@ -4,7 +4,6 @@ using UnityEngine.UI;
 
 public partial class gameSystem
 {
-    private SHARED_DATA shared_data = null;
     /// <summary>
     /// When 0, touching a different entry only moves the cursor and plays a sound. Otherwise the
     /// same touch also confirms it.
@@ -116,22 +115,10 @@ public partial class gameSystem
         "Only Berserkers", "Only Berserkers", "Only Berserkers",
         "Only Support Skills", "Only Support Skills", "Only Support Skills",
         "Only Assassins", "Only Assassins", "Only Assassins"};
-    /// <summary>
-    /// Indexed by app.hard_key_now, so that value must stay in 0..8. The entry is OR'ed into
-    /// joyOldOffTrg so a hardware confirm travels the same path as a touch.
-    /// </summary>
-    static long[] sc_key_tbl = { 0x0400, 0x0100, 0x0200, 0x0000, 0x8000, 0x4000, 0x1000, 0x2000, 0x0000 };
 
-    /// <summary>
-    /// Chooses between every Japanese and English string pair, so each paired table must be indexed
-    /// the same way.
-    /// </summary>
-    public static bool japan = true;
 
     static string[] ask_str = new string[] {"　", "「はい」で決定！"};
     static string[] e_ask_str = new string[] { "　", "Press A to confirm." };
-    private static string[] item_nam_tbl;
-    private static string[] e_item_nam_tbl;
 
     /// <summary>
     /// Treasure chest screen, run as one of three states. While the open effect plays (farm_efe_set

@@ -1,8 +1,4 @@
 public partial class gameSystem {
-    private SHARED_DATA shared_data;
-    private int[] drag_start_y;
-    private int[] drag_wait;
-    public static bool japan;
     private void rireki_draw(GameLib app) {
         int itemStart, cnt0, cnt1, startP;
         int item_x = 92;

@@ -639,7 +639,7 @@ public partial class gameSystem
 				{
 					if ((int)app.genCnt == 0)
 					{
-						if (gameSystem.req_efe_idx != 0)
+						if (req_efe_idx != 0)
 						{
 							if ((app.joyTrg & 1280L) != 0L || (app.joyOldOffTrg & gameSystem._KEY_DIR_4) != 0L)
 							{
@@ -736,12 +736,12 @@ public partial class gameSystem
 								}
 								// The effect and camera shake statics are cleared so the next draw
 								// starts without leftover effects or shaking.
-								gameSystem.req_efe_idx = 0;
-								gameSystem.req_efe_idx2 = 0;
-								gameSystem.req_star3_efe_delete = false;
-								gameSystem.cam_shake_set_id = -1;
-								gameSystem.cam_shake_flg = false;
-								gameSystem.cam_shake_time = 0;
+								req_efe_idx = 0;
+								req_efe_idx2 = 0;
+								req_star3_efe_delete = false;
+								cam_shake_set_id = -1;
+								cam_shake_flg = false;
+								cam_shake_time = 0;
 								app.genCnt = 1;
 								if (this.GatyaObject != null)
 								{
@@ -763,13 +763,13 @@ public partial class gameSystem
 								}
 								else if (app.renzoku_wep_idx_save[0] >= 140)
 								{
-									if (this.japan)
+									if (japan)
 									{
-										app.code_put_work_str[0] = string.Format("{0}を手に入れました！防御値{1}", this.item_nam_tbl[(int)app.renzoku_wep_idx_save[0]], this.get_str_large_num(app, this.amr_def_tbl[(int)(app.renzoku_wep_idx_save[0] - 140)], 1));
+										app.code_put_work_str[0] = string.Format("{0}を手に入れました！防御値{1}", item_nam_tbl[(int)app.renzoku_wep_idx_save[0]], this.get_str_large_num(app, this.amr_def_tbl[(int)(app.renzoku_wep_idx_save[0] - 140)], 1));
 									}
 									else
 									{
-										app.code_put_work_str[0] = string.Format("{0} received! DEF {1}", this.e_item_nam_tbl[(int)app.renzoku_wep_idx_save[0]], this.get_str_large_num(app, this.amr_def_tbl[(int)(app.renzoku_wep_idx_save[0] - 140)], 1));
+										app.code_put_work_str[0] = string.Format("{0} received! DEF {1}", e_item_nam_tbl[(int)app.renzoku_wep_idx_save[0]], this.get_str_large_num(app, this.amr_def_tbl[(int)(app.renzoku_wep_idx_save[0] - 140)], 1));
 									}
 								}
 								else
@@ -779,7 +779,7 @@ public partial class gameSystem
 									// number, so 0x0305 gives kind 85 and number 3.
 									int wepKind = (short)(app.scr_hensu[(int)(1860 + app.selUse)] & 255) + 80;
 									int wep_no = (short)(app.scr_hensu[(int)(1860 + app.selUse)] >> 8 & 255);
-									if (this.japan)
+									if (japan)
 									{
 										app.code_put_work_str[0] = string.Format("{0}を手に入れました！攻撃値{1}", this.get_wep_name_code(app, wepKind, this.get_wep_param(app, wep_no, 1), this.get_wep_slot_num(app, wep_no), 0), this.get_str_large_num(app, this.get_wep_atk(app, wepKind, wep_no, 3, 0), 1));
 									}
@@ -798,13 +798,13 @@ public partial class gameSystem
 								app.generate_data[0] = (short)app.renzoku_wep_idx_save[(int)app.selUse];
 								for (i = 0; i < (int)app.generate_data[0]; i++)
 								{
-									if (this.japan)
+									if (japan)
 									{
-										app.code_put_work_str[i] = this.item_nam_tbl[(int)app.renzoku_item_no_save[(int)app.selUse, i]];
+										app.code_put_work_str[i] = item_nam_tbl[(int)app.renzoku_item_no_save[(int)app.selUse, i]];
 									}
 									else
 									{
-										app.code_put_work_str[i] = this.e_item_nam_tbl[(int)app.renzoku_item_no_save[(int)app.selUse, i]];
+										app.code_put_work_str[i] = e_item_nam_tbl[(int)app.renzoku_item_no_save[(int)app.selUse, i]];
 									}
 									app.generate_data[3 + i * 2] = app.renzoku_item_num_save[(int)app.selUse, i];
 								}
@@ -813,13 +813,13 @@ public partial class gameSystem
 							{
 								for (i = 0; i < (int)app.generate_data[0]; i++)
 								{
-									if (this.japan)
+									if (japan)
 									{
-										app.code_put_work_str[i] = this.item_nam_tbl[(int)app.generate_data[2 + i * 2]];
+										app.code_put_work_str[i] = item_nam_tbl[(int)app.generate_data[2 + i * 2]];
 									}
 									else
 									{
-										app.code_put_work_str[i] = this.e_item_nam_tbl[(int)app.generate_data[2 + i * 2]];
+										app.code_put_work_str[i] = e_item_nam_tbl[(int)app.generate_data[2 + i * 2]];
 									}
 								}
 							}
@@ -916,7 +916,7 @@ public partial class gameSystem
 										if ((int)app.kakin_gatya_flg == 1 && this.get_have_item_num(app, 244, 0) - this.gatya_10_price_tbl[0] < 0)
 										{
 											app.dialogFlg = 4;
-											if (this.japan)
+											if (japan)
 											{
 												this.dialog(app, "ギフトチケットが足りません！");
 											}
@@ -929,7 +929,7 @@ public partial class gameSystem
 										else if (this.get_have_wep_num(app) + this.gacha_renzoku_max_get(app) > this.get_now_wep_have_max(app))
 										{
 											app.dialogFlg = 4;
-											if (this.japan)
+											if (japan)
 											{
 												this.dialog(app, "武器が持ちきれません！");
 											}
@@ -942,7 +942,7 @@ public partial class gameSystem
 										else if ((int)app.kakin_gatya_flg == 2 && this.kakin_dat_get(app) < this.gatya_10_price_tbl[1])
 										{
 											app.dialogFlg = 4;
-											if (this.japan)
+											if (japan)
 											{
 												app.diaSubStr = string.Format("【武具と仲間召喚】{0}回で天星石{1}個必要です。", this.get_str_large_num(app, 11, 1), this.get_str_large_num(app, this.gatya_10_price_tbl[1], 1));
 												this.dialog(app, "天星石が足りません！");
@@ -969,16 +969,16 @@ public partial class gameSystem
 										if (seedOver != 0)
 										{
 											app.dialogFlg = 4;
-											if (this.japan)
+											if (japan)
 											{
 												app.diaSubStr = "可能性があります！";
 												if ((seedOver >> gameSystem.KEY_DIR_2 & 65535) > 1)
 												{
-													this.dialog(app, this.item_nam_tbl[seedOver & 65535] + "等が持ちきれなくなる");
+													this.dialog(app, item_nam_tbl[seedOver & 65535] + "等が持ちきれなくなる");
 												}
 												else
 												{
-													this.dialog(app, this.item_nam_tbl[seedOver & 65535] + "が持ちきれなくなる");
+													this.dialog(app, item_nam_tbl[seedOver & 65535] + "が持ちきれなくなる");
 												}
 											}
 											else
@@ -986,11 +986,11 @@ public partial class gameSystem
 												app.diaSubStr = " is possible!";
 												if ((seedOver >> gameSystem.KEY_DIR_2 & 65535) > 1)
 												{
-													this.dialog(app, this.e_item_nam_tbl[seedOver & 65535] + ", etc. cannot be carried!");
+													this.dialog(app, e_item_nam_tbl[seedOver & 65535] + ", etc. cannot be carried!");
 												}
 												else
 												{
-													this.dialog(app, this.e_item_nam_tbl[seedOver & 65535] + " cannot be carried!");
+													this.dialog(app, e_item_nam_tbl[seedOver & 65535] + " cannot be carried!");
 												}
 											}
 											app.not_flip_cnt = 1;
@@ -998,7 +998,7 @@ public partial class gameSystem
 										else if ((int)app.kakin_gatya_flg == 2 && this.kakin_dat_get(app) < this.gatya_10_price_tbl[2])
 										{
 											app.dialogFlg = 4;
-											if (this.japan)
+											if (japan)
 											{
 												app.diaSubStr = string.Format("【使い魔・カード召喚】{0}回で天星石{1}個必要です。", this.get_str_large_num(app, 11, 1), this.get_str_large_num(app, this.gatya_10_price_tbl[2], 1));
 												this.dialog(app, "天星石が足りません！");
@@ -1025,7 +1025,7 @@ public partial class gameSystem
 									if ((int)app.kakin_gatya_flg == 1 && this.get_have_item_num(app, 244, 0) <= 0)
 									{
 										app.dialogFlg = 4;
-										if (this.japan)
+										if (japan)
 										{
 											this.dialog(app, "ギフトチケットが足りません！");
 										}
@@ -1038,7 +1038,7 @@ public partial class gameSystem
 									else if ((int)app.kakin_gatya_flg == 2 && this.kakin_dat_get(app) < this.gatya_price_tbl[(int)app.selOpt] && this.GetTicket(app) <= 0)
 									{
 										app.dialogFlg = 4;
-										if (this.japan)
+										if (japan)
 										{
 											app.diaSubStr = string.Format("【武具と仲間召喚】１回で天星石{0}個必要です。", this.get_str_large_num(app, this.gatya_price_tbl[(int)app.selOpt], 1));
 											this.dialog(app, "天星石が足りません！");
@@ -1062,7 +1062,7 @@ public partial class gameSystem
 								else if ((int)app.kakin_gatya_flg == 2 && this.kakin_dat_get(app) < this.gatya_price_tbl[3] && this.GetTicket(app) <= 0)
 								{
 									app.dialogFlg = 4;
-									if (this.japan)
+									if (japan)
 									{
 										app.diaSubStr = string.Format("【使い魔・カード召喚】１回で天星石{0}個必要です。", this.get_str_large_num(app, this.gatya_price_tbl[3], 1));
 										this.dialog(app, "天星石が足りません！");
@@ -1167,7 +1167,7 @@ public partial class gameSystem
 									if (app.gatya_event_flg == 0 && this.get_have_wep_num(app) >= this.get_now_wep_have_max(app))
 									{
 										app.dialogFlg = 4;
-										if (this.japan)
+										if (japan)
 										{
 											this.dialog(app, "武器が持ちきれません！");
 										}
@@ -1179,7 +1179,7 @@ public partial class gameSystem
 									else if (app.gatya_event_flg == 0 && this.kakin_dat_get(app) < this.gatya_price_tbl[0] && this.GetTicket(app) <= 0)
 									{
 										app.dialogFlg = 4;
-										if (this.japan)
+										if (japan)
 										{
 											app.diaSubStr = string.Format("【武具と仲間召喚】１回で天星石{0}個必要です。", this.get_str_large_num(app, this.gatya_price_tbl[0], 1));
 											this.dialog(app, "天星石が足りません！");
@@ -1204,16 +1204,16 @@ public partial class gameSystem
 									if (app.gatya_event_flg == 0 && seedOver != 0)
 									{
 										app.dialogFlg = 4;
-										if (this.japan)
+										if (japan)
 										{
 											app.diaSubStr = "可能性があります！";
 											if ((seedOver >> gameSystem.KEY_DIR_2 & 65535) > 1)
 											{
-												this.dialog(app, this.item_nam_tbl[seedOver & 65535] + "等が持ちきれなくなる");
+												this.dialog(app, item_nam_tbl[seedOver & 65535] + "等が持ちきれなくなる");
 											}
 											else
 											{
-												this.dialog(app, this.item_nam_tbl[seedOver & 65535] + "が持ちきれなくなる");
+												this.dialog(app, item_nam_tbl[seedOver & 65535] + "が持ちきれなくなる");
 											}
 										}
 										else
@@ -1221,18 +1221,18 @@ public partial class gameSystem
 											app.diaSubStr = " is possible!";
 											if ((seedOver >> gameSystem.KEY_DIR_2 & 65535) > 1)
 											{
-												this.dialog(app, this.e_item_nam_tbl[seedOver & 65535] + ", etc. cannot be carried!");
+												this.dialog(app, e_item_nam_tbl[seedOver & 65535] + ", etc. cannot be carried!");
 											}
 											else
 											{
-												this.dialog(app, this.e_item_nam_tbl[seedOver & 65535] + " cannot be carried!");
+												this.dialog(app, e_item_nam_tbl[seedOver & 65535] + " cannot be carried!");
 											}
 										}
 									}
 									else if (app.gatya_event_flg == 0 && this.kakin_dat_get(app) < this.gatya_price_tbl[3] && this.GetTicket(app) <= 0)
 									{
 										app.dialogFlg = 4;
-										if (this.japan)
+										if (japan)
 										{
 											app.diaSubStr = string.Format("【使い魔・カード召喚】１回で天星石{0}個必要です。", this.get_str_large_num(app, this.gatya_price_tbl[3], 1));
 											this.dialog(app, "天星石が足りません！");
@@ -1254,7 +1254,7 @@ public partial class gameSystem
 								else if (this.get_have_wep_num(app) >= this.get_now_wep_have_max(app))
 								{
 									app.dialogFlg = 4;
-									if (this.japan)
+									if (japan)
 									{
 										this.dialog(app, "武器が持ちきれません！");
 									}
@@ -1266,7 +1266,7 @@ public partial class gameSystem
 								else if (this.get_have_item_num(app, 244, 0) <= 0)
 								{
 									app.dialogFlg = 4;
-									if (this.japan)
+									if (japan)
 									{
 										this.dialog(app, "ギフトチケットが足りません！");
 									}
@@ -1318,7 +1318,7 @@ public partial class gameSystem
 									if (this.get_have_wep_num(app) + 11 > this.get_now_wep_have_max(app))
 									{
 										app.dialogFlg = 4;
-										if (this.japan)
+										if (japan)
 										{
 											this.dialog(app, "武器が持ちきれません！");
 										}
@@ -1332,7 +1332,7 @@ public partial class gameSystem
 									else if (this.kakin_dat_get(app) < this.gatya_10_price_tbl[1])
 									{
 										app.dialogFlg = 4;
-										if (this.japan)
+										if (japan)
 										{
 											app.diaSubStr = string.Format("【武具と仲間召喚】{0}回で天星石{1}個必要です。", this.get_str_large_num(app, 11, 1), this.get_str_large_num(app, this.gatya_10_price_tbl[1], 1));
 											this.dialog(app, "天星石が足りません！");
@@ -1359,16 +1359,16 @@ public partial class gameSystem
 									if (seedOver != 0)
 									{
 										app.dialogFlg = 4;
-										if (this.japan)
+										if (japan)
 										{
 											app.diaSubStr = "可能性があります！";
 											if ((seedOver >> gameSystem.KEY_DIR_2 & 65535) > 1)
 											{
-												this.dialog(app, this.item_nam_tbl[seedOver & 65535] + "等が持ちきれなくなる");
+												this.dialog(app, item_nam_tbl[seedOver & 65535] + "等が持ちきれなくなる");
 											}
 											else
 											{
-												this.dialog(app, this.item_nam_tbl[seedOver & 65535] + "が持ちきれなくなる");
+												this.dialog(app, item_nam_tbl[seedOver & 65535] + "が持ちきれなくなる");
 											}
 										}
 										else
@@ -1376,18 +1376,18 @@ public partial class gameSystem
 											app.diaSubStr = " is possible!";
 											if ((seedOver >> gameSystem.KEY_DIR_2 & 65535) > 1)
 											{
-												this.dialog(app, this.e_item_nam_tbl[seedOver & 65535] + ", etc. cannot be carried!");
+												this.dialog(app, e_item_nam_tbl[seedOver & 65535] + ", etc. cannot be carried!");
 											}
 											else
 											{
-												this.dialog(app, this.e_item_nam_tbl[seedOver & 65535] + " cannot be carried!");
+												this.dialog(app, e_item_nam_tbl[seedOver & 65535] + " cannot be carried!");
 											}
 										}
 									}
 									else if (this.kakin_dat_get(app) < this.gatya_10_price_tbl[2])
 									{
 										app.dialogFlg = 4;
-										if (this.japan)
+										if (japan)
 										{
 											app.diaSubStr = string.Format("【使い魔・カード召喚】{0}回で天星石{1}個必要です。", this.get_str_large_num(app, 11, 1), this.get_str_large_num(app, this.gatya_10_price_tbl[2], 1));
 											this.dialog(app, "天星石が足りません！");
@@ -1408,7 +1408,7 @@ public partial class gameSystem
 								}
 								else if (this.get_have_wep_num(app) + 10 > this.get_now_wep_have_max(app))
 								{
-									if (this.japan)
+									if (japan)
 									{
 										app.dialogFlg = 4;
 										this.dialog(app, "武器が持ちきれません！");
@@ -1422,7 +1422,7 @@ public partial class gameSystem
 								else if (this.get_have_item_num(app, 244, 0) - this.gatya_10_price_tbl[0] < 0)
 								{
 									app.dialogFlg = 4;
-									if (this.japan)
+									if (japan)
 									{
 										this.dialog(app, "ギフトチケットが足りません！");
 									}
@@ -1555,8 +1555,8 @@ public partial class gameSystem
 								// comes back to the lottery.
 								if (havePoint < 99999)
 								{
-									gameSystem.memoPhaseKakinShop = app.selGrp = 1;
-									this.requestGoKakinPointThread(app, (int)app.selGrp, gameSystem.memoPhaseKakinShop);
+									memoPhaseKakinShop = app.selGrp = 1;
+									this.requestGoKakinPointThread(app, (int)app.selGrp, memoPhaseKakinShop);
 									this.changePhaseKakinShop(app, 1);
 								}
 							}
@@ -1714,7 +1714,7 @@ public partial class gameSystem
 					this.snd_req_sub(app, gameSystem.KEY_DIR_10, 1);
 					if (app.selAsk != 0)
 					{
-						this.requestGoKakinPointThread(app, (int)app.selGrp, gameSystem.memoPhaseKakinShop);
+						this.requestGoKakinPointThread(app, (int)app.selGrp, memoPhaseKakinShop);
 					}
 					else
 					{

@@ -3,7 +3,6 @@ public partial class gameSystem {
     private int[][]                 layoutItemKakinTopMenuIdxTbl;    
     private gameSystem.LayoutItem[][]    layoutItemKakinTopMenu;
     private gameSystem.LayoutItem[][]  e_layoutItemKakinTopMenu;
-    public static bool japan;
     
     // 課金（課金[普通はここ]）
     private void drawLayoutKakinMenuTop(gameSystem.GameLib app, int idx)

@@ -40,18 +40,11 @@ public partial class gameSystem
     /// </summary>
     private short[][][][] gatya_seed_item_tbl;
 
-    /// <summary>
-    /// Indexed by armour item id minus 140.
-    /// </summary>
-    private short[] amr_def_tbl;
 
-    public static bool japan;
 
     public static int[] gatya_start_effect;
 
-    private static string[] item_nam_tbl;
 
-    private static string[] e_item_nam_tbl;
 
     private void review_jump_set(GameLib app)
     {

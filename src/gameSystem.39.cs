@@ -1,13 +1,10 @@
 using UnityEngine;
 using System;
 using System.IO;
-using CP;
-using CW;
 using UnityEngine.UI;
 
 
 #if USING_FBX
-using Unity.FbxSdk;
 #endif
 
 /// <summary>

@@ -3,19 +3,14 @@ using UnityEngine.UI;
 
 public partial class gameSystem
 {
-	gameSystem.SHARED_DATA shared_data;
 
 	private short[][] ini_ply_data;
 
 	private sbyte[][] ini_zoku_data;
 
-	private int[] lvup_par_tbl;
 
-	private short[][] stat_tbl;
 
-	private short[] ply_next_skill_lv;
 
-	private short[][] skill_data_tbl;
 
 	private short[] zoku_lv_idx;
 
@@ -27,11 +22,9 @@ public partial class gameSystem
 
 	private string[] e_ptk_text;
 
-	private int[][] item_dat_tbl;
 
 	private short[] default_sinraido;
 
-	public static bool japan;
 
 	private static string[] chr_name_tbl;
 

@@ -13,13 +13,8 @@ public partial class gameSystem
     /// 19.
     /// </summary>
     public const int KEY_DIR_SC_UP = 0x0c;
-    public const int KEY_DIR_SC_DN = 0x0d;
     public const int KEY_DIR_1 = 0x0f;
     public const int KEY_DIR_2 = 0x10;
-    public const int KEY_DIR_3 = 0x11;
-    public const int KEY_DIR_4 = 0x12;
-    public const int KEY_DIR_5 = 0x13;
-    public const int KEY_DIR_6 = 0x14;
     public const int KEY_DIR_7 = 0x15;
     public const int KEY_DIR_8 = 0x16;
     public const int KEY_DIR_9 = 0x17;
@@ -28,7 +23,6 @@ public partial class gameSystem
     public const int KEY_DIR_12 = 0x1a;
     public const int KEY_DIR_13 = 0x1b;
     public const int KEY_DIR_14 = 0x1c;
-    public const int KEY_DIR_16 = 0x1e;
     public const int KEY_DIR_20 = 0x22;
     public const int KEY_DIR_23 = 0x25;
 
@@ -50,9 +44,7 @@ public partial class gameSystem
     private long game_q_save_wait;
 
     private static short cel_move_cnt;
-    public float[] layer_zoom;
 
-    SHARED_DATA shared_data;
 
     short[][] kakusi_yuka_tbl;
     short[][][][] map_ani_ofs_tbl;

@@ -1,20 +1,13 @@
 using UnityEngine;
-using SharedData;
 
 public partial class gameSystem {
     //--------------------------------------------------------------------------------
     //	描画用グローバル変数
     //--------------------------------------------------------------------------------
-    private int gchr_rinsetu_idx;
 
-    /// <summary>
-    /// While index 1 is exactly 1.0 and zoom_normal_flg is 0, view drawing keeps clipping on.
-    /// </summary>
-    public float[] layer_zoom;
     //--------------------------------------------------------------------------------
     //	共有クラスインスタンス　生成
     //--------------------------------------------------------------------------------
-    private SHARED_DATA shared_data = (SHARED_DATA)SharedData_MGR.shared_dat;
 
     //--------------------------------------------------------------------------------
     //	キャラクターチップ情報

@@ -2,7 +2,6 @@ public partial class gameSystem
 {
     private int fairy_rechk_distance;
     private int fairy_rechk_dir;
-    private gameSystem.SHARED_DATA shared_data;
 
     /// <summary>
     /// Runs one frame of thinking for character num: route steps, hops, turns, player input moves

@@ -1,10 +1,6 @@
 using UnityEngine;
 
 public partial class gameSystem{
-	int fairy_rechk_distance;
-	int fairy_rechk_dir;
-	SHARED_DATA shared_data;
-	sbyte[][] move_point_tbl2;
 
 	//プレイヤー移動！
 	int gctrl_gchr_move_add(GameLib app,int num,int mode,int eve)

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 public partial class gameSystem {
-	private gameSystem.SHARED_DATA shared_data;
 	private int[][] ply_act_ach_tbl;
 	private void ply_act_init(gameSystem.GameLib app, int num, int act) {
 		this.shared_data.syswindow_key_on_wait += 4;

@@ -3,7 +3,6 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 public partial class gameSystem{
-    private sbyte[][] move_point_tbl;
     private sbyte[][] map_flo_max_tbl;
     private short[][] flo_thk_tbl;
 // player・chr相互チェックサブ

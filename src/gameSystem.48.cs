@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Xml.Serialization;
 using UnityStandardAssets.ImageEffects;
-using SgLib;
 
 public partial class gameSystem
 {

@@ -6,7 +6,6 @@ using UnityEngine;
 public partial class gameSystem
 {
 	//-------------------------------------------------------------------
-	private int gchr_rinsetu_idx;
 	private GCHR_PTN_CTRL[] gchr_ptn_ctrl_work;
 	//-----------------------------------------
 	// 特殊キー処理用バッファ

@@ -198,8 +198,8 @@ public partial class gameSystem
         minY = app.scr_min_y / 60;
         maxY = app.scr_max_y / 60;
         int pngIdx = this.gctrl_map_png_idx_get(app);
-        if (pngIdx >= 0 && pngIdx < gameSystem.map_ani_ofs_tbl.Length && 
-            gameSystem.map_ani_ofs_tbl[pngIdx][layer][0][0] != -1)
+        if (pngIdx >= 0 && pngIdx < map_ani_ofs_tbl.Length && 
+            map_ani_ofs_tbl[pngIdx][layer][0][0] != -1)
         {
             aniIdx = pngIdx;
         }
@@ -239,15 +239,15 @@ public partial class gameSystem
         }
         if (aniIdx != 9999)
         {
-            for (int i = 0; i < gameSystem.map_ani_ofs_tbl[aniIdx][layer].Length; i++)
+            for (int i = 0; i < map_ani_ofs_tbl[aniIdx][layer].Length; i++)
             {
                 // Entries are laid out as { source pattern, wait, frame 1, frame 2, ... }, so
                 // there are Length - 1 frames and frame 0 is the source pattern itself. For
                 // example, { 5, 8, 6, 7 } with sysTim 20 gives 20 / 8 % 3 = 2, which is index 3,
                 // so pattern 7.
-                int frameNum = gameSystem.map_ani_ofs_tbl[aniIdx][layer][i].Length - 2 + 1;
-                int srcPtn = gameSystem.map_ani_ofs_tbl[aniIdx][layer][i][0];
-                int wait = gameSystem.map_ani_ofs_tbl[aniIdx][layer][i][1];
+                int frameNum = map_ani_ofs_tbl[aniIdx][layer][i].Length - 2 + 1;
+                int srcPtn = map_ani_ofs_tbl[aniIdx][layer][i][0];
+                int wait = map_ani_ofs_tbl[aniIdx][layer][i][1];
                 if (srcPtn == ptnNo)
                 {
                     int frame = app.sysTim / wait % frameNum;
@@ -255,7 +255,7 @@ public partial class gameSystem
                     // The first entry with the same source and a non-zero frame wins.
                     if (frame != 0)
                     {
-                        ptnNo = gameSystem.map_ani_ofs_tbl[aniIdx][layer][i][2 + frame - 1];
+                        ptnNo = map_ani_ofs_tbl[aniIdx][layer][i][2 + frame - 1];
                         break;
                     }
                 }
@@ -272,7 +272,7 @@ public partial class gameSystem
         {
             for (int j = 0; j < gameSystem.map_png_name_tbl[i].Length; j++)
             {
-                if (gameSystem.map_atr_file_table[(int)app.scr_hensu[460]][1] == 
+                if (map_atr_file_table[(int)app.scr_hensu[460]][1] == 
                     gameSystem.map_png_name_tbl[i][j])
                 {
                     result = i;
@@ -594,7 +594,7 @@ public partial class gameSystem
         int nextX = 0;
         int nextY = 0;
         Pnt.Point2D pos = new Pnt.Point2D(0, 0);
-        pos = this.GSYS.next_map_posi_get(
+        pos = GSYS.next_map_posi_get(
             (int)app.gchr_x[(int)app.plyIdx], 
             (int)app.gchr_y[(int)app.plyIdx], 
             (int)app.ply_next_pos_disp_x, 
@@ -614,7 +614,7 @@ public partial class gameSystem
             app.ply_next_pos_disp_y = -1;
             return;
         }
-        pos = this.GSYS.next_map_posi_ctrl(
+        pos = GSYS.next_map_posi_ctrl(
             (int)app.gchr_x[(int)app.plyIdx], 
             (int)app.gchr_y[(int)app.plyIdx]);
         nextX = pos.x;
@@ -1322,12 +1322,12 @@ public partial class gameSystem
             if (list_idx < 0)
             {
                 this.__setColor(app, 
-                    (int)gameSystem.col_tbl[this.shop_have_wep_col_num(app, paramIdx)]);
+                    (int)col_tbl[this.shop_have_wep_col_num(app, paramIdx)]);
             }
             else
             {
                 this.__setColor(app, 
-                    (int)gameSystem.col_tbl[this.get_have_wep_col_num(app, paramIdx)]);
+                    (int)col_tbl[this.get_have_wep_col_num(app, paramIdx)]);
             }
         }
         if (list_idx < 0)

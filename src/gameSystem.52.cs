@@ -8,14 +8,10 @@ using System.Timers;
 
 public partial class gameSystem
 {
-	private SHARED_DATA shared_data;
 	private int[] para_icon_tbl;
 	private int[][] soubi_wep_chk_tbl;
-	private int[][] item_dat_tbl;
-	private int[] item_shop_tbl;
 	private short[] wep_str_tbl;
 	
-	public static bool japan = false;
 	
 	/// <summary>
 	/// Each weapon record is 8 shorts from 2040, and param_idx is 1-based: 0, or anything above

@@ -1,12 +1,9 @@
-using Mono.Xml;
 using UnityEngine;
 using UnityEngine.UI;
 
 public partial class gameSystem
 {
-	private byte touch_mode;
 
-	private int[][] soubi_wep_chk_tbl;
 
 	/// <summary>
 	/// True when the weapon at list_idx has a slot that fits slot_type at level lv or above, and

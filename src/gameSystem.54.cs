@@ -1,13 +1,6 @@
 public partial class gameSystem {
-    public float[] layer_zoom;
-    private byte touch_mode;
-    private string[][] menu_sel_ans_str_tbl;
-    private string[][] e_menu_sel_ans_str_tbl;
     private string[] kakinShopMessageTable;
     private string[] e_kakinShopMessageTable;
-    public static bool japan;
-    private static string[] ask_str;
-    private static string[] e_ask_str;
     private void menu_save_draw(gameSystem.GameLib app) {
         string[] message = new string[2];
         string[] jpTabNames = new string[]{"データセーブ", "データロード"};

@@ -2,12 +2,6 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-	/// <summary>
-	/// sys_sav_tbl maps an option data index to its sys_save slot. opt_idx_cnt gives the number of
-	/// values each option cycles through. opt_dat_idx maps a menu row to its data index, and its
-	/// length is the row count.
-	/// </summary>
-	SHARED_DATA			shared_data;
 	short[]				sys_sav_tbl;
 	sbyte[]				opt_idx_cnt;
 	sbyte[]				opt_dat_idx;
@@ -115,7 +109,6 @@ public partial class gameSystem
 		"©2014 GARVETRA Corporation. All rights reserved. – Released June 2014"
 	};
 
-	public static bool japan = true;
 
 	/// <summary>
 	/// Draws the status strip of five framed panels along row y, offset from x.

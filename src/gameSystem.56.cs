@@ -3,30 +3,17 @@ using System;
 using System.Security.Cryptography;
 using System.Xml.Serialization;
 
-using ABA;
 
-using PictLayer = leapsSystem.PictLayer;
-using Screen = leapsSystem.Screen;
 
 public partial class gameSystem
 {
-    public float[] layer_zoom;
-    SHARED_DATA shared_data;
-    byte touch_mode;
-    short[] sys_sav_tbl;
-    sbyte[] opt_dat_idx;
     public string[] opt_idx_str;
     public string[] e_opt_idx_str;
 
     string[] opt_setumei_tbl;
     string[] e_opt_setumei_tbl;
 
-    string[][] menu_sel_str_tbl;
-    string[][] e_menu_sel_str_tbl;
-    string[][] menu_sel_ans_str_tbl;
-    string[][] e_menu_sel_ans_str_tbl;
 
-    public static bool japan;
 
     public static string[][] opt_dat_str;
     public static string[][] e_opt_dat_str;

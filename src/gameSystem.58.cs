@@ -2,21 +2,8 @@ using System;
 
 public partial class gameSystem
 {
-	private int[] para_icon_tbl;
-	private int[] wep_para_use_tbl;
 	private string[] add_para_name;
 	private string[] e_add_para_name;
-	private string[][] menu_sel_str_tbl;
-	private string[][] e_menu_sel_str_tbl;
-	private string[][] menu_sel_ans_str_tbl;
-	private string[][] e_menu_sel_ans_str_tbl;
-	/// <summary>
-	/// japan picks every string, and each e_ table is read with the same index as its Japanese
-	/// twin, so both must keep the same layout.
-	/// </summary>
-	public static bool japan;
-	private static string[] item_nam_tbl;
-	private static string[] e_item_nam_tbl;
 	private static string[] item_setumei_tbl;
 	private static string[] e_item_setumei_tbl;
 

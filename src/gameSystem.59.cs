@@ -1,15 +1,11 @@
 using UnityEngine;
 using System;
 #if UNITY_IPHONE
-using ZXing.OneD;
-using AR.CloudRecognition;
-using AR.CloudRecognition.OneD;
 
 #endif
 using UnityEngine.UI;
 
 public partial class gameSystem{
-	public static bool japan;
 	
 	void menu_stat_skill_ctrl(GameLib app){
 		int i,j,equ,keep;

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 
 public partial class gameSystem {
-    public float[] layer_zoom;
     private int[][] gauge_memori_tbl;
     private int[][] rireki_hen_tbl;
     /// <summary>
@@ -20,9 +19,6 @@ public partial class gameSystem {
     string[] e_rireki_str_tbl;
     string[] jinkei_name_list;
     string[] e_jinkei_name_list;
-    public static bool japan;
-    private static string[] item_nam_tbl;
-    private static string[] e_item_nam_tbl;
 
     /// <summary>
     /// Achievement menu. Seven pages of four goals each, so a goal's index is selGrp*4 + selOpt.

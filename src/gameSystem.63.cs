@@ -920,19 +920,9 @@ public partial class gameSystem
         }
     }
 
-    /// <summary>
-    /// Rows are indexed by skill number. This file reads columns 3, 4, 9 and 10.
-    /// </summary>
-    short[][] skill_data_tbl = new short[1][];
 
     //体形
-    private string[] jinkei_name_list;
-    private string[] e_jinkei_name_list;
     private string[] jinkei_setumei_list;
     private string[] e_jinkei_setumei_list;
 
-    /// <summary>
-    /// This chooses between the Japanese and English strings and lists.
-    /// </summary>
-    public static bool japan = true;
 }

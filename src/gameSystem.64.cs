@@ -3,31 +3,18 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-	private SHARED_DATA shared_data;
 
-	private byte touch_mode;
 
-	private short[][] chr_ptn_idx_tbl;
 
-	private short[] fld_menu_idx_tbl;
 
-	private string[][] menu_sel_str_tbl;
 
-	private string[][] e_menu_sel_str_tbl;
 
-	private string[][] menu_sel_ans_str_tbl;
 
-	private string[][] e_menu_sel_ans_str_tbl;
 
-	private string[] jinkei_name_list;
 
-	private string[] e_jinkei_name_list;
 
-	public static bool japan;
 
-	private static string[] fld_menu_name_tbl;
 
-	private static string[] e_fld_menu_name_tbl;
 	private void menu_narabi_draw(GameLib app)
 	{
 		int num = this.leader_num_get(app);
@@ -830,7 +817,7 @@ public partial class gameSystem
 		if (num != -1)
 		{
 			long time = this.now_get_game_time(app);
-			app.startGameTime = gameSystem.currentTimeMillis();
+			app.startGameTime = currentTimeMillis();
 			this.game_save(app, time, num);
 			this.game_save(app, time, 3);
 			this.data_idx_save_short(app, app.kakin_hensu, 6, 0, app.kakin_hensu.Length);
@@ -1091,9 +1078,9 @@ public partial class gameSystem
 		int alpDst = 100;
 		int rgb = 16777215;
 		this.codeNotifySaveNow = "NotifySaveNow";
-		gameSystem.reqImgCtrl(this.codeNotifySaveNow, pos, sca, speType, rgb, 0f, "easeOutExpo");
-		gameSystem.reqImgCtrl(this.codeNotifySaveNow, pos, sca, alpDst, rgb, 0.25f, "easeOutExpo");
-		gameSystem.setTimer(ref this.timerNotifySaveNow, 1f);
+		reqImgCtrl(this.codeNotifySaveNow, pos, sca, speType, rgb, 0f, "easeOutExpo");
+		reqImgCtrl(this.codeNotifySaveNow, pos, sca, alpDst, rgb, 0.25f, "easeOutExpo");
+		setTimer(ref this.timerNotifySaveNow, 1f);
 		if (bdraw)
 		{
 			string key = "FillRect";
@@ -1102,8 +1089,8 @@ public partial class gameSystem
 			speType = 0;
 			alpDst = 50;
 			rgb = 0;
-			gameSystem.reqImgCtrl(key, pos, sca, speType, rgb, 0f, "easeOutExpo");
-			gameSystem.reqImgCtrl(key, pos, sca, alpDst, rgb, 0.25f, "easeOutExpo");
+			reqImgCtrl(key, pos, sca, speType, rgb, 0f, "easeOutExpo");
+			reqImgCtrl(key, pos, sca, alpDst, rgb, 0.25f, "easeOutExpo");
 		}
 	}
 
@@ -1117,14 +1104,14 @@ public partial class gameSystem
 		if (this.isDrawNotifySaveNow())
 		{
 			string text = "FillRect";
-			gameSystem.countdownTimer(ref this.timerNotifySaveNow);
-			gameSystem.ImgCtrl classImgCtrl = gameSystem.getClassImgCtrl(this.codeNotifySaveNow);
-			gameSystem.ImgCtrl classImgCtrl2 = gameSystem.getClassImgCtrl(text);
+			countdownTimer(ref this.timerNotifySaveNow);
+			gameSystem.ImgCtrl classImgCtrl = getClassImgCtrl(this.codeNotifySaveNow);
+			gameSystem.ImgCtrl classImgCtrl2 = getClassImgCtrl(text);
 			if (classImgCtrl != null)
 			{
 				if (classImgCtrl2 != null)
 				{
-					gameSystem.drawFillRect(classImgCtrl2);
+					drawFillRect(classImgCtrl2);
 				}
 				this.drawNotifySaveNow(app, classImgCtrl);
 				// Once the 1 s timer reaches 0.25 s left, a fade back to 0 is requested over the
@@ -1133,19 +1120,19 @@ public partial class gameSystem
 				if (classImgCtrl.alpDst == 100 && this.timerNotifySaveNow <= 0.25f)
 				{
 					int speType = 0;
-					gameSystem.reqImgCtrl(this.codeNotifySaveNow, classImgCtrl.pos, classImgCtrl.sca, speType, classImgCtrl.rgb, this.timerNotifySaveNow, "easeOutExpo");
+					reqImgCtrl(this.codeNotifySaveNow, classImgCtrl.pos, classImgCtrl.sca, speType, classImgCtrl.rgb, this.timerNotifySaveNow, "easeOutExpo");
 					if (classImgCtrl2 != null)
 					{
-						gameSystem.reqImgCtrl(text, classImgCtrl2.pos, classImgCtrl2.sca, speType, classImgCtrl2.rgb, this.timerNotifySaveNow, "easeOutExpo");
+						reqImgCtrl(text, classImgCtrl2.pos, classImgCtrl2.sca, speType, classImgCtrl2.rgb, this.timerNotifySaveNow, "easeOutExpo");
 					}
 				}
 			}
 			// Also ends the notice if its image control is gone, so a missing control cannot keep
 			// isDrawNotifySaveNow true and block the deferred shop jump.
-			if (classImgCtrl == null || gameSystem.isCompletedTimer(ref this.timerNotifySaveNow))
+			if (classImgCtrl == null || isCompletedTimer(ref this.timerNotifySaveNow))
 			{
-				gameSystem.offImgCtrl(this.codeNotifySaveNow);
-				gameSystem.offImgCtrl(text);
+				offImgCtrl(this.codeNotifySaveNow);
+				offImgCtrl(text);
 				this.codeNotifySaveNow = string.Empty;
 				this.timerNotifySaveNow = 0f;
 			}

@@ -8,19 +8,7 @@ public partial class gameSystem {
 	// メニュー
 	// ======================================================
 
-	public float[] layer_zoom;
-	private int[] drag_key_area_ofy;
-	private int[] drag_btn_height;
 
-	private int[] drag_btn_list_all_num;
-	private int[] drag_btn_gyo;
-	private int[] drag_btn_select_idx;
-	private short[][] dram_roll_list;
-	private string[][] dram_roll_str_list;
-	private short[][] dram_roll_icon_list;
-	private int[] dram_roll_width;
-	private int[] dram_roll_height;
-	private sbyte[] dram_roll_move_flg;
 	private short[] mon_zukan_atama_tbl2;
 	private long[] key_def_tbl;
 
@@ -30,15 +18,9 @@ public partial class gameSystem {
 	private string[] e_otomon_zukan_kasira_str;
 	private string[] otomon_zukan_kasira_str2;
 	private string[] e_otomon_zukan_kasira_str2;
-	private string[] seisoku_point_name;
-	private string[] e_seisoku_point_name;
 	private string[] nakama_job_name;
 	private string[] e_nakama_job_name;
 
-	/// <summary>
-	/// Chooses between the Japanese and English strings and layouts in all of these menus.
-	/// </summary>
-	public static bool japan;
 
 	// ----------------------------------------------------
 	// メニュー：図鑑

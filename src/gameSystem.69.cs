@@ -6,7 +6,6 @@ public partial class gameSystem{
 	//============================================
 
     //ソフトキーセーブロード用変数
-    SHARED_DATA shared_data;
 
 
   //仲間画像
@@ -26,9 +25,7 @@ public partial class gameSystem{
 
 
   //戦闘アタック時のカメラ調整
-  float[,] btl_cam_dat;//戦闘アタック時のカメラ調整変数
 
-  public static bool japan;
 
 	//----------------[メニュー用：チャートメッセージ処理]----------------
     void menu_chart_ctrl(GameLib app,int mode){

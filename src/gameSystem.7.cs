@@ -2,16 +2,11 @@ using UnityEngine;
 
 public partial class gameSystem  {
 
-	int 	gchr_rinsetu_idx;
 
-	public float[] layer_zoom;
 
-    private SHARED_DATA shared_data;
 
-	private short[] chr_ptn;
 	private short[] map_bgm_tbl;
 	private int[] map_item_max_sum;
-	private int[] map_item_max_tbl;
 
 	/// <summary>
 	/// Writes siz bytes of dat, low byte first, from idx upward. For example, dat 0x1234 with siz 2

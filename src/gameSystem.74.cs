@@ -2,7 +2,6 @@ using UnityEngine;
 
 public partial class gameSystem : MonoBehaviour {
 
-	public static bool japan;
 
 	private long nor_atk_dam_chk_chk(gameSystem.GameLib app, int idx, int tag, long damage, int atk_num)
 	{

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Zaltafen;
 
 public partial class gameSystem
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 public partial class gameSystem
 {
-	private short[][] skill_data_tbl;
 	private int target_zoku_get(gameSystem.GameLib app, int idx)
 	{
 		int zoku = 0;

@@ -4,7 +4,6 @@ public partial class gameSystem {
 
 	short[,] sub_quest_mon_cnt;
 	short[,] mon_count;
-	string[] emy_anime_name_tbl;
 	byte[][] btl_drop_rnd_tbl;
 
 /* btl_death_set */

@@ -7,11 +7,6 @@ using size_t = System.Int32;
 using Language = System.Int32;
 
 public partial class gameSystem {
-    private int gchr_rinsetu_idx;
-    public float []layer_zoom;
-    private SHARED_DATA shared_data;
-    private short [][]chr_ptn_tbl;
-    private short [][]chr_ptn_idx_tbl;
     private int [,]hukidasi_ptn_tbl;
     private int [][]pyon_spd_tbl;
 

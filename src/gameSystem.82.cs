@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 public partial class gameSystem {
-	private short[][] skill_data_tbl;
 	
 	void revival_set(GameLib app, int idx, int dat)
 	{

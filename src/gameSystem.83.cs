@@ -5,11 +5,6 @@ using System.Xml.XPath;
 
 public partial class gameSystem
 {
-    /// <summary>
-    /// Skill rows are indexed by skillIdxSta. Columns 9 and 10 are compared against effect ids, and
-    /// column 2 selects a single category value (1, 2, 4 or 8).
-    /// </summary>
-    private short[][] skill_data_tbl;
 
     /// <summary>
     /// Applies every damage modifier to dam in a fixed order and returns the result. Each step

@@ -6,41 +6,19 @@ using UnityEngine.UI;
 
 public partial class gameSystem
 {
-	public const Int32 KEY_DIR_SC_UP = 12;
-	public const Int32 KEY_DIR_SC_DN = 13;
-	public const Int32 KEY_DIR_1 = 15;
-	public const Int32 KEY_DIR_2 = 16;
-	public const Int32 KEY_DIR_4 = 18;
-	public const Int32 KEY_DIR_6 = 20;
-	public const Int32 KEY_DIR_7 = 21;
-	public const Int32 KEY_DIR_8 = 22;
-	public const Int32 KEY_DIR_10 = 24;
-	public const Int32 KEY_DIR_11 = 25;
-	public const Int32 KEY_DIR_13 = 27;
-	public const Int32 KEY_DIR_16 = 30;
-	public const Int32 KEY_DIR_18 = 32;
 	public const Int32 KEY_DIR_22 = 36;
 	public const Int32 KEY_DIR_25 = 39;
-	public const Int32 KEY_DIR_ANA_ALL = 50;
 	public const Int32 KEY_DIR_ALL = 55;
 	public const Int32 SYS_KEY_BUTTON_ON = 256;
 	public const Int32 SYS_KEY_BUTTON_OFF = 512;
-	public const Int32 SYS_KEY_BUTTON_MOVE_END = 1024;
 	public const Int32 USER_KEY_BUTTON_MAX = 64;
 	public const Int32 KEY_ALL_WORK_IDX = 120;
-	public float ply_speed;
-	private Int32 screen_ofx;
-	private Int32 screen_ofy;
-	private UnityEngine.Color req_col2;
-	private Int16[][] skill_data_tbl;
 	private Int32[] stat_up_flg_list;
 	private Int32[] stat_down_flg_list;
 	private Int32[] stat_icon_list;
 	private Int32[] stat_darw_list;
 	private Int16[] stat_darw_icon_tbl;
-	private Int32[] stat_taisei_darw_list;
 	private Int16[] stat_taisei_darw_icon_tbl;
-	private Int32[][] item_dat_tbl;
 
 	private void btl_stat_ptn_draw(GameLib app,Int32 idx,Int32 x,Int32 y,Int32 stat)
 	{

@@ -3,11 +3,6 @@ using UnityEngine.UI;
 
 public partial class gameSystem
 {
-    private SHARED_DATA shared_data;
-    private short[][] btl_mon_tap_aera_ofs_tbl;
-    private short[][] skill_data_tbl;
-    private int[][] item_dat_tbl;
-    private int[][] item_effect_no_tbl;
 
     /// <summary>
     /// Returns the character index of the first enemy area, from 6 up to KEY_DIR_4, that passes the

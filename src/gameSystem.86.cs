@@ -4,7 +4,6 @@ using UnityEngine.UI;
 #pragma warning disable 0219
 
 public partial class gameSystem {
-  private short[][] skill_data_tbl;
   // Viewport positions as x,y pairs: cpos_tbl[2*idx], cpos_tbl[2*idx+1].
   private float[] cpos_tbl;
 

@@ -2,10 +2,8 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-    SHARED_DATA shared_data = new SHARED_DATA();
 
 
-    short[][] skill_data_tbl;
     /// <summary>
     /// Each row holds (effect number, wait) pairs and ends with -1. The row index is the requested
     /// number minus 5100.
@@ -33,19 +31,8 @@ public partial class gameSystem
     /// </summary>
     int[] b_chk_area    = { 2, 3, 5, 6 };
 
-    string[][] menu_sel_str_tbl     = null;
-    string[][] e_menu_sel_str_tbl     = null;
-    string[][] menu_sel_ans_str_tbl = null;
-    string[][] e_menu_sel_ans_str_tbl = null;
 
-    string[] jinkei_name_list = null;
-    string[] e_jinkei_name_list = null;
-    string[] jinkei_setumei_list = null;
-    string[] e_jinkei_setumei_list = null;
 
-    int[][] item_dat_tbl        = null;
-    int[][] item_effect_no_tbl  = null;
-    public static bool japan = true;
 
     /// <summary>
     /// Option order is Yes then No, and the English table keeps the same order.

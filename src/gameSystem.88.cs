@@ -2,7 +2,6 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-	private gameSystem.SHARED_DATA shared_data = new gameSystem.SHARED_DATA ();
 	
 	/// <summary>
 	/// Enemy stat base table. The row is the enemy level after any size bonus, and there are only

@@ -1,11 +1,6 @@
 using UnityEngine;
 
 public partial class gameSystem {
-	/// <summary>
-	/// Each row holds a hop's starting upward speed in [0] and the amount taken off that speed on
-	/// every step in [1].
-	/// </summary>
-	private int[][] pyon_spd_tbl;
 
 	/// <summary>
 	/// Runs one frame for character num. It returns the move result from gchr_move_add, or 2 when a

@@ -5,25 +5,18 @@ using System.Text;
 public partial class gameSystem
 {
 #pragma warning disable 0219
-	SHARED_DATA shared_data;
 	
 	short[][] monster_skill_tbl;
     short[][] monster_group_tbl;
 
-    public static bool japan;
 
     short[][] monster_dat_tbl2;
-    short[][] skill_data_tbl;
-    static readonly string[] skill_name_tbl;
-    static readonly string[] e_skill_name_tbl;
 
     short[][] ran_efe_draw_tbl;
 	short[][] ran_end_efe_draw_tbl;
 
 	short[][] ran_dam_draw_wait;
 
-	static string[] item_nam_tbl;
-	static string[] e_item_nam_tbl;
 
 	int[] slot_rnd_tbl;
 	int[] slot_param_mode_rnd_tbl;

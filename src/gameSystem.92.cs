@@ -481,11 +481,8 @@ public partial class gameSystem
 		return result;
 	}
 
-	public static bool japan = false;
 
 	private int[] mon_no_tbl;
 
-	private short[][] skill_data_tbl;
 
-	private int[][] item_effect_no_tbl;
 }

@@ -16,7 +16,6 @@ public partial class gameSystem
 	/// </summary>
 	public float[] layer_zoom = new float[8] { 1f  ,  1000f / 1200f, 2500f / 2000f, 600f/1000f, 800f/1000f, 500f/1000f, 2500f / 1000f,3000f/1000f};
 
-	SHARED_DATA shared_data;
 	/// <summary>
 	/// Entry n is the experience needed after reaching level n. Only indexes below 98 are read.
 	/// </summary>
@@ -101,108 +100,6 @@ public partial class gameSystem
 			new short[3]{16, 570,721,},
 		};
 
-	/// <summary>
-	/// Rows are grouped per attribute by skl_start_tbl and skl_max_tbl.
-	/// </summary>
-	short[][] skill_data_tbl = new short[][] {
-	// /*wep5*/  /*大きさ*/  /*必要熟練度*/ 
-	new short[]{ 4, 1, 0 },
-	new short[]{ 7, 1, 1 },
-	new short[]{ 9, 1, 4 },
-	new short[]{ 10, 1, 7 },
-	new short[]{ 3, 2, 0 },
-	new short[]{ 6, 2, 1 },
-	new short[]{ 8, 2, 4 },
-	new short[]{ 11, 2, 7 },
-	new short[]{ 0, 3, 0 },
-	new short[]{ 1, 3, 1 },
-	new short[]{ 5, 3, 4 },
-	new short[]{ 12, 3, 7 },
-	new short[]{ 2, 4, 0 },
-	new short[]{ 13, 4, 1 },
-	new short[]{ 14, 4, 4 },
-	new short[]{ 26, 4, 7 },
-	new short[]{ 19, 5, 0 },
-	new short[]{ 20, 5, 1 },
-	new short[]{ 21, 5, 4 },
-	new short[]{ 22, 5, 7 },
-	new short[]{ 24, 6, 0 },
-	new short[]{ 25, 6, 1 },
-	new short[]{ 27, 6, 5 },
-	new short[]{ 28, 6, 8 },
-	new short[]{ 23, 7, 0 },
-	new short[]{ 29, 7, 1 },
-	new short[]{ 30, 7, 5 },
-	new short[]{ 31, 7, 8 },
-	new short[]{ 32, 8, 0 },
-	new short[]{ 34, 8, 2 },
-	new short[]{ 36, 8, 5 },
-	new short[]{ 38, 8, 8 },
-	new short[]{ 33, 9, 0 },
-	new short[]{ 35, 9, 2 },
-	new short[]{ 37, 9, 5 },
-	new short[]{ 39, 9, 8 },
-	new short[]{ 40, 10, 0 },
-	new short[]{ 41, 10, 2 },
-	new short[]{ 42, 10, 5 },
-	new short[]{ 43, 10, 8 },
-	new short[]{ 44, 11, 0 },
-	new short[]{ 47, 11, 2 },
-	new short[]{ 50, 11, 5 },
-	new short[]{ 53, 11, 8 },
-	new short[]{ 46, 12, 0 },
-	new short[]{ 48, 12, 2 },
-	new short[]{ 51, 12, 5 },
-	new short[]{ 52, 12, 8 },
-	new short[]{ 45, 13, 0 },
-	new short[]{ 49, 13, 2 },
-	new short[]{ 54, 13, 5 },
-	new short[]{ 55, 13, 8 },
-	new short[]{ 56, 14, 0 },
-	new short[]{ 57, 14, 1 },
-	new short[]{ 59, 14, 4 },
-	new short[]{ 61, 14, 7 },
-	new short[]{ 58, 15, 0 },
-	new short[]{ 60, 15, 2 },
-	new short[]{ 62, 15, 5 },
-	new short[]{ 63, 15, 8 },
-	new short[]{ 64, 16, 0 },
-	new short[]{ 66, 16, 2 },
-	new short[]{ 68, 16, 5 },
-	new short[]{ 70, 16, 8 },
-	new short[]{ 65, 17, 0 },
-	new short[]{ 69, 17, 2 },
-	new short[]{ 71, 17, 5 },
-	new short[]{ 72, 17, 8 },
-	new short[]{ 67, 18, 0 },
-	new short[]{ 73, 18, 2 },
-	new short[]{ 74, 18, 5 },
-	new short[]{ 75, 18, 8 },
-	new short[]{ 76, 19, 0 },
-	new short[]{ 78, 19, 2 },
-	new short[]{ 80, 19, 5 },
-	new short[]{ 82, 19, 8 },
-	new short[]{ 77, 20, 0 },
-	new short[]{ 81, 20, 2 },
-	new short[]{ 83, 20, 5 },
-	new short[]{ 84, 20, 8 },
-	new short[]{ 79, 21, 0 },
-	new short[]{ 85, 21, 2 },
-	new short[]{ 86, 21, 5 },
-	new short[]{ 87, 21, 8 },
-	new short[]{ 88, 22, 0 },
-	new short[]{ 91, 22, 1 },
-	new short[]{ 94, 22, 4 },
-	new short[]{ 96, 22, 7 },
-	new short[]{ 89, 23, 0 },
-	new short[]{ 92, 23, 2 },
-	new short[]{ 97, 23, 5 },
-	new short[]{ 98, 23, 8 },
-	new short[]{ 90, 24, 0 },
-	new short[]{ 93, 24, 2 },
-	new short[]{ 95, 24, 5 },
-	new short[]{ 99, 24, 8 },
-	};
 
 	/// <summary>
 	/// Indexed by formation size minus 1. Only the first 6 columns are copied.
@@ -551,10 +448,6 @@ public partial class gameSystem
 			" Decatos", //97
 			" Yadon", //98
 		};
-	/// <summary>
-	/// Selects Japanese or English names and message format.
-	/// </summary>
-	public static bool japan = true;
 	/// <summary>
 	/// The copy counts must match the ones btl_retry restores: 7000 flags and 6000 variables.
 	/// </summary>

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using CRI;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -11,14 +10,9 @@ using UnityEngine.Sprites;
 /*==============================================================================*/
 public partial class gameSystem
 {
-	private gameSystem.SHARED_DATA 			shared_data;
 
-	private short[][]	ini_ply_data;
 	private short[][]	btl_mon_thk_tbl;
 	private SByte[][]	btl_mon_tag_thk_tbl;
-	private int[]		slv_late;
-	private short[]		amr_def_tbl;
-	public static bool	japan;
 
 	/// <summary>
 	/// Builds the battle for the current encounter. Party fighters are made first so that enemies

@@ -17,17 +17,14 @@ public partial class gameSystem {
   private ImgCtrl[] imgCtrl;
 
   private VersionData[] ver_data;
-  private short[][] skill_data_tbl;
 
   private float[][] btl_nakama_pos_dat_sub;
   short[][] kakegoe_efe_tbl;
   int[][] jinkei_kouka_tbl;
-  short[] item_base_tbl;
 
   private ItemTbxPicChangeTbl[] itemTbxPicChangeTbl;
 
   public static long BFIXED;
-  private static long[] key_idx_flg_tbl;
 
   /// <summary>
   /// Exp reward for the enemy in slot idx. idx must be an enemy slot (at least btl_ply_max),

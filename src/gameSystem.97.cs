@@ -5,21 +5,16 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-	public Texture2D[] tex_tbl;
 
-	public GameLib gameLibWork;
 
-	private SHARED_DATA shared_data;
 
 	public string nums;
 
-	private sbyte[] img_load_type;
 
 	private string[] texture_tbl;
 
 	private string[] e_texture_tbl;
 
-	public static bool japan;
 
 	public static int[] num_keta_tbl;
 

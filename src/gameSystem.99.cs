@@ -10,32 +10,15 @@ public partial class gameSystem
 	// 変数
 	private sbyte[] game_center_save;
 	private sbyte[] game_center_save_trans;
-	private GameObject[] gcam_tbl;
-	private GameObject[] gobj2d_tbl;
-	public Texture2D[] tex_tbl;
 	private Material[] mtl_tbl;
 	private int[] mtl_tcnt;
 	private int[] mtl_flg;
 	private int[] mtl_tno;
 	private int[] mtl_s;
-	private int[] req_tno;
-	private Vector3[][] req_vert;
-	private Vector2[][] req_uv;
-	private Color[][] req_col;
-	private int[] req_vcnt;
-	private int[] req_flg;
 	private int[] req_mtl;
 	public string[] keep_read_tex_name;
-	public float[] layer_zoom;
-	private Font[] tex_font_res;
-	private int[][] save_clip;
-	public bool[] cobj_data_del_flg;
-	public bool[] cobj_tex_del_flg;
-	public GameLib gameLibWork;
-	private SHARED_DATA shared_data;
 	public static int font_reset_flg;
 	public static int text_font_start_flg;
-	public static bool japan;
 
 	private int game_center_data_load()
 	{

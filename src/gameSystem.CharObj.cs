@@ -3,18 +3,6 @@ using System.Security.Cryptography;
 
 public partial class gameSystem : MonoBehaviour {
 
-	/// <summary>
-	/// Indexed by map and then by pla. sp_chr_save saves floors for a map only when this entry is
-	/// above zero.
-	/// </summary>
-	private sbyte[][] map_flo_max_tbl;
-	/// <summary>
-	/// Rows end with -1 in column 0. Column 0 is the map key and column 1 the floor's order number.
-	/// Column 2 picks the axis (0 for x). Columns 3 and 4 are the end tiles, column 5 the think
-	/// count and column 6 half the base speed. Column 7 is a scr_flg index that must be set before
-	/// the floor moves, or 999 for none.
-	/// </summary>
-	private short[][] flo_thk_tbl;
 
 	private void sp_chr_save(GameLib app , int map , int pla)
 	{

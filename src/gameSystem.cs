@@ -34,35 +34,10 @@ public partial class gameSystem{
 	public const int KEY_DIR_SOFT2 = 9;
 	public const int KEY_DIR_SELECT = 10;
 	public const int KEY_DIR_CANCEL = 11;
-	public const int KEY_DIR_SC_UP = 12;
-	public const int KEY_DIR_SC_DN = 13;
 	public const int KEY_DIR_0 = 14;
-	public const int KEY_DIR_1 = 15;
-	public const int KEY_DIR_2 = 16;
-	public const int KEY_DIR_3 = 17;
-	public const int KEY_DIR_4 = 18;
-	public const int KEY_DIR_5 = 19;
-	public const int KEY_DIR_6 = 20;
-	public const int KEY_DIR_7 = 21;
-	public const int KEY_DIR_8 = 22;
-	public const int KEY_DIR_9 = 23;
-	public const int KEY_DIR_10 = 24;
-	public const int KEY_DIR_11 = 25;
-	public const int KEY_DIR_12 = 26;
-	public const int KEY_DIR_13 = 27;
-	public const int KEY_DIR_14 = 28;
 	public const int KEY_DIR_15 = 29;
-	public const int KEY_DIR_16 = 30;
-	public const int KEY_DIR_17 = 31;
-	public const int KEY_DIR_18 = 32;
-	public const int KEY_DIR_19 = 33;
-	public const int KEY_DIR_20 = 34;
 	public const int KEY_DIR_21 = 35;
-	public const int KEY_DIR_22 = 36;
-	public const int KEY_DIR_23 = 37;
 	public const int KEY_DIR_24 = 38;
-	public const int KEY_DIR_25 = 39;
-	public const int KEY_DIR_26 = 40;
 	public const int KEY_DIR_27 = 41;
 	public const int KEY_DIR_28 = 42;
 	public const int KEY_DIR_29 = 43;
@@ -72,17 +47,8 @@ public partial class gameSystem{
 	public const int KEY_DIR_ASTER = 47;
 	public const int KEY_DIR_SHARP = 48;
 	public const int KEY_DIR_MOVE = 49;
-	public const int KEY_DIR_ANA_ALL = 50;				// ANALOG検知
-	public const int KEY_DIR_ANA_ALL2 = 51;
 	public const int KEY_DIR_ANA_ALL3 = 52;
-	public const int KEY_DIR_ANA_ALL4 = 53;
 	public const int KEY_SENSOR_INIT = 54;
-	public const int KEY_DIR_ALL = 55;
-	/// <summary>
-	/// Count of key indexes, one past KEY_DIR_ALL (55). Indexes must stay below 64 so their bit
-	/// fits in a long mask.
-	/// </summary>
-	public const int KEY_DIR_MAX = 56;
 
 	public const byte ANA_KEY_1 = 0;
 	public const byte ANA_KEY_2 = 1;
@@ -222,14 +188,7 @@ public partial class gameSystem{
 	public const int _SYS_KEY_BUTTON_OFF = 2;				// キー専用
 	public const int _SYS_KEY_BUTTON_MOVE = 3;
 	public const int _SYS_KEY_BUTTON_MOVE_END = 4;
-	/// <summary>
-	/// The button states sit in bits 8 and up, for example SYS_KEY_BUTTON_MOVE = 3 &lt;&lt; 8 =
-	/// 768, so their low 8 bits are always zero.
-	/// </summary>
-	public const int SYS_KEY_BUTTON_ON = (_SYS_KEY_BUTTON_ON<<8);
-	public const int SYS_KEY_BUTTON_OFF = (_SYS_KEY_BUTTON_OFF<<8);
 	public const int SYS_KEY_BUTTON_MOVE = (_SYS_KEY_BUTTON_MOVE<<8);
-	public const int SYS_KEY_BUTTON_MOVE_END = (_SYS_KEY_BUTTON_MOVE_END<<8);
 
 	/// <summary>
 	/// Negative, so it can never equal any of the shifted button states above, which are all
@@ -237,9 +196,7 @@ public partial class gameSystem{
 	/// </summary>
 	public const int SYS_KEY_BUTTON_RELEASE = -1;
 
-	public const int USER_KEY_BUTTON_MAX = 64;
 
-	public const int KEY_ALL_WORK_IDX = 120;
 
 	// ******************************************
 
@@ -305,11 +262,8 @@ public partial class gameSystem{
 	int idx_trophy;
 	int warp_chk_flg;
 	int	col_string_end_flg;
-	int mini_map_posi;
 	int mini_map_posi_w;
 	int mini_map_timer;
-	int mini_map_wait;
-	int kumo_stop;
 	int player_move_flg;
 	int mini_map_put_flg;
 	int cock_half_wait;
@@ -535,10 +489,8 @@ public partial class gameSystem{
 	public float canvas_rotate;
 	public int not_render_flg;
 
-	private float draw_pofs;
 
 	private long game_q_save_flg;
-	private long game_q_save_wait;
 	private long game_q_save_data;
 
 	// 広告位置保存
@@ -607,7 +559,6 @@ public partial class gameSystem{
 	public byte			map_img_set_cnt;
 	private string		model_name;
 	private sbyte		menu_stat_img_set_flg;
-	static short		cel_move_cnt;
 	private int			page_window_touch_id;
 	private int			page_window_touch_idx;
 	private int			twitter_button_flg;
@@ -751,7 +702,6 @@ public partial class gameSystem{
 	public int tex_font_st;
 	public int tex_font_ed;
 	private int fonty;
-	private Color req_col2;
 
 	public string	efe_2d_name;
 	public int		efe_2d_name_idx;
@@ -763,34 +713,21 @@ public partial class gameSystem{
 	public bool		req_star3_efe_delete;
 	public float	req_efe_delay;
 	public float	req_efe_size;
-	public byte		now_act_ply_obj_idx;
-	public GameObject	now_act_ply_obj;
 	public GameObject	now_tag_obj;
 	public string	del_motion_name;
-	public Vector3 	now_act_ply_pos;
 	public Vector3 	now_tag_pos;
 	public Vector3	def_cam_pos;
 	public Quaternion def_cam_rot;
-	public string	now_ply_motion_name;
 	public byte		now_act_ply_obj_idx2;
 	public GameObject	now_act_ply_obj2;
 	public string	now_ply_motion_name2;
 	public Vector3 	now_act_ply_pos2;
-	public Vector3 	now_act_ply_scale;
-	public float	ply_speed;
 
 	float			view_scale;
-	float			view_x;
-	float			view_y;
 	int				disp_width;
 	int				disp_height;
 	float			draw_ofx;
 	float			draw_ofy;
-	int				screen_width;
-	int				screen_height;
-	int				screen_ofx;
-	int				screen_ofy;
 	short			screen_type;
-	public byte		zoom_normal_flg;
 	public byte		screen_rotate;
 }

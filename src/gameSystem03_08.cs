@@ -1,6 +1,5 @@
 public partial class gameSystem
 {
-    private short[][] skill_data_tbl;
     private long dam_draw_req(GameLib app, int idx, long damage, int flg, int time, int wait)
     {
         int i;

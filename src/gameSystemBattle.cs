@@ -3,14 +3,7 @@ using UnityEngine.UI;
 
 public partial class gameSystem : MonoBehaviour
 {
-    private GameObject[] gobj2d_tbl;
-    private short[][] skill_data_tbl;
-    private int[][] item_dat_tbl;
-    private int[][] item_effect_no_tbl;
     private short[] item_heal_mp_add_tbl;
-    public static bool japan;
-    private static string[] item_nam_tbl;
-    private static string[] e_item_nam_tbl;
 
     /// <summary>
     /// Releases everything a battle created. Every slot is set back to null after Destroy so later

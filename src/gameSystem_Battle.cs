@@ -3,15 +3,12 @@ using System;
 
 public partial class gameSystem : MonoBehaviour
 {
-	short[][]	skill_data_tbl;						//	スキルデータ用テーブル
 	public	string[] anime_name_tbl;				//	アニメーションキーワードテーブル
-	short[][]	takara_tbl;							//	キーごとに確立からテーブル
 	short[]	kara_percent;							//	空率
 
 	byte[]	wep_atk_upper_idx;
 	byte[]	wep_takara_max;
 
-	public static bool japan;
 	
 	/// <summary>
 	/// Indexed by item number and must stay aligned entry for entry with e_item_nam_tbl. Empty

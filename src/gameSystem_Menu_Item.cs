@@ -1,18 +1,6 @@
 public partial class gameSystem {
-    private byte touch_mode;
     private short[][] map_escape_tbl;
     private int[] item_grp_tbl;
-    private string[][] menu_sel_str_tbl;
-    private string[][] e_menu_sel_str_tbl;
-    private string[][] menu_sel_ans_str_tbl;
-    private string[][] e_menu_sel_ans_str_tbl;
-    private int[][] item_dat_tbl;
-    private int[][] item_effect_no_tbl;
-    public static bool japan;
-    private static string[] item_nam_tbl;
-    private static string[] e_item_nam_tbl;
-    private static string[] item_setumei_tbl;
-    private static string[] e_item_setumei_tbl;
 
     private void menu_item_ctrl(gameSystem.GameLib app) {
         int num;

@@ -4,21 +4,13 @@ using System;
 
 public partial class gameSystem
 {
-	private short[][] monster_group_tbl;
 	private short[][] btl_com_tbl;
-	private short[] ply_next_skill_lv;
-	private short[][] skill_data_tbl;
 	private short[][] skill_use_item_list;
-	public string[] anime_name_tbl;
-	private string[] emy_anime_name_tbl;
 	private int[] game_lv_late;
 	private int[] game_lv_def_late;
 	private int[] game_lv_spd_late;
-	private int[] skl_max_tbl;
 	private short[] hanten_emy_model_tbl;
 	private short[] hanten_otomo_model_tbl;
-	private int[][] item_effect_no_tbl;
-	private int[][] soubi_kouka_tbl;
 
 	/// <summary>
 	/// Returns 1 if the item may be used, otherwise 0. The effect bits in column 2 are tested in

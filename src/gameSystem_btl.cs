@@ -12,34 +12,20 @@ using System;
 
 public partial class gameSystem
 {
-	/// <summary>
-	/// Element 1 is stretched vertically by screen_ofy when a battle starts, and pha_btl_end sets
-	/// it back to scale 1.
-	/// </summary>
-	private GameObject[] gobj2d_tbl;
-	/// <summary>
-	/// The four cam_flush arrays are three parallel slots. While a slot's flag is set, pha_btl
-	/// fills the screen with its colour on every fourth tick of cam_flush_tim and clears the flag
-	/// once cam_flush_num reaches zero.
-	/// </summary>
-	public bool[] cam_flush_flg;
 	public byte[] cam_flush_num;
 	public byte[] cam_flush_tim;
 	public Color[] cam_flush_col;
-	private gameSystem.SHARED_DATA shared_data;
 	/// <summary>
 	/// Each row is a pair: column 0 is compared with scr_hensu[478], and column 1 is the music
 	/// number requested when they match.
 	/// </summary>
 	private short[,] btl_bgm_bos_tbl;
-	private short[][] skill_data_tbl;
 	/// <summary>
 	/// Each row is one layout. Element 0 is the layer count, then each layer has 10 shorts at
 	/// 1+i*10: signed frame count, base image, start x/y, end x/y, repeat count, image cycle,
 	/// frames per image step and the y-offset direction flag.
 	/// </summary>
 	private short[][] bt_map_kousei_dat;
-	public static bool japan;
 	/// <summary>
 	/// Each array holds the two row labels of the confirmation prompt, indexed by row 0 and row 1;
 	/// ask_str2 is used when japan is set and e_ask_str2 otherwise.

@@ -1,17 +1,11 @@
 public partial class gameSystem
 {
 	private int[][] stat_hen_idx;
-	private sbyte[] otomon_skill_kaihou_lv_tbl;
 	private short[][][] hard_key_tbl;
 	private string[] personal_data_idx;
 	private string[] e_personal_data_idx;
 	private string[,] personal_data;
 	private string[,] e_personal_data;
-	private string[] otomon_name;
-	private string[] e_otomon_name;
-	private short[] amr_def_tbl;
-	private static long[] sc_key_tbl;
-	public static bool japan;
 
 	private void custom_end(GameLib app, int mode)
 	{

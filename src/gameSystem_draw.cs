@@ -1,11 +1,6 @@
 using UnityEngine;
 
 public partial class gameSystem  {
-	private SHARED_DATA shared_data;
-	private sbyte[] img_load_type;
-	public static bool japan;
-	private static string[] chr_name_tbl;
-	private static string[] e_chr_name_tbl;
 
 	private void draw_ptn_key(GameLib app, string str, int x, int y, int key, int idx, int csr, int win_mode = 0) {
 		if (japan) {
@@ -235,7 +230,6 @@ public partial class gameSystem  {
 		server_utc_time_err_flg = false;
 	}
 
-	public float[] layer_zoom;
 
 	public void paint (GameLib app) {
 		// Resuming after a suspend moves startGameTime forward by the time spent suspended, so

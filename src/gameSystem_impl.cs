@@ -3,12 +3,8 @@ using UnityEngine.Scripting;
 using UnityEngine.SceneManagement;
 
 public partial class gameSystem {
-  public GameLib gameLibWork;
 
-  private short[][] chr_ptn_idx_tbl;
   private short[] msgDrw;
-  private static int snd_msg_req;
-  private static int[] old_all_msg_put_cnt;
 
   /// <summary>
   /// Each fairy i follows history entry i + 1 of the player's moves. A new entry is pushed only

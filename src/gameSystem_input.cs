@@ -1,49 +1,6 @@
 using UnityEngine;
 
 
-using Param = ProjectConst.Param;
-using Param_Color = ProjectConst.Param_Color;
-using Param_Char = ProjectConst.Param_Char;
-using Param_Char_Tachie = ProjectConst.Param_Char_Tachie;
-using Param_Map = ProjectConst.Param_Map;
-using Param_Map_Name = ProjectConst.Param_Map_Name;
-using Param_Map_Setting = ProjectConst.Param_Map_Setting;
-using Param_Map_Map = ProjectConst.Param_Map_Map;
-using Param_Item_Wep = ProjectConst.Param_Item_Wep;
-using Param_Item_Sho = ProjectConst.Param_Item_Sho;
-using Param_Item_Acc = ProjectConst.Param_Item_Acc;
-using Param_Item_Mat = ProjectConst.Param_Item_Mat;
-using Param_Item_Res = ProjectConst.Param_Item_Res;
-using Param_Price = ProjectConst.Param_Price;
-using Param_Skill = ProjectConst.Param_Skill;
-using Param_Skill_Exp = ProjectConst.Param_Skill_Exp;
-using Param_BattleHp = ProjectConst.Param_BattleHp;
-using Param_Battle_Dialog_Talk = ProjectConst.Param_Battle_Dialog_Talk;
-using Param_Battle_Dialog_Speaker = ProjectConst.Param_Battle_Dialog_Speaker;
-using Param_Friend = ProjectConst.Param_Friend;
-using Param_Friend_ai = ProjectConst.Param_Friend_ai;
-using Item = ProjectConst.Item;
-using Eqp = ProjectConst.Eqp;
-using Mons = ProjectConst.Mons;
-using Boss = ProjectConst.Boss;
-using Alche = ProjectConst.Alche;
-using Cook = ProjectConst.Cook;
-using Cook_Mat = ProjectConst.Cook_Mat;
-using Cook_Res = ProjectConst.Cook_Res;
-using Shop = ProjectConst.Shop;
-using Shop_New = ProjectConst.Shop_New;
-using Col_w = ProjectConst.Col_w;
-using Col_w_kizu = ProjectConst.Col_w_kizu;
-using Col_bougu = ProjectConst.Col_bougu;
-using Col_speed = ProjectConst.Col_speed;
-using Col_map = ProjectConst.Col_map;
-using Col_chip_arr = ProjectConst.Col_chip_arr;
-using Col_chip_arr_map = ProjectConst.Col_chip_arr_map;
-using Map_Name = ProjectConst.Map_Name;
-using Event_0 = ProjectConst.Event_0;
-using Event_1 = ProjectConst.Event_1;
-using Hidariue = ProjectConst.Hidariue;
-using Menu_flg = ProjectConst.Menu_flg;
 
 
 public partial class gameSystem {

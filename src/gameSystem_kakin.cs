@@ -12,20 +12,10 @@ public partial class gameSystem
 	private short[] mon_zukan_narabi_tbl2;
 	private short[][] otomon_zukan_narabi_tbl;
 	private float[,] zukan_cam_tbl;
-	private short[][] skill_data_tbl;
-	private string[] seisoku_point_name;
-	private string[] e_seisoku_point_name;
-	private string[] otomon_name;
-	private string[] e_otomon_name;
 	private string[] fukidasiShopMessageTable;
 	private string[] e_fukidasiShopMessageTable;
 	private string[] shopPointInMessageTable;
 	private string[] e_shopPointInMessageTable;
-	public static bool japan;
-	private static string[] ask_str;
-	private static string[] e_ask_str;
-	private static readonly string[] monster_name_tbl;
-	private static readonly string[] e_monster_name_tbl;
 
 	private void drawNotifySaveNow(GameLib app, ImgCtrl ictrl)
 	{

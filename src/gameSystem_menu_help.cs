@@ -3,14 +3,11 @@ using System.Text;	//文字列書き込み用
 
 public partial class gameSystem
 {
-	private int[] drag_start_y;
 	private short[] help_ptn;
 	private short[][] help_ptn_tbl;
 	private short[] help_img_tbl;
-	private int[] col_tbl;
 	private string[] help_head_setumei;
 	private string[] e_help_head_setumei;
-	public static bool japan;
 	private static string[] help_head;
 	private static string[] e_help_head;
 	private static readonly string[][] help;

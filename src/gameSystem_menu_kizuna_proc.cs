@@ -3,27 +3,10 @@ using System.Text;
 
 public partial class gameSystem
 {
-    private short[][] otomon_para_tbl;
     private short[][] jinkei_kumiawase_tbl;
-    private short[][] jinkei_data_tbl;
     private byte[][] jinkei_narabi_tbl;
-    private string[] otomon_zukan_kasira_str;
-    private string[] e_otomon_zukan_kasira_str;
-    private string[][] menu_sel_str_tbl;
-    private string[][] e_menu_sel_str_tbl;
-    private string[][] menu_sel_ans_str_tbl;
-    private string[][] e_menu_sel_ans_str_tbl;
-    private string[] otomon_name;
-    private string[] e_otomon_name;
     private string[] jinkei_type_name;
     private string[] e_jinkei_type_name;
-    private string[] jinkei_name_list;
-    private string[] e_jinkei_name_list;
-    private string[] jinkei_setumei_list;
-    private string[] e_jinkei_setumei_list;
-    private string[] nakama_job_name;
-    private string[] e_nakama_job_name;
-    public static bool japan;
 
 	void menu_kizuna_draw(GameLib app)
 	{

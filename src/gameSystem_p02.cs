@@ -2,18 +2,6 @@ using System;
 
 public partial class gameSystem
 {
-	private   int[]                          touch_pos_x;
-	private   int[]                          touch_pos_y;
-	private   int[]                          last_touch_pos_x;
-	private   int[]                          last_touch_pos_y;
-	private   int[]                          first_touch_pos_x;
-	private   int[]                          first_touch_pos_y;
-	private   short[][]                      chr_ptn_idx_tbl;
-	private   short[][]                      skill_data_tbl;
-	private   static long[]                  sc_key_tbl;
-	private   static readonly String[]        skill_name_tbl;
-	private   static readonly String[]        e_skill_name_tbl;
-	public    static       bool               japan = false;
 	
 	/// <summary>
 	/// Returns the uses left for one skill: the maximum from get_cool_time minus the count stored

@@ -1,19 +1,5 @@
 public partial class gameSystem {
-    private sbyte[] game_center_save;
-    private gameSystem.SHARED_DATA shared_data;
-    private short[][] skill_data_tbl;
-    private int[] stat_darw_list;
-    private int[] stat_taisei_darw_list;
-    private short[] zoku_lv_idx;
     private int[] skill_start_tbl;
-    private sbyte[] otomon_skill_kaihou_lv_tbl;
-    private string[] otomon_name;
-    private string[] e_otomon_name;
-    private static int screen_shot_timer;
-    private static int screen_shot_timer2;
-    public static bool japan;
-    private static string[] chr_name_tbl;
-    private static string[] e_chr_name_tbl;
     private void tropy_data_achivement_exec(GameLib app) {
         // Each row pairs an ach_tbl id with the first trophy number of its run. The {-1, -1} row
         // never matches, because a hidx of -1 is rejected before the loop.

@@ -6,9 +6,7 @@ using System.IO.IsolatedStorage;
 /// </summary>
 public partial class gameSystem
 {
-    public UnityEngine.Texture2D[] tex_tbl = new UnityEngine.Texture2D[chrInfo.IMG_ALL_MAX];
 
-    SHARED_DATA shared_data = new SHARED_DATA();
     sbyte[] img_load_type = new sbyte[chrInfo.IMG_ALL_MAX];
 
     int[,] num_size_tbl;
@@ -28,13 +26,11 @@ public partial class gameSystem
 		0x808080,
 		0xffff00 };
 
-    short[,] num_size_tbl2;
     /// <summary>
     /// Full-width digits are used in Japanese mode and ASCII digits otherwise.
     /// </summary>
     string[] num_str_large = new string[10] { "０", "１", "２", "３", "４", "５", "６", "７", "８", "９" };
     string[] e_num_str_large = new string[10] { "0", "1", "2", "3", "4", "5", "6", "7", "8", "9" };
-    public static bool japan;
 
 	private void v2_ctrl_draw(GameLib app)
 	{

@@ -5,25 +5,15 @@ using UnityEngine;
 
 public partial class gameSystem {
 
-				public float[]		layer_zoom				= new float[] { 1.0f, 0.8f };	//画面拡大率
 
 
-				private string[]	quest_name_tbl			= null;
-				private string[]	e_quest_name_tbl		= null;
-				private string[][]	quest_setumei_tbl		= null;
-				private string[][]	e_quest_setumei_tbl		= null;
-				private short[]		quest_narabi_tbl		= null;
 
 				private int[][]		sub_quest_item_tbl		= null;
 				private int[][,]	sub_quest_clear_tbl		= null;
 				private int[][,]	sub_quest_hensu_tbl		= null;
-				private short[,]	sub_quest_mon_cnt		= null;
 				private int[]		mayose_gauge_kijyun		= null;
 
-				private short[]		mon_zukan_narabi_tbl2	= null;
-				private int[][]		gauge_memori_tbl		= null;
 
-				public static bool	japan					= false;
 
 		//■クエスト■
 		//サブクエスト
