@@ -369,7 +369,7 @@ public partial class gameSystem
                     // This must come after the phase change and before the save below; it rebuilds
                     // scr_flg and scr_hensu from the mem_ copies.
                     this.clear_save_make(app);
-                    app.sys_save[KEY_DIR_5] = (short) 1;
+                    app.sys_save[KEY_DIR_5] = (sbyte)((short) 1);
                     this.data_idx_save(app, app.sys_save, 0, 0, 356);
                     app.sftKeyChg = 9;
                     shared_data.sys_window_flg |= KEY_DIR_18;
@@ -431,8 +431,8 @@ public partial class gameSystem
                             this.sint_bit_set(app, app.scr_hensu, 473, 3, (int) app.worp_bit_bk, 1);
                     }
                 }
-                app.worp_name_bk = (short) -1;
-                app.worp_bit_bk = (short) -1;
+                app.worp_name_bk = (sbyte)((short) -1);
+                app.worp_bit_bk = (sbyte)((short) -1);
                 app.scr_flg[59] = (sbyte) 0;
                 app.scr_flg[KEY_DIR_MAX] = (sbyte) 0;
                 app.worpWalk = (sbyte) 4;
@@ -506,16 +506,16 @@ public partial class gameSystem
                     app.selCurSubPos = (sbyte) 0;
                     app.selBtl = (sbyte) 0;
                     app.itemIdxSta = app.scr_hensu[478];
-                    app.kakin_gatya_flg = (sbyte) 1;
+                    app.kakin_gatya_flg = (byte)((sbyte) 1);
                     app.scr_hensu[478] = (short) -1;
-                    app.kakin_gatya_level = (short) 0;
+                    app.kakin_gatya_level = (byte)((short) 0);
                     app.sftKeyChg = 0;
                     app.sftKeyChg2 = 0;
                     app.kakin_shop_flg = 1;
                     app.gatya_event_flg = 1;
                     app.cptDrw |= 67108864;
                     app.kakin_img_read = true;
-                    app.sub_cock_draw_cancel_flg = (sbyte) 1;
+                    app.sub_cock_draw_cancel_flg = (byte)((sbyte) 1);
                     break;
                 case 11:
                 case 12:

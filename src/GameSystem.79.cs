@@ -303,7 +303,7 @@ public partial class gameSystem
                 // A percentage of the target's current HP. Example: 30 against 2000 HP gives 600.
                 // Users with scr_hensu[1211 + idx] of 5 or more read column 13 instead of 12.
                 n = (i * n) / 100;
-                n = damage_counter_stop(app, n);
+                n = damage_counter_stop(app, n, 0);
                 if ((app.btl_chr_flg[target_idx] & 1) != 0
                     && target_idx < app.btl_ply_max)
                 {
@@ -323,7 +323,7 @@ public partial class gameSystem
         {
             long n = skill_data_tbl[app.skillIdxSta][12];
             n = app.all_hit_count * n;
-            n = damage_counter_stop(app, n);
+            n = damage_counter_stop(app, n, 0);
             if ((app.btl_chr_flg[target_idx] & 1) != 0
                 && target_idx < app.btl_ply_max)
             {
@@ -375,12 +375,12 @@ public partial class gameSystem
                     if (japan)
                     {
                         if (skill_data_tbl[app.skillIdxSta][12] != 100)
-                            btl_msg_log_set(app, "急所に当たった！！");
+                            btl_msg_log_set(app, "急所に当たった！！", string.Empty, 60);
                     }
                     else
                     {
                         if (skill_data_tbl[app.skillIdxSta][12] != 100)
-                            btl_msg_log_set(app, "Critical!");
+                            btl_msg_log_set(app, "Critical!", string.Empty, 60);
                     }
                     return e;
                 }
@@ -479,7 +479,7 @@ public partial class gameSystem
             }
         }
         // damage_counter_stop runs last so it sees every adjustment above.
-        l = damage_counter_stop(app, l);
+        l = damage_counter_stop(app, l, 0);
         return l;
     }
 

@@ -1103,7 +1103,7 @@ public partial class gameSystem
 		        // Draws only the player in scr_flg[KEY_DIR_23] mode 2, the case char_disp skips.
 		        if (num == app.plyIdx && app.scr_flg[KEY_DIR_23] == 2)
 		        {
-			        if (gchr_chk_life(app, num) && chk_scr_area(app, num, app.gchr_x[num], app.gchr_y[num], 0))
+			        if (gchr_chk_life(app, num) && chk_scr_area(app, num, app.gchr_x[num], app.gchr_y[num], 0, 0))
 			        {
 				        gchr_disp(app,num);
 			        }
@@ -1121,7 +1121,7 @@ public partial class gameSystem
 	        {
 		        // Draws the type KEY_DIR_1 characters that char_disp leaves out.
 		        if (app.gchr_char_type[num] == KEY_DIR_1 && gchr_chk_life(app,num) 
-			        && chk_scr_area(app, num, app.gchr_x[num], app.gchr_y[num], 0))
+			        && chk_scr_area(app, num, app.gchr_x[num], app.gchr_y[num], 0, 0))
 		        {
 			        gchr_disp(app, num);
 		        }
@@ -1255,7 +1255,7 @@ public partial class gameSystem
 
 	        for (k = app.eveChrCnt - 1; k >= 0; k--)
 	        {
-		        if (gchr_chk_life(app, k) && chk_scr_area(app, k, app.gchr_x[k], app.gchr_y[k], 0)
+		        if (gchr_chk_life(app, k) && chk_scr_area(app, k, app.gchr_x[k], app.gchr_y[k], 0, 0)
 			        && app.gchr_char_type[k] != KEY_DIR_1)
 		        {
 			        if (!(k == app.plyIdx && app.scr_flg[KEY_DIR_23] == 2))

@@ -319,7 +319,7 @@ private int cock_wrt(GameLib app,int flg){
 			__setColor(app, 0xffffff);
 			setShadowColor(app,0);
 			if(app.item_use_mode == (int)GameLib.systemID.USEDUST || app.item_use_mode == (int)GameLib.systemID.ITEMUSE){
-				draw_ptn_sub2(app, get_item_icon(app.use_item_num),x+8,y+10-8,100,100 ,0);
+				draw_ptn_sub2(app, get_item_icon(app.use_item_num),x+8,y+10-8,100,100 , 0, 100, 100, 0, 0, 0, 0, 0, 0);
 				// Numbers below 220 index the ITEM flags. Higher ones index ARMS after subtracting
 				// 220, so 225 reads ARMS+5.
 				if(app.use_item_num < 220){
@@ -531,7 +531,7 @@ private int cock_wrt(GameLib app,int flg){
 			page_window_draw(app,480, 442, page_mg_x,page_mg_y,cnt, (app.menu_idx_start/modo_max) , app.menu_pos_add_x , 960);
 		}
 		if(app.mnuMax > 0){
-			drag_area_set(0, -screen_ofx , -screen_ofy, screen_width , screen_height , 0 , 0 , 0);
+			drag_area_set(0, -screen_ofx , -screen_ofy, screen_width , screen_height , 0 , 0 , 0, 0, 0, 0, 0, 0);
 		}
 		i=0;
 		if(app.shop_sel_flg != 0 || app.selOdr != 0){
@@ -782,7 +782,7 @@ private int cock_wrt(GameLib app,int flg){
 							y = 84;
 							idx = app.shop_item_list[app.menu_csr];
 							window_draw(app,x-10,y,450,82,1,0);
-							draw_ptn_sub2(app, get_item_icon(idx),x+10,y+17-4 ,100,100 ,0);
+							draw_ptn_sub2(app, get_item_icon(idx),x+10,y+17-4 ,100,100 , 0, 100, 100, 0, 0, 0, 0, 0, 0);
 							
 							__setColor(app, 0xffffff);
 							if(japan){
@@ -901,7 +901,7 @@ private int cock_wrt(GameLib app,int flg){
 													drawString_sub(app,item_nam_tbl[app.shop_item_list[i]]+" x"+app.shop_buy_num_list[i],
 													0 + 16+num_x%3*270,244-ed+(num_x/3)*12,0);
 												}
-												draw_ptn_sub2(app, item_icon_ptn_get(app, app.shop_item_list[i]),0 + 16 +num_x%3*270-13,244-ed+(num_x/3)*12+1 ,50,50 ,0);
+												draw_ptn_sub2(app, item_icon_ptn_get(app, app.shop_item_list[i]),0 + 16 +num_x%3*270-13,244-ed+(num_x/3)*12+1 ,50,50 , 0, 100, 100, 0, 0, 0, 0, 0, 0);
 											}else{
 												if(kakin_item_para [i ,3] != 1){
 													drawString_sub(app,(e_item_nam_tbl[app.shop_item_list[i]]+" x"+
@@ -911,7 +911,7 @@ private int cock_wrt(GameLib app,int flg){
 													drawString_sub(app,e_item_nam_tbl[app.shop_item_list[i]]+" x"+app.shop_buy_num_list[i],
 														104 +num_x%3*270,244-ed+(num_x/3)*12,0);
 												}
-												draw_ptn_sub2(app, item_icon_ptn_get(app, app.shop_item_list[i]),104 +num_x%3*270-13,244-ed+(num_x/3)*12+1 ,50,50 ,0);
+												draw_ptn_sub2(app, item_icon_ptn_get(app, app.shop_item_list[i]),104 +num_x%3*270-13,244-ed+(num_x/3)*12+1 ,50,50 , 0, 100, 100, 0, 0, 0, 0, 0, 0);
 											}
 											num_x++;
 										}

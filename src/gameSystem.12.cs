@@ -170,7 +170,7 @@ public partial class gameSystem
 			// Only handles from 0 to 4 enter the active player list; -1 and higher handles are
 			// skipped, so the list stays packed from 0x1AE and its unused tail keeps -1.
 			if( hnd != -1 && hnd < 5 ) {
-				app.scr_hensu[0x1AE + cnt] = hnd;
+				app.scr_hensu[0x1AE + cnt] = (short)(hnd);
 				cnt++;
 			}
 			++i;

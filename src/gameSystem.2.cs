@@ -561,7 +561,7 @@ public partial class gameSystem {
 			num = (int)array[num2 * 2];
 			int num3 = (int)array[num2 * 2];
 			int num4 = num3;
-			app.emy_iwa_num = (int)array[num2 * 2 + 1];
+			app.emy_iwa_num = (sbyte)((int)array[num2 * 2 + 1]);
 			for(int i = 0; i < num4; i++) {
 				// Each pass stops with 75% chance, otherwise lowers the count by one, never below
 				// 0. A table count of 2 gives 2 at 75%, 1 at 18.75% and 0 at 6.25%; a negative

@@ -1017,15 +1017,15 @@ public partial class gameSystem
 		// casts to short keep only 16 bits.
 		for (int i = 0; i < 7000; i++)
 		{
-			app.mem_flg_q[i] = (int)app.scr_flg[i];
+			app.mem_flg_q[i] = (sbyte)((int)app.scr_flg[i]);
 		}
 		for (int i = 0; i < 6000; i++)
 		{
-			app.mem_hensu_q[i] = (int)app.scr_hensu[i];
+			app.mem_hensu_q[i] = (short)((int)app.scr_hensu[i]);
 		}
-		app.mem_hensu_q[455] = (int)((short)x);
-		app.mem_hensu_q[456] = (int)((short)y);
-		app.mem_hensu_q[1271] = (int)((short)muki);
+		app.mem_hensu_q[455] = (short)((int)((short)x));
+		app.mem_hensu_q[456] = (short)((int)((short)y));
+		app.mem_hensu_q[1271] = (short)((int)((short)muki));
 	}
 
 	private void fairy_ctrl(GameLib app)

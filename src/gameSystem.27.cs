@@ -489,7 +489,7 @@ public partial class gameSystem
                 if (num == 0 && i < (int)app.makFlgCnt)
                 {
                     app.gchr_flg[(int)num2] = 0;
-                    this.set_hit_atr(app, (int)app.gchr_old_x[(int)num2], (int)app.gchr_old_y[(int)num2], (int)app.gchr_atr_size_x[(int)num2], (int)app.gchr_atr_size_y[(int)num2], false);
+                    this.set_hit_atr(app, (short)((int)app.gchr_old_x[(int)num2]), (short)((int)app.gchr_old_y[(int)num2]), (int)app.gchr_atr_size_x[(int)num2], (int)app.gchr_atr_size_y[(int)num2], false);
                     app.map_rewrite_flg = 1;
                     if (app.gchr_char_type[(int)num2] == 12)
                     {
@@ -1018,7 +1018,7 @@ public partial class gameSystem
                         }
                         else
                         {
-                            int num2 = this.talk_chk(app, app.plyIdx, (int)app.gchr_x[(int)app.chr_mov_num], (int)app.gchr_y[(int)app.chr_mov_num], (int)app.gchr_move_muki[(int)app.chr_mov_num], 256);
+                            int num2 = this.talk_chk(app, app.plyIdx, (short)((int)app.gchr_x[(int)app.chr_mov_num]), (short)((int)app.gchr_y[(int)app.chr_mov_num]), (sbyte)((int)app.gchr_move_muki[(int)app.chr_mov_num]), 256);
                             if (app.gchr_move_muki[(int)app.chr_mov_num] != app.gchr_muki[(int)app.chr_mov_num])
                             {
                                 app.gchr_muki[(int)app.chr_mov_num] = this.move_muki_get(app, app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx], app.gchr_x[num2], app.gchr_y[num2]);
@@ -1036,8 +1036,8 @@ public partial class gameSystem
                         continue;
                     case -124:
                         app.scr_flg[KEY_DIR_SC_DN] = 1;
-                        app.view_x = (app.view_object_x = (float)app.scr_x);
-                        app.view_y = (app.view_object_y = (float)app.scr_y);
+                        app.view_x = (app.view_object_x = (int)((float)app.scr_x));
+                        app.view_y = (app.view_object_y = (int)((float)app.scr_y));
                         app.chr_mov_spd = (sbyte)(60 / (int)gameSystem.cel_move_cnt * 2);
                         switch ((int)app.chr_mov_cod)
                         {

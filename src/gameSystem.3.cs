@@ -360,7 +360,7 @@ public partial class gameSystem
 			int win_x = KEY_DIR_ANA_ALL;
 			int win_y = 160;
 			clip_enable_flg = false;
-			SprReqSubF(shared_data.sys_tex_font[11], -88.0, -64.0, -1.0, -1.0, -1.0, -1.0, 0, 0, 1136f / (float)Iget_image_width(shared_data.sys_tex_font[11]), 768f / (float)Iget_image_height(shared_data.sys_tex_font[11]), 0, -1, 0, 100, 100);
+			SprReqSubF(shared_data.sys_tex_font[11], (int)(-88.0), (int)(-64.0), (int)(-1.0), (int)(-1.0), (int)(-1.0), (int)(-1.0), 0, 0, 1136f / (float)Iget_image_width(shared_data.sys_tex_font[11]), 768f / (float)Iget_image_height(shared_data.sys_tex_font[11]), 0, -1, 0, 100, 100);
 			clip_enable_flg = true;
 			fillRectGradationRGB(win_x + 6, win_y + 5, 848, 155, 2228224, 0, KEY_DIR_ANA_ALL, KEY_DIR_ANA_ALL, 0);
 			fillRectGradationRGB(win_x + 6, win_y + 160, 848, 155, 0, 2228224, KEY_DIR_ANA_ALL, KEY_DIR_ANA_ALL, 0);
@@ -957,7 +957,7 @@ public partial class gameSystem
 			__setColor(app, 16777215);
 			_fillRect(0, 0, 960, 640);
 			clip_enable_flg = false;
-			SprReqSubF(shared_data.all_img[1], -88.0, 0.0, -1.0, -1.0, -1.0, -1.0, 0, 0, 1136f / (float)Iget_image_width(1), 640f / (float)Iget_image_height(1), 0, -1, 0, 100, 100);
+			SprReqSubF(shared_data.all_img[1], (int)(-88.0), (int)(0.0), (int)(-1.0), (int)(-1.0), (int)(-1.0), (int)(-1.0), 0, 0, 1136f / (float)Iget_image_width(1), 640f / (float)Iget_image_height(1), 0, -1, 0, 100, 100);
 			clip_enable_flg = true;
 			fillRectRGB(0, 0, 960, 640, 0 | ((255 * app.fade_cnt / 5) & 0xFF) << KEY_DIR_10, 0, 1);
 			if (app.logo_cnt == 0)
@@ -1388,7 +1388,7 @@ public partial class gameSystem
 					__setColor(app, 16776960);
 				}
 				sys_key_req_num_tag(7, 1);
-				SprReqSub(shared_data.all_img[10], btn_x, btn_y, -1.0, -1.0, -1.0, -1.0, 0, 0, 100, 100, 0, -1, 0, 100, icon_alpha);
+				SprReqSub(shared_data.all_img[10], btn_x, btn_y, (int)(-1.0), (int)(-1.0), (int)(-1.0), (int)(-1.0), 0, 0, 100, 100, 0, -1, 0, 100, icon_alpha);
 				sys_key_req(KEY_DIR_11, btn_x, btn_y, 150, KEY_DIR_ANA_ALL, 1, 2);
 				text_ofs = 0;
 				btn_w = 190;
@@ -1739,7 +1739,7 @@ public partial class gameSystem
 				efe_set(app, KEY_DIR_SC_DN, 10, 0, 0, 0);
 				goto case 5;
 			case 5:
-				SprReqSubF(shared_data.all_img[1], -88.0, -64.0, -1.0, -1.0, -1.0, -1.0, 0, 0, 1136f / (float)Iget_image_width(1), 768f / (float)Iget_image_height(1), 0, -1, 0, 100, 100);
+				SprReqSubF(shared_data.all_img[1], (int)(-88.0), (int)(-64.0), (int)(-1.0), (int)(-1.0), (int)(-1.0), (int)(-1.0), 0, 0, 1136f / (float)Iget_image_width(1), 768f / (float)Iget_image_height(1), 0, -1, 0, 100, 100);
 				disp_efe_ctrl(app);
 				if ((app.efe_draw_flg & 0x80) != 0)
 				{
@@ -1753,7 +1753,7 @@ public partial class gameSystem
 				}
 				break;
 			case 6:
-				SprReqSubF(shared_data.all_img[1], -88.0, -64.0, -1.0, -1.0, -1.0, -1.0, 0, 0, 1136f / (float)Iget_image_width(1), 768f / (float)Iget_image_height(1), 0, -1, 0, 100, 100);
+				SprReqSubF(shared_data.all_img[1], (int)(-88.0), (int)(-64.0), (int)(-1.0), (int)(-1.0), (int)(-1.0), (int)(-1.0), 0, 0, 1136f / (float)Iget_image_width(1), 768f / (float)Iget_image_height(1), 0, -1, 0, 100, 100);
 				setClipPush();
 				setClip(0, 115, 960, 429);
 				// pro_str_idx starts at -9 and advances once every KEY_DIR_12 counts of genCnt, at
@@ -1785,7 +1785,7 @@ public partial class gameSystem
 				}
 				break;
 			case 7:
-				SprReqSubF(shared_data.all_img[1], -88.0, -64.0, -1.0, -1.0, -1.0, -1.0, 0, 0, 1136f / (float)Iget_image_width(1), 768f / (float)Iget_image_height(1), 0, -1, 0, 100, 100);
+				SprReqSubF(shared_data.all_img[1], (int)(-88.0), (int)(-64.0), (int)(-1.0), (int)(-1.0), (int)(-1.0), (int)(-1.0), 0, 0, 1136f / (float)Iget_image_width(1), 768f / (float)Iget_image_height(1), 0, -1, 0, 100, 100);
 				disp_efe_ctrl(app);
 				if ((app.efe_draw_flg & 0x80) != 0)
 				{
@@ -2483,7 +2483,7 @@ public partial class gameSystem
 			// Link prompt. selNum 0 and 1 are the two buttons. A decision maps them to 2 (open the
 			// page in phase 102) or 3 (back to the title), and the back key always gives 3.
 			clip_enable_flg = false;
-			SprReqSubF(shared_data.all_img[2], -88.0, -64.0, -1.0, -1.0, -1.0, -1.0, 0, 0, 1136f / (float)Iget_image_width(2), 768f / (float)Iget_image_height(2), 0, -1, 0, 100, 100);
+			SprReqSubF(shared_data.all_img[2], (int)(-88.0), (int)(-64.0), (int)(-1.0), (int)(-1.0), (int)(-1.0), (int)(-1.0), 0, 0, 1136f / (float)Iget_image_width(2), 768f / (float)Iget_image_height(2), 0, -1, 0, 100, 100);
 			clip_enable_flg = true;
 			int win_w = 700;
 			int win_h = 250;

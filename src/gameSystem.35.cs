@@ -341,7 +341,7 @@ public partial class gameSystem
 									app.selItm = 5;
 									app.genCnt = 0;
 									app.selEqu = 0;
-									app.gatya_rare = this.gatya_play(app, (int)app.kakin_gatya_flg, out app.selUse, false);
+									app.gatya_rare = this.gatya_play(app, (byte)((int)app.kakin_gatya_flg), out app.selUse, false);
 								}
 								else
 								{
@@ -416,7 +416,7 @@ public partial class gameSystem
 							app.selItm = 5;
 							app.genCnt = 0;
 							app.selEqu = 0;
-							app.gatya_rare = this.gatya_play(app, (int)app.kakin_gatya_flg, out app.selUse, false);
+							app.gatya_rare = this.gatya_play(app, (byte)((int)app.kakin_gatya_flg), out app.selUse, false);
 						}
 						else
 						{
@@ -960,7 +960,7 @@ public partial class gameSystem
 											app.genFlg = 0;
 											app.genCnt = 0;
 											app.selEqu = 0;
-											app.gatya_rare = this.gatya_play(app, (int)app.kakin_gatya_flg, out app.selUse, false);
+											app.gatya_rare = this.gatya_play(app, (byte)((int)app.kakin_gatya_flg), out app.selUse, false);
 										}
 									}
 									else
@@ -1016,7 +1016,7 @@ public partial class gameSystem
 											app.genFlg = 0;
 											app.genCnt = 0;
 											app.selEqu = 0;
-											app.gatya_rare = this.gatya_play(app, (int)app.kakin_gatya_flg, out app.selUse, false);
+											app.gatya_rare = this.gatya_play(app, (byte)((int)app.kakin_gatya_flg), out app.selUse, false);
 										}
 									}
 								}
@@ -1056,7 +1056,7 @@ public partial class gameSystem
 										app.genFlg = 0;
 										app.genCnt = 0;
 										app.selEqu = 0;
-										app.gatya_rare = this.gatya_play(app, (int)app.kakin_gatya_flg, out app.selUse, false);
+										app.gatya_rare = this.gatya_play(app, (byte)((int)app.kakin_gatya_flg), out app.selUse, false);
 									}
 								}
 								else if ((int)app.kakin_gatya_flg == 2 && this.kakin_dat_get(app) < this.gatya_price_tbl[3] && this.GetTicket(app) <= 0)
@@ -1080,7 +1080,7 @@ public partial class gameSystem
 									app.genFlg = 0;
 									app.genCnt = 0;
 									app.selEqu = 0;
-									app.gatya_rare = this.gatya_play(app, (int)app.kakin_gatya_flg, out app.selUse, false);
+									app.gatya_rare = this.gatya_play(app, (byte)((int)app.kakin_gatya_flg), out app.selUse, false);
 								}
 							}
 							else

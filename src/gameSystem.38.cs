@@ -918,7 +918,7 @@ public partial class gameSystem
         {
             if (app.scr_hensu[460] <= 0)
             {
-                app.map_top_obj_wind = ((app.scr_flg[37] != 0) ? 8 : 4);
+                app.map_top_obj_wind = ((sbyte)((app.scr_flg[37] != 0) ? 8 : 4));
             }
             else
             {

@@ -380,15 +380,15 @@ public partial class gameSystem
 				if(wx < app.scr_min_x+area)
 				{
 					var d = app.scr_min_x + area - wx;
-					wx = app.scr_max_x-area;
-					wx-=d;
+					wx = (short)(app.scr_max_x-area);
+					wx-=(short)d;
 					ofst |= 1;
 				}
 				else if(wx > app.scr_max_x-area)
 				{
 					var d = wx - (app.scr_max_x-area);
-					wx = app.scr_min_x+area;
-					wx+=d;
+					wx = (short)(app.scr_min_x+area);
+					wx+=(short)d;
 					ofst |= 4;
 				}
 			}
@@ -412,15 +412,15 @@ public partial class gameSystem
 				if(wy < app.scr_min_y+area)
 				{
 					var d = app.scr_min_y + area - wy;
-					wy = app.scr_max_y-area;
-					wy-=d;
+					wy = (short)(app.scr_max_y-area);
+					wy-=(short)d;
 					ofst |= 2;
 				}
 				else if(wy > app.scr_max_y-area)
 				{
 					var d = wy - (app.scr_max_y-area);
-					wy = app.scr_min_y+area;
-					wy+=d;
+					wy = (short)(app.scr_min_y+area);
+					wy+=(short)d;
 					ofst |= 8;
 				}
 			}

@@ -367,7 +367,7 @@ public partial class gameSystem {
         app.ply_sub_jmp_flg_wait = 0;
         app.ply_buf_chk = app.ply_sub_mov_flg =
         app.ply_sub_jmp_vec = app.ply_chg_flg = app.ply_ent_flg =
-        app.ply_srp_flg = app.ply_sub_srp_flg = app.ply_sub_num = app.ply_sub_jmp_flg = 0;
+        app.ply_srp_flg = app.ply_sub_srp_flg = (sbyte)(app.ply_sub_num = app.ply_sub_jmp_flg = 0);
         app.ply_act_flg = app.ply_act_num = -1;
         app.old_ply_act_num = -1;
         app.ply_efe_dis = 0;

@@ -631,7 +631,7 @@ public partial class gameSystem{
 		if(vec == 255 && num == app.plyIdx && 
 			(app.scr_hensu[4084] & (2 | 128)) == (2 | 128)){
 			app.chr_ind_spd = w;
-			app.chr_ind_muki = (int)app.ply_fmov_muki[num];
+			app.chr_ind_muki = (sbyte)((int)app.ply_fmov_muki[num]);
 		}
 		
 		if(app.gchr_move_type[num] == 0 && num == app.plyIdx){

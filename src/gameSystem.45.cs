@@ -181,7 +181,7 @@ public partial class gameSystem {
 			short s = sub_deg_get(app, (int)app.gchr_x[num], (int)app.gchr_y[num], app.chr_eve_pos_x, app.chr_eve_pos_y);
 			// The speed is passed scaled by 32, and the pull step divides it back by 32. Change
 			// both together.
-			this.chr_spd_set(app, num, (int)s, 60 / (int)gameSystem.cel_move_cnt * 32);
+			this.chr_spd_set(app, num, (short)((int)s), 60 / (int)gameSystem.cel_move_cnt * 32);
 			app.draw_chr_zoom = 100;
 			app.draw_chr_zoom_fall[0] = (app.draw_chr_zoom_fall[1] = 100);
 			app.draw_fall_line = 0;
@@ -641,7 +641,7 @@ public partial class gameSystem {
 								// uses them as they stand after that call.
 								app.worpPosX = (int)app.scr_hensu[3892 + app.plyIdx];
 								app.worpPosY = (int)app.scr_hensu[3894 + app.plyIdx];
-								app.worpMuki = (int)app.gchr_muki[app.plyIdx];
+								app.worpMuki = (sbyte)((int)app.gchr_muki[app.plyIdx]);
 								app.worpMap = (int)app.scr_hensu[3890 + app.plyIdx];
 								app.scr_hensu[257] = 6;
 								app.local_map_jmp = -1;
@@ -737,7 +737,7 @@ public partial class gameSystem {
 					app.gchr_move_muki[num] = app.gchr_muki[dir_chr];
 					// lif_thw_flg is set only for the duration of talk_chk.
 					app.lif_thw_flg = 1;
-					hit_chr = this.talk_chk(app, num, (int)app.gchr_x[num], (int)app.gchr_y[num], (int)app.gchr_muki[dir_chr], 3);
+					hit_chr = this.talk_chk(app, num, (short)((int)app.gchr_x[num]), (short)((int)app.gchr_y[num]), (sbyte)((int)app.gchr_muki[dir_chr]), 3);
 					app.lif_thw_flg = 0;
 					if (hit_chr >= 0 && hit_chr <= (int)app.atrWlk[3] && (int)app.gchr_char_type[num] != 1)
 					{
@@ -837,7 +837,7 @@ public partial class gameSystem {
 				this.chr_height_set(app, (int)app.ply_sub_num);
 				app.ply_fmov_x[0] = (int)app.gchr_x[0] * 65536;
 				app.ply_fmov_y[0] = (int)app.gchr_y[0] * 65536;
-				app.ply_fmov_muki[0] = (int)app.gchr_muki[0];
+				app.ply_fmov_muki[0] = (sbyte)((int)app.gchr_muki[0]);
 			}
 			else
 			{

@@ -608,9 +608,9 @@ public partial class gameSystem
 		{ // ズーム処理を行っていたら初期値を設定していく
 			app.draw_fall_line = 0;
 			app.draw_chr_zoom = 100;
-			app.chr_eve_fal_siz =
+			app.chr_eve_fal_siz = (short)(
 			app.chr_eve_num_sub =
-			(short)(app.chr_eve_num = -1);
+			(short)(app.chr_eve_num = -1));
 			// フィールド毎の表示クリップ位置を調整
 			if (num < 2)
 			{

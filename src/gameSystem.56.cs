@@ -47,11 +47,11 @@ public partial class gameSystem
         if (app.menu_flick_jump_idx >= 0)
         {
             // Page count rounds up. With 10 options, (10 + 3) / 4 = 3 pages.
-            page_window_draw(app, 480, 488, KEY_DIR_8, KEY_DIR_22, (num12 + 4 - 1) / 4, app.menu_flick_jump_idx / 4);
+            page_window_draw(app, 480, 488, KEY_DIR_8, KEY_DIR_22, (num12 + 4 - 1) / 4, app.menu_flick_jump_idx / 4, 0, 960);
         }
         else
         {
-            page_window_draw(app, 480, 488, KEY_DIR_8, KEY_DIR_22, (num12 + 4 - 1) / 4, app.selOptSta / 4, app.menu_pos_add_x);
+            page_window_draw(app, 480, 488, KEY_DIR_8, KEY_DIR_22, (num12 + 4 - 1) / 4, app.selOptSta / 4, app.menu_pos_add_x, 960);
         }
         __setColor(app, 16777215);
         setShadowColor(app, 0);
@@ -60,38 +60,38 @@ public partial class gameSystem
         {
             if (app.selEula != 0)
             {
-                drawString_sub(app, "エンドユーザライセンス同意書（ＥＵＬＡ）の内容と", 480, KEY_DIR_10);
-                drawString_sub(app, "プライバシーポリシーが確認できます。", 480, 58);
+                drawString_sub(app, "エンドユーザライセンス同意書（ＥＵＬＡ）の内容と", 480, KEY_DIR_10, 1);
+                drawString_sub(app, "プライバシーポリシーが確認できます。", 480, 58, 1);
             }
             else if (app.selOpt == 3 && app.title_jump != 0)
             {
                 if (japan)
                 {
-                    drawString_sub(app, "タイトルでは変更できません。", 480, KEY_DIR_10);
+                    drawString_sub(app, "タイトルでは変更できません。", 480, KEY_DIR_10, 1);
                 }
                 else
                 {
-                    drawString_sub(app, "Cannot change from title screen.", 480, KEY_DIR_10);
+                    drawString_sub(app, "Cannot change from title screen.", 480, KEY_DIR_10, 1);
                 }
             }
             else if (japan)
             {
                 for (i = 0; i < 3; i++)
                 {
-                    drawString_sub(app, opt_setumei_tbl[opt_dat_idx[app.selOpt] * 3 + i], 480, KEY_DIR_10 + i * KEY_DIR_20);
+                    drawString_sub(app, opt_setumei_tbl[opt_dat_idx[app.selOpt] * 3 + i], 480, KEY_DIR_10 + i * KEY_DIR_20, 1);
                 }
             }
             else
             {
                 for (i = 0; i < 3; i++)
                 {
-                    drawString_sub(app, e_opt_setumei_tbl[opt_dat_idx[app.selOpt] * 3 + i], 480, KEY_DIR_10 + i * KEY_DIR_20);
+                    drawString_sub(app, e_opt_setumei_tbl[opt_dat_idx[app.selOpt] * 3 + i], 480, KEY_DIR_10 + i * KEY_DIR_20, 1);
                 }
             }
         }
         setFont(0, KEY_DIR_16);
         bgm_req(app, app.bk_bgm);
-        drag_area_set(0, -screen_ofx, -screen_ofy, screen_width, screen_height);
+        drag_area_set(0, -screen_ofx, -screen_ofy, screen_width, screen_height, 0, 0, 0, 0, 0, 0, 0, 0);
         if (app.menu_pos_add_x != 0)
         {
             // Pending draws are flushed before the clip is set, so only the sliding list is
@@ -173,11 +173,11 @@ public partial class gameSystem
                             // 2 of the page starting at 4. When the row is selected, the key
                             // covers only the gauge (x 476, width 436). Otherwise it spans the
                             // full 960-pixel row.
-                            sys_key_req(num23, 476, 260 + num21, 436, KEY_DIR_28);
+                            sys_key_req(num23, 476, 260 + num21, 436, KEY_DIR_28, 1, 2);
                         }
                         else
                         {
-                            sys_key_req(num23, 0, 260 + num21, 960, KEY_DIR_28);
+                            sys_key_req(num23, 0, 260 + num21, 960, KEY_DIR_28, 1, 2);
                         }
                     }
                     else if (j == 6)
@@ -185,11 +185,11 @@ public partial class gameSystem
                         num23 = KEY_DIR_ANA_ALL3;
                         if (app.selOpt == j && app.selEula == 0)
                         {
-                            sys_key_req(num23, 476, 344 + num21, 436, KEY_DIR_28);
+                            sys_key_req(num23, 476, 344 + num21, 436, KEY_DIR_28, 1, 2);
                         }
                         else
                         {
-                            sys_key_req(num23, 0, 344 + num21, 960, KEY_DIR_28);
+                            sys_key_req(num23, 0, 344 + num21, 960, KEY_DIR_28, 1, 2);
                         }
                     }
                     else
@@ -363,7 +363,7 @@ public partial class gameSystem
             app.scr_flg[140] = app.sys_save[KEY_DIR_11];
             app.chrMakChk = true;
             app.selMnu = 7;
-            sel_ctrl_sub_init(app, 2, app.selSys, 7, 4);
+            sel_ctrl_sub_init(app, 2, app.selSys, 7, 4, 1);
             app.sub_cock_draw_cancel_flg = 0;
             app.selGrp = 0;
             app.selOpt = 0;
@@ -661,9 +661,9 @@ public partial class gameSystem
         }
         // The pad sprite's alpha comes from sys_save[KEY_DIR_30], and the other buttons' alpha
         // comes from sys_save[141].
-        SprReqSub(this.shared_data.sys_tex_font[2], num, num2, -1, -1, -1, -1, 0, 0, num3, num3, 0, -1, 0, (int)app.sys_save[KEY_DIR_30]);
+        SprReqSub(this.shared_data.sys_tex_font[2], num, num2, -1, -1, -1, -1, 0, 0, num3, num3, 0, -1, 0, (int)app.sys_save[KEY_DIR_30], 100);
         sys_key_req(KEY_DIR_ANA_ALL2, KEY_DIR_16 - this.disp_size_ofs, 170 + this.screen_ofy, 440, 440, 1, 2);
-        draw_ptn_sub2(app, 71, KEY_DIR_30, 96, 100, 100, 0, (int)app.sys_save[141]);
+        draw_ptn_sub2(app, 71, KEY_DIR_30, 96, 100, 100, 0, (int)app.sys_save[141], 100, 0, 0, 0, 0, 0, 0);
         __setColor(app, 16777215);
         setShadowColor(app, 0);
         int num9;
@@ -779,7 +779,7 @@ public partial class gameSystem
             app.sftKeyChg2 = 31;
             app.gamPha = 18;
         }
-        sel_ctrl_sub_init(app, 2, app.help_sub_idx, 10, 2);
+        sel_ctrl_sub_init(app, 2, app.help_sub_idx, 10, 2, 1);
         app.sys_menu_pha = 0;
         app.help_idx_ana_y = -1;
         app.help_idx_ana_spd = 0;

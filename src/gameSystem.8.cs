@@ -511,7 +511,7 @@ public partial class gameSystem {
         // The loop runs downward from eveChrCnt-1, so higher-numbered characters are drawn first.
         for(i = app.eveChrCnt - 1; i >= 0; i--) {  /* 大きいNOにキャラだけ入っていることを想定 */
             if(gchr_chk_life(app, i)) {
-                if(chk_scr_area(app, i, app.gchr_x[i], app.gchr_y[i], 0)) {
+                if(chk_scr_area(app, i, app.gchr_x[i], app.gchr_y[i], 0, 0)) {
                     if((app.gchr_flg[i] & KEY_DIR_18) == 0) {
                         if(app.gchr_image_num[i] != 0) {
                             ptn = check_up_ptn(app, i);

@@ -167,7 +167,7 @@ public partial class gameSystem
                     {
                         efe_particle_set_sub(app.draw_2d_req_efe_tbl[i][0],
                              app.draw_2d_req_efe_tbl[i][1], app.draw_2d_req_efe_tbl[i][2],
-                            0f, 0f, 1f, 1f, 0f, Vector3.zero, Vector3.zero, "2D", 0);
+                            0f, 0f, 1f, 1f, 0f, Vector3.zero, Vector3.zero, "2D", 0, true);
                     }
                     else
                     {
@@ -405,7 +405,7 @@ public partial class gameSystem
 
                     if (!app.btl_menu_move_set_flg)
                     {
-                        app.btl_menu_move_time -= (app.btl_menu_move_time != 0) ? (short)1 : (short)0;
+                        app.btl_menu_move_time -= (app.btl_menu_move_time != 0) ? (sbyte)1 : (sbyte)0;
                     }
                     else if (app.btl_menu_move_time < 6)
                     {

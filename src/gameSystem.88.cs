@@ -337,7 +337,7 @@ public partial class gameSystem
 		}
 		for (int l = 0; l < KEY_DIR_6; l++) {
 			for (int j = 0; j < 4; j++) {
-				app.btl_mon_ev_cnt [j] [l] = (short)0;
+				app.btl_mon_ev_cnt [j] [l] = (sbyte)((short)0);
 				app.btl_mon_ev_chk [j] [l] = false;
 			}
 		}
@@ -373,7 +373,7 @@ public partial class gameSystem
 			app.btl_obj_ani_req [l].wait = 0;
 			app.btl_obj_ani_req [l].fade_time = 0f;
 			app.btl_obj_ani_req [l].ani_name = string.Empty;
-			app.chr_ani_end_req [l, 0] = (short)-1;
+			app.chr_ani_end_req [l, 0] = (sbyte)((short)-1);
 			app.chr_ani_end_req [l, 1] = (sbyte)0;
 			app.chr_ani_end_req [l, 2] = 0;
 		}
@@ -406,8 +406,8 @@ public partial class gameSystem
 		this.mov_rol_req_reset (app);
 		this.btl_msg_log_clear (app);
 		efe_all_reset (0, 0);
-		app.req_sound [0] = (short)-1;
-		app.req_sound [1] = (short)0;
+		app.req_sound [0] = (sbyte)((short)-1);
+		app.req_sound [1] = (sbyte)((short)0);
 		app.btl_ply_death = 0;
 		// Battle totals such as exp, gold and party count accumulate across follow-up battles and
 		// are cleared only on a fresh one.

@@ -318,13 +318,13 @@ public partial class gameSystem
 
 				if ( ran_efe_draw_tbl[i][3] == 1 ) {
 					app.battle_efe_idx = (short)effect_request( ran_efe_draw_tbl[i][1], app.efe_pos[0], app.efe_pos[1], app.efe_pos[2], tag+1, wait - ran_efe_draw_tbl[i][2], size, tag_pos_vec_get( app, que ), tag_pos_vec_get( app, tag ) );
-					sub_chr_effect_req_chk( app, ran_efe_draw_tbl[i][1], que, tag, wait - ran_efe_draw_tbl[i][2] );
+					sub_chr_effect_req_chk( app, ran_efe_draw_tbl[i][1], que, tag, wait - ran_efe_draw_tbl[i][2], 1, 1 );
 				}
 				else {
 					// A unit flag other than 1 turns the wait into a negative value scaled by
 					// 100/60: wait 30 with offset 0 passes -50.
 					app.battle_efe_idx = (short)effect_request( ran_efe_draw_tbl[i][1], app.efe_pos[0], app.efe_pos[1], app.efe_pos[2], tag+1, (wait - ran_efe_draw_tbl[i][2]) * 100 / 60 * -1, size, tag_pos_vec_get( app, que ), tag_pos_vec_get( app, tag ) );
-					sub_chr_effect_req_chk( app, ran_efe_draw_tbl[i][1], que, tag, (wait - ran_efe_draw_tbl[i][2]) * 100 / 60 * -1 );
+					sub_chr_effect_req_chk( app, ran_efe_draw_tbl[i][1], que, tag, (wait - ran_efe_draw_tbl[i][2]) * 100 / 60 * -1, 1, 1 );
 				}
 				break;
 			}
@@ -337,11 +337,11 @@ public partial class gameSystem
 				if ( ran_end_efe_draw_tbl[i][0] == app.skillIdxSta ) {
 					if ( ran_end_efe_draw_tbl[i][3] == 1 ) {
 						app.battle_efe_idx = (short)effect_request( ran_end_efe_draw_tbl[i][1], app.efe_pos[0], app.efe_pos[1], app.efe_pos[2], tag+1, wait + ran_end_efe_draw_tbl[i][2] , btl_efe_size_get( app, tag ), tag_pos_vec_get( app, que ), tag_pos_vec_get( app, tag ) );
-						sub_chr_effect_req_chk( app, ran_end_efe_draw_tbl[i][1], que, tag, wait + ran_end_efe_draw_tbl[i][2] );
+						sub_chr_effect_req_chk( app, ran_end_efe_draw_tbl[i][1], que, tag, wait + ran_end_efe_draw_tbl[i][2], 1, 1 );
 					}
 					else {
 						app.battle_efe_idx = (short)effect_request( ran_end_efe_draw_tbl[i][1], app.efe_pos[0], app.efe_pos[1], app.efe_pos[2], tag+1, (wait + ran_end_efe_draw_tbl[i][2]) * 100 / 60 * -1, btl_efe_size_get( app, tag ), tag_pos_vec_get( app, que ), tag_pos_vec_get( app, tag ) );
-						sub_chr_effect_req_chk( app, ran_end_efe_draw_tbl[i][1], que, tag, (wait + ran_end_efe_draw_tbl[i][2]) * 100 / 60 * -1 );
+						sub_chr_effect_req_chk( app, ran_end_efe_draw_tbl[i][1], que, tag, (wait + ran_end_efe_draw_tbl[i][2]) * 100 / 60 * -1, 1, 1 );
 					}
 					break;
 				}

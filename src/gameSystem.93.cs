@@ -148,7 +148,7 @@ public partial class gameSystem {
 		app.reflect_cnt_keep = 0;
 		app.double_atk_death_time = -1;
 
-		app.mov_chk_cnt = app.efe_chk_cnt = 0;
+		app.mov_chk_cnt = (sbyte)(app.efe_chk_cnt = 0);
 		app.btl_result_end_cnt = 0;
 		app.btl_result_end_cnt_set = false;
 

@@ -445,7 +445,7 @@ public partial class gameSystem {
     app.rnd_line_end = 0;
     app.rnd_idx = -1;
     app.can_idx = -1;
-    app.mes_quest_data_draw = app.kaiwa_sel_flg = (app.sel_cnt = 0);
+    app.mes_quest_data_draw = app.kaiwa_sel_flg = ((sbyte)(app.sel_cnt = 0));
     app.sel_idx = (app.uin_cnt = (app.uin_cnt_max = 0));
     app.scr_msg_wait_cnt = 0;
     app.scr_msg_wait = 0;

@@ -1,0 +1,101 @@
+// The host: plays Unity's part for the game. It creates what the scene would hold (the main camera,
+// "camera 1" with its image effects, "Particle2", the touch particle and the gameSystem object), then runs
+// the engine stand-in's player loop one frame at a time, feeding taps and keys.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityStandardAssets.ImageEffects;
+
+public sealed class Host
+{
+	public readonly gameSystem Game;
+	public int FrameNo { get; private set; }
+	readonly List<(int frame, Action act)> script = new List<(int, Action)>();
+
+	public Host(string dataDir = null, string saveDir = null)
+	{
+		PlayerLoopStandIn.Reset();
+		Resources.DataPath = dataDir ?? Path.Combine(AppContext.BaseDirectory, "Resources");
+		saveDir = saveDir ?? Path.Combine(Directory.GetCurrentDirectory(), "saves");
+		Binding.mem_path = saveDir.EndsWith("/") ? saveDir : saveDir + "/";
+		Screen.SetResolution(960, 640, false);
+
+		GameObject main = new GameObject("Main Camera");
+		main.tag = "MainCamera";
+		Camera mainCam = main.AddComponent<Camera>();
+		GameObject cam1 = new GameObject("camera 1");
+		cam1.AddComponent<Camera>();
+		cam1.AddComponent<Twirl>().enabled = false;
+		cam1.AddComponent<Vortex>().enabled = false;
+		cam1.AddComponent<Bloom>().enabled = false;
+		cam1.AddComponent<SepiaTone>().enabled = false;
+		cam1.AddComponent<VignetteAndChromaticAberration>().enabled = false;
+		new GameObject("Particle2").AddComponent<ParticleScript2>();
+		Glb.Wk.touch_particle = new GameObject("TouchParticle").AddComponent<ParticleScript2>();
+
+		// As in a scene, the inspector field is set before Awake runs.
+		GameObject sys = new GameObject("gameSystem");
+		sys.SetActive(false);
+		Game = sys.AddComponent<gameSystem>();
+		Game.camera = mainCam;
+		sys.SetActive(true);
+	}
+
+	/// <summary>The game's phase (gamPha).</summary>
+	public int Phase => Game.gameLibWork.gamPha;
+
+	/// <summary>Taps logical (x, y) of the 960x640 layout: finger down at frame `at`, up two frames later.</summary>
+	public void TapAt(int at, float x, float y)
+	{
+		Vector2 p = new Vector2(x, 640 - y);
+		script.Add((at, () => Input.SetTouches(new Touch { fingerId = 0, position = p, phase = TouchPhase.Began })));
+		script.Add((at + 1, () => Input.SetTouches(new Touch { fingerId = 0, position = p, phase = TouchPhase.Stationary })));
+		script.Add((at + 2, () => Input.SetTouches(new Touch { fingerId = 0, position = p, phase = TouchPhase.Ended })));
+		script.Add((at + 3, () => Input.SetTouches()));
+	}
+
+	/// <summary>Holds a key from frame `at` for one frame.</summary>
+	public void KeyAt(int at, KeyCode key)
+	{
+		script.Add((at, () => Input.SetKey(key, true)));
+		script.Add((at + 1, () => Input.SetKey(key, false)));
+	}
+
+	/// <summary>Runs one frame of the player loop, applying the input due at this frame first.</summary>
+	public void Frame()
+	{
+		foreach (var s in script.Where(s => s.frame == FrameNo).ToList()) s.act();
+		PlayerLoopStandIn.Frame();
+		FrameNo++;
+	}
+
+	public void Run(int frames) { for (int i = 0; i < frames; i++) Frame(); }
+
+	/// <summary>Taps (x, y) now and runs until the tap is released and `after` more frames passed.</summary>
+	public void Tap(float x, float y, int after = 10) { TapAt(FrameNo, x, y); Run(4 + after); }
+
+	/// <summary>Runs frames until `until` holds or `max` frames passed; returns whether it held.</summary>
+	public bool RunUntil(Func<bool> until, int max = 600)
+	{
+		for (int i = 0; i < max; i++) { if (until()) return true; Frame(); }
+		return until();
+	}
+
+	public List<string> Strings => FrameCapture.Strings.Select(s => s.Text).ToList();
+	public List<string> Textures => FrameCapture.TextureNames.ToList();
+
+	/// <summary>Where a drawn string containing `text` is (its centre), or null.</summary>
+	public Vector2? Find(string text)
+	{
+		var s = FrameCapture.Strings.FirstOrDefault(d => d.Text.Contains(text));
+		if (s == null) return null;
+		return new Vector2(s.X + s.Text.Length * s.Height / 2, s.Y + s.Height / 2);
+	}
+
+	public string Report()
+	{
+		return $"frame {FrameNo} gamPha {Phase}\n  strings: {string.Join(" | ", Strings.Distinct())}\n  textures: {string.Join(", ", Textures)}";
+	}
+}
