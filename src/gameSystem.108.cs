@@ -462,7 +462,7 @@ public partial class gameSystem
 		}
 	}	//	ImgCtrl
 
-	private class LayoutItem
+	private partial class LayoutItem
 	{
 		public int type;
 		public int ptn;

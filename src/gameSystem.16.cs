@@ -27,7 +27,7 @@ public partial class gameSystem {
         int b;
         int idx;
         // Mover 201 takes priority over 200. Only 201's path points pass through
-        // scroll_base_x_get/y_get; 200's are used as view coordinates directly.
+        // gctrl_scroll_base_x_get/y_get; 200's are used as view coordinates directly.
         idx = ( int )201;
         i = move_chr_chk(app, idx);
         if (-1 == i) {
@@ -78,8 +78,8 @@ public partial class gameSystem {
                 xx = (int)( app.move_pos_x[i][app.move_pos_idx[i]] );
                 yy = (int)( app.move_pos_y[i][app.move_pos_idx[i]] );
                 if (( int )201 == idx) {
-                    xx = scroll_base_x_get(app, ( int )xx, ( int )60);
-                    yy = scroll_base_y_get(app, ( int )yy, ( int )60);
+                    xx = gctrl_scroll_base_x_get(app, ( int )xx, ( int )60);
+                    yy = gctrl_scroll_base_y_get(app, ( int )yy, ( int )60);
                 }
                 app.view_object_x = ( short )xx;
                 app.view_object_y = ( short )yy;

@@ -1648,7 +1648,7 @@ public partial class gameSystem
 								if (app.scr_hensu[452 + view] != (short)app.msg_num[0])
 								{
 									int chrNo = app.msg_num[0];
-									this.scroll_base_pos_get(app, app.gchr_x[chrNo], app.gchr_y[chrNo]);
+									this.gctrl_scroll_base_pos_get(app, app.gchr_x[chrNo], app.gchr_y[chrNo]);
 									app.v2_scr_x[view] = app.scr_x;
 									app.v2_scr_y[view] = app.scr_y;
 									app.v2_mini_scr_x[view] = app.mini_scr_x;

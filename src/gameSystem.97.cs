@@ -11,9 +11,9 @@ public partial class gameSystem
 	public string nums;
 
 
-	private string[] texture_tbl;
+	private string[] texture_tbl = { "systex_00", "systex_01", "systex_02", "systex_03", "systex_04", "systex_05", "systex_06", "systex_07", "systex_08", "systex_09", "systex_10", "systex_11", "systex_12" };
 
-	private string[] e_texture_tbl;
+	private string[] e_texture_tbl = { "systex_00", "systex_01", "systex_02", "systex_03", "systex_04", "systex_05", "systex_06", "systex_07", "systex_08", "systex_09", "systex_10", "systex_11", "systex_12" };
 
 
 	public static int[] num_keta_tbl;
