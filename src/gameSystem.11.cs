@@ -85,7 +85,7 @@ private int cock_wrt(GameLib app,int flg){
 				c = sint_get(app, app.scr_hensu,(int)GameLib.scrHensu.BTLWINDOW_COLOR);
 				fillRectRGB(0,0,960,640,
 					(((c >> GameLib.RGBI_R) & 0xff) << GameLib.RGBI_R) | (((c >> GameLib.RGBI_G) & 0xff) << GameLib.RGBI_G) | 
-					(((c >> GameLib.RGBI_B) & 0xff) << GameLib.RGBI_B) | ((((app.scr_flg[(int)GameLib.scrFlg.MVWLAYER_PER] * 255)/100) & 0xff) << GameLib.RGBI_A),0);
+					(((c >> GameLib.RGBI_B) & 0xff) << GameLib.RGBI_B) | ((((app.scr_flg[(int)GameLib.scrFlg.MVWLAYER_PER] * 255)/100) & 0xff) << GameLib.RGBI_A),0, 1);
 				if(app.data_FlgHalfDrawAlphaWait>0){
 					if(app.data_FlgHalfDrawAlphaWait == 1){
 						app.scr_flg[(int)GameLib.scrFlg.MVWLAYER_PER] = (sbyte)(app.data_FlgHalfDrawAlphaObj);

@@ -5,9 +5,9 @@ using System;
 
 public partial class gameSystem
 {
-    private int[] tbl_make_base;
-    private int[] tbl_make_makFlg;
-    private short[] tbox_data;
+    private int[] tbl_make_base = { 16, 2, 3 };
+    private int[] tbl_make_makFlg = { 1, 0, 0 };
+    private short[] tbox_data = { -1 };
     private int getItemIconSize()
     {
         gameSystem.GameLib a = this.gameLibWork;

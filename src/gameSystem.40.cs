@@ -47,12 +47,17 @@ public partial class gameSystem
 
 
     short[][] kakusi_yuka_tbl;
-    short[][][][] map_ani_ofs_tbl;
+    short[][][][] map_ani_ofs_tbl = {
+        new short[][][] { new short[][] { new short[] { -1 } }, new short[][] { new short[] { -1 } }, new short[][] { new short[] { -1 } } },
+        new short[][][] { new short[][] { new short[] { -1 } }, new short[][] { new short[] { -1 } }, new short[][] { new short[] { -1 } } },
+        new short[][][] { new short[][] { new short[] { -1 } }, new short[][] { new short[] { -1 } }, new short[][] { new short[] { -1 } } },
+        new short[][][] { new short[][] { new short[] { -1 } }, new short[][] { new short[] { -1 } }, new short[][] { new short[] { -1 } } },
+    };
     sbyte[][] shake_pos_tbl;
     short[][] map_over_ptn_tbl;
-    string[][] map_atr_file_table;
-    short[] map_null_parts_idx_tbl;
-    sbyte[] map_kabuse_start_tbl;
+    string[][] map_atr_file_table = { new string[] { "map/atr_000", "map/chip_000", "map/chip_000" } };
+    short[] map_null_parts_idx_tbl = new short[KEY_DIR_19];
+    sbyte[] map_kabuse_start_tbl = new sbyte[KEY_DIR_19];
 
     void gctrl_map_png_set(GameLib app, int map_no, int pla_no)
     {
