@@ -23,7 +23,6 @@ public sealed class Host
 		Screen.SetResolution(960, 640, false);
 
 		GameObject main = new GameObject("Main Camera");
-		main.tag = "MainCamera";
 		Camera mainCam = main.AddComponent<Camera>();
 		GameObject cam1 = new GameObject("camera 1");
 		cam1.AddComponent<Camera>();

@@ -3,9 +3,9 @@ using UnityEngine.UI;
 
 public partial class gameSystem
 {
-    private int[] stat_taisei_darw_list;
-    private int[] mon_taisei_set;
-    private sbyte[][] zoku_pw_chk;
+    private int[] stat_taisei_darw_list = { 0x1000, 0x2000, 0x1000000, 0x2000000, 0x10000000, 0x20000000, 0x40000000 };
+    private int[] mon_taisei_set = { };
+    private sbyte[][] zoku_pw_chk = { };
 
     // 特技チェック
     private void jskill_chk(gameSystem.GameLib app, int idx, int mode = 0)

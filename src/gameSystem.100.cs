@@ -3,15 +3,15 @@ using System;
 using UnityEngine;
 
 public partial class gameSystem {
-    private GameObject[] gcam_tbl;
-    private int[] req_tno;
-    private Vector3[][] req_vert;
-    private Vector2[][] req_uv;
-    private Color[][] req_col;
-    private int[] req_vcnt;
-    private int[] req_flg;
-    private Font[] tex_font_res;
-    private int[][] save_clip;
+    private GameObject[] gcam_tbl = new GameObject[8];
+    private int[] req_tno = new int[5000];
+    private Vector3[][] req_vert = new Vector3[5000][];
+    private Vector2[][] req_uv = new Vector2[5000][];
+    private Color[][] req_col = new Color[5000][];
+    private int[] req_vcnt = new int[5000];
+    private int[] req_flg = new int[5000];
+    private Font[] tex_font_res = new Font[1];
+    private int[][] save_clip = new int[10][];
     /// <summary>
     /// Insets each edge by pofs texels and flips v, since v runs bottom-up. Corners follow set_vert
     /// order: top-left, top-right, bottom-right, bottom-left. hanten swaps u0 and u1 for a

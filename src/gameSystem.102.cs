@@ -10,11 +10,11 @@ using static UnityEngine.Input;
 //==========================================================================
 public partial class gameSystem
 {
-    public bool[] cam_flush_flg;
+    public bool[] cam_flush_flg = new bool[3];
     // ゲームデータを消したかどうか
-    public bool[] cobj_data_del_flg;
+    public bool[] cobj_data_del_flg = new bool[GSYS.COBJ_MAX];
     // テクスチャを消したかどうか
-    public bool[] cobj_tex_del_flg;
+    public bool[] cobj_tex_del_flg = new bool[510];
 
 
 
@@ -24,11 +24,11 @@ public partial class gameSystem
     static int sys_key_clr_time;
     static long l2r2_flg;
 
-    public static readonly int TOUCH_CTRL_MAX;
+    public static readonly int TOUCH_CTRL_MAX = 10;
     public static GameWork gameWork;
 
-    public static long[] sys_req_release_req;
-    public static int[,] sys_buton_old_posi;
+    public static long[] sys_req_release_req = new long[KEY_ALL_WORK_IDX];
+    public static int[,] sys_buton_old_posi = new int[2, 3];
     public static long old_ev_time;
 
     /// <summary>

@@ -2,7 +2,7 @@ public partial class gameSystem
 {
 
 
-	private int[] flick_time = new int[3];
+	private int[] flick_time = new int[4];
 
 	private int[] touch_pos_x = new int[3];
 

@@ -10,11 +10,11 @@ public partial class gameSystem
 
 //dorag	ドラッグ
 
-	short[][] dram_roll_list;		//	ドラムロール文字列リスト
-	string[][] dram_roll_str_list;	//	ドラムロール文字列リスト(オプション：std_txt文字列)
-	short[][] dram_roll_icon_list;	//	ドラムロールアイコ(オプション：std_txt文字列)
-	int[] dram_roll_width;		//	ドラムロール枠の横サイズ
-	int[] dram_roll_height;		//	ドラムロール枠の縦サイズ
+	short[][] dram_roll_list = new short[3][];		//	ドラムロール文字列リスト
+	string[][] dram_roll_str_list = new string[3][];	//	ドラムロール文字列リスト(オプション：std_txt文字列)
+	short[][] dram_roll_icon_list = new short[3][];	//	ドラムロールアイコ(オプション：std_txt文字列)
+	int[] dram_roll_width = new int[3];		//	ドラムロール枠の横サイズ
+	int[] dram_roll_height = new int[3];		//	ドラムロール枠の縦サイズ
 
 	////***********UI関連****************************************
 

@@ -13,7 +13,7 @@ public partial class gameSystem {
     public volatile int[] old_mv_x = new int[3], old_mv_y = new int[3];
     public volatile int[] old_mv_x2 = new int[3], old_mv_y2 = new int[3];
 
-    private int[]  flick_start_x = new int[3], flick_start_y = new int[3];
+    private int[]  flick_start_x = new int[4], flick_start_y = new int[4];
     private float[] double_touch_chk_time = new float[3];
     private byte[] double_touch_stat = new byte[3];
 	private int[] drag_btn_select_idx= new int[3];		// 選択位置の取得
@@ -30,7 +30,7 @@ public partial class gameSystem {
 	public static long[] up_sys_key_buff = new long[ 2 ];
 
 	// キー情報
-	public static long[,] sys_button_key = new long[KEY_ALL_WORK_IDX, 8];
+	public static long[,] sys_button_key = new long[KEY_ALL_WORK_IDX, 15];
 	public static int[,] sys_key_ana = new int[KEY_ALL_WORK_IDX, 2];
     public static int[] sys_button_set_idx = new int[KEY_ALL_WORK_IDX];
 	public static int[,,] sys_button_set_move = new int[KEY_ALL_WORK_IDX, 3, 2];

@@ -198,8 +198,8 @@ public partial class gameSystem {
 		return b_up_col_par_tbl[(int)(time/wait%i)];
 	}
 
-	private bool[] icade_button_selected;
-	private short[] icade_button_type;
+	private bool[] icade_button_selected = new bool[KEY_DIR_SC_UP];
+	private short[] icade_button_type = new short[KEY_DIR_SC_UP];
 	 
 	private bool icade_move_key_on() {
 		bool ret = false;
@@ -842,5 +842,37 @@ public partial class gameSystem {
 	//--------------------------------------------------------------------------------------
 	//-	テーブル																			-
 	//--------------------------------------------------------------------------------------
-	private static short[][] icade_key_code_tbl;
+	private static short[][] icade_key_code_tbl = {
+		// iCade: each button sends one letter when pressed (codes 4..11: Y H U J I K O L) and another
+		// when released (codes 16..23: T R F N M P G V), both seen as key-down edges. Buttons 4..11.
+		new short[] { 4, 0, 4, 0, 0 },
+		new short[] { 5, 0, 5, 0, 0 },
+		new short[] { 6, 0, 6, 0, 0 },
+		new short[] { 7, 0, 7, 0, 0 },
+		new short[] { 8, 0, 8, 0, 0 },
+		new short[] { 9, 0, 9, 0, 0 },
+		new short[] { 10, 0, 10, 0, 0 },
+		new short[] { 11, 0, 11, 0, 0 },
+		new short[] { 16, 1, 4, 0, 0 },
+		new short[] { 17, 1, 5, 0, 0 },
+		new short[] { 18, 1, 6, 0, 0 },
+		new short[] { 19, 1, 7, 0, 0 },
+		new short[] { 20, 1, 8, 0, 0 },
+		new short[] { 21, 1, 9, 0, 0 },
+		new short[] { 22, 1, 10, 0, 0 },
+		new short[] { 23, 1, 11, 0, 0 },
+		// Arrow keys / stick (codes 24..27: up, right, down, left) -> buttons 0..3, released on the key-up edge.
+		new short[] { 24, 0, 0, 0, 1 },
+		new short[] { 25, 0, 1, 0, 1 },
+		new short[] { 26, 0, 2, 0, 1 },
+		new short[] { 27, 0, 3, 0, 1 },
+		new short[] { 24, 1, 0, 1, 1 },
+		new short[] { 25, 1, 1, 1, 1 },
+		new short[] { 26, 1, 2, 1, 1 },
+		new short[] { 27, 1, 3, 1, 1 },
+		// Return (code 34) -> the button assigned to select (sys_save[102]).
+		new short[] { 34, 0, 0x1000 | 102, 0, 2 },
+		new short[] { 34, 1, 0x1000 | 102, 1, 2 },
+		new short[] { -1, 0, 0, 0, 0 },
+	};
 }

@@ -95,7 +95,7 @@ public partial class gameSystem
 		public int[] all_img = new int[256];
 		public int[] analog_gage_x_w = new int[4];
 		public int[] analog_gage_y_w = new int[4];
-		public int[] sys_tex_font = new int[13];
+		public int[] sys_tex_font = new int[13] { -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1 };
 		/// <summary>
 		/// These efe_buff_data arrays share the length 200, so an index valid for one is valid for
 		/// the others.

@@ -34,7 +34,15 @@ public partial class gameSystem {
 	new int[] {0x00230008, 0, 0, 0x1f },new int[] {0x00230008, 0, 0, 0x1f },new int[] {0x00001080, 1, 0, 0x1f },new int[] {0x0000043f, 4, 0, 0x1f },new int[] {0x00230008, 0, 0, 0x1f },new int[] {0x0000008c, 4, 0, 0x1f },new int[] {0x0000207f, 4, 0, 0x1f },new int[] {0x0000002c, 4, 0, 0x1f },new int[] {0x0000208f, 4, 0, 0x1f },
 	new int[] {0x000020ac, 4, 0, 0x1f },new int[] {0x0000207f, 4, 0, 0x1f },new int[] {0x0000702c, 4, 0, 0x1f },new int[] {0x0000208f, 4, 0, 0x1f },new int[] {0x000020ac, 4, 0, 0x1f },new int[] {0x0000702c, 4, 0, 0x1f },new int[] {0x0000208f, 4, 0, 0x1f },new int[] {0x000020ac, 4, 0, 0x1f },new int[] {0x0016c8c0, 4, 0, 0x1f },new int[] {0x0016c8c0, 4, 0, 0x1f },
 	new int[] {0x00001080, 1, 0, 0x1f },new int[] {0x000c6c80, 1, 0, 0x1f },new int[] {0x00108080, 1, 0, 0x1f },new int[] {0x002154c0, 1, 0, 0x1f },new int[] {0x00351e80, 1, 0, 0x1f },new int[] {0x002154c0, 1, 0, 0x1f },new int[] {0x002154c0, 1, 0, 0x1f },new int[] {0x001051c0, 1, 0, 0x1f },new int[] {0x004b5080, 1, 0, 0x1f },new int[] {0x0034d080, 1, 0, 0x1f },
-	new int[] {0x000709c0, 1, 0, 0x1f },new int[] {0x000709c0, 1, 0, 0x1f },new int[] {0x004b5080, 1, 0, 0x1f }
+	new int[] {0x000709c0, 1, 0, 0x1f },new int[] {0x000709c0, 1, 0, 0x1f },new int[] {0x004b5080, 1, 0, 0x1f },
+	// Items 230-284 (key items and the rest of item_nam_tbl): no type bits.
+	new int[] {0, 0, 0, 0 },
+	new int[] {0, 0, 0, 0 },new int[] {0, 0, 0, 0 },new int[] {0, 0, 0, 0 },new int[] {0, 0, 0, 0 },new int[] {0, 0, 0, 0 },new int[] {0, 0, 0, 0 },new int[] {0, 0, 0, 0 },new int[] {0, 0, 0, 0 },new int[] {0, 0, 0, 0 },
+	new int[] {0, 0, 0, 0 },new int[] {0, 0, 0, 0 },new int[] {0, 0, 0, 0 },new int[] {0, 0, 0, 0 },new int[] {0, 0, 0, 0 },new int[] {0, 0, 0, 0 },new int[] {0, 0, 0, 0 },new int[] {0, 0, 0, 0 },new int[] {0, 0, 0, 0 },
+	new int[] {0, 0, 0, 0 },new int[] {0, 0, 0, 0 },new int[] {0, 0, 0, 0 },new int[] {0, 0, 0, 0 },new int[] {0, 0, 0, 0 },new int[] {0, 0, 0, 0 },new int[] {0, 0, 0, 0 },new int[] {0, 0, 0, 0 },new int[] {0, 0, 0, 0 },
+	new int[] {0, 0, 0, 0 },new int[] {0, 0, 0, 0 },new int[] {0, 0, 0, 0 },new int[] {0, 0, 0, 0 },new int[] {0, 0, 0, 0 },new int[] {0, 0, 0, 0 },new int[] {0, 0, 0, 0 },new int[] {0, 0, 0, 0 },new int[] {0, 0, 0, 0 },
+	new int[] {0, 0, 0, 0 },new int[] {0, 0, 0, 0 },new int[] {0, 0, 0, 0 },new int[] {0, 0, 0, 0 },new int[] {0, 0, 0, 0 },new int[] {0, 0, 0, 0 },new int[] {0, 0, 0, 0 },new int[] {0, 0, 0, 0 },new int[] {0, 0, 0, 0 },
+	new int[] {0, 0, 0, 0 },new int[] {0, 0, 0, 0 },new int[] {0, 0, 0, 0 },new int[] {0, 0, 0, 0 },new int[] {0, 0, 0, 0 },new int[] {0, 0, 0, 0 },new int[] {0, 0, 0, 0 },new int[] {0, 0, 0, 0 },new int[] {0, 0, 0, 0 }
 	};
 
 	private void party_stat_draw (gameSystem.GameLib app, int cur, int _lock, int mode, 

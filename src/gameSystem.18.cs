@@ -4,8 +4,42 @@ public partial class gameSystem{
 	private int[,]    skill_icon_idx_tbl;
 
 
-	private static readonly string[] skill_name_tbl;
-	private static readonly string[] e_skill_name_tbl;
+	private static readonly string[] skill_name_tbl = {
+		"[秘伝]獄炎舞", "[秘伝]火炎鳥", "竜の息吹", "[秘伝]大獄炎舞", "[秘伝]真・獄炎舞", "[秘伝]大獄炎", "火炎鳥", "[秘伝]真・大獄炎",
+		"[秘伝]真・火炎鳥", "[秘伝]真・龍の息吹", "[秘伝]大龍の息吹", "[秘伝]真・大龍の息吹", "[秘伝]真・獄炎舞", "[秘伝]獄炎舞", "[秘伝]火炎鳥", "[魔法]物理系2",
+		"[魔法]物理系", "[秘伝]真・大火炎鳥", "回復魔法", "中回復魔法", "究極の回復魔法", "[魔法]物理系", "[魔法]物理系2", "【真】究極の回復魔法",
+		"[秘伝]物理系2", "[秘伝]全体回復", "[秘伝]スリープ", "[秘伝]死語の舞い", "[秘伝]禁断の死語の舞い", "霧の息吹", "[秘伝]真・分身の術", "暖かい香り",
+		"[秘伝]全体回復", "魔王の眼差し", "弩・獄炎舞", "[秘伝]根回し", "ぶんどる", "占いババのお告げ", "占いババのお告げ【究極】", "[秘伝]物理系",
+		"[秘伝]闇の獄炎舞", "[秘伝]闇の大獄炎舞", "[秘伝]闇の真・獄炎舞", "[秘伝]闇の真・大獄炎舞", "闇の火炎鳥", "[秘伝]闇の真・火炎鳥", "[秘伝]闇の龍の息吹", "[秘伝]真・闇の龍の息吹",
+		"[秘伝]闇の大龍の息吹", "[秘伝]真・闇の大龍の息吹", "技50", "技51", "技52", "技53", "技54", "技55",
+		"技56", "技57", "技58", "技59", "技60", "技61", "技62", "技63",
+		"技64", "技65", "技66", "技67", "技68", "技69", "技70", "技71",
+		"技72", "技73", "技74", "技75", "技76", "技77", "技78", "技79",
+		"技80", "技81", "技82", "技83", "技84", "技85", "技86", "技87",
+		"技88", "技89", "技90", "技91", "技92", "技93", "技94", "技95",
+		"技96", "技97", "技98", "技99", "技100", "技101", "技102", "技103",
+		"技104", "技105", "技106", "技107", "技108", "技109", "技110", "技111",
+		"技112", "技113", "技114", "技115", "技116", "技117", "技118", "技119",
+		"技120", "技121", "技122", "技123",
+	};
+	private static readonly string[] e_skill_name_tbl = {
+		"Skill 0", "Skill 1", "Skill 2", "Skill 3", "Skill 4", "Skill 5", "Skill 6", "Skill 7",
+		"Skill 8", "Skill 9", "Skill 10", "Skill 11", "Skill 12", "Skill 13", "Skill 14", "Skill 15",
+		"Skill 16", "Skill 17", "Skill 18", "Skill 19", "Skill 20", "Skill 21", "Skill 22", "Skill 23",
+		"Skill 24", "Skill 25", "Skill 26", "Skill 27", "Skill 28", "Skill 29", "Skill 30", "Skill 31",
+		"Skill 32", "Skill 33", "Skill 34", "Skill 35", "Skill 36", "Skill 37", "Skill 38", "Skill 39",
+		"Skill 40", "Skill 41", "Skill 42", "Skill 43", "Skill 44", "Skill 45", "Skill 46", "Skill 47",
+		"Skill 48", "Skill 49", "Skill 50", "Skill 51", "Skill 52", "Skill 53", "Skill 54", "Skill 55",
+		"Skill 56", "Skill 57", "Skill 58", "Skill 59", "Skill 60", "Skill 61", "Skill 62", "Skill 63",
+		"Skill 64", "Skill 65", "Skill 66", "Skill 67", "Skill 68", "Skill 69", "Skill 70", "Skill 71",
+		"Skill 72", "Skill 73", "Skill 74", "Skill 75", "Skill 76", "Skill 77", "Skill 78", "Skill 79",
+		"Skill 80", "Skill 81", "Skill 82", "Skill 83", "Skill 84", "Skill 85", "Skill 86", "Skill 87",
+		"Skill 88", "Skill 89", "Skill 90", "Skill 91", "Skill 92", "Skill 93", "Skill 94", "Skill 95",
+		"Skill 96", "Skill 97", "Skill 98", "Skill 99", "Skill 100", "Skill 101", "Skill 102", "Skill 103",
+		"Skill 104", "Skill 105", "Skill 106", "Skill 107", "Skill 108", "Skill 109", "Skill 110", "Skill 111",
+		"Skill 112", "Skill 113", "Skill 114", "Skill 115", "Skill 116", "Skill 117", "Skill 118", "Skill 119",
+		"Skill 120", "Skill 121", "Skill 122", "Skill 123",
+	};
 	private static readonly string[] skill_setumei_tbl;
 	private static readonly string[] e_skill_setumei_tbl;
 

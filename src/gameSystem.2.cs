@@ -5,9 +5,9 @@ public partial class gameSystem {
 	private short[][] stat_tbl;
 	private short[] map_monster_lv_tbl;
 	private short[][] metal_set_tbl;
-	private int[] slv_late;
-	private short[][] equ_up_stat_tbl;
-	private int[][] soubi_kouka_tbl;
+	private int[] slv_late = { 100, 100, 100, 100 };
+	private short[][] equ_up_stat_tbl = make_short_tbl( 140, 8 );	//[アイテム番号-80][能力] 装備の能力補正(%)
+	private int[][] soubi_kouka_tbl = make_int_tbl( 140, 4 );	//[アイテム番号-80] {効果, 0, 値, 値2}
 	private void id_drawImageNum(gameSystem.GameLib app, int idx, int x, int y) {
 		if(idx >= 256) {
 			return;

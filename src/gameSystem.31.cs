@@ -10,7 +10,7 @@ public partial class gameSystem
     short[] st_bup02_ptn;
     short[] st_bup03_ptn;
 
-    int[] image_file_size;
+    int[] image_file_size = { 128, 128, 128, 128, 200, 200 };
 
     /// <summary>
     /// Returns the decimal digit count, from 1 to 6. Example: 12345 gives 5. Values of 0 or less
@@ -410,7 +410,20 @@ public partial class gameSystem
         return idx;
     }
 
-    public static string[] sftKeyTbl;
+    /// <summary>
+    /// Soft-key labels by number (app.sftKeyChg / sftKeyChg2, KEY_DIR_28 entries). _setSoftLabel
+    /// looks a label up by text to get its number (c_menu_return), so the labels in use differ from
+    /// each other; unused numbers are blank. key_ctrl maps "戻る", "やめる" and "BACK" to the back key.
+    /// </summary>
+    public static string[] sftKeyTbl = {
+		"", "", "メニュー", "戻る", "やめる", "マップ",	// [ 0]
+		"街マップ", "タイトル", "", "クリア", "", "",	// [ 6]
+		"上へ", "下へ", "", "", "ダンジョン", "スキップ",	// [12]
+		"次へ", "", "タイトルへ", "決定", "", "",	// [18]
+		"", "", "", "ログ", "", "",	// [24]
+		"購入", "目次", "", "", "", "",	// [30]
+		"", "", "", "", "", "BACK",	// [36]
+    };
 
     /// <summary>
     /// image_file_size holds two ints per image, and size_flg 1 selects the second.

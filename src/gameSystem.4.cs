@@ -26,9 +26,9 @@ public partial class gameSystem
 	private short[] default_sinraido;
 
 
-	private static string[] chr_name_tbl;
+	private static string[] chr_name_tbl = { "アレン", "リナ", "ガルド", "ユウ", "ミア", "ロイ" };
 
-	private static string[] e_chr_name_tbl;
+	private static string[] e_chr_name_tbl = { "Allen", "Rina", "Gard", "Yuu", "Mia", "Roy" };
 
 	private int drawDialog(GameLib app)
 	{

@@ -2,9 +2,9 @@ using UnityEngine;
 
 public partial class gameSystem {
 
-	short[,] sub_quest_mon_cnt;
-	short[,] mon_count;
-	byte[][] btl_drop_rnd_tbl;
+	short[,] sub_quest_mon_cnt = new short[0, 5];
+	short[,] mon_count = new short[0, 2];
+	byte[][] btl_drop_rnd_tbl = { new byte[] { 0, 0 }, new byte[] { 0, 0 }, new byte[] { 0, 0 }, new byte[] { 0, 0 } };
 
 /* btl_death_set */
 	void btl_death_set( GameLib app, int idx, int mode )

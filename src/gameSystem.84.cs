@@ -13,12 +13,12 @@ public partial class gameSystem
 	public const Int32 SYS_KEY_BUTTON_OFF = 512;
 	public const Int32 USER_KEY_BUTTON_MAX = 64;
 	public const Int32 KEY_ALL_WORK_IDX = 120;
-	private Int32[] stat_up_flg_list;
-	private Int32[] stat_down_flg_list;
-	private Int32[] stat_icon_list;
-	private Int32[] stat_darw_list;
-	private Int16[] stat_darw_icon_tbl;
-	private Int16[] stat_taisei_darw_icon_tbl;
+	private Int32[] stat_up_flg_list = { 1, 2, 4, 8 };
+	private Int32[] stat_down_flg_list = { 16, 32, 64, 128 };
+	private Int32[] stat_icon_list = { 11, 12, 13, 14 };
+	private Int32[] stat_darw_list = { 256, 512, 1024, 2048, 4096, 8192, 32768 };
+	private Int16[] stat_darw_icon_tbl = { 150, 151, 152, 153, 154, 155, 156 };
+	private Int16[] stat_taisei_darw_icon_tbl = { 157, 158, 159, 160, 161, 162, 163 };
 
 	private void btl_stat_ptn_draw(GameLib app,Int32 idx,Int32 x,Int32 y,Int32 stat)
 	{

@@ -5,7 +5,11 @@ using UnityEngine.UI;
 
 public partial class gameSystem {
   // Viewport positions as x,y pairs: cpos_tbl[2*idx], cpos_tbl[2*idx+1].
-  private float[] cpos_tbl;
+  private float[] cpos_tbl = {
+    0.25f, 0.55f, 0.15f, 0.45f, 0.15f, 0.65f,
+    0.65f, 0.45f, 0.80f, 0.45f, 0.95f, 0.45f,
+    0.65f, 0.65f, 0.80f, 0.65f, 0.95f, 0.65f,
+  };
 
   private int get_cool_time(GameLib app, int use_idx, int skl_idx, int mode)
   {

@@ -170,17 +170,20 @@ public partial class gameSystem
 		}
 	};
 	
-	private short[] boss_tex_chg_monster;
+	private short[] boss_tex_chg_monster = { };
 	
-	private short[] kachin_tex_chg_monster;
+	private short[] kachin_tex_chg_monster = { };
 	
-	private short[] taichou_tex_chg_monster;
+	private short[] taichou_tex_chg_monster = { };
 	
 	private string[] emy_anime_name_tbl = new string[] {
 		"efe_wait",
 		"efe_att",
 		"efe_damagem",
-		"efe_damagel"
+		"efe_damagel",
+		"efe_down",
+		"efe_auto",
+		"efe_box"
 	};
 	
 	private void btl_init (gameSystem.GameLib app)

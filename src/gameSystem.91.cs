@@ -7,10 +7,10 @@ public partial class gameSystem
 #pragma warning disable 0219
 	
 	short[][] monster_skill_tbl;
-    short[][] monster_group_tbl;
+    short[][] monster_group_tbl = { new short[] { 0, 0, 0, 0, 1, 1, -1, -1 } };
 
 
-    short[][] monster_dat_tbl2;
+    short[][] monster_dat_tbl2 = { new short[] { 0, 0, 8, 1, 0, 0 } };
 
     short[][] ran_efe_draw_tbl;
 	short[][] ran_end_efe_draw_tbl;
@@ -21,11 +21,11 @@ public partial class gameSystem
 	int[] slot_rnd_tbl;
 	int[] slot_param_mode_rnd_tbl;
 
-    static readonly string[] monster_name_tbl;
-	static readonly string[] e_monster_name_tbl;
+    static readonly string[] monster_name_tbl = { "モンスター" };
+	static readonly string[] e_monster_name_tbl = { "Monster" };
 
-	string[] hako_name_tbl;
-	string[] e_hako_name_tbl;
+	string[] hako_name_tbl = { "宝箱", "宝箱", "宝箱", "宝箱", "宝箱", "宝箱" };
+	string[] e_hako_name_tbl = { "Chest", "Chest", "Chest", "Chest", "Chest", "Chest" };
 
 	string[] btl_msg_tbl;
 

@@ -482,7 +482,7 @@ public partial class gameSystem
 	}
 
 
-	private int[] mon_no_tbl;
+	private int[] mon_no_tbl = { };
 
 
 }

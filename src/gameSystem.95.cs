@@ -11,8 +11,8 @@ using UnityEngine.Sprites;
 public partial class gameSystem
 {
 
-	private short[][]	btl_mon_thk_tbl;
-	private SByte[][]	btl_mon_tag_thk_tbl;
+	private short[][]	btl_mon_thk_tbl = { new short[] { 0 } };
+	private SByte[][]	btl_mon_tag_thk_tbl = { new SByte[] { 100, 0 } };
 
 	/// <summary>
 	/// Builds the battle for the current encounter. Party fighters are made first so that enemies

@@ -14,11 +14,11 @@ public partial class gameSystem {
   #endregion
 
   //画像制御
-  private ImgCtrl[] imgCtrl;
+  private ImgCtrl[] imgCtrl = new ImgCtrl[8];
 
-  private VersionData[] ver_data;
+  private VersionData[] ver_data = new VersionData[16];
 
-  private float[][] btl_nakama_pos_dat_sub;
+  private float[][] btl_nakama_pos_dat_sub = { new float[] { 0f, 0f, 0f }, new float[] { 0f, 0f, 0f }, new float[] { 0f, 0f, 0f } };
   short[][] kakegoe_efe_tbl;
   int[][] jinkei_kouka_tbl;
 

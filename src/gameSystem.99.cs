@@ -8,15 +8,17 @@ using System.Collections.Generic;
 public partial class gameSystem
 {
 	// 変数
-	private sbyte[] game_center_save;
-	private sbyte[] game_center_save_trans;
-	private Material[] mtl_tbl;
-	private int[] mtl_tcnt;
-	private int[] mtl_flg;
-	private int[] mtl_tno;
-	private int[] mtl_s;
-	private int[] req_mtl;
-	public string[] keep_read_tex_name;
+	private sbyte[] game_center_save = new sbyte[256 / 32];
+	private sbyte[] game_center_save_trans = new sbyte[256 / 32];
+	private sbyte[] game_center_save_back = new sbyte[256 / 32];
+	private sbyte[] game_center_save_back_trans = new sbyte[256 / 32];
+	private Material[] mtl_tbl = new Material[500];
+	private int[] mtl_tcnt = new int[5000];
+	private int[] mtl_flg = new int[5000];
+	private int[] mtl_tno = new int[5000];
+	private int[] mtl_s = new int[5000];
+	private int[] req_mtl = new int[5000];
+	public string[] keep_read_tex_name = new string[200];
 	public static int font_reset_flg;
 	public static int text_font_start_flg;
 

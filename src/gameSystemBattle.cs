@@ -3,7 +3,7 @@ using UnityEngine.UI;
 
 public partial class gameSystem : MonoBehaviour
 {
-    private short[] item_heal_mp_add_tbl;
+    private short[] item_heal_mp_add_tbl = { 30, 100, 300, 999, 30, 100, 300, 999, 30, 100, 300, 999, 30, 100, 300, 999, 30, 100, 300 };
 
     /// <summary>
     /// Releases everything a battle created. Every slot is set back to null after Destroy so later

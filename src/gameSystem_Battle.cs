@@ -3,7 +3,7 @@ using System;
 
 public partial class gameSystem : MonoBehaviour
 {
-	public	string[] anime_name_tbl;				//	アニメーションキーワードテーブル
+	public	string[] anime_name_tbl = { "wait", "damage", "down", "guard", "weak", "attack", "skill", "burst", "win", "escape", "item", "auto" };	//	アニメーションキーワードテーブル
 	short[]	kara_percent;							//	空率
 
 	byte[]	wep_atk_upper_idx;

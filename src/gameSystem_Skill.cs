@@ -6,11 +6,11 @@ public partial class gameSystem
 {
 	private short[][] btl_com_tbl;
 	private short[][] skill_use_item_list;
-	private int[] game_lv_late;
-	private int[] game_lv_def_late;
-	private int[] game_lv_spd_late;
-	private short[] hanten_emy_model_tbl;
-	private short[] hanten_otomo_model_tbl;
+	private int[] game_lv_late = { 100, 100, 100, 100 };
+	private int[] game_lv_def_late = { 100, 100, 100, 100 };
+	private int[] game_lv_spd_late = { 100, 100, 100, 100 };
+	private short[] hanten_emy_model_tbl = { };
+	private short[] hanten_otomo_model_tbl = { };
 
 	/// <summary>
 	/// Returns 1 if the item may be used, otherwise 0. The effect bits in column 2 are tested in

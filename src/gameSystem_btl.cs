@@ -12,26 +12,41 @@ using System;
 
 public partial class gameSystem
 {
-	public byte[] cam_flush_num;
-	public byte[] cam_flush_tim;
-	public Color[] cam_flush_col;
+	public byte[] cam_flush_num = new byte[3];
+	public byte[] cam_flush_tim = new byte[3];
+	public Color[] cam_flush_col = new Color[3];
 	/// <summary>
 	/// Each row is a pair: column 0 is compared with scr_hensu[478], and column 1 is the music
 	/// number requested when they match.
 	/// </summary>
-	private short[,] btl_bgm_bos_tbl;
+	private short[,] btl_bgm_bos_tbl = new short[0, 2];
 	/// <summary>
 	/// Each row is one layout. Element 0 is the layer count, then each layer has 10 shorts at
 	/// 1+i*10: signed frame count, base image, start x/y, end x/y, repeat count, image cycle,
 	/// frames per image step and the y-offset direction flag.
 	/// </summary>
-	private short[][] bt_map_kousei_dat;
+	private short[][] bt_map_kousei_dat = new short[][] {
+		new short[] { 1, 1, 1266, 0, 0, 0, 0, 1, 1, 0, 0 }, new short[] { 1, 1, 1266, 0, 0, 0, 0, 1, 1, 0, 0 }, new short[] { 1, 1, 1266, 0, 0, 0, 0, 1, 1, 0, 0 },
+		new short[] { 1, 1, 1266, 0, 0, 0, 0, 1, 1, 0, 0 }, new short[] { 1, 1, 1266, 0, 0, 0, 0, 1, 1, 0, 0 }, new short[] { 1, 1, 1266, 0, 0, 0, 0, 1, 1, 0, 0 },
+		new short[] { 1, 1, 1266, 0, 0, 0, 0, 1, 1, 0, 0 }, new short[] { 1, 1, 1266, 0, 0, 0, 0, 1, 1, 0, 0 }, new short[] { 1, 1, 1266, 0, 0, 0, 0, 1, 1, 0, 0 },
+		new short[] { 1, 1, 1266, 0, 0, 0, 0, 1, 1, 0, 0 }, new short[] { 1, 1, 1266, 0, 0, 0, 0, 1, 1, 0, 0 }, new short[] { 1, 1, 1266, 0, 0, 0, 0, 1, 1, 0, 0 },
+		new short[] { 1, 1, 1266, 0, 0, 0, 0, 1, 1, 0, 0 }, new short[] { 1, 1, 1266, 0, 0, 0, 0, 1, 1, 0, 0 }, new short[] { 1, 1, 1266, 0, 0, 0, 0, 1, 1, 0, 0 },
+		new short[] { 1, 1, 1266, 0, 0, 0, 0, 1, 1, 0, 0 }, new short[] { 1, 1, 1266, 0, 0, 0, 0, 1, 1, 0, 0 }, new short[] { 1, 1, 1266, 0, 0, 0, 0, 1, 1, 0, 0 },
+		new short[] { 1, 1, 1266, 0, 0, 0, 0, 1, 1, 0, 0 }, new short[] { 1, 1, 1266, 0, 0, 0, 0, 1, 1, 0, 0 }, new short[] { 1, 1, 1266, 0, 0, 0, 0, 1, 1, 0, 0 },
+		new short[] { 1, 1, 1266, 0, 0, 0, 0, 1, 1, 0, 0 }, new short[] { 1, 1, 1266, 0, 0, 0, 0, 1, 1, 0, 0 }, new short[] { 1, 1, 1266, 0, 0, 0, 0, 1, 1, 0, 0 },
+		new short[] { 1, 1, 1266, 0, 0, 0, 0, 1, 1, 0, 0 }, new short[] { 1, 1, 1266, 0, 0, 0, 0, 1, 1, 0, 0 }, new short[] { 1, 1, 1266, 0, 0, 0, 0, 1, 1, 0, 0 },
+		new short[] { 1, 1, 1266, 0, 0, 0, 0, 1, 1, 0, 0 }, new short[] { 1, 1, 1266, 0, 0, 0, 0, 1, 1, 0, 0 }, new short[] { 1, 1, 1266, 0, 0, 0, 0, 1, 1, 0, 0 },
+		new short[] { 1, 1, 1266, 0, 0, 0, 0, 1, 1, 0, 0 }, new short[] { 1, 1, 1266, 0, 0, 0, 0, 1, 1, 0, 0 }, new short[] { 1, 1, 1266, 0, 0, 0, 0, 1, 1, 0, 0 },
+		new short[] { 1, 1, 1266, 0, 0, 0, 0, 1, 1, 0, 0 }, new short[] { 1, 1, 1266, 0, 0, 0, 0, 1, 1, 0, 0 }, new short[] { 1, 1, 1266, 0, 0, 0, 0, 1, 1, 0, 0 },
+		new short[] { 1, 1, 1266, 0, 0, 0, 0, 1, 1, 0, 0 }, new short[] { 1, 1, 1266, 0, 0, 0, 0, 1, 1, 0, 0 }, new short[] { 1, 1, 1266, 0, 0, 0, 0, 1, 1, 0, 0 },
+		new short[] { 1, 1, 1266, 0, 0, 0, 0, 1, 1, 0, 0 }, new short[] { 1, 1, 1266, 0, 0, 0, 0, 1, 1, 0, 0 },
+	};
 	/// <summary>
 	/// Each array holds the two row labels of the confirmation prompt, indexed by row 0 and row 1;
 	/// ask_str2 is used when japan is set and e_ask_str2 otherwise.
 	/// </summary>
-	private static string[] ask_str2;
-	private static string[] e_ask_str2;
+	private static string[] ask_str2 = { "はい", "いいえ" };
+	private static string[] e_ask_str2 = { "Yes", "No" };
 
 	/// <summary>
 	/// Enters phase 34. Without a shortcut (btl_short_cut_num below 16), each party model and up to

@@ -132,7 +132,7 @@ public partial class gameSystem
 	/// The held (bool) animation last requested on each model slot of GSYS.cobj_data_obj, 0 when
 	/// none.
 	/// </summary>
-	private byte[] cobj_ani_type = new byte[65];
+	private byte[] cobj_ani_type = new byte[GSYS.COBJ_MAX];
 
 	/// <summary>
 	/// Queued-effect buffer, 200 slots alongside shared_data.efe_buff_data_*: the target given as

@@ -165,6 +165,25 @@ public partial class gameSystem
 		return tbl;
 	}
 
+	private static short[][] make_short_tbl( int rows, int cols ) {
+		short[][] tbl = new short[rows][];
+		for ( int i = 0; i < rows; i++ ) tbl[i] = new short[cols];
+		return tbl;
+	}
+
+	private static int[][] make_int_tbl( int rows, int cols ) {
+		int[][] tbl = new int[rows][];
+		for ( int i = 0; i < rows; i++ ) tbl[i] = new int[cols];
+		return tbl;
+	}
+
+	//武器の攻撃力（番号順に 10 から 5 ずつ）
+	private static short[] make_wep_str_tbl( int num ) {
+		short[] tbl = new short[num];
+		for ( int i = 0; i < num; i++ ) tbl[i] = (short)( 10 + i * 5 );
+		return tbl;
+	}
+
 	private static int[] make_zukan_kaihou_tbl( int num ) {
 		int[] tbl = new int[num * 3];
 		for ( int i = 0; i < num; i++ ) tbl[i * 3] = -1;
