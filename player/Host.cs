@@ -88,7 +88,7 @@ public sealed class Host
 	/// <summary>Where a drawn string containing `text` is (its centre), or null.</summary>
 	public Vector2? Find(string text)
 	{
-		var s = FrameCapture.Strings.FirstOrDefault(d => d.Text.Contains(text));
+		var s = FrameCapture.Strings.FirstOrDefault(d => d.Text == text) ?? FrameCapture.Strings.FirstOrDefault(d => d.Text.Contains(text));
 		if (s == null) return null;
 		return new Vector2(s.X + s.Text.Length * s.Height / 2, s.Y + s.Height / 2);
 	}

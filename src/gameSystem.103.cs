@@ -38,10 +38,10 @@ public partial class gameSystem
 	public static long old_key;
 
 	// 傾けキー関連
-	public static KATAMUKI_KEY _katamuki_key_work;
+	public static KATAMUKI_KEY _katamuki_key_work = new KATAMUKI_KEY();
 	// 傾きデータ
-	public static KATAMUKI _sys_katamuki;
-	public static KATAMUKI _sys_now_katamuki;
+	public static KATAMUKI _sys_katamuki = new KATAMUKI();
+	public static KATAMUKI _sys_now_katamuki = new KATAMUKI();
 
 	// シミュレート制御 (タッチ情報)
 	public static int[,,] sys_touch_on_buff = new int[2, SYS_TOUCH_MAX, 3];

@@ -10,7 +10,7 @@ public partial class gameSystem
     //システム
     int[] col_tbl;
 
-    short[] item_base_tbl;
+    short[] item_base_tbl = { 0, 80, 140, 190, 220, 285 };	//種類ごとの先頭アイテム番号: 道具, 武器, 防具, 装飾品, 大事なもの, (終わり)
 
     /// <summary>
     /// Modes by flg: 1 and 4 add item_chk_cnt units, 0 removes them, and 2 and 3 only test. Test

@@ -2,13 +2,13 @@ public partial class gameSystem {
     short[][] map_jump_pos_tbl;
     short[][] ship_jump_pos_tbl;
     short[][] air_ship_jump_pos_tbl;
-    short[,] seisoku_point_tbl;
+    short[,] seisoku_point_tbl = { { 0, 0, 0 } };	//生息地点 {x, y, ワールドマップ一覧の番号}
     short[][] map_bit_tbl;
     int[][] world_point_tbl;
     short[][] map_pos_tbl;
     sbyte[][] encount_hosuu_tbl;
-    string[] seisoku_point_name;
-    string[] e_seisoku_point_name;
+    string[] seisoku_point_name = { "はじまりの草原" };
+    string[] e_seisoku_point_name = { "Starting Plains" };
     static readonly string[] mini_map_str;
     static readonly string[] e_mini_map_str;
     /// <summary>

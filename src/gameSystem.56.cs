@@ -7,16 +7,60 @@ using System.Xml.Serialization;
 
 public partial class gameSystem
 {
-    public string[] opt_idx_str;
-    public string[] e_opt_idx_str;
+    public string[] opt_idx_str = { "メッセージ速度", "戦闘アニメ", "オート戦闘", "難易度", "カーソル表示", "ＢＧＭ音量", "効果音音量", "クイックメニュー", "パッド位置", "詳細設定" };
+    public string[] e_opt_idx_str = { "Message Speed", "Battle Animation", "Auto Battle", "Difficulty", "Cursor", "BGM Volume", "SE Volume", "Quick Menu", "Pad Position", "More Settings" };
 
-    string[] opt_setumei_tbl;
-    string[] e_opt_setumei_tbl;
+    // Three lines per option.
+    string[] opt_setumei_tbl = {
+        "メッセージの表示速度を変更します。", "", "",
+        "戦闘アニメーションの表示を切り替えます。", "", "",
+        "オート戦闘の速さを変更します。", "", "",
+        "敵の強さを変更します。", "", "",
+        "カーソルの表示を切り替えます。", "", "",
+        "ＢＧＭの音量を変更します。", "", "",
+        "効果音の音量を変更します。", "", "",
+        "クイックメニューの表示を切り替えます。", "", "",
+        "移動パッドの位置を変更します。", "", "",
+        "その他の設定を変更します。", "", "",
+    };
+    string[] e_opt_setumei_tbl = {
+        "Changes the message speed.", "", "",
+        "Turns battle animations on or off.", "", "",
+        "Changes the speed of auto battle.", "", "",
+        "Changes the strength of enemies.", "", "",
+        "Turns the cursor on or off.", "", "",
+        "Changes the BGM volume.", "", "",
+        "Changes the sound effect volume.", "", "",
+        "Turns the quick menu on or off.", "", "",
+        "Changes the position of the move pad.", "", "",
+        "Changes other settings.", "", "",
+    };
 
-
-
-    public static string[][] opt_dat_str;
-    public static string[][] e_opt_dat_str;
+    // Value names per option (volumes have none).
+    public static string[][] opt_dat_str = {
+        new string[] { "おそい", "ふつう", "はやい" },
+        new string[] { "ＯＮ", "ＯＦＦ" },
+        new string[] { "ふつう", "はやい" },
+        new string[] { "よわい", "ふつう", "つよい", "とてもつよい" },
+        new string[] { "ＯＦＦ", "ＯＮ" },
+        new string[] { "" },
+        new string[] { "" },
+        new string[] { "ＯＦＦ", "ＯＮ" },
+        new string[] { "なし", "左", "右", "自由" },
+        new string[] { "ひらく" },
+    };
+    public static string[][] e_opt_dat_str = {
+        new string[] { "Slow", "Normal", "Fast" },
+        new string[] { "ON", "OFF" },
+        new string[] { "Normal", "Fast" },
+        new string[] { "Easy", "Normal", "Hard", "Expert" },
+        new string[] { "OFF", "ON" },
+        new string[] { "" },
+        new string[] { "" },
+        new string[] { "OFF", "ON" },
+        new string[] { "None", "Left", "Right", "Free" },
+        new string[] { "Open" },
+    };
 
     private void menu_option_draw(GameLib app)
     {

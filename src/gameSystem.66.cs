@@ -14,12 +14,12 @@ public partial class gameSystem {
 
 	// ----------------------------------------------------
 
-	private string[] otomon_zukan_kasira_str;
-	private string[] e_otomon_zukan_kasira_str;
-	private string[] otomon_zukan_kasira_str2;
-	private string[] e_otomon_zukan_kasira_str2;
-	private string[] nakama_job_name;
-	private string[] e_nakama_job_name;
+	private string[] otomon_zukan_kasira_str = { "仲間", "特別な仲間" };
+	private string[] e_otomon_zukan_kasira_str = { "Companions", "Special Companions" };
+	private string[] otomon_zukan_kasira_str2 = { "加入済み", "未加入" };
+	private string[] e_otomon_zukan_kasira_str2 = { "In Party", "Not in Party" };
+	private string[] nakama_job_name = { "戦士", "魔法使い", "僧侶", "盗賊", "狩人", "その他" };
+	private string[] e_nakama_job_name = { "Warrior", "Mage", "Priest", "Thief", "Hunter", "Other" };
 
 
 	// ----------------------------------------------------

@@ -20,8 +20,26 @@ public partial class gameSystem{
   short[] st_bup12_ptn;
 
   // メニューヘルプ変数
-  public MenuChartData[][] MenuChart;
-  public MenuChartData[][] e_MenuChart;
+  // Menu explanations shown the first time a menu opens: [menu][page] = {set1 image, text lines}.
+  // 0-2 customisation, 3 bonds, 4 strategy room, 5 treasure, 6 companions.
+  public MenuChartData[][] MenuChart = {
+    new MenuChartData[] { new MenuChartData(40, "こだわり設定では、武器を強化できます。") },
+    new MenuChartData[] { new MenuChartData(41, "素材にした武器はなくなります。") },
+    new MenuChartData[] { new MenuChartData(42, "スロットの効果を付け替えられます。") },
+    new MenuChartData[] { new MenuChartData(43, "絆エリアに仲間を配置できます。") },
+    new MenuChartData[] { new MenuChartData(44, "魔導ラボで仲間を強化できます。") },
+    new MenuChartData[] { new MenuChartData(45, "時間がたつと宝箱を開けられます。") },
+    new MenuChartData[] { new MenuChartData(46, "仲間をスロットに配置できます。") },
+  };
+  public MenuChartData[][] e_MenuChart = {
+    new MenuChartData[] { new MenuChartData(40, "Weapons can be upgraded here.") },
+    new MenuChartData[] { new MenuChartData(41, "Weapons used as material are lost.") },
+    new MenuChartData[] { new MenuChartData(42, "Slot effects can be moved here.") },
+    new MenuChartData[] { new MenuChartData(43, "Place companions in bond areas.") },
+    new MenuChartData[] { new MenuChartData(44, "Companions can be powered up here.") },
+    new MenuChartData[] { new MenuChartData(45, "Chests can be opened after a while.") },
+    new MenuChartData[] { new MenuChartData(46, "Place companions in the slots.") },
+  };
 
 
   //戦闘アタック時のカメラ調整

@@ -1,7 +1,7 @@
 public partial class gameSystem
 {
 	private int[][] stat_hen_idx;
-	private short[][][] hard_key_tbl;
+	private short[][][] hard_key_tbl = make_hard_key_tbl();	//キー操作のボタン配置 [画面][行][列] = ボタン番号 (タッチキー番号-14)
 	private string[] personal_data_idx;
 	private string[] e_personal_data_idx;
 	private string[,] personal_data;

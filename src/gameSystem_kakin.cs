@@ -9,9 +9,9 @@ public partial class gameSystem
 	private LayoutItem[][] layoutItemButtonKakinPointShop;
 	private int idxSaveCharMsg;
 	private LayoutItem[] layoutItemThanksDialog;
-	private short[] mon_zukan_narabi_tbl2;
-	private short[][] otomon_zukan_narabi_tbl;
-	private float[,] zukan_cam_tbl;
+	private short[] mon_zukan_narabi_tbl2 = { -2, 0 };	//モンスター図鑑の並び: -2-n は生息地点 n の見出し、0以上はモンスター番号
+	private short[][] otomon_zukan_narabi_tbl = make_otomon_zukan_narabi_tbl();	//仲間図鑑の並び [並び順] (-2以下は見出し)
+	private float[,] zukan_cam_tbl = { { 0.0f, 1.0f, -6.0f, 5.0f, 0.0f, 0.0f, 30.0f } };	//{位置x,y,z, 角度x,y,z, 画角}
 	private string[] fukidasiShopMessageTable;
 	private string[] e_fukidasiShopMessageTable;
 	private string[] shopPointInMessageTable;

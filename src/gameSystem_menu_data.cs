@@ -184,6 +184,47 @@ public partial class gameSystem
 		return tbl;
 	}
 
+	//仲間図鑑の並び（並び順 0:五十音 1:職業 2:加入。2 は並び表を使わない）
+	//-2 の見出しの後に仲間 0〜98、-3 の見出しの後に特別な仲間 99〜107
+	private static short[][] make_otomon_zukan_narabi_tbl() {
+		short[][] tbl = new short[3][];
+		for ( int t = 0; t < 3; t++ ) {
+			short[] list = new short[1 + 99 + 1 + 9];
+			int n = 0;
+			list[n++] = -2;
+			for ( int i = 0; i < 99; i++ ) list[n++] = (short)i;
+			list[n++] = -3;
+			for ( int i = 99; i < 108; i++ ) list[n++] = (short)i;
+			tbl[t] = list;
+		}
+		return tbl;
+	}
+
+	//キー操作のボタン配置。仲間と図鑑の行だけ (0〜2:仲間 3:魔導ラボ 10,12:仲間図鑑 16:モンスター図鑑)、
+	//他の画面の行は未設定
+	private static short[][][] make_hard_key_tbl() {
+		short[][][] tbl = new short[22][][];
+		short[][] slot = {
+			new short[] { 0, 3, 6 },		//仲間の枠 (列がメンバー、行が枠)
+			new short[] { 1, 4, 7 },
+			new short[] { 2, 5, 8 },
+			new short[] { 9, 10, 11 },		//絆
+			new short[] { 12, 13, 13 },		//リーダー, 図鑑
+		};
+		tbl[0] = slot;
+		tbl[1] = slot;
+		tbl[2] = new short[][] { new short[] { 14 } };		//枠の解放
+		tbl[3] = new short[][] { new short[] { 0, 1, 2 }, new short[] { 3, 4, 5 } };
+		short[][] nakama = {
+			new short[] { 13, 13, 13, 14 },		//で強化, 決定/外す
+			new short[] {  8,  9,  6, 12 },		//検索 2つ, スキル, 人物紹介
+		};
+		tbl[10] = nakama;
+		tbl[12] = nakama;
+		tbl[16] = new short[][] { new short[] { 8, 9, 6 } };	//検索 2つ, 出現場所
+		return tbl;
+	}
+
 	private static int[] make_zukan_kaihou_tbl( int num ) {
 		int[] tbl = new int[num * 3];
 		for ( int i = 0; i < num; i++ ) tbl[i * 3] = -1;

@@ -7,6 +7,7 @@ using System;
 //   selUse    1: the companion place confirmation is open (answer in selOdr)
 //   selSubMnu 1: choosing how many power-up items to use (count in selItm), 2: yes / no
 //   zukan_jump_flg  habitat number + 1 while the world map of the "Location" button is shown
+//                   (monster list headers are -2 - habitat number)
 // Touch keys (registered by menu_zukan_draw): 20 Location / Skill, 22 NEW search,
 // 23 cue search / sort order, 26 Information, 27 Power Up, 28 Confirm / Remove,
 // 21 / 22 the answers of a question window, 19 / 20 the count arrows.
@@ -63,9 +64,13 @@ public partial class gameSystem
 		}
 
 		if ( app.selGrp == 1 ) {
-			if (( app.joyCnt & (1+8+64+128) )!=0 ) {
+			if (( app.joyCnt & 128 )!=0 && app.hard_key_x == 0 ) {
+				//左端から一覧へ戻る
+				snd_req_sub( app, KEY_DIR_9, 1 );
+				app.selGrp = 0;
+			}
+			else if (( app.joyCnt & (1+8+64+128) )!=0 ) {
 				hard_key_ctrl( app );
-				if ( app.hard_key_now == 2 ) app.selGrp = 0;		//一覧へ戻る
 			}
 			return;
 		}
@@ -148,12 +153,16 @@ public partial class gameSystem
 
 		if ( key == KEY_DIR_6 ) {
 			if ( !app.otomon_zukan_flg ) {
-				//出現場所
-				if ( item >= 0 && item != 9999 && item < seisoku_point_tbl.GetLength( 0 ) ) {
-					snd_req_sub( app, KEY_DIR_10, 1 );
-					app.zukan_jump_flg = (byte)( item + 1 );
-					world_map_show_init( app );
-					app.not_flip_cnt = 1;
+				//出現場所：項目の属する見出し (-2 - 生息地点番号) の地点をワールドマップで見せる
+				if ( item >= 0 && item != 9999 ) {
+					for ( i = app.itemIdx; i >= 0 && app.have_item_list[i] >= -1; i-- ) { }
+					n = ( i >= 0 ) ? -app.have_item_list[i] - 2 : -1;
+					if ( n >= 0 && n < seisoku_point_tbl.GetLength( 0 ) ) {
+						snd_req_sub( app, KEY_DIR_10, 1 );
+						app.zukan_jump_flg = (byte)( n + 1 );
+						world_map_show_init( app );
+						app.not_flip_cnt = 1;
+					}
 				}
 			} else if ( item >= 0 && item < 300 ) {
 				//スキル
