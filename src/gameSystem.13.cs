@@ -5,7 +5,7 @@ public partial class gameSystem
 	/// <summary>
 	/// Runs once per frame while the in-game menu is up. The branches go in priority order: the
 	/// close countdown, item use (mnuFlg bits 128 or 268435456), skill use (bit 8192), an open
-	/// submenu (bit 2), cancel, confirm or touch, and finally cursor movement. The method ends by
+	/// submenu (KEY_DIR_2, value 16), cancel, confirm or touch, and finally cursor movement. The method ends by
 	/// OR-ing mnuFlg into cptDrw.
 	/// </summary>
 	private void menu_ctrl(gameSystem.GameLib app)
@@ -1629,7 +1629,7 @@ public partial class gameSystem
 				}
 			}
 		}
-		else if ((app.mnuFlg & 2) != 0)
+		else if ((app.mnuFlg & KEY_DIR_2) != 0)
 		{
 			app.cptDrw |= 2;
 			// Backing out needs the back key or menu_ret_req_flg, no menu_ret_cancel_flg, and a
@@ -1844,7 +1844,7 @@ public partial class gameSystem
 					{
 						snd_req_sub(app, 10, 1);
 						app.cptDrw &= -9;
-						app.mnuFlg |= 2;
+						app.mnuFlg |= KEY_DIR_2;
 						app.itemIdxSta = 0;
 						app.itemIdx = 0;
 						app.show_stat_sel = 0;
@@ -1882,7 +1882,7 @@ public partial class gameSystem
 						{
 							snd_req_sub(app, 10, 1);
 							app.cptDrw &= -9;
-							app.mnuFlg |= 2;
+							app.mnuFlg |= KEY_DIR_2;
 							app.itemIdxSta = 0;
 							app.itemIdx = 0;
 							app.show_stat_sel = 0;
@@ -1909,7 +1909,7 @@ public partial class gameSystem
 				else if (app.show_chr_sel != 0)
 				{
 					snd_req_sub(app, 10, 1);
-					app.mnuFlg |= 2;
+					app.mnuFlg |= KEY_DIR_2;
 					menuInits[app.selMnu](app);
 				}
 			}

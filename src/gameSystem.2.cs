@@ -1,8 +1,14 @@
 public partial class gameSystem {
-	private int[] lvup_par_tbl;
-	private int[][] chr_up_rank;
-	private int[][] chr_stat_hosei;
-	private short[][] stat_tbl;
+	private int[] lvup_par_tbl = { 80, 90, 100, 110, 120 };	//[growth rank] rate (%)
+	private int[][] chr_up_rank = {	//[member 0..4][stat] growth rank (lvup_par_tbl index)
+		new int[] { 2, 2, 2, 2, 2, 2 },
+		new int[] { 2, 2, 2, 2, 2, 2 },
+		new int[] { 2, 2, 2, 2, 2, 2 },
+		new int[] { 2, 2, 2, 2, 2, 2 },
+		new int[] { 2, 2, 2, 2, 2, 2 },
+	};
+	private int[][] chr_stat_hosei = make_int_tbl( 5, 6 );	//[member 0..4][stat] correction
+	private short[][] stat_tbl = make_lv_stat_tbl( 99 );	//[level 0..98][hp, sp, atk, def, spd, mgc]
 	private short[] map_monster_lv_tbl;
 	private short[][] metal_set_tbl;
 	private int[] slv_late = { 100, 100, 100, 100 };

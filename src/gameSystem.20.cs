@@ -2,7 +2,10 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-	private short[][] chr_ptn_tbl;
+	private short[][] chr_ptn_tbl = {
+		new short[16], new short[16], new short[16], new short[16], new short[16], new short[16], new short[16], new short[16],
+		new short[16], new short[16], new short[16], new short[16], new short[16], new short[16], new short[16], new short[16],
+	};
 
 	private void jidou_yuka_mov_chk_sub(GameLib app, int cidx, int midx)
 	{

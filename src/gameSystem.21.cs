@@ -21,7 +21,7 @@ public partial class gameSystem
     /// <summary>
     /// Bit shop_no set means the item is stocked by that shop.
     /// </summary>
-    private System.Int32[] item_shop_tbl;
+    private System.Int32[] item_shop_tbl = make_item_shop_tbl( 220 );
 
     /// <summary>
     /// A negative price keeps an item out of the item sell list and shows as -1 for weapons.

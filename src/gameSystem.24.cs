@@ -68,7 +68,7 @@ public partial class gameSystem
     /// Last all_msg_put_cnt seen per message line (slots 0 to 2), so the sound fires only when a
     /// line's count moves.
     /// </summary>
-    private static int[] old_all_msg_put_cnt;
+    private static int[] old_all_msg_put_cnt = new int[4];
     /// <summary>
     /// Reset to zero before each line is drawn in scr_msg_draw and compared afterwards, so any
     /// change comes from that _code_drawString call.

@@ -218,10 +218,10 @@ public partial class gameSystem
 			}
 
 			for(i=0; i < 4; i++){
-				app.monster_dat_tbl[i] = new int[8];
-				app.btl_mon_ev_cnt[i]=new sbyte[6];
+				app.monster_dat_tbl[i] = new int[22];	// 0..5 from monster_dat_tbl2, 6..21 from set1_023
+				app.btl_mon_ev_cnt[i]=new sbyte[KEY_DIR_6];
 				app.steal_end_chk[i] = new bool[7];
-				app.btl_mon_ev_chk[i]=new bool[6];
+				app.btl_mon_ev_chk[i]=new bool[KEY_DIR_6];
 				app.btl_emy_skill[i] = new short[5];
 			}
 
@@ -235,7 +235,7 @@ public partial class gameSystem
 
 			{
 				for(i=0; i< 6; i++){
-					app.btl_get_skill[i] = new short[16];
+					app.btl_get_skill[i] = new short[KEY_DIR_16];
 					app.btl_get_skill_idx[i] = new short[16];
 				}
 			}
@@ -251,9 +251,9 @@ public partial class gameSystem
 					}
 			}
 			for(i = 0; i < KEY_DIR_SC_UP; i++){
-				app.btl_chr_stat_counter[i] = new sbyte[25];
-				app.btl_stat_chk_start_cnt[i] = new sbyte[25];
-				app.btl_stat_chk_max_cnt[i] = new sbyte[25];
+				app.btl_chr_stat_counter[i] = new sbyte[KEY_DIR_25];
+				app.btl_stat_chk_start_cnt[i] = new sbyte[KEY_DIR_25];
+				app.btl_stat_chk_max_cnt[i] = new sbyte[KEY_DIR_25];
 			}
 			for(i=0; i < KEY_DIR_2; i++){
 				app.move_pos_x[i] = new short[6];
@@ -328,7 +328,7 @@ public partial class gameSystem
 				app.uin_posi[i] = new short[4];
 			}
 			{
-				for(i=0; i < 16; i++){
+				for(i=0; i < KEY_DIR_16; i++){
 					app.top_msg_tbl[i] = new short[9];
 				}
 			}

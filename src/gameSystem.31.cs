@@ -362,6 +362,11 @@ public partial class gameSystem
 
 
     /// <summary>
+    /// Tap keys: entry i is the bit of user-key slot 14 + i. (sc_key_tbl of gameSystem.63.cs maps hard keys.)
+    /// </summary>
+    static readonly long[] tap_sc_key_tbl = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(14, 50), b => 1L << b));
+
+    /// <summary>
     /// Returns the lowest table index whose mask shares a bit with key, or -1 when none does.
     /// </summary>
     int get_sc_key_idx(long key)
@@ -369,9 +374,9 @@ public partial class gameSystem
         int i;
         int r_key = -1;
 
-        for (i = 0; i < sc_key_tbl.Length; i++)
+        for (i = 0; i < tap_sc_key_tbl.Length; i++)
         {
-            if ((key & sc_key_tbl[i]) != 0)
+            if ((key & tap_sc_key_tbl[i]) != 0)
             {
                 r_key = i;
                 break;
@@ -382,7 +387,7 @@ public partial class gameSystem
     }
 
     /// <summary>
-    /// sc_key_tbl index 0 matches user-key slot 14, so keySta must be at least 14. keySta-14+keyCnt
+    /// tap_sc_key_tbl index 0 matches user-key slot 14, so keySta must be at least 14. keySta-14+keyCnt
     /// must not pass the table end. Example: keySta 16, keyCnt 3 ORs entries 2..4.
     /// </summary>
     long tap_key_get(int keySta, int keyCnt)
@@ -393,7 +398,7 @@ public partial class gameSystem
 
         long key = 0;
         for (i = keySta; i < keySta + keyCnt; i++)
-            key |= sc_key_tbl[i];
+            key |= tap_sc_key_tbl[i];
 
         return key;
     }

@@ -4,17 +4,33 @@ using UnityEngine.UI;
 public partial class gameSystem
 {
 
-	private short[][] ini_ply_data;
+	private short[][] ini_ply_data = new short[][] {	//[0..4 member, 8..10 S_SOUBI gear of members 0..2] {level, attribute x3, weapon, armor, accessory, 0, skill x9}; -1 = none
+		new short[] { 0, 0, -1, -1, -1, -1, -1, 0, -1, -1, -1, -1, -1, -1, -1, -1, -1 },	// 0
+		new short[] { 0, 1, -1, -1, -1, -1, -1, 0, -1, -1, -1, -1, -1, -1, -1, -1, -1 },	// 1
+		new short[] { 0, 2, -1, -1, -1, -1, -1, 0, -1, -1, -1, -1, -1, -1, -1, -1, -1 },	// 2
+		new short[] { 0, 3, -1, -1, -1, -1, -1, 0, -1, -1, -1, -1, -1, -1, -1, -1, -1 },	// 3
+		new short[] { 0, 0, -1, -1, -1, -1, -1, 0, -1, -1, -1, -1, -1, -1, -1, -1, -1 },	// 4
+		new short[] { 0, 0, -1, -1, -1, -1, -1, 0, -1, -1, -1, -1, -1, -1, -1, -1, -1 },	// 5
+		new short[] { 0, 0, -1, -1, -1, -1, -1, 0, -1, -1, -1, -1, -1, -1, -1, -1, -1 },	// 6
+		new short[] { 0, 0, -1, -1, -1, -1, -1, 0, -1, -1, -1, -1, -1, -1, -1, -1, -1 },	// 7
+		new short[] { 0, 0, -1, -1, -1, -1, -1, 0, -1, -1, -1, -1, -1, -1, -1, -1, -1 },	// 8
+		new short[] { 0, 1, -1, -1, -1, -1, -1, 0, -1, -1, -1, -1, -1, -1, -1, -1, -1 },	// 9
+		new short[] { 0, 2, -1, -1, -1, -1, -1, 0, -1, -1, -1, -1, -1, -1, -1, -1, -1 },	// 10
+	};
 
-	private sbyte[][] ini_zoku_data;
+	private sbyte[][] ini_zoku_data = new sbyte[][] {	//[member 0..2][attribute] starting attribute level (0 = level 1)
+		new sbyte[] { 0, 0, 0, 0 },
+		new sbyte[] { 0, 0, 0, 0 },
+		new sbyte[] { 0, 0, 0, 0 },
+	};
 
 
 
 
 
-	private short[] zoku_lv_idx;
+	private short[] zoku_lv_idx = { 1057, 1065, 1073, 1081 };	//[attribute] scr_hensu base of the attribute level (+ member), see magic_lv_up_chk
 
-	private short[][] otomon_para_tbl;
+	private short[][] otomon_para_tbl = make_otomon_para_tbl( 108, 23 );
 
 	private int[] rainbow_col_tbl;
 
@@ -23,7 +39,7 @@ public partial class gameSystem
 	private string[] e_ptk_text;
 
 
-	private short[] default_sinraido;
+	private short[] default_sinraido = { 0, 0, 0, 0 };	//scr_hensu[19..22] at a new game
 
 
 	private static string[] chr_name_tbl = { "アレン", "リナ", "ガルド", "ユウ", "ミア", "ロイ" };

@@ -54,7 +54,7 @@ public partial class gameSystem
         new short[][][] { new short[][] { new short[] { -1 } }, new short[][] { new short[] { -1 } }, new short[][] { new short[] { -1 } } },
     };
     sbyte[][] shake_pos_tbl;
-    short[][] map_over_ptn_tbl;
+    short[][] map_over_ptn_tbl = { new short[] { 0, 1 } };
     string[][] map_atr_file_table = { new string[] { "map/atr_000", "map/chip_000", "map/chip_000" } };
     short[] map_null_parts_idx_tbl = new short[KEY_DIR_19];
     sbyte[] map_kabuse_start_tbl = new sbyte[KEY_DIR_19];

@@ -3,8 +3,8 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 public partial class gameSystem{
-    private sbyte[][] map_flo_max_tbl;
-    private short[][] flo_thk_tbl;
+    private sbyte[][] map_flo_max_tbl = { new sbyte[] { 0 } };
+    private short[][] flo_thk_tbl = { new short[] { -1 } };
 // player・chr相互チェックサブ
 	private int chr_throw_chk_sub(GameLib app,int num,int masu,int ofsy,int oya)
 	{

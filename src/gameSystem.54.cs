@@ -1,6 +1,7 @@
 public partial class gameSystem {
-    private string[] kakinShopMessageTable;
-    private string[] e_kakinShopMessageTable;
+    // Shop notice, three messages.
+    private string[] kakinShopMessageTable = { "ここではアイテムや天星石を手に入れられます。", "天星石は召喚やアイテムの購入に使えます。", "ごゆっくりご覧ください。" };
+    private string[] e_kakinShopMessageTable = { "Here you can obtain items and ALP.", "ALP can be used to summon and to buy items.", "Please take your time." };
     private void menu_save_draw(gameSystem.GameLib app) {
         string[] message = new string[2];
         string[] jpTabNames = new string[]{"データセーブ", "データロード"};

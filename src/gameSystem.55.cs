@@ -3,8 +3,9 @@ using UnityEngine;
 public partial class gameSystem
 {
 	// Options, one entry per option number: the sys_save slot (-1: none), the number of values, and
-	// the option numbers in screen order (row 3 difficulty, rows 5/6 volumes, row 9 more settings).
-	short[]				sys_sav_tbl = { 3, 18, 28, 22, 31, 2, 26, 55, 45, -1 };
+	// the option numbers in screen order (row 3 difficulty, rows 5/6 volumes, row 8 movement, row 9 more
+	// settings).
+	short[]				sys_sav_tbl = { 3, 18, 45, 22, 31, 2, 26, 55, 28, -1 };
 	sbyte[]				opt_idx_cnt = { 3, 2, 2, 4, 2, 101, 101, 2, 4, 1 };
 	sbyte[]				opt_dat_idx = { 0, 1, 2, 3, 4, 5, 6, 7, 8, 9 };
 	/// <summary>

@@ -7,8 +7,8 @@ using System.Xml.Serialization;
 
 public partial class gameSystem
 {
-    public string[] opt_idx_str = { "メッセージ速度", "戦闘アニメ", "オート戦闘", "難易度", "カーソル表示", "ＢＧＭ音量", "効果音音量", "クイックメニュー", "パッド位置", "詳細設定" };
-    public string[] e_opt_idx_str = { "Message Speed", "Battle Animation", "Auto Battle", "Difficulty", "Cursor", "BGM Volume", "SE Volume", "Quick Menu", "Pad Position", "More Settings" };
+    public string[] opt_idx_str = { "メッセージ速度", "戦闘アニメ", "オート戦闘", "難易度", "カーソル表示", "ＢＧＭ音量", "効果音音量", "クイックメニュー", "移動操作", "詳細設定" };
+    public string[] e_opt_idx_str = { "Message Speed", "Battle Animation", "Auto Battle", "Difficulty", "Cursor", "BGM Volume", "SE Volume", "Quick Menu", "Movement", "More Settings" };
 
     // Three lines per option.
     string[] opt_setumei_tbl = {
@@ -20,7 +20,7 @@ public partial class gameSystem
         "ＢＧＭの音量を変更します。", "", "",
         "効果音の音量を変更します。", "", "",
         "クイックメニューの表示を切り替えます。", "", "",
-        "移動パッドの位置を変更します。", "", "",
+        "移動の操作方法を変更します。", "", "",
         "その他の設定を変更します。", "", "",
     };
     string[] e_opt_setumei_tbl = {
@@ -32,7 +32,7 @@ public partial class gameSystem
         "Changes the BGM volume.", "", "",
         "Changes the sound effect volume.", "", "",
         "Turns the quick menu on or off.", "", "",
-        "Changes the position of the move pad.", "", "",
+        "Changes how you move.", "", "",
         "Changes other settings.", "", "",
     };
 
@@ -46,7 +46,7 @@ public partial class gameSystem
         new string[] { "" },
         new string[] { "" },
         new string[] { "ＯＦＦ", "ＯＮ" },
-        new string[] { "なし", "左", "右", "自由" },
+        new string[] { "タッチ", "タッチ２", "パッド", "パッド自由" },
         new string[] { "ひらく" },
     };
     public static string[][] e_opt_dat_str = {
@@ -58,7 +58,7 @@ public partial class gameSystem
         new string[] { "" },
         new string[] { "" },
         new string[] { "OFF", "ON" },
-        new string[] { "None", "Left", "Right", "Free" },
+        new string[] { "Touch", "Touch 2", "Pad", "Free Pad" },
         new string[] { "Open" },
     };
 

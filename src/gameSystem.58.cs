@@ -4,8 +4,8 @@ public partial class gameSystem
 {
 	private string[] add_para_name;
 	private string[] e_add_para_name;
-	private static string[] item_setumei_tbl;
-	private static string[] e_item_setumei_tbl;
+	private static string[] item_setumei_tbl = make_setumei_tbl( 320, "説明はありません。" );	//[アイテム番号*2 + 行] 説明2行
+	private static string[] e_item_setumei_tbl = make_setumei_tbl( 320, "No description." );
 
 	// ---------------------------------------------------------
 	// 装備カスタマイズ画面の描画

@@ -13,7 +13,7 @@ public partial class gameSystem {
     /// Two shorts per reward, at (goal*3 + stage)*2: the count, then a sys_save index. A nonzero
     /// index marks a reward claimable once across all save data; 0 means an ordinary reward.
     /// </summary>
-    private short[] trophy_housyuu_num_tbl;
+    private short[] trophy_housyuu_num_tbl = make_trophy_housyuu_num_tbl( 28 );
     private short[][] jinkei_data_tbl;
     string[] rireki_str_tbl;
     string[] e_rireki_str_tbl;

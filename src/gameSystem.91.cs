@@ -18,8 +18,8 @@ public partial class gameSystem
 	short[][] ran_dam_draw_wait;
 
 
-	int[] slot_rnd_tbl;
-	int[] slot_param_mode_rnd_tbl;
+	int[] slot_rnd_tbl = { 50, 50, 50, 50, 100 };	//[filled slots] chance (%) to stop at that many
+	int[] slot_param_mode_rnd_tbl = { 10,0, 20,0, 30,0, 40,0, 50,0, 60,0, 70,0, 80,0, 90,0, 100,0, 110,0, 120,0, 130,0, 140,0, 150,0, 160,0, 170,0, 180,0, 190,0, 200,0, 210,0 };	//[slot type 1..21 - 1] {running threshold, used}, all alike
 
     static readonly string[] monster_name_tbl = { "モンスター" };
 	static readonly string[] e_monster_name_tbl = { "Monster" };

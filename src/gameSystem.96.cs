@@ -4,13 +4,13 @@ using System;
 
 public partial class gameSystem {
 
-  private int[] charBusupPosion;	//個別バストアポジション設定
+  private int[] charBusupPosion = new int[100];	//個別バストアポジション設定
 
   //アイテム入手欄のアイテム名番号テーブル
   private int[] itemNumTbxTbl = new int[KEY_DIR_18];
 
   #region MESSAGEGameWait
-  private MessageGameWaitPara[] messageGameWaitPara;
+  private MessageGameWaitPara[] messageGameWaitPara = new MessageGameWaitPara[2];
   #endregion
 
   //画像制御

@@ -4,7 +4,7 @@ using UnityEngine.SceneManagement;
 
 public partial class gameSystem {
 
-  private short[] msgDrw;
+  private short[] msgDrw = { 8 | SYS_KEY_BUTTON_OFF | SYS_KEY_BUTTON_MOVE_END, 8 | SYS_KEY_BUTTON_OFF | SYS_KEY_BUTTON_MOVE_END };
 
   /// <summary>
   /// Each fairy i follows history entry i + 1 of the player's moves. A new entry is pushed only

@@ -12,10 +12,12 @@ public partial class gameSystem
 	private short[] mon_zukan_narabi_tbl2 = { -2, 0 };	//モンスター図鑑の並び: -2-n は生息地点 n の見出し、0以上はモンスター番号
 	private short[][] otomon_zukan_narabi_tbl = make_otomon_zukan_narabi_tbl();	//仲間図鑑の並び [並び順] (-2以下は見出し)
 	private float[,] zukan_cam_tbl = { { 0.0f, 1.0f, -6.0f, 5.0f, 0.0f, 0.0f, 30.0f } };	//{位置x,y,z, 角度x,y,z, 画角}
-	private string[] fukidasiShopMessageTable;
-	private string[] e_fukidasiShopMessageTable;
-	private string[] shopPointInMessageTable;
-	private string[] e_shopPointInMessageTable;
+	// Shopkeeper's words; the last two are not in the rotation.
+	private string[] fukidasiShopMessageTable = { "いらっしゃいませ！", "ごゆっくりどうぞ。", "何かお探しですか？", "ありがとうございました！", "またのお越しをお待ちしております。" };
+	private string[] e_fukidasiShopMessageTable = { "Welcome!", "Take your time.", "Looking for something?", "Thank you very much!", "Please come again." };
+	// Point purchase message [0: with ad reward, 1: without, 2: point shop].
+	private string[] shopPointInMessageTable = { "天星石を購入できます。", "天星石を購入できます。", "天星石でアイテムを購入できます。" };
+	private string[] e_shopPointInMessageTable = { "You can buy ALP.", "You can buy ALP.", "You can buy items with ALP." };
 
 	private void drawNotifySaveNow(GameLib app, ImgCtrl ictrl)
 	{

@@ -165,6 +165,16 @@ public partial class gameSystem
 		return tbl;
 	}
 
+	//説明文（1つにつき2行、1行目だけ）
+	private static string[] make_setumei_tbl( int num, string str ) {
+		string[] tbl = new string[num * 2];
+		for ( int i = 0; i < num; i++ ) {
+			tbl[i * 2] = str;
+			tbl[i * 2 + 1] = "";
+		}
+		return tbl;
+	}
+
 	private static short[][] make_short_tbl( int rows, int cols ) {
 		short[][] tbl = new short[rows][];
 		for ( int i = 0; i < rows; i++ ) tbl[i] = new short[cols];

@@ -3,15 +3,62 @@ using System.Text;	//文字列書き込み用
 
 public partial class gameSystem
 {
-	private short[] help_ptn;
-	private short[][] help_ptn_tbl;
-	private short[] help_img_tbl;
-	private string[] help_head_setumei;
-	private string[] e_help_head_setumei;
-	private static string[] help_head;
-	private static string[] e_help_head;
-	private static readonly string[][] help;
-	private static readonly string[][] e_help;
+	// Help: 10 topics (2 x 5 grid). help_ptn cuts the topic images, help_ptn_tbl rows are {pattern, x, y}
+	// for "#NNN" icons in the text (a negative pattern draws nothing), help_img_tbl holds two set numbers
+	// per topic (-1: none). Each topic page has at least 15 lines (one screen); "*" centres a line.
+	private short[] help_ptn = { 0, 0, 64, 64 };
+	private short[][] help_ptn_tbl = { new short[] { -1, 0, 0 } };
+	private short[] help_img_tbl = { 70, -1, 71, -1, 72, -1, 73, -1, 74, -1, 75, -1, 76, -1, 77, -1, 78, -1, 79, -1 };
+	private string[] help_head_setumei = {
+		"ゲームの基本的な操作です。", "",
+		"フィールドでの移動のしかたです。", "",
+		"人と話したり、物を調べたりします。", "",
+		"メニューでできることです。", "",
+		"戦闘の流れとコマンドです。", "",
+		"スキルの使い方です。", "",
+		"武器や防具の装備です。", "",
+		"アイテムの使い方です。", "",
+		"セーブとロードについてです。", "",
+		"設定でできることです。", "",
+	};
+	private string[] e_help_head_setumei = {
+		"The basic controls of the game.", "",
+		"How to move around the field.", "",
+		"Talking to people and examining things.", "",
+		"What you can do in the menu.", "",
+		"How battles work, and their commands.", "",
+		"How to use skills.", "",
+		"Equipping weapons and armor.", "",
+		"How to use items.", "",
+		"About saving and loading.", "",
+		"What you can change in the options.", "",
+	};
+	private static string[] help_head = { "基本操作", "移動", "会話と調べる", "メニュー", "戦闘", "スキル", "装備", "アイテム", "セーブとロード", "設定" };
+	private static string[] e_help_head = { "Basic Controls", "Moving", "Talk & Examine", "Menu", "Battle", "Skills", "Equipment", "Items", "Save & Load", "Options" };
+	private static readonly string[][] help = {
+		new string[] { "*基本操作", "", "*画面のボタンをタップして操作します。", "*選んだ項目をもう一度タップすると決定します。", "*「戻る」で前の画面に戻ります。", "", "", "", "", "", "", "", "", "", "" },
+		new string[] { "*移動", "", "*行きたい場所をタップすると移動します。", "*設定でパッドでの移動に切り替えられます。", "", "", "", "", "", "", "", "", "", "", "" },
+		new string[] { "*会話と調べる", "", "*人や物の前でタップすると話したり調べたりします。", "*メッセージはタップで先に進みます。", "", "", "", "", "", "", "", "", "", "", "" },
+		new string[] { "*メニュー", "", "*メニューボタンでメニューを開きます。", "*アイテム、装備、ステータスなどを確認できます。", "", "", "", "", "", "", "", "", "", "", "" },
+		new string[] { "*戦闘", "", "*敵に出会うと戦闘になります。", "*コマンドを選んで敵を倒しましょう。", "*オートにするとコマンドを自動で選びます。", "", "", "", "", "", "", "", "", "", "" },
+		new string[] { "*スキル", "", "*スキルは戦闘中にコマンドから使えます。", "*スキルを使うとＭＰが減ります。", "", "", "", "", "", "", "", "", "", "", "" },
+		new string[] { "*装備", "", "*メニューの装備で武器や防具を変更できます。", "*よい装備で仲間を強くしましょう。", "", "", "", "", "", "", "", "", "", "", "" },
+		new string[] { "*アイテム", "", "*メニューのアイテムで使うことができます。", "*戦闘中もコマンドから使えます。", "", "", "", "", "", "", "", "", "", "", "" },
+		new string[] { "*セーブとロード", "", "*メニューのシステムからセーブできます。", "*タイトルのロードゲームで続きから遊べます。", "", "", "", "", "", "", "", "", "", "", "" },
+		new string[] { "*設定", "", "*音量やメッセージの速さなどを変更できます。", "*タイトルやメニューの設定から開きます。", "", "", "", "", "", "", "", "", "", "", "" },
+	};
+	private static readonly string[][] e_help = {
+		new string[] { "*Basic Controls", "", "*Tap the buttons on the screen.", "*Tap a chosen item again to confirm it.", "*BACK returns to the previous screen.", "", "", "", "", "", "", "", "", "", "" },
+		new string[] { "*Moving", "", "*Tap where you want to go.", "*The options can switch moving to a pad.", "", "", "", "", "", "", "", "", "", "", "" },
+		new string[] { "*Talk & Examine", "", "*Tap people or things in front of you.", "*Tap to advance messages.", "", "", "", "", "", "", "", "", "", "", "" },
+		new string[] { "*Menu", "", "*The menu button opens the menu.", "*Check items, equipment, status and more.", "", "", "", "", "", "", "", "", "", "", "" },
+		new string[] { "*Battle", "", "*Meeting enemies starts a battle.", "*Choose commands to defeat them.", "*Auto chooses the commands for you.", "", "", "", "", "", "", "", "", "", "" },
+		new string[] { "*Skills", "", "*Use skills from the battle commands.", "*Skills use up MP.", "", "", "", "", "", "", "", "", "", "", "" },
+		new string[] { "*Equipment", "", "*Change weapons and armor in the menu.", "*Good equipment makes your party stronger.", "", "", "", "", "", "", "", "", "", "", "" },
+		new string[] { "*Items", "", "*Use items from the menu.", "*Items can also be used in battle.", "", "", "", "", "", "", "", "", "", "", "" },
+		new string[] { "*Save & Load", "", "*Save from the system menu.", "*Load Game on the title continues a save.", "", "", "", "", "", "", "", "", "", "", "" },
+		new string[] { "*Options", "", "*Change the volume, message speed and more.", "*Open them from the title or the menu.", "", "", "", "", "", "", "", "", "", "", "" },
+	};
 
 	//------------------------------------------------------------------------------
 	// メニューの処理

@@ -28,6 +28,9 @@ public partial class gameSystem
 		// The screen size must be known first: appCanvas passes it to g2d_init.
 		set_screen_size();
 		game_sys_init();
+		// The font and the images every screen uses (system patterns set_005) load once, step by step.
+		for (map_img_set_cnt = Glb.Def.IMG_MAP_SET_FONT; map_img_set_cnt <= Glb.Def.IMG_MAP_SET_JYOU; map_img_set_cnt++)
+			map_img_set(gameLibWork);
 	}
 
 	//==================================================
