@@ -29,7 +29,7 @@ public partial class gameSystem
     /// <summary>
     /// Enemy battle areas checked for the four target boxes, in box order.
     /// </summary>
-    int[] b_chk_area    = { 2, 3, 5, 6 };
+    int[] b_chk_area    = { 6, 7, 9, 10 };
 
 
 

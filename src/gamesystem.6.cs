@@ -9,7 +9,7 @@ public partial class gameSystem
 
     sbyte[] img_load_type = new sbyte[chrInfo.IMG_ALL_MAX];
 
-    int[,] num_size_tbl;
+    int[,] num_size_tbl = { { 100, 24 }, { 100, 24 } };
     /// <summary>
     /// RGB tints indexed by col; entry 0 goes unused because col 0 draws untinted.
     /// </summary>

@@ -19,7 +19,30 @@ public static class Boot
 	public static Host ToTitle()
 	{
 		Host h = NewHost();
-		Assert.True(h.RunUntil(() => h.Phase == 7, 1200), "title not reached: " + h.Report());
+		Assert.True(h.RunUntil(() => h.Phase == 7 && h.Find("New Game") != null, 1200), "title not reached: " + h.Report());
+		return h;
+	}
+
+	/// <summary>Taps the centre of a drawn string.</summary>
+	public static void Tap(Host h, string text, int after = 10)
+	{
+		var p = h.Find(text);
+		Assert.True(p.HasValue, "not drawn: " + text + "\n" + h.Report());
+		h.Tap(p.Value.x, p.Value.y, after);
+	}
+
+	/// <summary>Title, New Game, the licence prompt, difficulty Normal (tapped twice), into the field (gamPha 13).</summary>
+	public static Host ToField()
+	{
+		Host h = ToTitle();
+		Tap(h, "New Game");
+		Assert.True(h.RunUntil(() => h.Phase == 113 && h.Find("Agree") != null, 120), h.Report());
+		Tap(h, "Agree");
+		Assert.True(h.RunUntil(() => h.Phase == 57 && h.Find("Normal") != null, 120), h.Report());
+		// The first tap selects a difficulty and the second confirms it; Normal starts selected.
+		Tap(h, "Normal", 2);
+		if (h.Phase == 57) Tap(h, "Normal", 2);
+		Assert.True(h.RunUntil(() => h.Phase == 13, 600), "field not reached: " + h.Report());
 		return h;
 	}
 }
