@@ -60,8 +60,9 @@ public partial class gameSystem
 					app.map_rewrite_flg = 1;
 					app.mnuFlg = 0;
 					shared_data.key_spr_not_draw = 0;
-					// -33 is ~32 and -257L is ~256, so these clear single bits and keep the rest.
-					app.cptDrw &= -33;
+					// -49 is ~48 (the menu layers 32 and 16) and -257L is ~256, so these clear those
+					// bits and keep the rest.
+					app.cptDrw &= -49;
 					app.scr_hensu[258] = 0;
 					app.joyTrg &= -257L;
 					app.sftKeyChg = 2;
@@ -177,14 +178,14 @@ public partial class gameSystem
 			else
 			{
 				touchAct = 0;
-				// 51540639744 is 51539607552 | 1032192. The high part is the pair of max-use
-				// buttons: key index 33 gives touchAct 2 and index 34 gives touchAct 3. The low
-				// part is the party-member row.
-				if ((app.joyTrg & 1280L) == 0L && (app.joyOldOffTrg & 51540639744L) != 0L)
+				// 4177920 is 3145728 | 1032192. The high part is the pair of max-use buttons
+				// (slots 20 and 21, cock_wrt): slot 20 gives touchAct 2 and slot 21 touchAct 3.
+				// The low part is the party-member row (slots 14..19).
+				if ((app.joyTrg & 1280L) == 0L && (app.joyOldOffTrg & 4177920L) != 0L)
 				{
-					if ((app.joyOldOffTrg & 51539607552L) != 0L)
+					if ((app.joyOldOffTrg & 3145728L) != 0L)
 					{
-						touchAct = 2 + this.get_sc_key_idx(app.joyOldOffTrg & 51539607552L) - 33;
+						touchAct = 2 + this.get_sc_key_idx(app.joyOldOffTrg & 3145728L) - 6;
 					}
 					else
 					{
@@ -210,7 +211,7 @@ public partial class gameSystem
 						}
 					}
 				}
-				if ((app.joyTrg & 16384L) != 0L || (app.joyTrg & 16777216L) != 0L || touchAct != 0)
+				if ((app.joyTrg & 16384L) != 0L || (app.joyTrg & _KEY_DIR_SOFT1) != 0L || touchAct != 0)
 				{
 					var handled = false;
 					var useCnt = 1;
@@ -1331,7 +1332,7 @@ public partial class gameSystem
 					{
 						// touchAct 2 and 3 set max_use_mode to 0 and 1. While max_use_flg is 2, a
 						// confirm press without cancel does nothing more.
-						if (touchAct >= 2 || (app.max_use_flg == 2 && (app.joyTrg & 16777216L) == 0L))
+						if (touchAct >= 2 || (app.max_use_flg == 2 && (app.joyTrg & _KEY_DIR_SOFT1) == 0L))
 						{
 							if (touchAct == 2)
 							{
@@ -1608,7 +1609,7 @@ public partial class gameSystem
 						}
 					}
 					// Cancel also runs for item_use_mode 6 with selUse 0.
-					if ((app.joyTrg & 16777216L) != 0L || (app.selUse == 0 && (int)app.item_use_mode == 6))
+					if ((app.joyTrg & _KEY_DIR_SOFT1) != 0L || (app.selUse == 0 && (int)app.item_use_mode == 6))
 					{
 						snd_req_sub(app, 10, 1);
 						app.mnuFlg &= -8193;
@@ -1634,7 +1635,7 @@ public partial class gameSystem
 			app.cptDrw |= 2;
 			// Backing out needs the back key or menu_ret_req_flg, no menu_ret_cancel_flg, and a
 			// menu that is not sliding.
-			if (((app.joyTrg & 16777216L) != 0L || menu_ret_req_flg != 0) && menu_ret_cancel_flg == 0 && app.menu_pos_spd_x == 0)
+			if (((app.joyTrg & _KEY_DIR_SOFT1) != 0L || menu_ret_req_flg != 0) && menu_ret_cancel_flg == 0 && app.menu_pos_spd_x == 0)
 			{
 				menu_ret_req_flg = 0;
 				// Bit 64 is an inner layer and is closed first. In gamPha 20 closing it resumes
@@ -1694,6 +1695,7 @@ public partial class gameSystem
 						else
 						{
 							app.mnuFlg &= -17;
+							app.cptDrw &= -17;
 							app.map_rewrite_flg = 1;
 							app.sftKeyChg2 = 0;
 						}
@@ -1705,7 +1707,7 @@ public partial class gameSystem
 				this.menu_exec(app, 0);
 			}
 		}
-		else if ((app.joyTrg & 16777216L) != 0L)
+		else if ((app.joyTrg & _KEY_DIR_SOFT1) != 0L)
 		{
 			snd_req_sub(app, 10, 1);
 			if (app.show_chr_sel != 0)
@@ -1727,27 +1729,29 @@ public partial class gameSystem
 			var locked = 0;
 			if (app.show_chr_sel == 0 && (app.joyTrg & 16384L) == 0L)
 			{
-				if ((app.joyOldOffTrg & 1610612736L) != 0L)
+				// The shortcut buttons of menu_main_draw: share (KEY_DIR_25), leader change
+				// (KEY_DIR_21), trophies (KEY_DIR_22) and gifts (KEY_DIR_23).
+				if ((app.joyOldOffTrg & _KEY_DIR_25) != 0L)
 				{
 					touchAct = 2;
 				}
-				else if ((app.joyOldOffTrg & 536870912L) != 0L)
+				else if ((app.joyOldOffTrg & _KEY_DIR_21) != 0L)
 				{
 					touchAct = 3;
 				}
-				else if ((app.joyOldOffTrg & 1073741824L) != 0L)
+				else if ((app.joyOldOffTrg & _KEY_DIR_22) != 0L)
 				{
 					touchAct = 4;
 				}
-				else if ((app.joyOldOffTrg & 2147483648L) != 0L)
+				else if ((app.joyOldOffTrg & _KEY_DIR_23) != 0L)
 				{
 					touchAct = 5;
 				}
 				else
 				{
-					// A tap on a plain menu button selects it and clears the shortcut highlights.
-					// touchAct stays 0, so the same tap also opens that menu.
-					var keyIdx = this.get_sc_key_idx(app.joyOldOffTrg & 4026531840L);
+					// A tap on a plain menu button (slots 14..23) selects it and clears the
+					// shortcut highlights. touchAct stays 0, so the same tap also opens that menu.
+					var keyIdx = this.get_sc_key_idx(app.joyOldOffTrg & 16760832L);
 					twitter_button_flg = 0;
 					app.top_change_menu_flg = 0;
 					app.trophy_menu_flg = 0;

@@ -8,7 +8,10 @@ public partial class gameSystem
 
 
     //システム
-    int[] col_tbl;
+    int[] col_tbl = {	// 0xRRGGBB: 0 = 通常の文字, 1..9 = 強調, 15 = ボイス中
+        0xffffff, 0xff4040, 0x40ff40, 0x4080ff, 0xffff00, 0xff80ff, 0x40ffff, 0xff8000,
+        0xc0c0c0, 0x808080, 0x000000, 0xffffff, 0xffffff, 0xffffff, 0xffffff, 0xa0e0ff,
+    };
 
     short[] item_base_tbl = { 0, 80, 140, 190, 220, 285 };	//種類ごとの先頭アイテム番号: 道具, 武器, 防具, 装飾品, 大事なもの, (終わり)
 

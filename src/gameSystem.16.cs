@@ -1,16 +1,16 @@
 public partial class gameSystem {
-    short[][] map_jump_pos_tbl;
-    short[][] ship_jump_pos_tbl;
-    short[][] air_ship_jump_pos_tbl;
+    short[][] map_jump_pos_tbl = { new short[] { 3, 3 } };	//ワールドマップ一覧の番号ごとの飛び先 {x, y}
+    short[][] ship_jump_pos_tbl = { new short[] { 3, 3 } };
+    short[][] air_ship_jump_pos_tbl = { new short[] { 3, 3 } };
     short[,] seisoku_point_tbl = { { 0, 0, 0 } };	//生息地点 {x, y, ワールドマップ一覧の番号}
-    short[][] map_bit_tbl;
-    int[][] world_point_tbl;
+    short[][] map_bit_tbl = { new short[] { 0, -1 } };	//発見ビット番号 ×2（-1 = なし）
+    int[][] world_point_tbl = { new int[] { 200, 100, 0 } };	//地図上の印 {x, y, 印の種類}
     short[][] map_pos_tbl;
     sbyte[][] encount_hosuu_tbl;
     string[] seisoku_point_name = { "はじまりの草原" };
     string[] e_seisoku_point_name = { "Starting Plains" };
-    static readonly string[] mini_map_str;
-    static readonly string[] e_mini_map_str;
+    static readonly string[] mini_map_str = { "はじまりの草原" };
+    static readonly string[] e_mini_map_str = { "Starting Plains" };
     /// <summary>
     /// Moves the camera along the path of scripted mover 201 or 200 each frame: scroll toward the
     /// current point, wait, then take the next point.

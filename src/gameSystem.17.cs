@@ -18,11 +18,12 @@ public partial class gameSystem
     int[] map_item_max_tbl;
     static int screen_shot_timer;
 	static int screen_shot_timer2;
-    // Map names by map-name number (scr_hensu[421], the field number; 31 is the highest the code sets),
-    // and per map the area names by scr_hensu[407] (blank: the map name alone).
-    static string[] map_str = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(1, 32), n => "エリア" + n));
-    static string[] e_map_str = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(1, 32), n => "Area " + n));
-    static string[][] map_str_sub = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, 32), n => new string[] { "" }));
+    // Map names by map-name number (scr_hensu[421], the field number; 31 is the highest the code sets;
+    // 33 = KEY_DIR_19 is what save_item_make puts in an empty save slot), and per map the area names by
+    // scr_hensu[407] (blank: the map name alone).
+    static string[] map_str = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Concat(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(1, 33), n => "エリア" + n), new string[] { "データなし" }));
+    static string[] e_map_str = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Concat(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(1, 33), n => "Area " + n), new string[] { "No Data" }));
+    static string[][] map_str_sub = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, 34), n => new string[] { "" }));
 	private void encounter_chk(GameLib app)
 	{
 		int i, j, k;

@@ -12,7 +12,7 @@ public partial class gameSystem {
     // キャラメイク用
 
     // イベントでセットしないフラグ番号の一覧
-    private short[] flg_eve_sys_set_cancel_tbl;
+    private short[] flg_eve_sys_set_cancel_tbl = { };
 
     // 課金商品リスト 0・・・商品価格 1・・・サポートアイテム標準個数 2・・・サポートアイテム個数|（サポートアイテムレア度ビットシフト+サポートアイテムレア度）
 

@@ -2215,6 +2215,7 @@ public partial class gameSystem
 				}
 			}
 			paint_scr(app);
+			cock_waku_draw(app, 0);
 			game_end_chk(app);
 			// cock_half_wait counts idle frames up to KEY_DIR_26 and drops to 0 on move input or a
 			// pending touch destination.

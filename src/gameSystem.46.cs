@@ -9,7 +9,7 @@ public partial class gameSystem
 	/// Four-corner order for each of the four values of vec &amp; 3, used when the whole box is
 	/// tested.
 	/// </summary>
-	private sbyte[][] move_point_tbl2 = new sbyte[][]{new sbyte[]{3, 1}, new sbyte[]{0, 3}, new sbyte[]{0, 2}, new sbyte[]{1, 2}, new sbyte[]{0, 1, 2, 3}};
+	private sbyte[][] move_point_tbl2 = new sbyte[][]{new sbyte[]{3, 1, 0, 2}, new sbyte[]{0, 3, 1, 2}, new sbyte[]{0, 2, 1, 3}, new sbyte[]{1, 2, 0, 3}, new sbyte[]{0, 1, 2, 3}};
 	/// <summary>
 	/// Pixel offset, one tile per axis, added to the object position for the second corner in
 	/// ply_jump_chk_sub. Rows 4 to 7 add nothing.

@@ -4,10 +4,10 @@ public partial class gameSystem
 {
 	// Options, one entry per option number: the sys_save slot (-1: none), the number of values, and
 	// the option numbers in screen order (row 3 difficulty, rows 5/6 volumes, row 8 movement, row 9 more
-	// settings).
-	short[]				sys_sav_tbl = { 3, 18, 45, 22, 31, 2, 26, 55, 28, -1 };
-	sbyte[]				opt_idx_cnt = { 3, 2, 2, 4, 2, 101, 101, 2, 4, 1 };
-	sbyte[]				opt_dat_idx = { 0, 1, 2, 3, 4, 5, 6, 7, 8, 9 };
+	// settings). The volume rows are options 0 and 1, the sound channels snd_vol_chg_idx takes.
+	short[]				sys_sav_tbl = { 2, 26, 45, 25, 31, 6, 22, 55, 28, -1 };
+	sbyte[]				opt_idx_cnt = { 101, 101, 2, 4, 2, 3, 2, 2, 4, 1 };
+	sbyte[]				opt_dat_idx = { 5, 6, 2, 3, 4, 0, 1, 7, 8, 9 };
 	/// <summary>
 	/// Entry 0 is the licence button label. The japan flag picks this table or e_eula_pp_str.
 	/// </summary>

@@ -7,30 +7,30 @@ using System.Xml.Serialization;
 
 public partial class gameSystem
 {
-    public string[] opt_idx_str = { "メッセージ速度", "戦闘アニメ", "オート戦闘", "難易度", "カーソル表示", "ＢＧＭ音量", "効果音音量", "クイックメニュー", "移動操作", "詳細設定" };
-    public string[] e_opt_idx_str = { "Message Speed", "Battle Animation", "Auto Battle", "Difficulty", "Cursor", "BGM Volume", "SE Volume", "Quick Menu", "Movement", "More Settings" };
+    public string[] opt_idx_str = { "ＢＧＭ音量", "効果音音量", "オート戦闘", "難易度", "カーソル表示", "メッセージ速度", "戦闘アニメ", "クイックメニュー", "移動操作", "詳細設定" };
+    public string[] e_opt_idx_str = { "BGM Volume", "SE Volume", "Auto Battle", "Difficulty", "Cursor", "Message Speed", "Battle Animation", "Quick Menu", "Movement", "More Settings" };
 
     // Three lines per option.
     string[] opt_setumei_tbl = {
-        "メッセージの表示速度を変更します。", "", "",
-        "戦闘アニメーションの表示を切り替えます。", "", "",
+        "ＢＧＭの音量を変更します。", "", "",
+        "効果音の音量を変更します。", "", "",
         "オート戦闘の速さを変更します。", "", "",
         "敵の強さを変更します。", "", "",
         "カーソルの表示を切り替えます。", "", "",
-        "ＢＧＭの音量を変更します。", "", "",
-        "効果音の音量を変更します。", "", "",
+        "メッセージの表示速度を変更します。", "", "",
+        "戦闘アニメーションの表示を切り替えます。", "", "",
         "クイックメニューの表示を切り替えます。", "", "",
         "移動の操作方法を変更します。", "", "",
         "その他の設定を変更します。", "", "",
     };
     string[] e_opt_setumei_tbl = {
-        "Changes the message speed.", "", "",
-        "Turns battle animations on or off.", "", "",
+        "Changes the BGM volume.", "", "",
+        "Changes the sound effect volume.", "", "",
         "Changes the speed of auto battle.", "", "",
         "Changes the strength of enemies.", "", "",
         "Turns the cursor on or off.", "", "",
-        "Changes the BGM volume.", "", "",
-        "Changes the sound effect volume.", "", "",
+        "Changes the message speed.", "", "",
+        "Turns battle animations on or off.", "", "",
         "Turns the quick menu on or off.", "", "",
         "Changes how you move.", "", "",
         "Changes other settings.", "", "",
@@ -38,25 +38,25 @@ public partial class gameSystem
 
     // Value names per option (volumes have none).
     public static string[][] opt_dat_str = {
-        new string[] { "おそい", "ふつう", "はやい" },
-        new string[] { "ＯＮ", "ＯＦＦ" },
+        new string[] { "" },
+        new string[] { "" },
         new string[] { "ふつう", "はやい" },
         new string[] { "よわい", "ふつう", "つよい", "とてもつよい" },
         new string[] { "ＯＦＦ", "ＯＮ" },
-        new string[] { "" },
-        new string[] { "" },
+        new string[] { "ふつう", "はやい", "一瞬" },
+        new string[] { "ＯＦＦ", "ＯＮ" },
         new string[] { "ＯＦＦ", "ＯＮ" },
         new string[] { "タッチ", "タッチ２", "パッド", "パッド自由" },
         new string[] { "ひらく" },
     };
     public static string[][] e_opt_dat_str = {
-        new string[] { "Slow", "Normal", "Fast" },
-        new string[] { "ON", "OFF" },
+        new string[] { "" },
+        new string[] { "" },
         new string[] { "Normal", "Fast" },
         new string[] { "Easy", "Normal", "Hard", "Expert" },
         new string[] { "OFF", "ON" },
-        new string[] { "" },
-        new string[] { "" },
+        new string[] { "Normal", "Fast", "Instant" },
+        new string[] { "OFF", "ON" },
         new string[] { "OFF", "ON" },
         new string[] { "Touch", "Touch 2", "Pad", "Free Pad" },
         new string[] { "Open" },

@@ -2,8 +2,10 @@ using System;
 using UnityEngine;
 
 public partial class gameSystem {
-    private int[][] gauge_memori_tbl;
-    private int[][] rireki_hen_tbl;
+    //[3 + goal] {label size %, label y offset, then (threshold, label pattern) per reward stage}; rows 0..2 alike
+    private int[][] gauge_memori_tbl = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat(new int[] { 100, 0, 1, 194, 5, 194, 10, 194 }, 3 + 28));
+    //[goal] {source slot, read mode, 99 = sys_save, shown maximum}: every goal counts the cleared quests (60)
+    private int[][] rireki_hen_tbl = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat(new int[] { 60, 0, 0, 0 }, 28));
     /// <summary>
     /// Three reward item ids per goal, at goal*3 + stage. Id 245 is paid out as tickets and 247 as
     /// paid currency; any other id goes through item_chk.

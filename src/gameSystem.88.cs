@@ -6,7 +6,7 @@ public partial class gameSystem
 	/// <summary>
 	/// Enemy stat base table. The row is the enemy level after any size bonus, and there are only
 	/// ten rows, so the level must stay within 0..9. The column is the stat: 0 hp, 1 str, 2 def, 3
-	/// mnd, 4 mdef, 5 agl.
+	/// mnd, 4 mdef, 5 agl, 6 experience and 7 gold.
 	/// </summary>
 	private short[][] emy_stat_tbl = new short[][] {
 		new short[] {
@@ -15,7 +15,9 @@ public partial class gameSystem
 			80,
 			120,
 			80,
-			80
+			80,
+			100,
+			100
 		},
 		new short[] {
 			120,
@@ -23,13 +25,17 @@ public partial class gameSystem
 			90,
 			140,
 			90,
-			90
+			90,
+			100,
+			100
 		},
 		new short[] {
 			140,
 			160,
 			100,
 			160,
+			100,
+			100,
 			100,
 			100
 		},
@@ -39,7 +45,9 @@ public partial class gameSystem
 			130,
 			170,
 			130,
-			120
+			120,
+			100,
+			100
 		},
 		new short[] {
 			160,
@@ -47,7 +55,9 @@ public partial class gameSystem
 			150,
 			180,
 			150,
-			130
+			130,
+			100,
+			100
 		},
 		new short[] {
 			170,
@@ -55,7 +65,9 @@ public partial class gameSystem
 			160,
 			190,
 			160,
-			140
+			140,
+			100,
+			100
 		},
 		new short[] {
 			180,
@@ -63,7 +75,9 @@ public partial class gameSystem
 			170,
 			230,
 			170,
-			150
+			150,
+			100,
+			100
 		},
 		new short[] {
 			190,
@@ -71,7 +85,9 @@ public partial class gameSystem
 			190,
 			280,
 			190,
-			170
+			170,
+			100,
+			100
 		},
 		new short[] {
 			190,
@@ -79,7 +95,9 @@ public partial class gameSystem
 			200,
 			300,
 			200,
-			180
+			180,
+			100,
+			100
 		},
 		new short[] {
 			190,
@@ -87,7 +105,9 @@ public partial class gameSystem
 			210,
 			320,
 			210,
-			190
+			190,
+			100,
+			100
 		}
 	};
 	

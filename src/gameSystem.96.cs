@@ -24,7 +24,7 @@ public partial class gameSystem {
 
   private ItemTbxPicChangeTbl[] itemTbxPicChangeTbl;
 
-  public static long BFIXED;
+  public static long BFIXED = _KEY_DIR_SC_UP;	// 1.0 in the 4096 fixed point of fix_mul / fix_div
 
   /// <summary>
   /// Exp reward for the enemy in slot idx. idx must be an enemy slot (at least btl_ply_max),

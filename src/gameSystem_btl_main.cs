@@ -667,7 +667,6 @@ public partial class gameSystem
 			app.zenmetu_flg = true;
 			app.battle_flg = false;
 			app.battle_end_flg = true;
-			app.act_chr_flg = false;
 			app.btl_menu_move_set_flg = true;
 			if (japan) {
 				btl_msg_log_set(app, string.Empty, "全滅した…", 60);
@@ -707,6 +706,9 @@ public partial class gameSystem
 		app.btl_menu_move_set_flg = true;
 		btl_target_reset(app);
 		btl_msg_log_clear(app);
+		// The reward rates, which btl_pha_result_ini_set multiplies by (rate + rate2 - 1), are 1
+		// here as for a skipped battle (pha_btl_ini2).
+		app.get_exp_late = app.get_gold_late = app.get_exp_late2 = app.get_gold_late2 = 1;
 		app.cptDrw |= 2048;
 		btl_pha_result_ini_set(app);
 	}

@@ -232,6 +232,7 @@ public partial class gameSystem
 		tbl[10] = nakama;
 		tbl[12] = nakama;
 		tbl[16] = new short[][] { new short[] { 8, 9, 6 } };	//検索 2つ, 出現場所
+		tbl[21] = new short[][] { new short[] { 4, 8 }, new short[] { 3, 11 }, new short[] { -1, 12 } };	//フィールドのクイックメニュー (右列: セーブ, 脱出, メニュー)
 		return tbl;
 	}
 
