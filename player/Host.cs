@@ -55,11 +55,11 @@ public sealed class Host
 		script.Add((at + 3, () => Input.SetTouches()));
 	}
 
-	/// <summary>Holds a key from frame `at` for one frame.</summary>
-	public void KeyAt(int at, KeyCode key)
+	/// <summary>Holds a key from frame `at` for `hold` frames.</summary>
+	public void KeyAt(int at, KeyCode key, int hold = 1)
 	{
 		script.Add((at, () => Input.SetKey(key, true)));
-		script.Add((at + 1, () => Input.SetKey(key, false)));
+		script.Add((at + hold, () => Input.SetKey(key, false)));
 	}
 
 	/// <summary>Runs one frame of the player loop, applying the input due at this frame first.</summary>
