@@ -13,7 +13,7 @@ using UnityEngine.Analytics;
 
 public partial class gameSystem
 {
-    short[][] map_monster_group_tbl;
+    short[][] map_monster_group_tbl = { new short[] { 0 } };	//[encounter area (map_emy_data)] monster groups (monster_group_tbl rows), one drawn at random
     short[][] map_area_name_tbl;
     int[] map_item_max_tbl;
     static int screen_shot_timer;

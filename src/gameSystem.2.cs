@@ -9,7 +9,7 @@ public partial class gameSystem {
 	};
 	private int[][] chr_stat_hosei = make_int_tbl( 5, 6 );	//[member 0..4][stat] correction
 	private short[][] stat_tbl = make_lv_stat_tbl( 99 );	//[level 0..98][hp, sp, atk, def, spd, mgc]
-	private short[] map_monster_lv_tbl;
+	private short[] map_monster_lv_tbl = { 1 };	//[encounter area] monster level of the area
 	private short[][] metal_set_tbl;
 	private int[] slv_late = { 100, 100, 100, 100 };
 	private short[][] equ_up_stat_tbl = make_short_tbl( 140, 8 );	//[アイテム番号-80][能力] 装備の能力補正(%)

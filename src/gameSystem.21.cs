@@ -25,11 +25,19 @@ public partial class gameSystem
 
     /// <summary>
     /// A negative price keeps an item out of the item sell list and shows as -1 for weapons.
+    /// [item number] price in gold: every item 100.
     /// </summary>
-    private System.Int32[] item_price_tbl;
+    private System.Int32[] item_price_tbl = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat(100, item_nam_tbl.Length));
 
 
-    private static short[,] kakin_item_para;
+    /// <summary>
+    /// Point (ALP) item shop rows: {price in points, unused, item number, items per purchase,
+    /// most that can be held}. 快癒草 and 月光草, 10 points each.
+    /// </summary>
+    private static short[,] kakin_item_para = {
+        { 10, 0, 23, 1, 99 },
+        { 10, 0, 24, 1, 99 },
+    };
 
 
 

@@ -17,16 +17,22 @@ public partial class gameSystem
     //----　ユーザー変数、ワークの文字列 --------
 
     //---　クエスト名 リスト　-----
-    private string[] quest_name_tbl;
+    // Quest numbers 0..199 (flags scr_flg[400..599]).
+    private string[] quest_name_tbl = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, 200), n => "クエスト" + n));
 
     /// <summary>
     /// English counterpart of quest_name_tbl, indexed by the same quest number (script variable 249
     /// minus one); japan picks which table is read.
     /// </summary>
-    private string[] e_quest_name_tbl;
+    private string[] e_quest_name_tbl = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, 200), n => "Quest " + n));
 
     //---　クエスト説明文 リスト　-----
-    private string[][] quest_setumei_tbl;
+    // Main quests (below 100): one line, shown in the save slot list; 100..124: the eight entries below;
+    // from 125: six condition entries.
+    private string[][] quest_setumei_tbl = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, 200), n =>
+        n < 100 ? new string[] { "クエスト" + n + "の内容" } :
+        n < 125 ? new string[] { "依頼主", "場所", "クエスト" + n + "の内容", "", "", "報酬", "", "" } :
+        new string[] { "条件", "", "", "", "", "" }));
 
     /// <summary>
     /// Description rows per quest, indexed like the Japanese table. Below quest 125, entry 0 is the
@@ -34,7 +40,10 @@ public partial class gameSystem
     /// entries) and 5 the reward (at least eight). From 125 up, entries 0 to 5 are joined in pairs
     /// into three condition lines.
     /// </summary>
-    private string[][] e_quest_setumei_tbl;
+    private string[][] e_quest_setumei_tbl = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, 200), n =>
+        n < 100 ? new string[] { "Details of quest " + n } :
+        n < 125 ? new string[] { "Client", "Location", "Details of quest " + n, "", "", "Reward", "", "" } :
+        new string[] { "Condition", "", "", "", "", "" }));
 
     //歴史向けで並び替えが必要になる項目のリスト
 
@@ -728,7 +737,7 @@ public partial class gameSystem
 
         }
 
-        count = app.scr_msg_put_cnt / KEY_DIR_6;
+        count = app.scr_msg_put_cnt / 6;
         sa_max = 0;
         app.scr_keep_msg_idx2 = 1;
 
@@ -823,7 +832,7 @@ public partial class gameSystem
                 app.quest_gray_flg = false;
                 // Advances the running total and re-reads the reveal count for the next line.
                 sa_max += app.scr_msg_cnt[line];
-                count = app.scr_msg_put_cnt / KEY_DIR_6;
+                count = app.scr_msg_put_cnt / 6;
                 app.scr_keep_msg_idx2++;
             }
 

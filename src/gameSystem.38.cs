@@ -8,41 +8,62 @@ public partial class gameSystem
     /// <summary>
     /// Prices for single point draws: selOpt indexes weapon draws, and index 3 is the seed draw.
     /// </summary>
-    private short[] gatya_price_tbl;
+    private short[] gatya_price_tbl = { 100, 100, 100, 100 };
 
     /// <summary>
     /// Prices for a series: [0] is the item 244 count for mode 1, [1] the points for a weapon
     /// series, [2] the points for a seed series.
     /// </summary>
-    private short[] gatya_10_price_tbl;
+    private short[] gatya_10_price_tbl = { 10, 1000, 1000 };
 
     /// <summary>
     /// Weight rows indexed [table][rank]: table 0 is weapon rarity, 1 option tier, 2 option level,
     /// 3 seed rarity.
     /// </summary>
-    private short[][][] gatya_rare_tbl;
+    private short[][][] gatya_rare_tbl = {
+        new short[][] { new short[] { 70, 25, 5 }, new short[] { 70, 25, 5 }, new short[] { 70, 25, 5 }, new short[] { 70, 25, 5 } },
+        new short[][] { new short[] { 60, 30, 10 }, new short[] { 60, 30, 10 }, new short[] { 60, 30, 10 }, new short[] { 60, 30, 10 } },
+        new short[][] { new short[] { 100 }, new short[] { 100 }, new short[] { 100 }, new short[] { 100 } },
+        new short[][] { new short[] { 100 }, new short[] { 100 }, new short[] { 100 }, new short[] { 100 } },
+    };
 
-    private short[][] gatya_atk_tbl;
+    private short[][] gatya_atk_tbl = { new short[] { 1, 2, 3 }, new short[] { 1, 2, 3 }, new short[] { 1, 2, 3 }, new short[] { 1, 2, 3 } };	//[rank][rarity] 攻撃値
 
-    private short[][][] gatya_op_tbl;
+    //[rank][tier 0..2] 付与される効果 (add_para_name の番号 + 1)。効果は付けない
+    private short[][][] gatya_op_tbl = {
+        new short[][] { new short[0], new short[0], new short[0] }, new short[][] { new short[0], new short[0], new short[0] },
+        new short[][] { new short[0], new short[0], new short[0] }, new short[][] { new short[0], new short[0], new short[0] },
+    };
 
-    private short[] gatya_op_num_tbl;
+    private short[] gatya_op_num_tbl = { 0, 0, 0, 0 };	//[rank] 付与される効果の数
 
-    private short[][] gatya_op_lv_tbl;
+    private short[][] gatya_op_lv_tbl = { new short[] { 1 }, new short[] { 1 }, new short[] { 1 }, new short[] { 1 } };	//[rank][k] 効果の数値
 
     /// <summary>
     /// Indexed [rank][item type][rarity][n]; entries are item ids.
     /// </summary>
-    private short[][][][] gatya_item_tbl;
+    private short[][][][] gatya_item_tbl = {
+        new short[][][] { new short[][] { new short[] { 82, 86 }, new short[] { 83, 84 }, new short[] { 93, 95 } } },
+        new short[][][] { new short[][] { new short[] { 82, 86 }, new short[] { 83, 84 }, new short[] { 93, 95 } } },
+        new short[][][] { new short[][] { new short[] { 82, 86 }, new short[] { 83, 84 }, new short[] { 93, 95 } } },
+        new short[][][] { new short[][] { new short[] { 82, 86 }, new short[] { 83, 84 }, new short[] { 93, 95 } } },
+    };
 
     /// <summary>
     /// Indexed [rank][rarity][n]; each entry is a flat list of (item id, count) pairs.
     /// </summary>
-    private short[][][][] gatya_seed_item_tbl;
+    private short[][][][] gatya_seed_item_tbl = {
+        new short[][][] { new short[][] { new short[] { 23, 1 } } }, new short[][][] { new short[][] { new short[] { 23, 1 } } },
+        new short[][][] { new short[][] { new short[] { 23, 1 } } }, new short[][][] { new short[][] { new short[] { 23, 1 } } },
+    };
 
 
 
-    public static int[] gatya_start_effect;
+    /// <summary>
+    /// Opening effect of a weapon series: [0] point draw, [1] ticket draw (ef401 / ef400, the first
+    /// effects of the point and ticket rows the result skip removes).
+    /// </summary>
+    public static int[] gatya_start_effect = { 401, 400 };
 
 
 

@@ -1,11 +1,25 @@
 public partial class gameSystem
 {
-	private int[][] stat_hen_idx;
+	//ステータス画面 STR, VIT, INT, SPD: scr_hensu の {基本値, 増加分, 道具での増加分} の先頭 (chr_para_get のモード 2, 3, 4, 5 と同じ)
+	private int[][] stat_hen_idx = {
+		new int[] { 635, 723, 1097 },
+		new int[] { 651, 731, 1105 },
+		new int[] { 659, 747, 1121 },
+		new int[] { 667, 739, 1113 },
+	};
 	private short[][][] hard_key_tbl = make_hard_key_tbl();	//キー操作のボタン配置 [画面][行][列] = ボタン番号 (タッチキー番号-14)
-	private string[] personal_data_idx;
-	private string[] e_personal_data_idx;
-	private string[,] personal_data;
-	private string[,] e_personal_data;
+	//ステータス画面の人物紹介: 項目名 (personal_data の列 0〜2)
+	private string[] personal_data_idx = { "年齢", "出身", "特技" };
+	private string[] e_personal_data_idx = { "Age", "Home", "Skill" };
+	//[キャラ番号 (chr_name_tbl と同じ 6 人)][0〜2: 項目, 3: 名前の上の肩書き]
+	private string[,] personal_data = {
+		{ "？？？", "？？？", "？？？", "冒険者" }, { "？？？", "？？？", "？？？", "冒険者" }, { "？？？", "？？？", "？？？", "冒険者" },
+		{ "？？？", "？？？", "？？？", "冒険者" }, { "？？？", "？？？", "？？？", "冒険者" }, { "？？？", "？？？", "？？？", "冒険者" },
+	};
+	private string[,] e_personal_data = {
+		{ "???", "???", "???", "Adventurer" }, { "???", "???", "???", "Adventurer" }, { "???", "???", "???", "Adventurer" },
+		{ "???", "???", "???", "Adventurer" }, { "???", "???", "???", "Adventurer" }, { "???", "???", "???", "Adventurer" },
+	};
 
 	private void custom_end(GameLib app, int mode)
 	{

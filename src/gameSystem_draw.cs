@@ -172,6 +172,8 @@ public partial class gameSystem  {
 		app.sys_save[139] = 1;
 		app.sys_save[145] = 3;
 		app.sys_save[72] = 1;
+		// The language kept in the system record, as game_language_get reads it at the next start (0 Japanese, 1 English).
+		app.sys_save[KEY_DIR_27] = (sbyte)(japan ? 0 : 1);
 		icade_btn_data_init();
 		app._init_flg = 1;
 		app.item_chk_cnt = 1;

@@ -6,7 +6,11 @@ using UnityEngine.UI;
 
 public partial class gameSystem
 {
-	private LayoutItem[][] layoutItemButtonKakinPointShop;
+	//天星石購入ボタン [0: キー操作, 1: タッチ操作]{位置, 枠(キー KEY_DIR_30), 文字}
+	private LayoutItem[][] layoutItemButtonKakinPointShop = {
+		new LayoutItem[] { new LayoutItem(706, 460, 100, 100, 100, 100), new LayoutItem(4, 0, 0, 200, 60, 100, KEY_DIR_30), new LayoutItem("天星石購入", 100, 16, 26, 0xffffff, 0, 1) },
+		new LayoutItem[] { new LayoutItem(706, 460, 100, 100, 100, 100), new LayoutItem(4, 0, 0, 200, 60, 100, KEY_DIR_30), new LayoutItem("天星石購入", 100, 16, 26, 0xffffff, 0, 1) },
+	};
 	private int idxSaveCharMsg;
 	private LayoutItem[] layoutItemThanksDialog;
 	private short[] mon_zukan_narabi_tbl2 = { -2, 0 };	//モンスター図鑑の並び: -2-n は生息地点 n の見出し、0以上はモンスター番号
@@ -452,6 +456,9 @@ public partial class gameSystem
 			app.selSys = app.selOptSta;
 			sel_ctrl_sub_init(app, 2, app.selMnu, 10, 5, 1);
 			app.sub_cock_draw_cancel_flg = 0;
+			// The shop layer bit (set by menu_kakin_init and every shop frame) goes with the shop,
+			// as in the event-draw exit, so the main menu draws again.
+			app.cptDrw &= -67108865;
 			kill_menu();
 			exitKakinShop(app);
 		}

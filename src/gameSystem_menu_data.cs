@@ -210,8 +210,8 @@ public partial class gameSystem
 		return tbl;
 	}
 
-	//キー操作のボタン配置。仲間と図鑑の行だけ (0〜2:仲間 3:魔導ラボ 10,12:仲間図鑑 16:モンスター図鑑)、
-	//他の画面の行は未設定
+	//キー操作のボタン配置。仲間と図鑑の行 (0〜2:仲間 3:魔導ラボ 10,12:仲間図鑑 16:モンスター図鑑)、
+	//ステータス (4〜6)、並び順 (7〜9) と戦闘 (17〜20)。他の画面の行は未設定
 	private static short[][][] make_hard_key_tbl() {
 		short[][][] tbl = new short[22][][];
 		short[][] slot = {
@@ -225,6 +225,12 @@ public partial class gameSystem
 		tbl[1] = slot;
 		tbl[2] = new short[][] { new short[] { 14 } };		//枠の解放
 		tbl[3] = new short[][] { new short[] { 0, 1, 2 }, new short[] { 3, 4, 5 } };
+		tbl[4] = new short[][] { new short[] { 7, 8, 9 }, new short[] { 3, 4, 5 } };	//ステータス (主人公): 名前変更, スキル, 特別 / キャラ3人 (キャラの行は menu_stat_init が書き直す)
+		tbl[5] = new short[][] { new short[] { 7, 8 }, new short[] { 3, 4, 5 } };		//ステータス (主人公以外)
+		tbl[6] = new short[][] { new short[] { 7, 8 } };								//ステータス 詳細表示
+		tbl[7] = new short[][] { new short[] { 3, 4 } };								//並び順 (枠キーなし): 陣形詳細, 戻す
+		tbl[8] = new short[][] { new short[] { 3, 0, 1 }, new short[] { 4 } };		//並び順 リーダー2人まで (列数はリーダー数+1)
+		tbl[9] = new short[][] { new short[] { 3, 0, 1, 2 }, new short[] { 4 } };	//並び順 リーダー3人
 		short[][] nakama = {
 			new short[] { 13, 13, 13, 14 },		//で強化, 決定/外す
 			new short[] {  8,  9,  6, 12 },		//検索 2つ, スキル, 人物紹介
@@ -232,6 +238,13 @@ public partial class gameSystem
 		tbl[10] = nakama;
 		tbl[12] = nakama;
 		tbl[16] = new short[][] { new short[] { 8, 9, 6 } };	//検索 2つ, 出現場所
+		//戦闘コマンド (btl_cock_draw の並び): 速度, オート / 逃走, スキル, 戦う / 並び替え, 防御, アイテム。
+		//btl_data_ini が「戦う」(行 1, 列 2) にカーソルを置く
+		tbl[17] = new short[][] { new short[] { 24, -1, 42 }, new short[] { 8, 14, 36 }, new short[] { 27, 16, 22 } };
+		//ゲージ満タン (scr_hensu[554] = 100) の戦闘コマンド: 行 1 はゲージのボタンの行 (描くボタンがないので空き)。「戦う」は行 2, 列 2
+		tbl[18] = new short[][] { new short[] { 24, -1, 42 }, new short[] { -1, -1, -1 }, new short[] { 8, 14, 36 }, new short[] { 27, 16, 22 } };
+		tbl[19] = new short[][] { new short[] { 0 }, new short[] { 1 }, new short[] { 2 } };	//戦闘結果の宝箱: 空きに配置する, 破棄する, すぐに開ける
+		tbl[20] = new short[][] { new short[] { 0, 1 } };		//宝箱の確認: いいえ, はい
 		tbl[21] = new short[][] { new short[] { 4, 8 }, new short[] { 3, 11 }, new short[] { -1, 12 } };	//フィールドのクイックメニュー (右列: セーブ, 脱出, メニュー)
 		return tbl;
 	}

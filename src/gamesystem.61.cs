@@ -9,8 +9,8 @@ public partial class gameSystem {
 
 
 				private int[][]		sub_quest_item_tbl		= null;
-				//[sub quest] {type, index, threshold} rows: met once its own quest flag scr_flg[500 + n] reaches 2 (cleared)
-				private int[][,]	sub_quest_clear_tbl		= System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, KEY_DIR_11), n => new int[,] { { 0, 500 + n, 2 } }));
+				//[quest number - 100] (quests 100..199, flags scr_flg[500..599]) {type, index, threshold} rows: met once its own quest flag reaches 2 (cleared)
+				private int[][,]	sub_quest_clear_tbl		= System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, 100), n => new int[,] { { 0, 500 + n, 2 } }));
 				private int[][,]	sub_quest_hensu_tbl		= null;
 				private int[]		mayose_gauge_kijyun		= null;
 
