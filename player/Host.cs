@@ -90,7 +90,9 @@ public sealed class Host
 	{
 		var s = FrameCapture.Strings.FirstOrDefault(d => d.Text == text) ?? FrameCapture.Strings.FirstOrDefault(d => d.Text.Contains(text));
 		if (s == null) return null;
-		return new Vector2(s.X + s.Text.Length * s.Height / 2, s.Y + s.Height / 2);
+		// Full-width characters are as wide as the line is high, the others half as wide.
+		float w = s.Text.Sum(c => c < 0x100 ? s.Height / 2 : s.Height);
+		return new Vector2(s.X + w / 2, s.Y + s.Height / 2);
 	}
 
 	public string Report()

@@ -12,6 +12,9 @@ public static class Boot
 	{
 		string save = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(save);
+		// A fresh process: what the device stand-in recorded for an earlier test is gone.
+		Binding.requests.Clear();
+		Binding.gcm_stat = false;
 		return new Host(null, save);
 	}
 
