@@ -480,13 +480,18 @@ public static class GSYS
 	}
 
 	/// <summary>Tile state through gameSystem.route_tile_chk, asked once per tile and search:
-	/// 1 walkable, 2 blocked, 3 outside the area.</summary>
+	/// 1 walkable, 2 blocked (also a tile a character stands on, gameSystem.chr_hit_chk3),
+	/// 3 outside the area.</summary>
 	static int CelState(gameSystem gs, gameSystem.GameLib app, sbyte[] cel, int w, int tx, int ty)
 	{
 		int i = ty * w + tx;
 		if (cel[i] == 0)
 		{
 			int r = gs.route_tile_chk(app, tx, ty);
+			if (r > 0 && gs.chr_hit_chk3(app, app.plyIdx, tx * ROUTE_CEL, ty * ROUTE_CEL) >= 0)
+			{
+				r = 0;
+			}
 			cel[i] = (sbyte)(r > 0 ? 1 : (r == 0 ? 2 : 3));
 		}
 		return cel[i];

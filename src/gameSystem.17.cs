@@ -15,7 +15,9 @@ public partial class gameSystem
 {
     short[][] map_monster_group_tbl = { new short[] { 0 } };	//[encounter area (map_emy_data)] monster groups (monster_group_tbl rows), one drawn at random
     short[][] map_area_name_tbl;
-    int[] map_item_max_tbl;
+    // [map number scr_hensu[460], 0..99 (tbox_all_close)] treasure boxes kept per map: 10 each. The
+    // opened bits go 16 per word from scr_hensu[481]; 1000 bits end at scr_hensu[543], below [554].
+    int[] map_item_max_tbl = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat(10, 100));
     static int screen_shot_timer;
 	static int screen_shot_timer2;
     // Map names by map-name number (scr_hensu[421], the field number; 31 is the highest the code sets;

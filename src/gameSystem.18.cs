@@ -1,7 +1,8 @@
 public partial class gameSystem{
 
 	private int[] top_msg_col_tbl;
-	private int[,]    skill_icon_idx_tbl;
+	//{icon pattern, first skill, end skill (not included)}: every skill without its own icon uses the first skill icon (75)
+	private int[,]    skill_icon_idx_tbl = { { 75, 0, 124 } };
 
 
 	private static readonly string[] skill_name_tbl = {

@@ -10,17 +10,22 @@ public partial class gameSystem {
     /// Three reward item ids per goal, at goal*3 + stage. Id 245 is paid out as tickets and 247 as
     /// paid currency; any other id goes through item_chk.
     /// </summary>
-    private int[] trophy_housyuu_tbl;
+    private int[] trophy_housyuu_tbl = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat(245, 28 * 3));	//どの報酬もギフトチケット
     /// <summary>
     /// Two shorts per reward, at (goal*3 + stage)*2: the count, then a sys_save index. A nonzero
     /// index marks a reward claimable once across all save data; 0 means an ordinary reward.
     /// </summary>
     private short[] trophy_housyuu_num_tbl = make_trophy_housyuu_num_tbl( 28 );
-    private short[][] jinkei_data_tbl;
-    string[] rireki_str_tbl;
-    string[] e_rireki_str_tbl;
-    string[] jinkei_name_list;
-    string[] e_jinkei_name_list;
+    //[絆エリア番号] {解放に使うプレート (アイテム242) の数, 星の数}
+    private short[][] jinkei_data_tbl = {
+        new short[] { 1, 1 }, new short[] { 1, 1 }, new short[] { 1, 1 }, new short[] { 1, 1 },
+    };
+    //[目標] 履歴画面の目標名 (rireki_hen_tbl と同じ 28 行、どれもクエストのクリア数)
+    string[] rireki_str_tbl = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat("クエストをクリアする", 28));
+    string[] e_rireki_str_tbl = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat("Clear quests", 28));
+    //[絆エリア番号] 名前 (scr_hensu[4675 + 組 * 3 + キャラ] と btl_jinkei_type もこの番号)
+    string[] jinkei_name_list = { "絆エリア1", "絆エリア2", "絆エリア3", "絆エリア4" };
+    string[] e_jinkei_name_list = { "Bond Area 1", "Bond Area 2", "Bond Area 3", "Bond Area 4" };
 
     /// <summary>
     /// Achievement menu. Seven pages of four goals each, so a goal's index is selGrp*4 + selOpt.

@@ -922,7 +922,18 @@ public partial class gameSystem
 
 
     //体形
-    private string[] jinkei_setumei_list;
-    private string[] e_jinkei_setumei_list;
+    //[絆エリア番号 * 2 + 行] 説明 2 行
+    private string[] jinkei_setumei_list = {
+        "絆エリア1の効果が発動する。", "",
+        "絆エリア2の効果が発動する。", "",
+        "絆エリア3の効果が発動する。", "",
+        "絆エリア4の効果が発動する。", "",
+    };
+    private string[] e_jinkei_setumei_list = {
+        "Triggers the effect of Bond Area 1.", "",
+        "Triggers the effect of Bond Area 2.", "",
+        "Triggers the effect of Bond Area 3.", "",
+        "Triggers the effect of Bond Area 4.", "",
+    };
 
 }

@@ -6,10 +6,10 @@ using UnityEngine.UI;
 
 public partial class gameSystem
 {
-	//天星石購入ボタン [0: キー操作, 1: タッチ操作]{位置, 枠(キー KEY_DIR_30), 文字}
+	//天星石購入ボタン [0: キー操作, 1: タッチ操作]{位置, 枠(キー KEY_DIR_30), 天星石アイコン, ＋}（日英共通なので文字は＋のみ）
 	private LayoutItem[][] layoutItemButtonKakinPointShop = {
-		new LayoutItem[] { new LayoutItem(706, 460, 100, 100, 100, 100), new LayoutItem(4, 0, 0, 200, 60, 100, KEY_DIR_30), new LayoutItem("天星石購入", 100, 16, 26, 0xffffff, 0, 1) },
-		new LayoutItem[] { new LayoutItem(706, 460, 100, 100, 100, 100), new LayoutItem(4, 0, 0, 200, 60, 100, KEY_DIR_30), new LayoutItem("天星石購入", 100, 16, 26, 0xffffff, 0, 1) },
+		new LayoutItem[] { new LayoutItem(706, 460, 100, 100, 100, 100), new LayoutItem(4, 0, 0, 200, 60, 100, KEY_DIR_30), new LayoutItem(192, 60, 14, 100, 100, 100, 100, 0), new LayoutItem("＋", 130, 14, 30, 0xffffff, 0, 1) },
+		new LayoutItem[] { new LayoutItem(706, 460, 100, 100, 100, 100), new LayoutItem(4, 0, 0, 200, 60, 100, KEY_DIR_30), new LayoutItem(192, 60, 14, 100, 100, 100, 100, 0), new LayoutItem("＋", 130, 14, 30, 0xffffff, 0, 1) },
 	};
 	private int idxSaveCharMsg;
 	private LayoutItem[] layoutItemThanksDialog;

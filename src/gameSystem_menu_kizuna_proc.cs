@@ -3,10 +3,17 @@ using System.Text;
 
 public partial class gameSystem
 {
-    private short[][] jinkei_kumiawase_tbl;
-    private byte[][] jinkei_narabi_tbl;
-    private string[] jinkei_type_name;
-    private string[] e_jinkei_type_name;
+    //[絆エリア番号] 解放に必要な仲間 (0〜: 仲間番号, 110〜: 職業, 130〜: 種族, 137: 四天王)。最大 4 つ
+    private short[][] jinkei_kumiawase_tbl = {
+        new short[] { 0 }, new short[] { 1 }, new short[] { 2 }, new short[] { 3 },
+    };
+    //[タブ] 並べる絆エリア番号。タブ 4 (荒野) は空なので表示されない
+    private byte[][] jinkei_narabi_tbl = {
+        new byte[] { 0 }, new byte[] { 1 }, new byte[] { 2 }, new byte[] { 3 }, new byte[] { },
+    };
+    //[タブ] 名前 (jinkei_type_max = 5)
+    private string[] jinkei_type_name = { "絆1", "絆2", "絆3", "絆4", "荒野" };
+    private string[] e_jinkei_type_name = { "Bond 1", "Bond 2", "Bond 3", "Bond 4", "Wilds" };
 
 	void menu_kizuna_draw(GameLib app)
 	{

@@ -1,5 +1,8 @@
 public partial class gameSystem {
-    private int[] skill_start_tbl;
+    // [group] first skill of each group; group n ends where group n + 1 starts. Group = character
+    // (use_skill_list_set mode 18, zoku = character) or skill tab (modes 9..13). Each character's
+    // group holds the one skill the skill tab ties to it, KEY_DIR_4 + character (18 + n).
+    private int[] skill_start_tbl = { 18, 19, 20, 21, 22, 23, 24, 25, 26 };
     private void tropy_data_achivement_exec(GameLib app) {
         // Each row pairs an ach_tbl id with the first trophy number of its run. The {-1, -1} row
         // never matches, because a hidx of -1 is rejected before the loop.

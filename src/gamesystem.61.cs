@@ -8,10 +8,12 @@ public partial class gameSystem {
 
 
 
-				private int[][]		sub_quest_item_tbl		= null;
+				//[quest number - 100] reward {type, value, count}: type 4 = value gold (scr_hensu 416); every sub quest 100 gold
+				private int[][]		sub_quest_item_tbl		= System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, 100), n => new int[] { 4, 100, 0 }));
 				//[quest number - 100] (quests 100..199, flags scr_flg[500..599]) {type, index, threshold} rows: met once its own quest flag reaches 2 (cleared)
 				private int[][,]	sub_quest_clear_tbl		= System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, 100), n => new int[,] { { 0, 500 + n, 2 } }));
-				private int[][,]	sub_quest_hensu_tbl		= null;
+				//[quest number - 100] {type, index, value} writes after the reward: its own quest flag scr_flg[500 + n] becomes 3 (reward received)
+				private int[][,]	sub_quest_hensu_tbl		= System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, 100), n => new int[,] { { 0, 500 + n, 3 } }));
 				private int[]		mayose_gauge_kijyun		= null;
 
 

@@ -35,9 +35,10 @@ public static class Boot
 	}
 
 	/// <summary>Title, New Game, the licence prompt, difficulty Normal (tapped twice), into the field (gamPha 13).</summary>
-	public static Host ToField()
+	public static Host ToField(Host h = null)
 	{
-		Host h = ToTitle();
+		h = h ?? ToTitle();
+		Assert.True(h.RunUntil(() => h.Phase == 7 && h.Find("New Game") != null, 300), h.Report());
 		Tap(h, "New Game");
 		Assert.True(h.RunUntil(() => h.Phase == 113 && h.Find("Agree") != null, 120), h.Report());
 		Tap(h, "Agree");
