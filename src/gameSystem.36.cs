@@ -1,21 +1,19 @@
 public partial class gameSystem {
     public const int KEY_DIR_17 = 31;
-    //[0: 広告あり, 1: 広告なし][ボタン番号 = selGrp] → layoutItemKakinTopMenu の番号
-    private int[][]                 layoutItemKakinTopMenuIdxTbl = { new int[] { 0, 1, 2, 3, 4 }, new int[] { 0, 1, 2, 3, 4 } };
+    //[0: 広告あり, 1: 広告なし][ボタン番号 = selGrp] → layoutItemKakinTopMenu の番号（kakin_sel_ctrl_init の項目数 4）
+    private int[][]                 layoutItemKakinTopMenuIdxTbl = { new int[] { 0, 1, 2, 3 }, new int[] { 0, 1, 2, 3 } };
     //課金トップのボタン [番号]{位置, 枠(キー 14 + selGrp), 文字}
     private gameSystem.LayoutItem[][]    layoutItemKakinTopMenu = {
         new LayoutItem[] { new LayoutItem(240, 120, 100, 100, 100, 100), new LayoutItem(4, 0, 0, 480, 56, 100, 14), new LayoutItem("アイテムショップ", 240, 14, 26, 0xffffff, 0, 1) },
         new LayoutItem[] { new LayoutItem(240, 188, 100, 100, 100, 100), new LayoutItem(4, 0, 0, 480, 56, 100, 15), new LayoutItem("武具と仲間召喚", 240, 14, 26, 0xffffff, 0, 1) },
         new LayoutItem[] { new LayoutItem(240, 256, 100, 100, 100, 100), new LayoutItem(4, 0, 0, 480, 56, 100, 16), new LayoutItem("天星石購入", 240, 14, 26, 0xffffff, 0, 1) },
         new LayoutItem[] { new LayoutItem(240, 324, 100, 100, 100, 100), new LayoutItem(4, 0, 0, 480, 56, 100, 17), new LayoutItem("購入情報の取得", 240, 14, 26, 0xffffff, 0, 1) },
-        new LayoutItem[] { new LayoutItem(240, 392, 100, 100, 100, 100), new LayoutItem(4, 0, 0, 480, 56, 100, 18), new LayoutItem("特定商取引法に基づく表記", 240, 14, 26, 0xffffff, 0, 1) },
     };
     private gameSystem.LayoutItem[][]  e_layoutItemKakinTopMenu = {
         new LayoutItem[] { new LayoutItem(240, 120, 100, 100, 100, 100), new LayoutItem(4, 0, 0, 480, 56, 100, 14), new LayoutItem("Item Shop", 240, 14, 26, 0xffffff, 0, 1) },
         new LayoutItem[] { new LayoutItem(240, 188, 100, 100, 100, 100), new LayoutItem(4, 0, 0, 480, 56, 100, 15), new LayoutItem("Summon", 240, 14, 26, 0xffffff, 0, 1) },
         new LayoutItem[] { new LayoutItem(240, 256, 100, 100, 100, 100), new LayoutItem(4, 0, 0, 480, 56, 100, 16), new LayoutItem("Buy ALP", 240, 14, 26, 0xffffff, 0, 1) },
         new LayoutItem[] { new LayoutItem(240, 324, 100, 100, 100, 100), new LayoutItem(4, 0, 0, 480, 56, 100, 17), new LayoutItem("Restore Purchases", 240, 14, 26, 0xffffff, 0, 1) },
-        new LayoutItem[] { new LayoutItem(240, 392, 100, 100, 100, 100), new LayoutItem(4, 0, 0, 480, 56, 100, 18), new LayoutItem("Legal Notice", 240, 14, 26, 0xffffff, 0, 1) },
     };
     
     // 課金（課金[普通はここ]）

@@ -10,7 +10,8 @@ public partial class gameSystem {
 
 
 	private short[] mon_zukan_atama_tbl2;
-	private long[] key_def_tbl;
+	//item_list_ctrl のリスト行 i のタッチキー (タッチ番号 14 + i)。get_sc_key_idx が返す番号 = 行
+	private long[] key_def_tbl = { 1L << 14, 1L << 15, 1L << 16, 1L << 17, 1L << 18 };
 
 	// ----------------------------------------------------
 
