@@ -1724,10 +1724,12 @@ public partial class gameSystem
 				app.not_flip_cnt = 2;
 			}
 		}
-		else if ((app.joyTrg & 16384L) != 0L || (((app.joyOldOffTrg & 1073725440L) != 0L || (app.joyOldOffTrg & 790273982464L) != 0L) && app.menu_act_time == 0))
+		// The confirm key is _KEY_DIR_SELECT: bit 16384 is the tap on touch slot 14 (menu button 0,
+		// or party member 0 in member select), which the tap branches below read.
+		else if ((app.joyTrg & _KEY_DIR_SELECT) != 0L || (((app.joyOldOffTrg & 1073725440L) != 0L || (app.joyOldOffTrg & 790273982464L) != 0L) && app.menu_act_time == 0))
 		{
 			var locked = 0;
-			if (app.show_chr_sel == 0 && (app.joyTrg & 16384L) == 0L)
+			if (app.show_chr_sel == 0 && (app.joyTrg & _KEY_DIR_SELECT) == 0L)
 			{
 				// The shortcut buttons of menu_main_draw: share (KEY_DIR_25), leader change
 				// (KEY_DIR_21), trophies (KEY_DIR_22) and gifts (KEY_DIR_23).
@@ -1762,7 +1764,7 @@ public partial class gameSystem
 					}
 				}
 			}
-			else if (app.show_chr_sel != 0 && (app.joyTrg & 16384L) == 0L)
+			else if (app.show_chr_sel != 0 && (app.joyTrg & _KEY_DIR_SELECT) == 0L)
 			{
 				if ((app.joyTrg & 1032192L) != 0L)
 				{

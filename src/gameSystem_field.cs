@@ -57,7 +57,7 @@ public partial class gameSystem
 	/// 空文字はファイルなし。
 	/// </summary>
 	private static readonly string[][] map_ptn_file_tbl = {
-		new string[] { "map/map_000_0", "", "", "map/map_000_3", "map/map_000_4", "", "", "map/map_000_7" },
+		new string[] { "map/map_000_0", "", "", "map/map_000_3", "map/map_000_4", "map/map_000_5", "", "map/map_000_7" },
 	};
 
 	/// <summary>
