@@ -37,6 +37,7 @@ public partial class gameSystem
 				{
 					app.scr_hensu[437] = 1;
 					app.scr_hensu[438] = 0;
+					app.cptDrw &= -67108865;
 				}
 				else
 				{
@@ -53,7 +54,8 @@ public partial class gameSystem
 					this.snd_req_sub(app, gameSystem.KEY_DIR_10, 1);
 					app.sys_save[gameSystem.KEY_DIR_ASTER] = 1;
 					this.data_idx_save(app, app.sys_save, 0, 0, 356);
-					this.menu_kakin_save_init(app);
+					// Opened from an event (message game 8) the shop is no menu: the save list opens over it.
+					if (app.kakin_shop_flg == 0) this.kakin_menu_save_init(app, 2); else this.menu_kakin_save_init(app);
 				}
 			}
 			else
