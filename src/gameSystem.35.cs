@@ -18,7 +18,7 @@ public partial class gameSystem
 		int seedOver;
 		this.checkWaitGoKakinPointThread(app);
 		this.checkLockJoy(app, this.isWaitGoKakinPointThread());
-		// This bit is set on every frame the shop runs, and the event-lottery exit clears it.
+		// This bit is set on every frame the shop runs, and the event exits (shop, lottery) clear it.
 		app.cptDrw |= 67108864;
 		// Outside shop mode, an open menu takes the frame. This early return still calls
 		// returnLockJoy, which the end of the method would otherwise do.

@@ -38,6 +38,20 @@ public class MenuTests
 		Assert.Empty(PlayerLoopStandIn.Errors);
 	}
 
+	[Theory]
+	[InlineData("Monsters", "New Search")]
+	[InlineData("Options", "Message Speed")]
+	public void SystemSubmenuOpensAndBacksOutToTheSystemMenu(string item, string shown)
+	{
+		Host h = OpenMenu();
+		Entry(h, 7);
+		Boot.Tap(h, item, 20);
+		Assert.True(h.RunUntil(() => h.Find(shown) != null, 60), h.Report());
+		h.KeyAt(h.FrameNo, KeyCode.Escape);
+		Assert.True(h.RunUntil(() => h.Find(shown) == null && h.Find(item) != null, 60), h.Report());
+		Assert.Empty(PlayerLoopStandIn.Errors);
+	}
+
 	[Fact]
 	public void SystemTitleAsksAndReturnsToTheTitle()
 	{
