@@ -1,0 +1,73 @@
+// The point shop, opened by the clerk NPC's event: buying points ends unpaid, and a gacha draw spends points.
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+public class PointShopTests
+{
+	static int Points(Host h) => (int)typeof(gameSystem).GetMethod("kakin_dat_get", BindingFlags.NonPublic | BindingFlags.Instance)
+		.Invoke(h.Game, new object[] { h.Game.gameLibWork });
+
+	static void TapSlot(Host h, int n, int after = 20) =>
+		h.Tap(gameSystem.sys_button_key[n, 0] + gameSystem.sys_button_key[n, 2] / 2f,
+			gameSystem.sys_button_key[n, 1] + gameSystem.sys_button_key[n, 3] / 2f, after);
+
+	/// <summary>Talks to the clerk left of the start; on the first visit the shop takes a save file; ends on the shop's top.</summary>
+	static Host ToShopTop()
+	{
+		Host h = Boot.ToField();
+		h.Run(60);
+		h.KeyAt(h.FrameNo, KeyCode.LeftArrow, 4); h.Run(20);
+		h.KeyAt(h.FrameNo, KeyCode.Return, 2);
+		Assert.True(h.RunUntil(() => h.Find("Welcome!") != null, 120), h.Report());
+		h.Run(30);
+		h.KeyAt(h.FrameNo, KeyCode.Return, 2); h.Run(40);
+		Boot.Tap(h, "OK", 30);
+		Assert.True(h.RunUntil(() => gameSystem.sys_button_key[18, 0] != -1, 60), h.Report());
+		TapSlot(h, 18);
+		Boot.Tap(h, "Yes", 20);
+		TapSlot(h, 14, 30);
+		Assert.True(h.RunUntil(() => h.Find("Buy ALP") != null && h.Find("Summon") != null, 60), h.Report());
+		return h;
+	}
+
+	[Fact]
+	public void BuyingPointsEndsUnpaidAndLeavesTheBalance()
+	{
+		Host h = ToShopTop();
+		int points = Points(h), buys = Binding.priritec_buy_count;
+		Boot.Tap(h, "Buy ALP");
+		Boot.Tap(h, "Buy ALP");
+		Assert.True(h.RunUntil(() => h.Find("You can buy ALP.") != null, 60), h.Report());
+		Boot.Tap(h, "Press A to confirm.", 2);
+		Assert.True(h.RunUntil(() => Binding.priritec_buy_count == buys + 1, 200), h.Report());
+		Assert.True(h.RunUntil(() => h.Find("Buy ALP") != null && h.Find("Summon") != null, 120), h.Report());
+		Assert.Equal("priritec_point_buy unpaid", Binding.requests.Last());
+		Assert.Equal(points, Points(h));
+		h.KeyAt(h.FrameNo, KeyCode.Escape, 2);
+		h.Run(40);
+		Assert.Equal(13, h.Phase);
+		Assert.Null(h.Find("Buy ALP"));
+		Assert.Empty(PlayerLoopStandIn.Errors);
+	}
+
+	[Fact]
+	public void ASingleGachaDrawSpendsPointsAndGivesAWeapon()
+	{
+		Host h = ToShopTop();
+		var g = h.Game.gameLibWork;
+		int points = Points(h), held = g.scr_hensu[1860];
+		Boot.Tap(h, "Summon");
+		Boot.Tap(h, "Summon", 20);
+		TapSlot(h, 14);                        // a single draw, 100 points
+		Boot.Tap(h, "Yes", 10);
+		Assert.True(h.RunUntil(() => h.Find("Skip") != null, 120), h.Report());
+		Boot.Tap(h, "Skip");
+		Assert.True(h.RunUntil(() => h.Strings.Any(s => s.Contains("received!")), 300), h.Report());
+		Assert.Equal(points - 100, Points(h));
+		Assert.Equal(-1, held);
+		Assert.NotEqual(-1, g.scr_hensu[1860]);
+		Assert.Empty(PlayerLoopStandIn.Errors);
+	}
+}
