@@ -53,6 +53,25 @@ public class PointShopTests
 	}
 
 	[Fact]
+	public void APaidPurchaseAddsWhatTheStoreReports()
+	{
+		Host h = ToShopTop();
+		int points = Points(h);
+		// Only a test makes the store stand-in answer paid.
+		Binding.paid = true;
+		Binding.paid_points = 500;
+		try
+		{
+			Boot.Tap(h, "Buy ALP");
+			Boot.Tap(h, "Buy ALP");
+			Assert.True(h.RunUntil(() => h.Find("You can buy ALP.") != null, 60), h.Report());
+			Boot.Tap(h, "Press A to confirm.", 2);
+			Assert.True(h.RunUntil(() => Points(h) == points + 500, 300), h.Report());
+		}
+		finally { Binding.paid = false; Binding.paid_points = 0; }
+	}
+
+	[Fact]
 	public void ASingleGachaDrawSpendsPointsAndGivesAWeapon()
 	{
 		Host h = ToShopTop();
@@ -68,6 +87,26 @@ public class PointShopTests
 		Assert.Equal(points - 100, Points(h));
 		Assert.Equal(-1, held);
 		Assert.NotEqual(-1, g.scr_hensu[1860]);
+		Assert.Empty(PlayerLoopStandIn.Errors);
+	}
+
+	[Fact]
+	public void ElevenDrawsPlayTheResultAnimationAndGiveElevenWeapons()
+	{
+		Host h = ToShopTop();
+		var g = h.Game.gameLibWork;
+		int points = Points(h);
+		Boot.Tap(h, "Summon");
+		Boot.Tap(h, "Summon", 20);
+		TapSlot(h, 15);                        // eleven draws, 1000 points
+		Boot.Tap(h, "Yes", 10);
+		Assert.Equal(points - 1000, Points(h));
+		// The opening effect ends by itself; then the results are laid out for choosing.
+		var field = typeof(gameSystem).GetField("GatyaObject", BindingFlags.NonPublic | BindingFlags.Instance);
+		gameSystem.Gatya.Object Anim() => (gameSystem.Gatya.Object)field.GetValue(h.Game);
+		Assert.True(h.RunUntil(() => Anim() != null && Anim().endAnimation, 900), h.Report());
+		Assert.Equal(11, Anim().GetList().Count);
+		Assert.Equal(11, Enumerable.Range(1860, 11).Count(i => g.scr_hensu[i] != -1));
 		Assert.Empty(PlayerLoopStandIn.Errors);
 	}
 }
