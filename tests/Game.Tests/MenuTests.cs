@@ -21,12 +21,14 @@ public class MenuTests
 	[InlineData(1, "Main Quest")]
 	[InlineData(2, "Adventurer")]
 	[InlineData(3, "Formation")]
+	[InlineData(4, "Whose weapon will you upgrade?")]
 	[InlineData(5, "Choose a character and the part to change.")]
 	[InlineData(7, "Monsters")]
 	public void EntryOpensItsScreenAndBacksOut(int entry, string shown)
 	{
 		Host h = OpenMenu();
 		Entry(h, entry);
+		if (entry == 4) h.Tap(480, 300, 20);  // customisation opens on an explanation page first
 		Assert.True(h.RunUntil(() => h.Find(shown) != null, 60), h.Report());
 		h.KeyAt(h.FrameNo, KeyCode.Escape);
 		h.Run(40);
