@@ -45,14 +45,16 @@ public sealed class Host
 	/// <summary>The game's phase (gamPha).</summary>
 	public int Phase => Game.gameLibWork.gamPha;
 
-	/// <summary>Taps logical (x, y) of the 960x640 layout: finger down at frame `at`, up two frames later.</summary>
+	/// <summary>Taps logical (x, y) of the 960x640 layout: finger down at frame `at`, lifted five frames later
+	/// (a short finger tap; the game skips input on up to four frames after some screen changes).</summary>
 	public void TapAt(int at, float x, float y)
 	{
 		Vector2 p = new Vector2(x, 640 - y);
 		script.Add((at, () => Input.SetTouches(new Touch { fingerId = 0, position = p, phase = TouchPhase.Began })));
-		script.Add((at + 1, () => Input.SetTouches(new Touch { fingerId = 0, position = p, phase = TouchPhase.Stationary })));
-		script.Add((at + 2, () => Input.SetTouches(new Touch { fingerId = 0, position = p, phase = TouchPhase.Ended })));
-		script.Add((at + 3, () => Input.SetTouches()));
+		for (int i = 1; i < 5; i++)
+			script.Add((at + i, () => Input.SetTouches(new Touch { fingerId = 0, position = p, phase = TouchPhase.Stationary })));
+		script.Add((at + 5, () => Input.SetTouches(new Touch { fingerId = 0, position = p, phase = TouchPhase.Ended })));
+		script.Add((at + 6, () => Input.SetTouches()));
 	}
 
 	/// <summary>Holds a key from frame `at` for `hold` frames.</summary>
@@ -73,7 +75,7 @@ public sealed class Host
 	public void Run(int frames) { for (int i = 0; i < frames; i++) Frame(); }
 
 	/// <summary>Taps (x, y) now and runs until the tap is released and `after` more frames passed.</summary>
-	public void Tap(float x, float y, int after = 10) { TapAt(FrameNo, x, y); Run(4 + after); }
+	public void Tap(float x, float y, int after = 10) { TapAt(FrameNo, x, y); Run(7 + after); }
 
 	/// <summary>Runs frames until `until` holds or `max` frames passed; returns whether it held.</summary>
 	public bool RunUntil(Func<bool> until, int max = 600)

@@ -21,7 +21,7 @@ public class EventTests
 		Assert.True(h.RunUntil(() => h.Find("Hello!") != null, 120), h.Report());
 		// The text types out a few characters a frame.
 		Assert.True(h.RunUntil(() => h.Strings.Contains("This is the village where it all begins."), 200), h.Report());
-		for (int i = 0; i < 3 && h.Find("Hello!") != null; i++) Press(h, KeyCode.Return, 40);
+		for (int i = 0; i < 3 && h.Find("Hello!") != null; i++) h.Tap(480, 320, 40);   // a tap closes the window
 		Assert.Null(h.Find("Hello!"));
 		// The event is over: the player walks again.
 		int x = h.Game.gameLibWork.gchr_x[h.Game.gameLibWork.plyIdx];
