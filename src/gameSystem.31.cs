@@ -362,11 +362,6 @@ public partial class gameSystem
 
 
     /// <summary>
-    /// Tap keys: entry i is the bit of user-key slot 14 + i. (sc_key_tbl of gameSystem.63.cs maps hard keys.)
-    /// </summary>
-    static readonly long[] tap_sc_key_tbl = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(14, 50), b => 1L << b));
-
-    /// <summary>
     /// Returns the lowest table index whose mask shares a bit with key, or -1 when none does.
     /// </summary>
     int get_sc_key_idx(long key)
@@ -374,9 +369,10 @@ public partial class gameSystem
         int i;
         int r_key = -1;
 
-        for (i = 0; i < tap_sc_key_tbl.Length; i++)
+        // Index i is user-key slot 14 + i (sc_key_tbl of gameSystem.63.cs maps hard keys, not slots).
+        for (i = 0; 14 + i < KEY_ALL_WORK_IDX; i++)
         {
-            if ((key & tap_sc_key_tbl[i]) != 0)
+            if ((key & key_idx_flg_tbl[14 + i]) != 0)
             {
                 r_key = i;
                 break;
@@ -387,7 +383,7 @@ public partial class gameSystem
     }
 
     /// <summary>
-    /// tap_sc_key_tbl index 0 matches user-key slot 14, so keySta must be at least 14. keySta-14+keyCnt
+    /// Index 0 matches user-key slot 14, so keySta must be at least 14. keySta-14+keyCnt
     /// must not pass the table end. Example: keySta 16, keyCnt 3 ORs entries 2..4.
     /// </summary>
     long tap_key_get(int keySta, int keyCnt)
@@ -398,7 +394,7 @@ public partial class gameSystem
 
         long key = 0;
         for (i = keySta; i < keySta + keyCnt; i++)
-            key |= tap_sc_key_tbl[i];
+            key |= key_idx_flg_tbl[14 + i];
 
         return key;
     }
