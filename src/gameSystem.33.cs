@@ -382,17 +382,10 @@ public partial class gameSystem
         app.selEqu = 1;
         app.selAsk = 0;
         app.selSubMnu = 0;
-        int mayose_idx = -1;
+        int mayose_idx = mayose_idx_get(app);
 
-        if(app.scr_hensu[460] > 0)
+        if(mayose_idx >= 0)
         {
-            int grp_idx = monster_group_get(app, app.gchr_x[app.plyIdx] / app.map_cel_size, app.gchr_y[app.plyIdx] / app.map_cel_size, 1);
-            if(grp_idx >= 0)
-            {
-                // Only even positions of map_mayose_dat_tbl are read. For example, group 3 reads
-                // index 6.
-                mayose_idx = map_mayose_dat_tbl[(grp_idx * 2)];
-            }
             if(app.scr_hensu[438] == KEY_DIR_SC_UP && app.scr_hensu[1436 + mayose_idx] != 100)
             {
                 // Value 100 widens the level bounds to 0..5 (see mayose_lv_min_get and
@@ -411,13 +404,104 @@ public partial class gameSystem
         app.scr_flg[177] = 3;
     }
 
-    private void mayose_ctrl(GameLib app)
+    /// <summary>
+    /// The lure setting's slot for the encounter group under the player, as the encounter check
+    /// reads it, or -1 off the encounter area. Only even positions of map_mayose_dat_tbl are read.
+    /// For example, group 3 reads index 6.
+    /// </summary>
+    private int mayose_idx_get(GameLib app)
     {
-
+        int grp_idx = monster_group_get(app, app.gchr_x[app.plyIdx] / app.map_cel_size, app.gchr_y[app.plyIdx] / app.map_cel_size, 1);
+        return (grp_idx >= 0) ? map_mayose_dat_tbl[(grp_idx * 2)] : -1;
     }
 
+    /// <summary>
+    /// Lure input. The cursor selEqu counts from the lowest open button (mayose_lv_min_get) up to
+    /// the last one below mayose_lv_max_get. Confirming stores the button in scr_hensu[1396 + idx],
+    /// the setting the encounter check reads; back leaves it as it was. Either way the message
+    /// game ends. Off the encounter area there is nothing to set and it ends at once.
+    /// </summary>
+    private void mayose_ctrl(GameLib app)
+    {
+        int kk_flag = 0;
+        int old_sel;
+        int mayose_idx = mayose_idx_get(app);
+
+        app.cptDrw |= 0x400000;
+
+        if(mayose_idx < 0)
+        {
+            app.scr_hensu[437] = 1;
+            app.scr_hensu[438] = 0;
+            app.not_flip_cnt = 1;
+            return;
+        }
+        int lv_min = mayose_lv_min_get(app, mayose_idx);
+        sel_ctrl_init(app, 1, app.selEqu, mayose_lv_max_get(app, mayose_idx) - lv_min);
+        app.selEqu = (sbyte)app.selNum;
+
+        // Touching an open button moves the cursor there (the highlighted one takes no touch);
+        // touching the message window below (key 19) confirms.
+        if(((app.joyCnt & 0x04c1)) == 0 &&
+           (app.joyOldOffTrg & 0x7c000) != 0)
+        {
+            old_sel = get_sc_key_idx(app.joyOldOffTrg & 0x7c000) - lv_min;
+            if(app.selEqu != old_sel)
+            {
+                app.selEqu = (sbyte)old_sel;
+                snd_req_sub(app, KEY_DIR_9, 1);
+            }
+        }
+        else if(((app.joyCnt & 0x04c1)) == 0 &&
+                (app.joyOldOffTrg & 0x80000) != 0)
+        {
+            kk_flag = 1;
+        }
+
+        if((app.joyTrg & _KEY_DIR_SOFT1) != 0 || (app.joyTrg & _KEY_DIR_SELECT) != 0 || kk_flag != 0)
+        {
+            snd_req_sub(app, KEY_DIR_10, 1);
+            if((app.joyTrg & _KEY_DIR_SOFT1) == 0)
+            {
+                app.scr_hensu[1396 + mayose_idx] = (short)(lv_min + app.selEqu);
+            }
+            app.scr_hensu[437] = 1;
+            app.scr_hensu[438] = 0;
+            app.not_flip_cnt = 1;
+        }
+        else
+        {
+            app.selEqu = (sbyte)sel_ctrl(app);
+        }
+    }
+
+    /// <summary>
+    /// The lure screen: the five-step gauge of mayose_gauge_draw with the cursor on
+    /// mayose_lv_min_get + selEqu, over a message naming the choice. selSubMnu 1 adds that the gauge
+    /// was just filled.
+    /// </summary>
     private void mayose_draw(GameLib app)
     {
+        int mayose_idx = mayose_idx_get(app);
+
+        if(mayose_idx < 0)
+        {
+            return;
+        }
+        back_mesh_draw(app);
+        window_draw(app, 0, 130, 960, 240, 1, 0, 100, 100);
+        mayose_gauge_draw(app, 180, 220, 0, mayose_idx, mayose_lv_min_get(app, mayose_idx) + app.selEqu);
+
+        msg_window_draw(app, 0 , 480 + screen_ofy , 0);
+        __setColor(app, 0xffffff);
+        setFont(0, KEY_DIR_16);
+        if (japan) {
+            drawString_sub(app, (app.selSubMnu != 0) ? "魔寄せゲージが満タンになった！" : "モンスターの出現率を選んでください。", KEY_ALL_WORK_IDX, 480 + screen_ofy + KEY_DIR_11, 0);
+        }
+        else {
+            drawString_sub(app, (app.selSubMnu != 0) ? "The lure gauge is full!" : "How often should monsters appear here?", KEY_ALL_WORK_IDX, 480 + screen_ofy + KEY_DIR_11, 0);
+        }
+        sys_key_req(19, 0, 480 + screen_ofy, 960, 160, 1, 2);
     }
 
     /// <summary>

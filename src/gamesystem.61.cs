@@ -14,7 +14,7 @@ public partial class gameSystem {
 				private int[][,]	sub_quest_clear_tbl		= System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, 100), n => new int[,] { { 0, 500 + n, 2 } }));
 				//[quest number - 100] {type, index, value} writes after the reward: its own quest flag scr_flg[500 + n] becomes 3 (reward received)
 				private int[][,]	sub_quest_hensu_tbl		= System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, 100), n => new int[,] { { 0, 500 + n, 3 } }));
-				private int[]		mayose_gauge_kijyun		= null;
+				private int[]		mayose_gauge_kijyun		= { 100, KEY_DIR_ANA_ALL, 0, KEY_DIR_ANA_ALL, 100 };	//[lure button 0..4] gauge value scr_hensu[1436 + idx] needed to open it (the steps of mayose_lv_min_get / mayose_lv_max_get)
 
 
 
