@@ -425,54 +425,52 @@ public partial class gameSystem
     {
         int kk_flag = 0;
         int old_sel;
+        int lv_min;
         int mayose_idx = mayose_idx_get(app);
 
         app.cptDrw |= 0x400000;
 
-        if(mayose_idx < 0)
+        if(mayose_idx >= 0)
         {
-            app.scr_hensu[437] = 1;
-            app.scr_hensu[438] = 0;
-            app.not_flip_cnt = 1;
-            return;
-        }
-        int lv_min = mayose_lv_min_get(app, mayose_idx);
-        sel_ctrl_init(app, 1, app.selEqu, mayose_lv_max_get(app, mayose_idx) - lv_min);
-        app.selEqu = (sbyte)app.selNum;
+            lv_min = mayose_lv_min_get(app, mayose_idx);
+            sel_ctrl_init(app, 1, app.selEqu, mayose_lv_max_get(app, mayose_idx) - lv_min);
+            app.selEqu = (sbyte)app.selNum;
 
-        // Touching an open button moves the cursor there (the highlighted one takes no touch);
-        // touching the message window below (key 19) confirms.
-        if(((app.joyCnt & 0x04c1)) == 0 &&
-           (app.joyOldOffTrg & 0x7c000) != 0)
-        {
-            old_sel = get_sc_key_idx(app.joyOldOffTrg & 0x7c000) - lv_min;
-            if(app.selEqu != old_sel)
+            // Touching an open button moves the cursor there (the highlighted one takes no
+            // touch); touching the message window below (key 19) confirms.
+            if(((app.joyCnt & 0x04c1)) == 0 &&
+               (app.joyOldOffTrg & 0x7c000) != 0)
             {
-                app.selEqu = (sbyte)old_sel;
-                snd_req_sub(app, KEY_DIR_9, 1);
+                old_sel = get_sc_key_idx(app.joyOldOffTrg & 0x7c000) - lv_min;
+                if(app.selEqu != old_sel)
+                {
+                    app.selEqu = (sbyte)old_sel;
+                    snd_req_sub(app, KEY_DIR_9, 1);
+                }
             }
-        }
-        else if(((app.joyCnt & 0x04c1)) == 0 &&
-                (app.joyOldOffTrg & 0x80000) != 0)
-        {
-            kk_flag = 1;
-        }
+            else if(((app.joyCnt & 0x04c1)) == 0 &&
+                    (app.joyOldOffTrg & 0x80000) != 0)
+            {
+                kk_flag = 1;
+            }
 
-        if((app.joyTrg & _KEY_DIR_SOFT1) != 0 || (app.joyTrg & _KEY_DIR_SELECT) != 0 || kk_flag != 0)
-        {
-            snd_req_sub(app, KEY_DIR_10, 1);
-            if((app.joyTrg & _KEY_DIR_SOFT1) == 0)
+            if((app.joyTrg & _KEY_DIR_SOFT1) == 0 && ((app.joyTrg & _KEY_DIR_SELECT) != 0 || kk_flag != 0))
             {
                 app.scr_hensu[1396 + mayose_idx] = (short)(lv_min + app.selEqu);
             }
-            app.scr_hensu[437] = 1;
-            app.scr_hensu[438] = 0;
-            app.not_flip_cnt = 1;
+            else if((app.joyTrg & _KEY_DIR_SOFT1) == 0)
+            {
+                app.selEqu = (sbyte)sel_ctrl(app);
+                return;
+            }
+            snd_req_sub(app, KEY_DIR_10, 1);
         }
-        else
-        {
-            app.selEqu = (sbyte)sel_ctrl(app);
-        }
+
+        app.scr_hensu[437] = 1;
+        app.scr_hensu[438] = 0;
+        app.cptDrw &= ~0x400000;
+        shared_data.key_spr_not_draw = 0;
+        app.not_flip_cnt = 1;
     }
 
     /// <summary>
@@ -595,6 +593,7 @@ public partial class gameSystem
                 app.scr_hensu[269] = 99;
                 app.scr_hensu[437] = 1;
                 app.scr_hensu[438] = 0;
+                app.cptDrw &= ~0x040000;
                 app.not_flip_cnt = 1;
             }	
             else if((app.joyTrg & _KEY_DIR_SELECT) != 0 || kk_flag != 0)
@@ -735,6 +734,7 @@ public partial class gameSystem
                     // The fee is deducted only after the entry data has been written.
                     hen_gold_add(app, tougijyou_info_tbl[(app.selEqu * 3) + app.selMnu ,1] * -1);
 
+                    app.cptDrw &= ~0x040000;
                     app.not_flip_cnt = 1;
                 }
                 else
