@@ -667,6 +667,9 @@ public partial class gameSystem
 			app.zenmetu_flg = true;
 			app.battle_flg = false;
 			app.battle_end_flg = true;
+			// The party-fallen flag a script reads after a battle it survives (mode 2); reviving
+			// clears it again with the three above.
+			app.scr_flg[KEY_DIR_24] = 1;
 			app.btl_menu_move_set_flg = true;
 			if (japan) {
 				btl_msg_log_set(app, string.Empty, "全滅した…", 60);
