@@ -110,6 +110,35 @@ public class LureArenaTests
 	}
 
 	[Fact]
+	public void AnArenaBattleLostAndQuitComesBackToTheScriptAsALoss()
+	{
+		Host h = Boot.ToField();
+		var g = h.Game.gameLibWork;
+		ToRow9Npc(h, 6);
+		EnterBronzeEasy(h);
+		Assert.True(h.RunUntil(() => h.Find("Round 1. Fight!") != null, 60), h.Report());
+		h.Run(20);
+		h.Tap(480, 560, 40);
+		Assert.True(h.RunUntil(() => h.Phase == 34 && g.btl_pha == 2, 600), "no battle: " + h.Report());
+		while (h.Phase == 34 && !g.zenmetu_flg)
+			if (h.RunUntil(() => g.btl_pha == 2 || g.zenmetu_flg, 600) && !g.zenmetu_flg) h.Tap(718, 606);   // Guard
+		Assert.True(h.RunUntil(() => g.btl_pha == 5, 600), h.Report());
+		h.Tap(480, 320);
+		// A battle the script survives offers "Quit Battle" where a field battle offers the title.
+		Assert.True(h.RunUntil(() => h.Find("Quit Battle") != null, 120), "no game over: " + h.Report());
+		Boot.Tap(h, "Quit Battle");
+		Boot.Tap(h, "Quit Battle");
+		Assert.True(h.RunUntil(() => h.Find("Is this okay?") != null, 60), h.Report());
+		Boot.Tap(h, "Yes");
+		Boot.Tap(h, "Yes");
+		Assert.True(h.RunUntil(() => h.Find("You lost.") != null, 300), h.Report());
+		Assert.Equal(13, h.Phase);
+		Assert.Equal(0, g.scr_flg[120]);
+		Assert.Equal(0, g.scr_flg[142]);
+		Assert.Empty(PlayerLoopStandIn.Errors);
+	}
+
+	[Fact]
 	public void WithTooLittleGoldTheArenaRefusesAndLeavingIsNoEntry()
 	{
 		Host h = Boot.ToField();
