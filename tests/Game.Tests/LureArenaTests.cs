@@ -15,8 +15,9 @@ public class LureArenaTests
 	/// <summary>Talks to the NPC faced and waits for its line, then taps the line on to its message game.</summary>
 	static void Talk(Host h, string line)
 	{
-		Press(h, KeyCode.Return);
-		Assert.True(h.RunUntil(() => h.Find(line) != null, 120), h.Report());
+		// Right after a message closes the first Return can go unseen; it is pressed again then.
+		for (int i = 0; i < 3 && h.Find(line) == null; i++) { Press(h, KeyCode.Return); h.RunUntil(() => h.Find(line) != null, 60); }
+		Assert.True(h.Find(line) != null, h.Report());
 		h.Run(20);
 		h.Tap(480, 560, 20);
 	}
@@ -82,6 +83,39 @@ public class LureArenaTests
 		for (int steps = 0; steps < 100 && h.Phase == 13; steps++) Press(h, steps % 2 == 0 ? KeyCode.UpArrow : KeyCode.DownArrow);
 		WinBattle(h);
 		Assert.Equal(3, g.scr_hensu[1396]);
+		Assert.Empty(PlayerLoopStandIn.Errors);
+	}
+
+	[Fact]
+	public void TheFullLureFillsTheGaugeOnceAndOpensTriple()
+	{
+		Host h = Boot.ToField();
+		var g = h.Game.gameLibWork;
+		h.Run(30);
+		// Up x2, along row 1 to (13,1), Down to (13,2), facing the second lure NPC at (13,3).
+		Press(h, KeyCode.UpArrow);
+		Press(h, KeyCode.UpArrow);
+		for (int i = 3; i < 13; i++) Press(h, KeyCode.RightArrow);
+		Press(h, KeyCode.DownArrow);
+		Press(h, KeyCode.DownArrow);
+		Assert.Equal(50, g.scr_hensu[1436]);
+		Talk(h, "Set the monster lure?");
+		Assert.True(h.RunUntil(() => h.Find("The lure gauge is full!") != null, 60), h.Report());
+		Assert.Equal(100, g.scr_hensu[1436]);
+		// All five open now, from None; the cursor starts on Half.
+		for (int i = 0; i < 3; i++) Press(h, KeyCode.RightArrow);
+		Press(h, KeyCode.Return);
+		Assert.True(h.RunUntil(() => h.Find("Good hunting.") != null, 60), h.Report());
+		Assert.Equal(4, g.scr_hensu[1396]);    // "Triple"
+		for (int i = 0; i < 5 && h.Find("Good hunting.") != null; i++) h.Tap(480, 560, 40);
+		// Again: the gauge is already full, so no notice; the back key leaves the setting as it was.
+		Talk(h, "Set the monster lure?");
+		Assert.True(h.RunUntil(() => h.Find("How often should monsters appear here?") != null, 60), h.Report());
+		Assert.NotNull(h.Find("Current: Triple"));
+		Press(h, KeyCode.LeftArrow);
+		Press(h, KeyCode.Escape);
+		Assert.True(h.RunUntil(() => h.Find("Good hunting.") != null, 60), h.Report());
+		Assert.Equal(4, g.scr_hensu[1396]);
 		Assert.Empty(PlayerLoopStandIn.Errors);
 	}
 
