@@ -45,10 +45,11 @@ public class LureArenaTests
 		Assert.True(h.RunUntil(() => h.Phase == 13, 300), h.Report());
 	}
 
-	/// <summary>The arena NPC, cup "Bronze", difficulty "Easy", then the confirm line tapped twice (the first
-	/// tap moves the cursor onto it, the second confirms).</summary>
+	/// <summary>To the arena NPC (6,9), cup "Bronze", difficulty "Easy", then the confirm line tapped twice (the
+	/// first tap moves the cursor onto it, the second confirms).</summary>
 	static void EnterBronzeEasy(Host h)
 	{
+		ToRow9Npc(h, 6);
 		Talk(h, "Welcome to the arena.");
 		Assert.True(h.RunUntil(() => h.Find("Which are you up for today?") != null, 60), h.Report());
 		Boot.Tap(h, "Bronze Cup", 20);
@@ -56,6 +57,15 @@ public class LureArenaTests
 		Assert.True(h.RunUntil(() => h.Find("Challenge this difficulty?") != null, 60), h.Report());
 		Boot.Tap(h, "Press A to confirm.", 20);
 		Boot.Tap(h, "Press A to confirm.", 20);
+	}
+
+	/// <summary>After an entry: the script's fight line replaces the arena screen; a tap starts the cup's battle.</summary>
+	static void StartCupBattle(Host h)
+	{
+		Assert.True(h.RunUntil(() => h.Find("Round 1. Fight!") != null, 60), h.Report());
+		Assert.Null(h.Find("Select a difficulty."));
+		h.Run(20);
+		h.Tap(480, 560, 40);
 	}
 
 	[Fact]
@@ -124,17 +134,13 @@ public class LureArenaTests
 	{
 		Host h = Boot.ToField();
 		var g = h.Game.gameLibWork;
-		ToRow9Npc(h, 6);
 		int gold = Gold(g);
 		EnterBronzeEasy(h);
-		Assert.True(h.RunUntil(() => h.Find("Round 1. Fight!") != null, 60), h.Report());
-		Assert.Null(h.Find("Select a difficulty."));   // the arena screen is gone
+		StartCupBattle(h);
 		Assert.Equal(gold - 50, Gold(g));
 		Assert.Equal(0, g.scr_hensu[269]);
 		Assert.Equal(0, g.scr_hensu[270]);
 		Assert.Equal(2, g.scr_flg[142]);
-		h.Run(20);
-		h.Tap(480, 560, 40);
 		WinBattle(h);
 		// The script reads the result: a won Bronze Easy opens Bronze Normal (scr_flg[120]) and ends the entry.
 		Assert.True(h.RunUntil(() => h.Find("You won!") != null, 120), h.Report());
@@ -148,11 +154,8 @@ public class LureArenaTests
 	{
 		Host h = Boot.ToField();
 		var g = h.Game.gameLibWork;
-		ToRow9Npc(h, 6);
 		EnterBronzeEasy(h);
-		Assert.True(h.RunUntil(() => h.Find("Round 1. Fight!") != null, 60), h.Report());
-		h.Run(20);
-		h.Tap(480, 560, 40);
+		StartCupBattle(h);
 		Assert.True(h.RunUntil(() => h.Phase == 34 && g.btl_pha == 2, 600), "no battle: " + h.Report());
 		while (h.Phase == 34 && !g.zenmetu_flg)
 			if (h.RunUntil(() => g.btl_pha == 2 || g.zenmetu_flg, 600) && !g.zenmetu_flg) h.Tap(718, 606);   // Guard
@@ -202,7 +205,6 @@ public class LureArenaTests
 		// To the arena NPC: back up to the start, then the usual way.
 		Press(h, KeyCode.UpArrow);
 		Press(h, KeyCode.UpArrow);
-		ToRow9Npc(h, 6);
 		int gold = Gold(g);
 		EnterBronzeEasy(h);
 		Assert.True(h.RunUntil(() => h.Find("Not enough gold!") != null, 60), h.Report());
