@@ -57,12 +57,16 @@ public partial class gameSystem
 
     //---　返答メニュー と 会話ログのテーブル　-----
 
-    private string[,] shop_sel_msg_tbl;
+    /// <summary>
+    /// [scr_hensu[250]][kind] the shop choice's first line: kind 0 inn (not drawn), 1 item shop
+    /// (scr_hensu[464] 0), 2 weapon shop (464 1), 3 any other.
+    /// </summary>
+    private string[,] shop_sel_msg_tbl = { { "", "いらっしゃいませ！", "いらっしゃいませ！", "いらっしゃいませ！" } };
 
     /// <summary>
     /// English counterpart with the same rows and columns.
     /// </summary>
-    private string[,] e_shop_sel_msg_tbl;
+    private string[,] e_shop_sel_msg_tbl = { { "", "Welcome to my shop!", "Welcome to my shop!", "Welcome to my shop!" } };
 
     //---　ユーザー指定の値範囲テーブル　-----
     private short[] hensu_min_max_chk_tbl;

@@ -33,10 +33,12 @@ public partial class gameSystem
 		return tbl;
 	}
 
-	//[item] shop bits: only the weapons 80..139, eight to a shop in number order (shop 7 has 136..139),
-	//so each of the eight shop groups of shop_random_wep_reset has weapons to draw from
+	//[item] shop bits: the weapons 80..139, eight to a shop in number order (shop 7 has 136..139),
+	//so each of the eight shop groups of shop_random_wep_reset has weapons to draw from; shop 0 also
+	//sells the consumable 24
 	private static int[] make_item_shop_tbl( int num ) {
 		int[] tbl = new int[num];
+		tbl[24] = 1;
 		for ( int i = 80; i < 140; i++ ) tbl[i] = 1 << ( ( i - 80 ) / 8 );
 		return tbl;
 	}

@@ -42,6 +42,7 @@ public class EventTests
 		Assert.True(h.RunUntil(() => h.Find("Welcome to my shop!") != null, 120), h.Report());
 		Press(h, KeyCode.Return, 30);
 		Assert.True(h.RunUntil(() => h.Find("Buy") != null, 60), h.Report());
+		Press(h, KeyCode.DownArrow);           // past the consumable, the list's first row
 		Press(h, KeyCode.Return);
 		Press(h, KeyCode.Return);
 		Assert.True(h.RunUntil(() => h.Find("Buy this?") != null, 60), h.Report());
