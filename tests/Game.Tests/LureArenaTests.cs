@@ -188,6 +188,7 @@ public class LureArenaTests
 		Press(h, KeyCode.Return, 30);
 		Assert.True(h.RunUntil(() => h.Find("Buy") != null, 60), h.Report());
 		Press(h, KeyCode.Return);
+		Press(h, KeyCode.DownArrow);           // past the consumable to a weapon
 		while (Gold(g) >= 100)
 		{
 			int before = Gold(g);
