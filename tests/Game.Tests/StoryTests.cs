@@ -1,4 +1,6 @@
-// The start map's story NPCs (src/Resources/mstr_000, emstr_000): each opens a job a new game could not reach.
+// The start map's story NPCs (src/Resources/mstr_000, emstr_000; map in /work/wt/requests/LAYOUT.md): each opens a
+// job a new game could not reach before.
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -10,28 +12,64 @@ public class StoryTests
 		h.Run(after);
 	}
 
-	/// <summary>From the start (3,3): Right, Down x5 to (4,8), then along row 8 to column x, facing `face`.</summary>
-	static void WalkTo(Host h, int x, KeyCode face)
+	/// <summary>From the start (3,3): Right, Down x5 to (4,8), then along row 8 to column x, then Down to face row 9.</summary>
+	static void WalkToRow9(Host h, int x)
 	{
 		h.Run(30);
 		Press(h, KeyCode.RightArrow);
 		for (int i = 0; i < 5; i++) Press(h, KeyCode.DownArrow);
 		for (int i = 4; i < x; i++) Press(h, KeyCode.RightArrow);
 		for (int i = x; i < 4; i++) Press(h, KeyCode.LeftArrow);
-		Press(h, face);
+		Press(h, KeyCode.DownArrow);
 	}
 
-	/// <summary>Talks to the NPC faced and waits for its line.</summary>
+	/// <summary>From (4,8) through the gap at (3,9) to (4,10), then along row 10 to column x, facing row 11.</summary>
+	static void WalkToRow11(Host h, int x)
+	{
+		Press(h, KeyCode.LeftArrow);
+		Press(h, KeyCode.DownArrow);
+		Press(h, KeyCode.DownArrow);
+		for (int i = 3; i < x; i++) Press(h, KeyCode.RightArrow);
+		Press(h, KeyCode.DownArrow);
+	}
+
+	/// <summary>Talks to the NPC faced, waits for its line and closes it.</summary>
 	static void Talk(Host h, string line)
 	{
 		Press(h, KeyCode.Return);
 		Assert.True(h.RunUntil(() => h.Find(line) != null, 120), h.Report());
+		for (int i = 0; i < 5 && h.Find(line) != null; i++) Press(h, KeyCode.Return, 40);
+		Assert.Null(h.Find(line));
 	}
 
-	static void CloseMessage(Host h, string line)
+	static void OpenMenu(Host h)
 	{
-		for (int i = 0; i < 5 && h.Find(line) != null; i++) h.Tap(480, 320, 40);
-		Assert.Null(h.Find(line));
+		h.Run(60);
+		h.KeyAt(h.FrameNo, KeyCode.Menu);
+		h.Run(40);
+		Assert.Equal(32, h.Game.gameLibWork.mnuFlg);
+	}
+
+	static void Entry(Host h, int i) => h.Tap(138 + (i % 5) * 172, 146 + (i / 5) * 140, 40);
+
+	/// <summary>Back to the main menu: a tap closes a first-visit explanation, Escape the screen.</summary>
+	static void Back(Host h)
+	{
+		for (int i = 0; i < 4 && h.Game.gameLibWork.mnuFlg != 32; i++) { h.Tap(480, 600, 20); h.KeyAt(h.FrameNo, KeyCode.Escape); h.Run(40); }
+		Assert.Equal(32, h.Game.gameLibWork.mnuFlg);
+	}
+
+	[Fact]
+	public void OnANewGameTheStoryEntriesStayLocked()
+	{
+		Host h = Boot.ToField();
+		OpenMenu(h);
+		foreach (int e in new[] { 6, 8, 9 })
+		{
+			Entry(h, e);
+			Assert.Equal(32, h.Game.gameLibWork.mnuFlg);
+		}
+		Assert.Null(h.Find("Companion List"));
 	}
 
 	[Fact]
@@ -39,12 +77,71 @@ public class StoryTests
 	{
 		Host h = Boot.ToField();
 		var g = h.Game.gameLibWork;
-		WalkTo(h, 4, KeyCode.DownArrow);
+		WalkToRow9(h, 4);
 		Assert.Equal((240, 480), (g.gchr_x[g.plyIdx], g.gchr_y[g.plyIdx]));
 		Talk(h, "The way is open.");
-		CloseMessage(h, "The way is open.");
 		Assert.Equal(112, g.scr_hensu[1]);
 		Assert.Equal(1, g.scr_flg[138]);
+		OpenMenu(h);
+		Entry(h, 6);                           // companions
+		Assert.True(h.RunUntil(() => h.Find("Companion List") != null, 60), h.Report());
+		Back(h);
+		Entry(h, 8);                           // strategy room
+		Assert.NotEqual(32, g.mnuFlg);
+		Back(h);
+		Entry(h, 9);                           // shop
+		Assert.True(h.RunUntil(() => h.Find("Here you can obtain items and ALP.") != null, 60), h.Report());
+		Assert.Empty(PlayerLoopStandIn.Errors);
+	}
+
+	[Fact]
+	public void TheReviewNpcOpensTheStorePageAndTheFieldGoesOn()
+	{
+		Host h = Boot.ToField();
+		var g = h.Game.gameLibWork;
+		WalkToRow9(h, 7);
+		Press(h, KeyCode.Return);
+		Assert.True(h.RunUntil(() => h.Find("Please write a review.") != null, 120), h.Report());
+		Press(h, KeyCode.Return, 40);
+		Assert.True(h.RunUntil(() => Application.OpenedUrls.Any(u => u.StartsWith("market://details?id=")), 120), h.Report());
+		Assert.Equal(1, g.scr_flg[185]);
+		Assert.True(h.RunUntil(() => g.scr_hensu[438] == 0 && g.scr_hensu[254] == 0, 120), h.Report());
+		Assert.Equal(13, h.Phase);
+		Assert.Empty(PlayerLoopStandIn.Errors);
+	}
+
+	[Fact]
+	public void TheQuestGiverAndCompleterShowInTheQuestScreen()
+	{
+		Host h = Boot.ToField();
+		var g = h.Game.gameLibWork;
+		WalkToRow9(h, 4);
+		WalkToRow11(h, 5);
+		Talk(h, "Please take this quest.");
+		Press(h, KeyCode.RightArrow);
+		Press(h, KeyCode.DownArrow);
+		Talk(h, "Quest complete!");
+		Assert.Equal(2, g.scr_flg[414]);
+		OpenMenu(h);
+		Entry(h, 1);
+		Assert.True(h.RunUntil(() => h.Find("Quest 14") != null, 60), h.Report());
+		Assert.Null(h.Find("No quests accepted yet."));
+		Assert.Empty(PlayerLoopStandIn.Errors);
+	}
+
+	[Fact]
+	public void TheCompanionJoinsThePartyAndTheCompanionList()
+	{
+		Host h = Boot.ToField();
+		var g = h.Game.gameLibWork;
+		WalkToRow9(h, 4);
+		Talk(h, "The way is open.");
+		WalkToRow11(h, 4);
+		Talk(h, "A companion joins you.");
+		Assert.Equal(new short[] { 0, 1, -1 }, new[] { g.scr_hensu[430], g.scr_hensu[431], g.scr_hensu[432] });
+		OpenMenu(h);
+		Entry(h, 6);
+		Assert.True(h.RunUntil(() => h.Find("Companion List") != null, 60), h.Report());
 		Assert.Empty(PlayerLoopStandIn.Errors);
 	}
 }
