@@ -40,8 +40,8 @@ public class EventTests
 		int gold = Gold(g), held = g.scr_hensu[1860];
 		Press(h, KeyCode.Return);
 		Assert.True(h.RunUntil(() => h.Find("Welcome to my shop!") != null, 120), h.Report());
-		Press(h, KeyCode.Return, 30);
-		Assert.True(h.RunUntil(() => h.Find("Buy") != null, 60), h.Report());
+		Press(h, KeyCode.Return, 30);          // the shop choice's first answer, "Buy"
+		Assert.True(h.RunUntil(() => h.Find("Gobrin Sword") != null, 60), h.Report());
 		Press(h, KeyCode.DownArrow);           // past the consumable, the list's first row
 		Press(h, KeyCode.Return);
 		Press(h, KeyCode.Return);
