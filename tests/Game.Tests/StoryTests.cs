@@ -144,4 +144,60 @@ public class StoryTests
 		Assert.True(h.RunUntil(() => h.Find("Companion List") != null, 60), h.Report());
 		Assert.Empty(PlayerLoopStandIn.Errors);
 	}
+
+	static int Gold(gameSystem.GameLib g) => (g.scr_hensu[469] & 0xffff) + g.scr_hensu[470] * 65536;
+
+	/// <summary>Talks to the shopkeeper below the start and picks answer `answer` of the shop choice.</summary>
+	static void ShopChoice(Host h, int answer)
+	{
+		Press(h, KeyCode.Return);
+		Assert.True(h.RunUntil(() => h.Find("Welcome to my shop!") != null && h.Find("Sell Other") != null, 120), h.Report());
+		for (int i = 0; i < answer; i++) Press(h, KeyCode.DownArrow);
+		Press(h, KeyCode.Return, 30);
+	}
+
+	[Fact]
+	public void TheShopkeeperBuysBackConsumablesCountedOnTheQuantityRoll()
+	{
+		Host h = Boot.ToField();
+		var g = h.Game.gameLibWork;
+		h.Run(30);
+		Press(h, KeyCode.DownArrow);
+		Press(h, KeyCode.DownArrow);
+		int gold = Gold(g);
+		ShopChoice(h, 0);                      // Buy
+		Assert.True(h.RunUntil(() => h.Find("Moonlight Sprig") != null, 60), h.Report());
+		Press(h, KeyCode.Return);              // the roll opens at 1
+		Assert.True(h.RunUntil(() => h.Find("How many Buy?") != null, 60), h.Report());
+		Press(h, KeyCode.DownArrow);           // 2
+		Press(h, KeyCode.Return);
+		Assert.True(h.RunUntil(() => h.Find("Buy this?") != null, 60), h.Report());
+		Press(h, KeyCode.RightArrow);
+		Press(h, KeyCode.Return);
+		Assert.True(h.RunUntil(() => h.Find("Made the purchase!") != null, 60), h.Report());
+		Assert.Equal(2, g.scr_flg[744]);
+		Assert.Equal(gold - 200, Gold(g));
+		Press(h, KeyCode.Return);
+		Press(h, KeyCode.Escape, 60);
+		Assert.Equal(0, g.scr_hensu[437]);
+
+		ShopChoice(h, 2);                      // Sell Other
+		Assert.Equal(2, g.scr_hensu[448]);
+		Assert.True(h.RunUntil(() => h.Find("Moonlight Sprig") != null, 60), h.Report());
+		Press(h, KeyCode.Return);
+		Assert.True(h.RunUntil(() => h.Find("How many Sell?") != null, 60), h.Report());
+		Press(h, KeyCode.DownArrow);           // 2 of 2
+		Press(h, KeyCode.Return);
+		Assert.True(h.RunUntil(() => h.Find("Sell this?") != null, 60), h.Report());
+		Press(h, KeyCode.RightArrow);
+		Press(h, KeyCode.Return);
+		Assert.True(h.RunUntil(() => h.Find("Made the sale!") != null, 60), h.Report());
+		Assert.Equal(0, g.scr_flg[744]);
+		Assert.Equal(gold - 200 + 100, Gold(g));   // sold at half the price
+		Press(h, KeyCode.Return);
+		Press(h, KeyCode.Escape, 60);
+		Assert.Equal(0, g.scr_hensu[448]);
+		Assert.Equal(13, h.Phase);
+		Assert.Empty(PlayerLoopStandIn.Errors);
+	}
 }
