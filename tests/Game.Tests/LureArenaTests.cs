@@ -180,28 +180,24 @@ public class LureArenaTests
 	{
 		Host h = Boot.ToField();
 		var g = h.Game.gameLibWork;
-		// Spends the gold at the shopkeeper below the start, 100 a weapon.
+		// Spends all 3000 gold at the shopkeeper below the start: 30 Moonlight Sprigs at 100 on the quantity roll.
 		Press(h, KeyCode.DownArrow);
 		Press(h, KeyCode.DownArrow);
 		Press(h, KeyCode.Return);
-		Assert.True(h.RunUntil(() => h.Find("Welcome to my shop!") != null, 120), h.Report());
-		Press(h, KeyCode.Return, 30);
-		Assert.True(h.RunUntil(() => h.Find("Buy") != null, 60), h.Report());
+		Assert.True(h.RunUntil(() => h.Find("Welcome to my shop!") != null && h.Find("Sell Other") != null, 120), h.Report());
+		Press(h, KeyCode.Return, 30);          // "Buy"
+		Assert.True(h.RunUntil(() => h.Find("Moonlight Sprig") != null, 60), h.Report());
 		Press(h, KeyCode.Return);
-		Press(h, KeyCode.DownArrow);           // past the consumable to a weapon
-		while (Gold(g) >= 100)
-		{
-			int before = Gold(g);
-			for (int i = 0; i < 3 && h.Find("Buy this?") == null; i++) Press(h, KeyCode.Return, 30);
-			Assert.NotNull(h.Find("Buy this?"));
-			Press(h, KeyCode.RightArrow);
-			Press(h, KeyCode.Return);
-			Assert.True(h.RunUntil(() => h.Find("Made the purchase!") != null, 60), h.Report());
-			Press(h, KeyCode.Return);
-			Assert.Equal(before - 100, Gold(g));
-		}
-		for (int i = 0; i < 3 && h.Find("Gobrin Sword") != null; i++) Press(h, KeyCode.Escape, 40);
-		Assert.Null(h.Find("Gobrin Sword"));
+		Assert.True(h.RunUntil(() => h.Find("How many Buy?") != null, 60), h.Report());
+		for (int i = 1; i < Gold(g) / 100; i++) Press(h, KeyCode.DownArrow);
+		Press(h, KeyCode.Return);
+		Assert.True(h.RunUntil(() => h.Find("Buy this?") != null, 60), h.Report());
+		Press(h, KeyCode.RightArrow);
+		Press(h, KeyCode.Return);
+		Assert.True(h.RunUntil(() => h.Find("Made the purchase!") != null, 60), h.Report());
+		Press(h, KeyCode.Return);
+		for (int i = 0; i < 3 && h.Find("Moonlight Sprig") != null; i++) Press(h, KeyCode.Escape, 40);
+		Assert.Null(h.Find("Moonlight Sprig"));
 		Assert.True(Gold(g) < 50, "gold left: " + Gold(g));
 		// To the arena NPC: back up to the start, then the usual way.
 		Press(h, KeyCode.UpArrow);
