@@ -200,4 +200,64 @@ public class StoryTests
 		Assert.Equal(13, h.Phase);
 		Assert.Empty(PlayerLoopStandIn.Errors);
 	}
+
+	static void TapSlot(Host h, int n, int after = 20) =>
+		h.Tap(gameSystem.sys_button_key[n, 0] + gameSystem.sys_button_key[n, 2] / 2f,
+			gameSystem.sys_button_key[n, 1] + gameSystem.sys_button_key[n, 3] / 2f, after);
+
+	static int Tickets(Host h) => h.Game.gameLibWork.ticket_hensu[gameSystem.KEY_DIR_3];
+
+	static int Points(Host h) => (int)typeof(gameSystem).GetMethod("kakin_dat_get", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+		.Invoke(h.Game, new object[] { h.Game.gameLibWork });
+
+	[Fact]
+	public void AClearedQuestsTrophyGivesATicketThatPaysForASummon()
+	{
+		Host h = Boot.ToField();
+		var g = h.Game.gameLibWork;
+		WalkToRow9(h, 4);
+		WalkToRow11(h, 5);
+		Talk(h, "Please take this quest.");
+		Press(h, KeyCode.RightArrow);
+		Press(h, KeyCode.DownArrow);
+		Talk(h, "Quest complete!");
+		OpenMenu(h);
+		TapSlot(h, gameSystem.KEY_DIR_22, 40);  // the trophy button
+		Assert.True(h.RunUntil(() => h.Find("Rewards can be earned for meeting conditions.") != null, 60), h.Report());
+		// Goal 0 (one cleared quest) pays item 245; the first key after the screen opens is taken by its opening.
+		for (int i = 0; i < 3 && g.farm_efe_set == 0 && Tickets(h) == 0; i++) Press(h, KeyCode.Return, 40);
+		Assert.True(h.RunUntil(() => Tickets(h) == 1, 600), h.Report());
+		Assert.Equal(1, g.scr_hensu[4710]);
+		for (int i = 0; i < 3 && g.dialogFlg != 0; i++) Press(h, KeyCode.Return, 30);   // the reward's dialog
+		for (int i = 0; i < 3 && g.mnuFlg != 0; i++) { h.KeyAt(h.FrameNo, KeyCode.Escape); h.RunUntil(() => g.mnuFlg == 0 || g.mnuFlg == 32, 60); h.Run(20); }
+		Assert.Equal(0, g.mnuFlg);
+
+		// From (6,10) back to the clerk at (1,3): Left x3, Up x2, Left, Up x5, then face Left.
+		foreach (var k in new[] { KeyCode.LeftArrow, KeyCode.LeftArrow, KeyCode.LeftArrow, KeyCode.UpArrow, KeyCode.UpArrow, KeyCode.LeftArrow,
+			KeyCode.UpArrow, KeyCode.UpArrow, KeyCode.UpArrow, KeyCode.UpArrow, KeyCode.UpArrow, KeyCode.LeftArrow }) Press(h, k);
+		Assert.Equal((120, 180), (g.gchr_x[g.plyIdx], g.gchr_y[g.plyIdx]));
+		h.KeyAt(h.FrameNo, KeyCode.Return, 2); h.Run(20);
+		Assert.True(h.RunUntil(() => h.Find("Welcome!") != null, 120), h.Report());
+		h.Run(30);
+		h.KeyAt(h.FrameNo, KeyCode.Return, 2); h.Run(40);
+		Boot.Tap(h, "OK", 30);
+		Assert.True(h.RunUntil(() => gameSystem.sys_button_key[18, 0] != -1, 60), h.Report());
+		TapSlot(h, 18);
+		Boot.Tap(h, "Yes", 20);
+		TapSlot(h, 14, 30);
+		Assert.True(h.RunUntil(() => h.Find("Summon") != null, 60), h.Report());
+		int points = Points(h), held = g.scr_hensu[1860];
+		Boot.Tap(h, "Summon");
+		Boot.Tap(h, "Summon", 20);
+		TapSlot(h, 14);                        // a single draw
+		Boot.Tap(h, "Yes", 10);
+		Assert.True(h.RunUntil(() => h.Find("Skip") != null, 120), h.Report());
+		Boot.Tap(h, "Skip");
+		Assert.True(h.RunUntil(() => h.Strings.Any(s => s.Contains("received!")), 300), h.Report());
+		Assert.Equal(0, Tickets(h));           // the ticket paid, not the points
+		Assert.Equal(points, Points(h));
+		Assert.Equal(-1, held);
+		Assert.NotEqual(-1, g.scr_hensu[1860]);
+		Assert.Empty(PlayerLoopStandIn.Errors);
+	}
 }
