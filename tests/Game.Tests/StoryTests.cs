@@ -260,4 +260,31 @@ public class StoryTests
 		Assert.NotEqual(-1, g.scr_hensu[1860]);
 		Assert.Empty(PlayerLoopStandIn.Errors);
 	}
+
+	[Fact]
+	public void UsingABoughtSprigFromTheFieldMenuOnAMemberAtFullHpKeepsIt()
+	{
+		Host h = Boot.ToField();
+		var g = h.Game.gameLibWork;
+		h.Run(30);
+		Press(h, KeyCode.DownArrow);
+		Press(h, KeyCode.DownArrow);
+		ShopChoice(h, 0);
+		Assert.True(h.RunUntil(() => h.Find("Moonlight Sprig") != null, 60), h.Report());
+		foreach (var k in new[] { KeyCode.Return, KeyCode.Return, KeyCode.RightArrow, KeyCode.Return }) Press(h, k, 30);
+		Assert.Equal(1, g.scr_flg[744]);
+		Press(h, KeyCode.Return);
+		Press(h, KeyCode.Escape, 60);
+		OpenMenu(h);
+		Entry(h, 0);                           // items: the consumables tab lists the sprig
+		Assert.True(h.RunUntil(() => h.Find("Moonlight Sprig") != null, 60), h.Report());
+		for (int i = 0; i < 3 && h.Find("Use on whom?") == null; i++) Press(h, KeyCode.Return, 30);
+		Assert.True(h.RunUntil(() => h.Find("Use on whom?") != null, 60), h.Report());
+		Assert.Equal(1, g.item_use_mode);
+		Boot.Tap(h, "Member 1", 30);
+		// A new game's party is at full HP: the heal does not land and the sprig is kept.
+		Assert.True(h.RunUntil(() => h.Find("Already at max!") != null, 60), h.Report());
+		Assert.Equal(1, g.scr_flg[744]);
+		Assert.Empty(PlayerLoopStandIn.Errors);
+	}
 }
