@@ -9,7 +9,7 @@ using System.Timers;
 public partial class gameSystem
 {
 	private int[] para_icon_tbl;
-	private int[][] soubi_wep_chk_tbl = { new int[] { 0, 0 }, new int[] { 0, 0 }, new int[] { 0, 0 } };	//{scr_hensu番号, 値} 0:条件なし
+	private int[][] soubi_wep_chk_tbl = { new int[] { 0, 0, 0 }, new int[] { 0, 0, 0 }, new int[] { 0, 0, 0 } };	//{scr_hensu番号, 値, 武器番号} 0:条件なし
 	private short[] wep_str_tbl = make_wep_str_tbl( 60 );	//[武器番号-80] 武器の攻撃力
 	
 	
