@@ -1,4 +1,6 @@
 // The field menu: each entry's screen opens through its own init/ctrl/draw and backs out to the main menu.
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -16,17 +18,63 @@ public class MenuTests
 
 	static void Entry(Host h, int i) => h.Tap(138 + (i % 5) * 172, 146 + (i / 5) * 140, 40);
 
+	static void Press(Host h, KeyCode key, int after = 20)
+	{
+		h.KeyAt(h.FrameNo, key, key == KeyCode.Return ? 2 : 4);
+		h.Run(after);
+	}
+
+	/// <summary>Presses the key (a screen may skip input for a few frames after it changes) until `until` holds.</summary>
+	static void PressUntil(Host h, KeyCode key, System.Func<bool> until, int tries = 4)
+	{
+		for (int i = 0; i < tries && !until(); i++) Press(h, key, 30);
+		Assert.True(until(), h.Report());
+	}
+
+	static void TapSlot(Host h, int n, int after = 20) =>
+		h.Tap(gameSystem.sys_button_key[n, 0] + gameSystem.sys_button_key[n, 2] / 2f,
+			gameSystem.sys_button_key[n, 1] + gameSystem.sys_button_key[n, 3] / 2f, after);
+
+	/// <summary>New game, two steps down to face the shopkeeper, then buys the first weapon offered `times` times.</summary>
+	static Host BuyWeapons(int times)
+	{
+		Host h = Boot.ToField();
+		Press(h, KeyCode.DownArrow);
+		Press(h, KeyCode.DownArrow);
+		for (int i = 0; i < times; i++)
+		{
+			// The greeting, Buy, the first weapon, then "Yes" (right of "No") to "Buy this?".
+			PressUntil(h, KeyCode.Return, () => h.Find("Buy this?") != null, 8);
+			Press(h, KeyCode.RightArrow);
+			PressUntil(h, KeyCode.Return, () => h.Find("Made the purchase!") != null);
+			Press(h, KeyCode.Return);
+			Press(h, KeyCode.Escape, 40);
+		}
+		Assert.Equal(times, Enumerable.Range(1860, 150).Count(i => h.Game.gameLibWork.scr_hensu[i] != -1));
+		return h;
+	}
+
+	static Host MenuAfter(Host h)
+	{
+		h.Run(60);
+		h.KeyAt(h.FrameNo, KeyCode.Menu);
+		h.Run(40);
+		Assert.Equal(32, h.Game.gameLibWork.mnuFlg);
+		return h;
+	}
+
 	[Theory]
-	[InlineData(0, "Key Item")]
-	[InlineData(1, "Main Quest")]
-	[InlineData(2, "Adventurer")]
-	[InlineData(3, "Formation")]
-	[InlineData(4, "Whose weapon will you upgrade?")]
-	[InlineData(5, "Choose a character and the part to change.")]
-	[InlineData(7, "Monsters")]
-	public void EntryOpensItsScreenAndBacksOut(int entry, string shown)
+	[InlineData(0, "Items", "Key Item")]
+	[InlineData(1, "Quests", "Main Quest")]
+	[InlineData(2, "Status", "Adventurer")]
+	[InlineData(3, "Tactics", "Formation")]
+	[InlineData(4, "Customise", "Whose weapon will you upgrade?")]
+	[InlineData(5, "Equip", "Choose a character and the part to change.")]
+	[InlineData(7, "System", "Monsters")]
+	public void EntryOpensItsScreenAndBacksOut(int entry, string tile, string shown)
 	{
 		Host h = OpenMenu();
+		Assert.Equal(tile, h.Strings[entry]);       // the tiles are drawn in entry order
 		Entry(h, entry);
 		if (entry == 4) h.Tap(480, 300, 20);  // customisation opens on an explanation page first
 		Assert.True(h.RunUntil(() => h.Find(shown) != null, 60), h.Report());
@@ -65,5 +113,93 @@ public class MenuTests
 		Boot.Tap(h, "Yes");
 		if (h.Phase == 13 && h.Find("Yes") != null) Boot.Tap(h, "Yes");
 		Assert.True(h.RunUntil(() => h.Phase == 7, 300), h.Report());
+	}
+
+	[Fact]
+	public void AWeaponBoughtAtTheShopCanBeEquipped()
+	{
+		Host h = MenuAfter(BuyWeapons(1));
+		var g = h.Game.gameLibWork;
+		int bought = (g.scr_hensu[1860] & 0xff) + 80;
+		Entry(h, 5);
+		PressUntil(h, KeyCode.Return, () => h.Find("Choose a character and the part to change.") == null);  // the weapon row opens its list
+		Assert.True(h.Find("ATK") != null, "the weapon list is empty: " + h.Report());
+		// The list shows what equipping changes: the attack now and with the weapon.
+		int atk = h.Strings.IndexOf("ATK");
+		Assert.NotEqual(h.Strings[atk + 1], h.Strings[atk + 2]);
+		Press(h, KeyCode.Return, 30);
+		Assert.Equal(bought, g.scr_hensu[675 + g.scr_hensu[1211]]);
+		Assert.Equal(-1, g.scr_hensu[1860]);   // out of the bag, into the hand
+		Assert.True(h.RunUntil(() => h.Find("Choose a character and the part to change.") != null, 60), h.Report());
+		Assert.Empty(PlayerLoopStandIn.Errors);
+	}
+
+	[Fact]
+	public void CustomisationMergesAMaterialWeaponIntoTheBase()
+	{
+		Host h = MenuAfter(BuyWeapons(2));
+		var g = h.Game.gameLibWork;
+		Entry(h, 4);
+		h.Tap(480, 300, 20);                   // the explanation page
+		Assert.True(h.RunUntil(() => h.Find("Whose weapon will you upgrade?") != null, 60), h.Report());
+		// The member, then the first visit's explanation of materials.
+		PressUntil(h, KeyCode.Return, () => h.Find("Select a base weapon.") != null && h.Find("Weapons used as material are lost.") == null);
+		PressUntil(h, KeyCode.Return, () => h.Find("Select material weapon(s) to be used.") != null);
+		PressUntil(h, KeyCode.Return, () => g.shop_all_price > 0);   // marks the other weapon
+		TapSlot(h, 20, 30);                    // Synthesize
+		Assert.True(h.RunUntil(() => h.Find("Upgrade?") != null, 60), h.Report());
+		PressUntil(h, KeyCode.Return, () => h.Find("Synthesized.") != null);
+		// The material is used up and its experience goes to the base weapon.
+		PressUntil(h, KeyCode.Return, () => Enumerable.Range(1860, 150).Count(i => g.scr_hensu[i] != -1) == 1);
+		var param = typeof(gameSystem).GetMethod("get_wep_param", BindingFlags.NonPublic | BindingFlags.Instance);
+		Assert.True((int)param.Invoke(h.Game, new object[] { g, (g.scr_hensu[1860] >> 8) & 0xff, 0 }) > 0);
+		Assert.Empty(PlayerLoopStandIn.Errors);
+	}
+
+	[Fact]
+	public void WithNoWeaponTheBaseWeaponScreenBacksOut()
+	{
+		Host h = OpenMenu();
+		Entry(h, 4);
+		h.Tap(480, 300, 20);
+		// The first visit explains materials first; the explanation takes OK, not back.
+		PressUntil(h, KeyCode.Return, () => h.Find("Weapons used as material are lost.") != null);
+		PressUntil(h, KeyCode.Return, () => h.Find("Weapons used as material are lost.") == null);
+		Assert.NotNull(h.Find("Select a base weapon."));
+		PressUntil(h, KeyCode.Escape, () => h.Find("Whose weapon will you upgrade?") != null);
+		PressUntil(h, KeyCode.Escape, () => h.Game.gameLibWork.mnuFlg == 32);
+		Assert.NotNull(h.Find("Customise"));
+		Assert.Empty(PlayerLoopStandIn.Errors);
+	}
+
+	[Fact]
+	public void AfterTheShopkeeperTheItemBoxOpensQuickSave()
+	{
+		Host h = BuyWeapons(1);
+		Assert.Equal(0, h.Game.gameLibWork.cptDrw & 0x400);   // the message's layers are gone with it
+		Assert.True(h.RunUntil(() => gameSystem.sys_button_key[9, 0] != -1, 120), "no item box: " + h.Report());
+		h.Run(10);
+		TapSlot(h, 9, 10);                     // the item box opens the quick menu
+		TapSlot(h, 36, 10);                    // quick save
+		Assert.True(h.RunUntil(() => h.Find("Save to File 1?") != null || h.Find("Save") != null, 60), h.Report());
+		Assert.Empty(PlayerLoopStandIn.Errors);
+	}
+
+	[Fact]
+	public void AfterAGachaDrawTheFieldMenuDrawsItsTiles()
+	{
+		Host h = PointShopTests.ToShopTop();
+		Boot.Tap(h, "Summon");
+		Boot.Tap(h, "Summon", 20);
+		TapSlot(h, 14);                        // a single draw
+		Boot.Tap(h, "Yes", 10);
+		Assert.True(h.RunUntil(() => h.Find("Skip") != null, 120), h.Report());
+		Boot.Tap(h, "Skip");
+		Assert.True(h.RunUntil(() => h.Strings.Any(s => s.Contains("received!")), 300), h.Report());
+		for (int i = 0; i < 6 && (h.Strings.Count > 0 || h.Game.gameLibWork.mnuFlg != 0); i++) Press(h, KeyCode.Escape, 60);
+		Assert.Equal(13, h.Phase);
+		MenuAfter(h);
+		Assert.NotNull(h.Find("Customise"));
+		Assert.Empty(PlayerLoopStandIn.Errors);
 	}
 }

@@ -14,7 +14,7 @@ public class PointShopTests
 			gameSystem.sys_button_key[n, 1] + gameSystem.sys_button_key[n, 3] / 2f, after);
 
 	/// <summary>Talks to the clerk left of the start; on the first visit the shop takes a save file; ends on the shop's top.</summary>
-	static Host ToShopTop()
+	internal static Host ToShopTop()
 	{
 		Host h = Boot.ToField();
 		h.Run(60);
