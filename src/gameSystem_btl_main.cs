@@ -800,8 +800,8 @@ public partial class gameSystem
 	/// Draws the combatants between draw3d_start and the front background layers of pha_btl:
 	/// each party member on the field with its three companions, object 3 and every enemy still
 	/// standing or fading (emy_draw_ptn_sub), and works out their screen points
-	/// (btl_chr_2d_pos_set). During the battle the target markers (tag_sel_draw) and the enemy
-	/// HP gauges (emy_hp_bar_draw) follow.
+	/// (btl_chr_2d_pos_set); then ends the 3D pass. During the battle the target markers
+	/// (tag_sel_draw) and the enemy HP gauges (emy_hp_bar_draw) follow on the 2D layer.
 	/// </summary>
 	private void btl_char_disp(GameLib app)
 	{
@@ -828,6 +828,7 @@ public partial class gameSystem
 				emy_draw_ptn_sub(app, i, 0, 0, app.btl_chr_down_x[i], app.btl_chr_down_y[i], 0, 0);
 			}
 		}
+		draw3d_end();
 		if (app.result_start_flg || app.btl_end_flg || app.btl_short_cut_num >= 16) {
 			return;
 		}
