@@ -209,6 +209,10 @@ public partial class gameSystem
 				}
 			} else {
 				menu_exec(app, 0);
+				// The list hides while the target it leads to is chosen (its drag area covers the screen).
+				if (app.btl_pha != btl_phase_t.take_kiki) {
+					app.cptDrw &= ~4;
+				}
 			}
 			return;
 		}
@@ -402,6 +406,9 @@ public partial class gameSystem
 			btl_target_reset(app);
 			btl_chr_icade_reset(app);
 			btl_main_ret_pha(app);
+			if (delegate_idx > 0) {
+				app.cptDrw |= 4;
+			}
 			return;
 		}
 		if (app.btl_pha == 7) {
