@@ -512,6 +512,7 @@ public partial class gameSystem
 				}
 			}
 			this.efe_control ();
+			this.draw_req_effect (0, 500);
 			this.dam_draw (app);
 			// The shown combo count catches up by at most 2 per frame. Example: a target of 7 from
 			// 2 shows 4, 6 and then 7.
