@@ -401,6 +401,8 @@ public partial class gameSystem
 		int i, m;
 		int tag = -1;
 
+		// Back is the soft key labelled "戻る", as in the lists (key_ctrl).
+		app.sftKeyChg = 3;
 		if ((trg & _KEY_DIR_SOFT1) != 0L) {
 			snd_req_sub(app, 10, 1);
 			btl_target_reset(app);
