@@ -1,27 +1,29 @@
 // Battles: a random encounter in the field, the command buttons, results back to the field, and game over.
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
 public class BattleTests
 {
-	/// <summary>From the field, walks into the encounter area (the map's right half) until a battle's commands are up.</summary>
-	static Host ToBattle()
+	/// <summary>From the field (a new game, or `h` back in the encounter area), walks the encounter area (the map's
+	/// right half) until a battle's commands are up.</summary>
+	static Host ToBattle(Host h = null)
 	{
-		Host h = Boot.ToField();
+		bool fresh = h == null;
+		h = h ?? Boot.ToField();
 		var app = h.Game.gameLibWork;
 		h.Run(30);
 		KeyCode[] path = { KeyCode.UpArrow, KeyCode.UpArrow, KeyCode.RightArrow, KeyCode.RightArrow, KeyCode.RightArrow,
 			KeyCode.RightArrow, KeyCode.RightArrow, KeyCode.RightArrow, KeyCode.RightArrow, KeyCode.RightArrow, KeyCode.RightArrow };
-		foreach (var k in path) { h.KeyAt(h.FrameNo, k); h.Run(20); }
+		if (fresh) foreach (var k in path) { h.KeyAt(h.FrameNo, k); h.Run(20); }
 		for (int steps = 0; steps < 200 && h.Phase == 13; steps++) { h.KeyAt(h.FrameNo, steps % 2 == 0 ? KeyCode.RightArrow : KeyCode.LeftArrow); h.Run(20); }
 		Assert.True(h.RunUntil(() => h.Phase == 34 && app.btl_pha == 2, 600), "no battle: " + h.Report());
 		return h;
 	}
 
-	[Fact]
-	public void AttackWinsAndResultsReturnToTheField()
+	/// <summary>Attack on the single monster (target box D) until the results, tapped through back to the field.</summary>
+	static void AttackToTheField(Host h)
 	{
-		Host h = ToBattle();
 		var app = h.Game.gameLibWork;
 		h.Tap(882, 530);                       // Attack
 		Assert.True(h.RunUntil(() => app.btl_pha == 7, 60), h.Report());
@@ -29,6 +31,66 @@ public class BattleTests
 		Assert.True(h.RunUntil(() => app.btl_pha == 19, 600), "no result: " + h.Report());
 		for (int i = 0; i < 40 && h.Phase == 34; i++) h.Tap(480, 320, 20);
 		Assert.True(h.RunUntil(() => h.Phase == 13, 300), h.Report());
+	}
+
+	[Fact]
+	public void AttackWinsAndResultsReturnToTheField()
+	{
+		Host h = ToBattle();
+		AttackToTheField(h);
+		Assert.Empty(PlayerLoopStandIn.Errors);
+	}
+
+	[Fact]
+	public void TheAttackEffectSpawnsAndEndsOverTheBattleScreen()
+	{
+		Host h = ToBattle();
+		var app = h.Game.gameLibWork;
+		// The background and the 2D layer (digits of the HP included) are drawn on the screen, not through the 3D camera.
+		Assert.Contains("set_041", h.Textures);
+		Assert.All(FrameCapture.Quads, q => Assert.True(q.X > -50 && q.X < 1010 && q.Y > -50 && q.Y < 690, q.ToString()));
+		h.Tap(882, 530);
+		Assert.True(h.RunUntil(() => app.btl_pha == 7, 60), h.Report());
+		h.Tap(546, 602);
+		Assert.True(h.RunUntil(() => GameObject.Find("ef004(Clone)") != null, 120), "no attack effect: " + h.Report());
+		Assert.True(h.RunUntil(() => GameObject.Find("ef004(Clone)") == null, 600), "the effect never ends");
+		Assert.Empty(PlayerLoopStandIn.Errors);
+	}
+
+	[Fact]
+	public void BackInTargetChoiceReturnsToTheCommands()
+	{
+		Host h = ToBattle();
+		var app = h.Game.gameLibWork;
+		h.Tap(882, 530);
+		Assert.True(h.RunUntil(() => app.btl_pha == 7, 60), h.Report());
+		h.KeyAt(h.FrameNo, KeyCode.Escape);
+		Assert.True(h.RunUntil(() => app.btl_pha == 2 && h.Find("Attack") != null, 60), h.Report());
+		h.Run(20);
+		Assert.Null(h.Find("Return to title?"));
+		Assert.Empty(PlayerLoopStandIn.Errors);
+	}
+
+	[Fact]
+	public void ALearnedSkillIsListedWithItsTextAndUsedOnTheMonsterForItsCost()
+	{
+		Host h = ToBattle();
+		var app = h.Game.gameLibWork;
+		AttackToTheField(h);                   // the first win teaches skills 0 to 3
+		ToBattle(h);
+		Boot.Tap(h, "Skill");
+		Assert.True(h.RunUntil(() => h.Find("Skill 2") != null && h.Find("Cost 2") != null, 60), h.Report());
+		int bp = app.btl_chr_bp_write[0], hp = app.btl_chr_hp[1];
+		// The first tap moves the cursor onto the entry (its text shows at the top), the second picks it.
+		for (int i = 0; i < 2 && app.btl_pha == 2; i++) {
+			var e = FrameCapture.Strings.Last(d => d.Text == "Skill 2");
+			h.Tap(e.X + 30, e.Y + 10);
+		}
+		Assert.True(h.RunUntil(() => app.btl_pha == 7 && h.Find("Rearguard D") != null, 60), h.Report());
+		Assert.Null(h.Find("Cost 2"));         // the list steps aside for the target boxes
+		Boot.Tap(h, "Rearguard D");
+		Assert.True(h.RunUntil(() => app.btl_chr_hp[1] < hp, 300), "no damage: " + h.Report());
+		Assert.Equal(bp - 2, app.btl_chr_bp_write[0]);
 		Assert.Empty(PlayerLoopStandIn.Errors);
 	}
 
