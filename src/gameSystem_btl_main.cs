@@ -209,6 +209,10 @@ public partial class gameSystem
 				}
 			} else {
 				menu_exec(app, 0);
+				// The list hides while the target it leads to is chosen (its drag area covers the screen).
+				if (app.btl_pha != btl_phase_t.take_kiki) {
+					app.cptDrw &= ~4;
+				}
 			}
 			return;
 		}
@@ -397,11 +401,16 @@ public partial class gameSystem
 		int i, m;
 		int tag = -1;
 
+		// Back is the soft key labelled "戻る", as in the lists (key_ctrl).
+		app.sftKeyChg = 3;
 		if ((trg & _KEY_DIR_SOFT1) != 0L) {
 			snd_req_sub(app, 10, 1);
 			btl_target_reset(app);
 			btl_chr_icade_reset(app);
 			btl_main_ret_pha(app);
+			if (delegate_idx > 0) {
+				app.cptDrw |= 4;
+			}
 			return;
 		}
 		if (app.btl_pha == 7) {
@@ -800,8 +809,8 @@ public partial class gameSystem
 	/// Draws the combatants between draw3d_start and the front background layers of pha_btl:
 	/// each party member on the field with its three companions, object 3 and every enemy still
 	/// standing or fading (emy_draw_ptn_sub), and works out their screen points
-	/// (btl_chr_2d_pos_set). During the battle the target markers (tag_sel_draw) and the enemy
-	/// HP gauges (emy_hp_bar_draw) follow.
+	/// (btl_chr_2d_pos_set); then ends the 3D pass. During the battle the target markers
+	/// (tag_sel_draw) and the enemy HP gauges (emy_hp_bar_draw) follow on the 2D layer.
 	/// </summary>
 	private void btl_char_disp(GameLib app)
 	{
@@ -828,6 +837,7 @@ public partial class gameSystem
 				emy_draw_ptn_sub(app, i, 0, 0, app.btl_chr_down_x[i], app.btl_chr_down_y[i], 0, 0);
 			}
 		}
+		draw3d_end();
 		if (app.result_start_flg || app.btl_end_flg || app.btl_short_cut_num >= 16) {
 			return;
 		}
