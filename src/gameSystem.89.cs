@@ -5,7 +5,10 @@ public partial class gameSystem
 {
 
 
-    short[][] takara_tbl;
+    //[宝箱の種類-1] {アイテム番号, 個数, 確率 (1000分率)} の組。どの箱も 23 番を種類に応じた個数
+    short[][] takara_tbl = {
+        new short[] { 23, 1, 1000 }, new short[] { 23, 2, 1000 }, new short[] { 23, 3, 1000 }, new short[] { 23, 5, 1000 },
+    };
 
 
 	void btl_pha_result_ini_set( GameLib app )

@@ -20,7 +20,10 @@ public partial class gameSystem {
 
   private float[][] btl_nakama_pos_dat_sub = { new float[] { 0f, 0f, 0f }, new float[] { 0f, 0f, 0f }, new float[] { 0f, 0f, 0f } };
   short[][] kakegoe_efe_tbl;
-  int[][] jinkei_kouka_tbl;
+  //[絆エリア番号] {効果番号1, 効果番号2, 値1, 値2}。効果番号 -1 = 効果なし (jinkei_name_list の 4 エリア)
+  int[][] jinkei_kouka_tbl = {
+    new int[] { -1, -1, 0, 0 }, new int[] { -1, -1, 0, 0 }, new int[] { -1, -1, 0, 0 }, new int[] { -1, -1, 0, 0 },
+  };
 
   private ItemTbxPicChangeTbl[] itemTbxPicChangeTbl;
 

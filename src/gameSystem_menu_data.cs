@@ -211,7 +211,7 @@ public partial class gameSystem
 	}
 
 	//キー操作のボタン配置。仲間と図鑑の行 (0〜2:仲間 3:魔導ラボ 10,12:仲間図鑑 16:モンスター図鑑)、
-	//ステータス (4〜6)、並び順 (7〜9) と戦闘 (17〜20)。他の画面の行は未設定
+	//ステータス (4〜6)、並び順 (7〜9)、宝箱 (14)、ワールドマップ (15) と戦闘 (17〜20)。他の画面の行は未設定
 	private static short[][][] make_hard_key_tbl() {
 		short[][][] tbl = new short[22][][];
 		short[][] slot = {
@@ -237,6 +237,8 @@ public partial class gameSystem
 		};
 		tbl[10] = nakama;
 		tbl[12] = nakama;
+		tbl[14] = new short[][] { new short[] { 4, 5 }, new short[] { 6, 7 } };	//宝箱の枠 2×2 (takara_draw の並び)
+		tbl[15] = new short[][] { new short[] { -1, 2 } };	//ワールドマップ: 移動 (列 1。一覧は上下キー)
 		tbl[16] = new short[][] { new short[] { 8, 9, 6 } };	//検索 2つ, 出現場所
 		//戦闘コマンド (btl_cock_draw の並び): 速度, オート / 逃走, スキル, 戦う / 並び替え, 防御, アイテム。
 		//btl_data_ini が「戦う」(行 1, 列 2) にカーソルを置く
