@@ -3,7 +3,7 @@ using UnityEngine;
 
 public partial class gameSystem
 {
-    private short[][] top_obj_make_area_tbl;
+    private short[][] top_obj_make_area_tbl = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat(new short[] { 0 }, KEY_DIR_19));
 
     /// <summary>
     /// Prices for single point draws: selOpt indexes weapon draws, and index 3 is the seed draw.

@@ -52,10 +52,13 @@ public partial class gameSystem
         new short[][][] { new short[][] { new short[] { -1 } }, new short[][] { new short[] { -1 } }, new short[][] { new short[] { -1 } } },
         new short[][][] { new short[][] { new short[] { -1 } }, new short[][] { new short[] { -1 } }, new short[][] { new short[] { -1 } } },
         new short[][][] { new short[][] { new short[] { -1 } }, new short[][] { new short[] { -1 } }, new short[][] { new short[] { -1 } } },
+        new short[][][] { new short[][] { new short[] { -1 } }, new short[][] { new short[] { -1 } }, new short[][] { new short[] { -1 } } },
     };
     sbyte[][] shake_pos_tbl;
-    short[][] map_over_ptn_tbl = { new short[] { 0, 1 } };
-    string[][] map_atr_file_table = { new string[] { "map/atr_000", "map/chip_000", "map/chip_000" } };
+    short[][] map_over_ptn_tbl = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat(new short[] { 0, 1 }, KEY_DIR_19));
+    // Maps other than 0 (the clear data's KEY_DIR_15 and KEY_DIR_17) take the tile sheet of map_png_name_tbl group 4.
+    string[][] map_atr_file_table = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Concat(new string[][] { new string[] { "map/atr_000", "map/chip_000", "map/chip_000" } },
+        System.Linq.Enumerable.Repeat(new string[] { "map/atr_000", "map/chip_001", "map/chip_001" }, KEY_DIR_19 - 1)));
     short[] map_null_parts_idx_tbl = new short[KEY_DIR_19];
     sbyte[] map_kabuse_start_tbl = new sbyte[KEY_DIR_19];
 

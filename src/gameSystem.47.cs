@@ -3,7 +3,8 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 public partial class gameSystem{
-    private sbyte[][] map_flo_max_tbl = { new sbyte[] { 0 } };
+    // One row per map (KEY_DIR_19 maps; the clear data starts on map KEY_DIR_15 or KEY_DIR_17): no floors.
+    private sbyte[][] map_flo_max_tbl = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat(new sbyte[] { 0 }, KEY_DIR_19));
     private short[][] flo_thk_tbl = { new short[] { -1 } };
 // player・chr相互チェックサブ
 	private int chr_throw_chk_sub(GameLib app,int num,int masu,int ofsy,int oya)

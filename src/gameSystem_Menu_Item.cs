@@ -1,5 +1,5 @@
 public partial class gameSystem {
-    private short[][] map_escape_tbl = { new short[] { 0, 3, 3, -1 } };
+    private short[][] map_escape_tbl = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat(new short[] { 0, 3, 3, -1 }, KEY_DIR_19));
     private int[] item_grp_tbl = { 0, 1, 2, 4 };	//[タブ] item_list_make の種類: 消費, 武器, 防具(と装飾品), 貴重品
 
     private void menu_item_ctrl(gameSystem.GameLib app) {

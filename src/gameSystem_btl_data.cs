@@ -206,7 +206,8 @@ public partial class gameSystem
 	/// Damage floor per map picture group (gctrl_map_png_idx_get, the rows of map_png_name_tbl):
 	/// first tile, last tile and the layer given to map_ptn_no_get. -1 means no damage floor.
 	/// </summary>
-	private short[,] map_dmg_ptn_tbl = new short[4, 3] {
+	private short[,] map_dmg_ptn_tbl = new short[5, 3] {
+		{ -1, -1, -1 },
 		{ -1, -1, -1 },
 		{ -1, -1, -1 },
 		{ -1, -1, -1 },

@@ -58,17 +58,22 @@ public partial class gameSystem
 	/// </summary>
 	private static readonly string[][] map_ptn_file_tbl = {
 		new string[] { "map/map_000_0", "", "", "map/map_000_3", "map/map_000_4", "map/map_000_5", "", "map/map_000_7" },
+		// クリアデータのマップ（マップ KEY_DIR_15 と KEY_DIR_17、clear_save_make）は同じ広い野原（119×39）
+		new string[] { "map/map_001_0", "", "", "map/map_000_3", "map/map_000_4", "", "", "map/map_001_7" },
+		new string[] { "map/map_001_0", "", "", "map/map_000_3", "map/map_000_4", "", "", "map/map_001_7" },
 	};
 
 	/// <summary>
 	/// マップパーツ画像名のグループ。グループ番号が MyukaTbl / KyukaTbl / map_ani_ofs_tbl /
-	/// map_dmg_ptn_tbl の行番号になる（0 = 特別な床なし、1・2 = 初期地上マップ、3 = 戦闘マップ）。
+	/// map_dmg_ptn_tbl の行番号になる（0 = 特別な床なし、1・2 = 初期地上マップ、3 = 戦闘マップ、
+	/// 4 = クリアデータのマップ）。
 	/// </summary>
 	private static readonly string[][] map_png_name_tbl = {
 		new string[] { "map/chip_000" },
 		new string[] { },
 		new string[] { },
 		new string[] { },
+		new string[] { "map/chip_001" },
 	};
 
 	/// <summary>
