@@ -1754,10 +1754,11 @@ public partial class gameSystem
 				break;
 			case 6:
 				SprReqSubF(shared_data.all_img[1], (int)(-88.0), (int)(-64.0), (int)(-1.0), (int)(-1.0), (int)(-1.0), (int)(-1.0), 0, 0, 1136f / (float)Iget_image_width(1), 768f / (float)Iget_image_height(1), 0, -1, 0, 100, 100);
+				string[][] pro_str = !japan ? e_prologue2_str : prologue2_str;
 				setClipPush();
 				setClip(0, 115, 960, 429);
 				// pro_str_idx starts at -9 and advances once every KEY_DIR_12 counts of genCnt, at
-				// most once per frame. Only indices inside prologue2_str are drawn, so lines enter
+				// most once per frame. Only indices inside pro_str are drawn, so lines enter
 				// from below.
 				if (app.genCnt >= (app.pro_str_idx + 10) * KEY_DIR_12)
 				{
@@ -1765,7 +1766,7 @@ public partial class gameSystem
 				}
 				for (j = 0; j < 9; j++)
 				{
-					if (j + app.pro_str_idx < 0 || j + app.pro_str_idx >= prologue2_str.Length)
+					if (j + app.pro_str_idx < 0 || j + app.pro_str_idx >= pro_str.Length)
 					{
 						continue;
 					}
@@ -1773,12 +1774,12 @@ public partial class gameSystem
 					// int.Parse throws FormatException on anything else. Field 1 is the text. Each
 					// line rises 2 pixels per count, and the modulo keeps it in place when
 					// pro_str_idx advances.
-					int col_idx = int.Parse(prologue2_str[j + app.pro_str_idx][0]);
+					int col_idx = int.Parse(pro_str[j + app.pro_str_idx][0]);
 					__setColor(app, col_tbl[col_idx]);
-					drawString_sub(app, prologue2_str[j + app.pro_str_idx][1], 480, (USER_KEY_BUTTON_MAX + j * KEY_DIR_12 - app.genCnt % KEY_DIR_12) * 2, 1);
+					drawString_sub(app, pro_str[j + app.pro_str_idx][1], 480, (USER_KEY_BUTTON_MAX + j * KEY_DIR_12 - app.genCnt % KEY_DIR_12) * 2, 1);
 				}
 				setClipPop();
-				if (app.genCnt > (prologue2_str.Length + 8) * KEY_DIR_12 + KEY_DIR_16)
+				if (app.genCnt > (pro_str.Length + 8) * KEY_DIR_12 + KEY_DIR_16)
 				{
 					app.proPha = 7;
 					efe_set(app, 14, 10, 0, 0, 0);

@@ -48,6 +48,17 @@ public partial class gameSystem
 		new string[] { "0", "遊んでくれて、ありがとう。" },
 	};
 
+	private static readonly string[][] e_prologue2_str = {
+		new string[] { "0", "The long journey is over." },
+		new string[] { "0", "" },
+		new string[] { "0", "The Demon King has fallen," },
+		new string[] { "0", "and peace has returned to the world." },
+		new string[] { "0", "" },
+		new string[] { "0", "The companions go back to their homes." },
+		new string[] { "0", "" },
+		new string[] { "0", "Thank you for playing." },
+	};
+
 	/// <summary>
 	/// 紹介画面（gamPha 79）。[0] = 見出し（y 186）、[1] 以降は y = 154 + 行 * 36
 	/// （[1] は見出しと重なるので空けておく）。
