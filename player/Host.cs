@@ -64,6 +64,12 @@ public sealed class Host
 		script.Add((at + hold, () => Input.SetKey(key, false)));
 	}
 
+	/// <summary>Types `text` at frame `at` into the focused input field, as a keyboard would ('\b' is Backspace; the Return key ends the edit).</summary>
+	public void TypeAt(int at, string text)
+	{
+		script.Add((at, () => UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject?.GetComponent<UnityEngine.UI.InputField>()?.Type(text)));
+	}
+
 	/// <summary>Runs one frame of the player loop, applying the input due at this frame first.</summary>
 	public void Frame()
 	{

@@ -10,6 +10,7 @@ public static class Program
 		string data = null, save = null;
 		var taps = new System.Collections.Generic.List<(int, float, float)>();
 		var keys = new System.Collections.Generic.List<(int, KeyCode)>();
+		var typed = new System.Collections.Generic.List<(int, string)>();
 		for (int i = 0; i < args.Length; i++)
 		{
 			string a = args[i], v = i + 1 < args.Length ? args[i + 1] : "";
@@ -30,12 +31,18 @@ public static class Program
 					KeyCode k = int.TryParse(at[0], out int n) ? (KeyCode)n : Enum.Parse<KeyCode>(at[0], true);
 					keys.Add((int.Parse(at[1]), k)); i++; break;
 				}
+				case "--type":
+				{
+					int at = v.LastIndexOf('@');
+					typed.Add((int.Parse(v.Substring(at + 1)), v.Substring(0, at))); i++; break;
+				}
 				default: Console.Error.WriteLine("unknown option " + a); return 2;
 			}
 		}
 		Host host = new Host(data, save);
 		foreach (var t in taps) host.TapAt(t.Item1, t.Item2, t.Item3);
 		foreach (var k in keys) host.KeyAt(k.Item1, k.Item2);
+		foreach (var t in typed) host.TypeAt(t.Item1, t.Item2);
 		for (int f = 1; f <= frames; f++)
 		{
 			host.Frame();

@@ -8,7 +8,8 @@ using Debug = UnityEngine.Debug;
 
 public partial class gameSystem
 {
-    private string[] checkName;
+    // Refused in a name: the mark TextInput.CheckString puts in place of a character the font lacks.
+    private string[] checkName = { "？" };
 
     /// <summary>
     /// Moves the target and its marker by the same offset so they stay together. Values are cut to

@@ -1,6 +1,7 @@
 // Stand-in for Unity's engine (uGUI, the parts TextInput uses): Canvas, UI.Text, UI.InputField,
 // EventSystems.EventSystem; plus the namespaces the game names only in `using` lines.
-// No layout or drawing: an InputField holds its text, its Text component and whether it is focused.
+// No layout or drawing: an InputField holds its text, its Text component and whether it is focused, and takes
+// typed text while focused.
 namespace UnityEngine
 {
 	public sealed class Canvas : Behaviour
@@ -43,10 +44,18 @@ namespace UnityEngine.UI
 		public string text { get; set; } = "";
 	}
 
+	/// <summary>
+	/// As Unity's on a keyboard: ActivateInputField selects the field and focuses it at the end of the frame with its
+	/// text selected; typed text (Type, fed by the host) replaces the selection, then adds on, '\b' deleting; Return
+	/// ends the edit, as does DeactivateInputField. Ending the edit raises onEndEdit, whose listener a view wires in
+	/// the inspector, which the text placeholder cannot hold: here it is the method OnEndEdit of the components on
+	/// the field's object and those above it (TextInputMenu's TextInput.OnEndEdit).
+	/// </summary>
 	public class InputField : Selectable
 	{
 		[SerializeField] Text m_TextComponent;
 		string m_text = "";
+		bool m_activateNextUpdate, m_allSelected;
 		public Text textComponent { get { return m_TextComponent; } set { m_TextComponent = value; } }
 		public string text
 		{
@@ -54,8 +63,39 @@ namespace UnityEngine.UI
 			set { m_text = value ?? ""; if (m_TextComponent != null) m_TextComponent.text = m_text; }
 		}
 		public bool isFocused { get; private set; }
-		public void ActivateInputField() { isFocused = true; }
-		public void DeactivateInputField() { isFocused = false; }
+		/// <summary>Disabling the field ends the edit, as Unity's OnDisable does (this stand-in sends no OnDisable).</summary>
+		public new bool enabled { get { return base.enabled; } set { base.enabled = value; if (!value) DeactivateInputField(); } }
+		public void ActivateInputField()
+		{
+			UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(gameObject);
+			m_activateNextUpdate = true;
+		}
+		public void DeactivateInputField()
+		{
+			m_activateNextUpdate = false;
+			if (!isFocused) return;
+			isFocused = false;
+			for (Transform t = transform; t != null; t = t.parent)
+				foreach (Component c in t.gameObject.m_components.ToArray())
+					c.GetType().GetMethod("OnEndEdit", System.Type.EmptyTypes)?.Invoke(c, null);
+		}
+		public void Type(string typed)
+		{
+			if (!isFocused || !isActiveAndEnabled) return;
+			foreach (char c in typed)
+			{
+				string s = m_allSelected ? "" : m_text;
+				m_allSelected = false;
+				text = c != '\b' ? s + c : s.Substring(0, System.Math.Max(0, s.Length - 1));
+			}
+		}
+		void Update() { if (isFocused && Input.GetKeyDown(KeyCode.Return)) DeactivateInputField(); }
+		void LateUpdate()
+		{
+			if (!m_activateNextUpdate) return;
+			m_activateNextUpdate = false;
+			isFocused = m_allSelected = true;
+		}
 	}
 }
 
