@@ -34,7 +34,7 @@ public static class Program
 				case "--type":
 				{
 					int at = v.LastIndexOf('@');
-					typed.Add((int.Parse(v.Substring(at + 1)), v.Substring(0, at))); i++; break;
+					typed.Add((int.Parse(v.Substring(at + 1)), v.Substring(0, at).Replace("\\b", "\b"))); i++; break;
 				}
 				default: Console.Error.WriteLine("unknown option " + a); return 2;
 			}
