@@ -1,5 +1,5 @@
 // The host: plays Unity's part for the game. It creates what the scene would hold (the main camera,
-// "camera 1" with its image effects, "Particle2", the touch particle and the gameSystem object), then runs
+// "camera 1" with its image effects, "Particle2", the touch particle with its effect prefab and the gameSystem object), then runs
 // the engine stand-in's player loop one frame at a time, feeding taps and keys.
 using System;
 using System.Collections.Generic;
@@ -33,6 +33,7 @@ public sealed class Host
 		cam1.AddComponent<VignetteAndChromaticAberration>().enabled = false;
 		new GameObject("Particle2").AddComponent<ParticleScript2>();
 		Glb.Wk.touch_particle = new GameObject("TouchParticle").AddComponent<ParticleScript2>();
+		Glb.Wk.touch_particle.touch_effect = Resources.Load<GameObject>("touch_effect");
 
 		// As in a scene, the inspector field is set before Awake runs.
 		GameObject sys = new GameObject("gameSystem");
@@ -99,6 +100,11 @@ public sealed class Host
 
 	public string Report()
 	{
-		return $"frame {FrameNo} gamPha {Phase}\n  strings: {string.Join(" | ", Strings.Distinct())}\n  textures: {string.Join(", ", Textures)}";
+		string r = $"frame {FrameNo} gamPha {Phase}\n  strings: {string.Join(" | ", Strings.Distinct())}\n  textures: {string.Join(", ", Textures)}";
+		var fx = TouchEffects;
+		return fx.Length == 0 ? r : r + $"\n  touch effects: {fx.Length}, last at ({fx[^1].position.x}, {fx[^1].position.y})";
 	}
+
+	/// <summary>The touch effects the touch particle spawned that are still in the scene, oldest first.</summary>
+	public Transform[] TouchEffects => UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.name == "touch_effect(Clone)").ToArray();
 }

@@ -43,6 +43,15 @@ namespace UnityEngine
 			PlayerLoopStandIn.s_pendingDestroy.Add(obj);
 		}
 
+		/// <summary>Every live component of type T on an active scene object, in creation order.</summary>
+		public static T[] FindObjectsOfType<T>() where T : Object
+		{
+			List<T> list = new List<T>();
+			foreach (GameObject g in GameObject.s_all)
+				if (!g.m_destroyed && g.activeInHierarchy) foreach (Component c in g.m_components) if (!c.m_destroyed && c is T) list.Add((T)(object)c);
+			return list.ToArray();
+		}
+
 		/// <summary>Destroys now (used at the end of the frame).</summary>
 		internal virtual void DestroyNow() { m_destroyed = true; }
 
