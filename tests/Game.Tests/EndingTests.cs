@@ -6,12 +6,6 @@ using Xunit;
 
 public class EndingTests
 {
-	static void TapSlot(Host h, int n, int after = 10)
-	{
-		h.Tap(gameSystem.sys_button_key[n, 0] + gameSystem.sys_button_key[n, 2] / 2f,
-			gameSystem.sys_button_key[n, 1] + gameSystem.sys_button_key[n, 3] / 2f, after);
-	}
-
 	/// <summary>Presses Return every 30 frames until `until` holds.</summary>
 	static bool PressUntil(Host h, System.Func<bool> until, int times)
 	{
@@ -42,7 +36,7 @@ public class EndingTests
 		Assert.True(PressUntil(h, () => h.Phase == 25 && h.Find("Save") != null, 10), h.Report());
 		Boot.Tap(h, "Save");
 		Assert.True(h.RunUntil(() => h.Find("Save to File 1?") != null, 60), h.Report());
-		TapSlot(h, 21);                       // Yes
+		Boot.Tap(h, "Yes");
 		Assert.True(h.RunUntil(() => h.Find("Saved to File 1.") != null, 60), h.Report());
 		Assert.True(File.Exists(Binding.mem_path + "savedata2"));
 		h.Tap(480, 320, 20);
@@ -57,7 +51,7 @@ public class EndingTests
 		Assert.True(h.RunUntil(() => h.Phase == 21 && h.Find("◆ File 1") != null, 120), h.Report());   // ◆ marks clear data
 		Boot.Tap(h, "Load");
 		Assert.True(h.RunUntil(() => h.Find("Load File 1?") != null, 60), h.Report());
-		TapSlot(h, 21);                       // Yes
+		Boot.Tap(h, "Yes");
 		Assert.True(h.RunUntil(() => h.Phase == 13, 600), h.Report());
 		h.Run(30);
 		// clear_save_make: map KEY_DIR_15 at (7020, 480), var 371 set; the player walks there.
