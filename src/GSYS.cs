@@ -182,7 +182,7 @@ public static class GSYS
 	public static int next_pause_on;
 	/// <summary>Frames still to wait after a resume (set by the host), with the same effect.</summary>
 	public static int next_pause_wait;
-	/// <summary>While positive, clear.cs clears the screen to black every frame.</summary>
+	/// <summary>While positive, clear.cs clears the screen to black every frame. Nothing in the game sets it.</summary>
 	public static int pause_draw_cnt;
 
 	/// <summary>Sets the frame rate the engine aims for (Glb.Def.FPS, Glb.Def.BFPS in battle).</summary>
