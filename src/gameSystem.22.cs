@@ -61,7 +61,7 @@ public partial class gameSystem
             {
                 app.scr_hensu[261] =
                     app.scr_hensu[262] = -1;
-                app.cptDrw &= ~0x08;
+                app.cptDrw &= ~app.msgFlg;
                 if (app.scr_hensu[258] == 0) app.map_rewrite_flg = 1;
 
                 app.name_win_cod = 999;

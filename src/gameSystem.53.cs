@@ -677,7 +677,7 @@ public partial class gameSystem
 					if (app.kakin_shop_flg == 0)
 					{
 						app.mnuFlg = 0;
-						app.cptDrw &= -33;
+						app.cptDrw &= -49;
 						app.scr_hensu[258] = 0;
 					}
 					else
