@@ -5,37 +5,15 @@ using UnityEngine.EventSystems;
 public partial class gameSystem
 {
     /// <summary>
-    /// This table maps a hard-key index to the same bit that a tap on that key sets in joyTrg.
-    /// Index 0 adds no bit. SCK_L and SCK_3 share bit 17, and SCK_R and SCK_4 share bit 18, so they
-    /// set the same flag.
+    /// This table maps a hard-key index (a hard_key_tbl value) to the bit that a tap on touch slot
+    /// 14 + index sets in joyTrg, so a hardware confirm takes the same path as a tap on that
+    /// button: index 4 gives bit 18 (_KEY_DIR_4).
     /// </summary>
     private static long[] sc_key_tbl = new long[26] {
-                              0								//
-                              ,(long)1 << 17				//SCK_L
-                              ,(long)1 << 18				//SCK_R
-                              ,(long)1 << 25				//SCK_UP
-                              ,(long)1 << 26				//SCK_DOWN
-                              ,(long)1 << 27				//SCK_LEFT
-                              ,(long)1 << 28				//SCK_RIGHT
-                              ,(long)1 << 37				//SCK_SELECT
-                              ,(long)1 << 36				//SCK_CANCEL
-                              ,(long)1 << 24				//SCK_SUB
-                              ,(long)1 << 35				//SCK_MINIMAP
-                              ,(long)1 << 30				//SCK_CH_PREV
-                              ,(long)1 << 31				//SCK_CH_NEXT
-                              ,(long)1 << 29				//SCK_MENU
-                              ,(long)1 << 32				//SCK_DMODE
-                              ,(long)1 << 15				//SCK_1
-                              ,(long)1 << 16				//SCK_2
-                              ,(long)1 << 17				//SCK_3
-                              ,(long)1 << 18				//SCK_4
-                              ,(long)1 << 19				//SCK_5
-                              ,(long)1 << 20				//SCK_6
-                              ,(long)1 << 21				//SCK_7
-                              ,(long)1 << 22				//SCK_8
-                              ,(long)1 << 23				//SCK_9
-                              ,(long)1 << 33				//SCK_10
-                              ,(long)1 << 34				//SCK_HENSEI
+                              1L << 14, 1L << 15, 1L << 16, 1L << 17, 1L << 18, 1L << 19, 1L << 20, 1L << 21,
+                              1L << 22, 1L << 23, 1L << 24, 1L << 25, 1L << 26, 1L << 27, 1L << 28, 1L << 29,
+                              1L << 30, 1L << 31, 1L << 32, 1L << 33, 1L << 34, 1L << 35, 1L << 36, 1L << 37,
+                              1L << 38, 1L << 39,
                           };
 
     private void menu_skill_ctrl(GameLib app)                       //メニュー：所持魔法制御

@@ -109,7 +109,8 @@ public class ChestMapTests
 		ChestScreen(h, "Open Now");
 		Assert.NotNull(h.Find("Time to Open: "));
 		Assert.Null(h.Find("Obtain Contents"));
-		h.Tap(288, 228, 20);                       // the chest's "Open Now"
+		Walk(h, KeyCode.Return);                   // after taps, the first key only turns key input on
+		Walk(h, KeyCode.Return);                   // "Open Now" of the first space, where the key cursor starts
 		Assert.True(h.RunUntil(() => h.Find("Insufficient Old Keys!") != null, 30), h.Report());
 		Assert.Equal(kind, app.scr_hensu[3696]);   // still closed
 		h.Tap(480, 320, 20);
@@ -154,9 +155,11 @@ public class ChestMapTests
 		Assert.Equal((240, 480), ((int)app.gchr_x[app.plyIdx], (int)app.gchr_y[app.plyIdx]));   // by the progress NPC
 		QuickMenu(h, 17);
 		Assert.True(h.RunUntil(() => h.Phase == 41 && h.Find("Warp") != null, 60), h.Report());
-		Boot.Tap(h, "Warp");
+		Walk(h, KeyCode.Return);                   // after taps, the first key only turns key input on
+		Walk(h, KeyCode.Return);                   // the key cursor starts on Warp
 		Assert.True(h.RunUntil(() => h.Find("Travel to Starting Plains?") != null, 30), h.Report());
-		Boot.Tap(h, "Yes");
+		Walk(h, KeyCode.RightArrow);               // from No to Yes
+		Walk(h, KeyCode.Return);
 		Assert.True(h.RunUntil(() => h.Phase == 13 && app.efe_draw_flg == 0, 300), h.Report());
 		Assert.Equal((180, 180), ((int)app.gchr_x[app.plyIdx], (int)app.gchr_y[app.plyIdx]));   // the place's tile (3, 3)
 		Assert.Empty(PlayerLoopStandIn.Errors);
