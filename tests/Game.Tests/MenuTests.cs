@@ -202,4 +202,57 @@ public class MenuTests
 		Assert.NotNull(h.Find("Customise"));
 		Assert.Empty(PlayerLoopStandIn.Errors);
 	}
+
+	[Fact]
+	public void BondsBacksOutToTheSystemMenuAndTheMainMenu()
+	{
+		Host h = Boot.ToField();
+		h.Run(30);
+		// The progress NPC two rows below the shop (LAYOUT.md): Right, Down x5, face down, talk.
+		Press(h, KeyCode.RightArrow);
+		for (int i = 0; i < 6; i++) Press(h, KeyCode.DownArrow);
+		Press(h, KeyCode.Return);
+		Assert.True(h.RunUntil(() => h.Find("The way is open.") != null, 120), h.Report());
+		for (int i = 0; i < 5 && h.Find("The way is open.") != null; i++) h.Tap(480, 320, 40);
+		MenuAfter(h);
+		Entry(h, 7);
+		Boot.Tap(h, "Bonds", 20);
+		// The first visit explains the screen first; the explanation takes OK, not back.
+		Assert.True(h.RunUntil(() => h.Find("Place companions in bond areas.") != null, 60), h.Report());
+		Press(h, KeyCode.Escape, 30);
+		Assert.NotNull(h.Find("Place companions in bond areas."));
+		PressUntil(h, KeyCode.Return, () => h.Find("Place companions in bond areas.") == null);
+		Assert.NotNull(h.Find("Bond 1"));
+		PressUntil(h, KeyCode.Escape, () => h.Find("Bond 1") == null && h.Find("Monsters") != null);
+		PressUntil(h, KeyCode.Escape, () => h.Find("Customise") != null);
+		Assert.Equal(32, h.Game.gameLibWork.mnuFlg);
+		Assert.Empty(PlayerLoopStandIn.Errors);
+	}
+
+	[Fact]
+	public void ContinueAfterASaveAndAWalkReturnsWhereTheWalkEnded()
+	{
+		Host h = OpenMenu();
+		var g = h.Game.gameLibWork;
+		Entry(h, 7);
+		Boot.Tap(h, "Save", 20);
+		if (h.Find("Save to File 1?") == null) Boot.Tap(h, "Save", 20);
+		Assert.True(h.RunUntil(() => h.Find("Save to File 1?") != null, 60), h.Report());
+		TapSlot(h, 21, 10);                    // Yes
+		Assert.True(h.RunUntil(() => h.Find("Saved to File 1.") != null, 60), h.Report());
+		PressUntil(h, KeyCode.Escape, () => g.mnuFlg == 0, 6);
+		// Two tiles down; the walk's autosave (record 5) is what Continue reads.
+		Press(h, KeyCode.DownArrow, 40);
+		Press(h, KeyCode.DownArrow, 40);
+		var walked = ((int)g.gchr_object_x[g.plyIdx], (int)g.gchr_object_y[g.plyIdx]);
+		Assert.Equal((180, 300), walked);
+		Host h2 = new Host(null, Binding.mem_path);
+		Assert.True(h2.RunUntil(() => h2.Phase == 7 && h2.Find("Continue") != null, 1200), h2.Report());
+		Boot.Tap(h2, "Continue");
+		Assert.True(h2.RunUntil(() => h2.Phase == 13, 600), h2.Report());
+		h2.Run(30);
+		var g2 = h2.Game.gameLibWork;
+		Assert.Equal(walked, ((int)g2.gchr_object_x[g2.plyIdx], (int)g2.gchr_object_y[g2.plyIdx]));
+		Assert.Empty(PlayerLoopStandIn.Errors);
+	}
 }
