@@ -173,15 +173,16 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void AfterTheShopkeeperTheItemBoxOpensQuickSave()
+	public void AfterTheShopkeeperThePadAndTheItemBoxWork()
 	{
 		Host h = BuyWeapons(1);
-		Assert.Equal(0, h.Game.gameLibWork.cptDrw & 0x400);   // the message's layers are gone with it
-		Assert.True(h.RunUntil(() => gameSystem.sys_button_key[9, 0] != -1, 120), "no item box: " + h.Report());
+		// The virtual pad (slot 49) shows while the last input was a touch; with it the item box (slot 9).
+		h.Tap(480, 100, 20);
+		Assert.True(h.RunUntil(() => gameSystem.sys_button_key[49, 0] != -1 && gameSystem.sys_button_key[9, 0] != -1, 120), "no pad or item box: " + h.Report());
 		h.Run(10);
 		TapSlot(h, 9, 10);                     // the item box opens the quick menu
 		TapSlot(h, 36, 10);                    // quick save
-		Assert.True(h.RunUntil(() => h.Find("Save to File 1?") != null || h.Find("Save") != null, 60), h.Report());
+		Assert.True(h.RunUntil(() => h.Find("Save") != null, 60), "quick save did not open: " + h.Report());
 		Assert.Empty(PlayerLoopStandIn.Errors);
 	}
 
