@@ -43,8 +43,10 @@ public class MenuTests
 		Press(h, KeyCode.DownArrow);
 		for (int i = 0; i < times; i++)
 		{
-			// The greeting, Buy, the first weapon, then "Yes" (right of "No") to "Buy this?".
-			PressUntil(h, KeyCode.Return, () => h.Find("Buy this?") != null, 8);
+			// The greeting and Buy, then the row below the consumable (the first weapon); "Yes" is right of "No".
+			PressUntil(h, KeyCode.Return, () => h.Find("Total:") != null, 6);
+			Press(h, KeyCode.DownArrow);
+			PressUntil(h, KeyCode.Return, () => h.Find("Buy this?") != null);
 			Press(h, KeyCode.RightArrow);
 			PressUntil(h, KeyCode.Return, () => h.Find("Made the purchase!") != null);
 			Press(h, KeyCode.Return);
