@@ -56,6 +56,19 @@ public class MenuTests
 		return h;
 	}
 
+	/// <summary>New game, then the progress NPC (LAYOUT.md: Right, Down x5, face down, talk) opens the locked entries.</summary>
+	static Host Progressed()
+	{
+		Host h = Boot.ToField();
+		h.Run(30);
+		Press(h, KeyCode.RightArrow);
+		for (int i = 0; i < 6; i++) Press(h, KeyCode.DownArrow);
+		Press(h, KeyCode.Return);
+		Assert.True(h.RunUntil(() => h.Find("The way is open.") != null, 120), h.Report());
+		for (int i = 0; i < 5 && h.Find("The way is open.") != null; i++) h.Tap(480, 320, 40);
+		return h;
+	}
+
 	static Host MenuAfter(Host h)
 	{
 		h.Run(60);
@@ -86,6 +99,24 @@ public class MenuTests
 		Assert.Equal(32, h.Game.gameLibWork.mnuFlg);
 		h.KeyAt(h.FrameNo, KeyCode.Escape);
 		Assert.True(h.RunUntil(() => h.Game.gameLibWork.mnuFlg == 0, 60), h.Report());
+		Assert.Equal(13, h.Phase);
+		Assert.Empty(PlayerLoopStandIn.Errors);
+	}
+
+	[Theory]
+	[InlineData(6, "Companions", "Place companions in the slots.", "Companion List")]
+	[InlineData(8, "Strategy\nRoom", "Companions can be powered up here.", "Strategy Level:")]
+	[InlineData(9, "Shop", "Here you can obtain items and ALP.", "Auto-save")]
+	public void UnlockedEntryOpensItsScreenAndBacksOut(int entry, string tile, string first, string shown)
+	{
+		Host h = MenuAfter(Progressed());
+		Assert.Equal(tile, h.Strings[entry]);
+		Entry(h, entry);
+		// The first visit explains the screen; the explanation takes OK.
+		Assert.True(h.RunUntil(() => h.Find(first) != null, 60), h.Report());
+		PressUntil(h, KeyCode.Return, () => h.Find(first) == null && h.Find(shown) != null);
+		PressUntil(h, KeyCode.Escape, () => h.Game.gameLibWork.mnuFlg == 32 && h.Find(shown) == null);
+		PressUntil(h, KeyCode.Escape, () => h.Game.gameLibWork.mnuFlg == 0);
 		Assert.Equal(13, h.Phase);
 		Assert.Empty(PlayerLoopStandIn.Errors);
 	}
@@ -209,15 +240,7 @@ public class MenuTests
 	[Fact]
 	public void BondsBacksOutToTheSystemMenuAndTheMainMenu()
 	{
-		Host h = Boot.ToField();
-		h.Run(30);
-		// The progress NPC two rows below the shop (LAYOUT.md): Right, Down x5, face down, talk.
-		Press(h, KeyCode.RightArrow);
-		for (int i = 0; i < 6; i++) Press(h, KeyCode.DownArrow);
-		Press(h, KeyCode.Return);
-		Assert.True(h.RunUntil(() => h.Find("The way is open.") != null, 120), h.Report());
-		for (int i = 0; i < 5 && h.Find("The way is open.") != null; i++) h.Tap(480, 320, 40);
-		MenuAfter(h);
+		Host h = MenuAfter(Progressed());
 		Entry(h, 7);
 		Boot.Tap(h, "Bonds", 20);
 		// The first visit explains the screen first; the explanation takes OK, not back.
