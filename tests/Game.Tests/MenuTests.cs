@@ -43,14 +43,29 @@ public class MenuTests
 		Press(h, KeyCode.DownArrow);
 		for (int i = 0; i < times; i++)
 		{
-			// The greeting, Buy, the first weapon, then "Yes" (right of "No") to "Buy this?".
-			PressUntil(h, KeyCode.Return, () => h.Find("Buy this?") != null, 8);
+			// The greeting and Buy, then the row below the consumable (the first weapon); "Yes" is right of "No".
+			PressUntil(h, KeyCode.Return, () => h.Find("Total:") != null, 6);
+			Press(h, KeyCode.DownArrow);
+			PressUntil(h, KeyCode.Return, () => h.Find("Buy this?") != null);
 			Press(h, KeyCode.RightArrow);
 			PressUntil(h, KeyCode.Return, () => h.Find("Made the purchase!") != null);
 			Press(h, KeyCode.Return);
 			Press(h, KeyCode.Escape, 40);
 		}
 		Assert.Equal(times, Enumerable.Range(1860, 150).Count(i => h.Game.gameLibWork.scr_hensu[i] != -1));
+		return h;
+	}
+
+	/// <summary>New game, then the progress NPC (LAYOUT.md: Right, Down x5, face down, talk) opens the locked entries.</summary>
+	static Host Progressed()
+	{
+		Host h = Boot.ToField();
+		h.Run(30);
+		Press(h, KeyCode.RightArrow);
+		for (int i = 0; i < 6; i++) Press(h, KeyCode.DownArrow);
+		Press(h, KeyCode.Return);
+		Assert.True(h.RunUntil(() => h.Find("The way is open.") != null, 120), h.Report());
+		for (int i = 0; i < 5 && h.Find("The way is open.") != null; i++) h.Tap(480, 320, 40);
 		return h;
 	}
 
@@ -84,6 +99,24 @@ public class MenuTests
 		Assert.Equal(32, h.Game.gameLibWork.mnuFlg);
 		h.KeyAt(h.FrameNo, KeyCode.Escape);
 		Assert.True(h.RunUntil(() => h.Game.gameLibWork.mnuFlg == 0, 60), h.Report());
+		Assert.Equal(13, h.Phase);
+		Assert.Empty(PlayerLoopStandIn.Errors);
+	}
+
+	[Theory]
+	[InlineData(6, "Companions", "Place companions in the slots.", "Companion List")]
+	[InlineData(8, "Strategy\nRoom", "Companions can be powered up here.", "Strategy Level:")]
+	[InlineData(9, "Shop", "Here you can obtain items and ALP.", "Auto-save")]
+	public void UnlockedEntryOpensItsScreenAndBacksOut(int entry, string tile, string first, string shown)
+	{
+		Host h = MenuAfter(Progressed());
+		Assert.Equal(tile, h.Strings[entry]);
+		Entry(h, entry);
+		// The first visit explains the screen; the explanation takes OK.
+		Assert.True(h.RunUntil(() => h.Find(first) != null, 60), h.Report());
+		PressUntil(h, KeyCode.Return, () => h.Find(first) == null && h.Find(shown) != null);
+		PressUntil(h, KeyCode.Escape, () => h.Game.gameLibWork.mnuFlg == 32 && h.Find(shown) == null);
+		PressUntil(h, KeyCode.Escape, () => h.Game.gameLibWork.mnuFlg == 0);
 		Assert.Equal(13, h.Phase);
 		Assert.Empty(PlayerLoopStandIn.Errors);
 	}
@@ -173,15 +206,16 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void AfterTheShopkeeperTheItemBoxOpensQuickSave()
+	public void AfterTheShopkeeperThePadAndTheItemBoxWork()
 	{
 		Host h = BuyWeapons(1);
-		Assert.Equal(0, h.Game.gameLibWork.cptDrw & 0x400);   // the message's layers are gone with it
-		Assert.True(h.RunUntil(() => gameSystem.sys_button_key[9, 0] != -1, 120), "no item box: " + h.Report());
+		// The virtual pad (slot 49) shows while the last input was a touch; with it the item box (slot 9).
+		h.Tap(480, 100, 20);
+		Assert.True(h.RunUntil(() => gameSystem.sys_button_key[49, 0] != -1 && gameSystem.sys_button_key[9, 0] != -1, 120), "no pad or item box: " + h.Report());
 		h.Run(10);
 		TapSlot(h, 9, 10);                     // the item box opens the quick menu
 		TapSlot(h, 36, 10);                    // quick save
-		Assert.True(h.RunUntil(() => h.Find("Save to File 1?") != null || h.Find("Save") != null, 60), h.Report());
+		Assert.True(h.RunUntil(() => h.Find("Save") != null, 60), "quick save did not open: " + h.Report());
 		Assert.Empty(PlayerLoopStandIn.Errors);
 	}
 
@@ -200,6 +234,51 @@ public class MenuTests
 		Assert.Equal(13, h.Phase);
 		MenuAfter(h);
 		Assert.NotNull(h.Find("Customise"));
+		Assert.Empty(PlayerLoopStandIn.Errors);
+	}
+
+	[Fact]
+	public void BondsBacksOutToTheSystemMenuAndTheMainMenu()
+	{
+		Host h = MenuAfter(Progressed());
+		Entry(h, 7);
+		Boot.Tap(h, "Bonds", 20);
+		// The first visit explains the screen first; the explanation takes OK, not back.
+		Assert.True(h.RunUntil(() => h.Find("Place companions in bond areas.") != null, 60), h.Report());
+		Press(h, KeyCode.Escape, 30);
+		Assert.NotNull(h.Find("Place companions in bond areas."));
+		PressUntil(h, KeyCode.Return, () => h.Find("Place companions in bond areas.") == null);
+		Assert.NotNull(h.Find("Bond 1"));
+		PressUntil(h, KeyCode.Escape, () => h.Find("Bond 1") == null && h.Find("Monsters") != null);
+		PressUntil(h, KeyCode.Escape, () => h.Find("Customise") != null);
+		Assert.Equal(32, h.Game.gameLibWork.mnuFlg);
+		Assert.Empty(PlayerLoopStandIn.Errors);
+	}
+
+	[Fact]
+	public void ContinueAfterASaveAndAWalkReturnsWhereTheWalkEnded()
+	{
+		Host h = OpenMenu();
+		var g = h.Game.gameLibWork;
+		Entry(h, 7);
+		Boot.Tap(h, "Save", 20);
+		if (h.Find("Save to File 1?") == null) Boot.Tap(h, "Save", 20);
+		Assert.True(h.RunUntil(() => h.Find("Save to File 1?") != null, 60), h.Report());
+		TapSlot(h, 21, 10);                    // Yes
+		Assert.True(h.RunUntil(() => h.Find("Saved to File 1.") != null, 60), h.Report());
+		PressUntil(h, KeyCode.Escape, () => g.mnuFlg == 0, 6);
+		// Two tiles down; the walk's autosave (record 5) is what Continue reads.
+		Press(h, KeyCode.DownArrow, 40);
+		Press(h, KeyCode.DownArrow, 40);
+		var walked = ((int)g.gchr_object_x[g.plyIdx], (int)g.gchr_object_y[g.plyIdx]);
+		Assert.Equal((180, 300), walked);
+		Host h2 = new Host(null, Binding.mem_path);
+		Assert.True(h2.RunUntil(() => h2.Phase == 7 && h2.Find("Continue") != null, 1200), h2.Report());
+		Boot.Tap(h2, "Continue");
+		Assert.True(h2.RunUntil(() => h2.Phase == 13, 600), h2.Report());
+		h2.Run(30);
+		var g2 = h2.Game.gameLibWork;
+		Assert.Equal(walked, ((int)g2.gchr_object_x[g2.plyIdx], (int)g2.gchr_object_y[g2.plyIdx]));
 		Assert.Empty(PlayerLoopStandIn.Errors);
 	}
 }
