@@ -82,12 +82,18 @@ public class BattleTests
 		Assert.True(h.RunUntil(() => h.Find("Skill 2") != null && h.Find("Cost 2") != null, 60), h.Report());
 		int bp = app.btl_chr_bp_write[0], hp = app.btl_chr_hp[1];
 		// The first tap moves the cursor onto the entry (its text shows at the top), the second picks it.
-		for (int i = 0; i < 2 && app.btl_pha == 2; i++) {
-			var e = FrameCapture.Strings.Last(d => d.Text == "Skill 2");
-			h.Tap(e.X + 30, e.Y + 10);
+		void Pick() {
+			for (int i = 0; i < 2 && app.btl_pha == 2; i++) {
+				var e = FrameCapture.Strings.Last(d => d.Text == "Skill 2");
+				h.Tap(e.X + 30, e.Y + 10);
+			}
+			Assert.True(h.RunUntil(() => app.btl_pha == 7 && h.Find("Rearguard D") != null, 60), h.Report());
+			Assert.Null(h.Find("Cost 2"));     // the list steps aside for the target boxes
 		}
-		Assert.True(h.RunUntil(() => app.btl_pha == 7 && h.Find("Rearguard D") != null, 60), h.Report());
-		Assert.Null(h.Find("Cost 2"));         // the list steps aside for the target boxes
+		Pick();
+		h.KeyAt(h.FrameNo, KeyCode.Escape);    // Back brings the list again
+		Assert.True(h.RunUntil(() => app.btl_pha == 2 && h.Find("Cost 2") != null, 60), h.Report());
+		Pick();
 		Boot.Tap(h, "Rearguard D");
 		Assert.True(h.RunUntil(() => app.btl_chr_hp[1] < hp, 300), "no damage: " + h.Report());
 		Assert.Equal(bp - 2, app.btl_chr_bp_write[0]);
