@@ -118,4 +118,82 @@ public class BattleTests
 		Assert.True(h.RunUntil(() => h.Phase == 7 && h.Find("New Game") != null, 600), h.Report());
 		Assert.Empty(PlayerLoopStandIn.Errors);
 	}
+
+	static void Press(Host h, KeyCode key, int after = 20)
+	{
+		h.KeyAt(h.FrameNo, key, key == KeyCode.Return ? 2 : 4);
+		h.Run(after);
+	}
+
+	[Fact]
+	public void ItemUsesABoughtConsumableOnAHurtMember()
+	{
+		Host h = Boot.ToField();
+		var app = h.Game.gameLibWork;
+		Press(h, KeyCode.DownArrow);           // the shopkeeper (LAYOUT.md): Down, Down, Return
+		Press(h, KeyCode.DownArrow);
+		Press(h, KeyCode.Return);
+		Assert.True(h.RunUntil(() => h.Find("Welcome to my shop!") != null, 120), h.Report());
+		Press(h, KeyCode.Return, 30);          // "Buy"
+		Assert.True(h.RunUntil(() => h.Find("Moonlight Sprig") != null, 60), h.Report());
+		Press(h, KeyCode.Return);              // the sprig, first in the list
+		Press(h, KeyCode.Return);
+		Assert.True(h.RunUntil(() => h.Find("Buy this?") != null, 60), h.Report());
+		Press(h, KeyCode.RightArrow);
+		Press(h, KeyCode.Return);
+		Assert.True(h.RunUntil(() => h.Find("Made the purchase!") != null, 60), h.Report());
+		Press(h, KeyCode.Return);
+		Press(h, KeyCode.Escape, 40);
+		Assert.Equal(1, app.scr_flg[720 + 24]);
+		Assert.Contains((short)24, Enumerable.Range(1499, app.scr_hensu[1498]).Select(k => app.scr_hensu[k]));
+		for (int i = 0; i < 4; i++) Press(h, KeyCode.UpArrow);
+		for (int i = 0; i < 9; i++) Press(h, KeyCode.RightArrow);
+		ToBattle(h);
+		// Guard until the monster has hurt Allen, then the sprig on him.
+		while (app.btl_chr_hp[0] == app.btl_chr_hp_max[0]) {
+			h.Tap(718, 606);
+			Assert.True(h.RunUntil(() => app.btl_pha == 2, 900), h.Report());
+		}
+		int hp = app.btl_chr_hp[0];
+		Boot.Tap(h, "Item");
+		Assert.True(h.RunUntil(() => h.Find("Moonlight Sprig") != null, 60), h.Report());
+		Boot.Tap(h, "Moonlight Sprig");
+		Assert.True(h.RunUntil(() => app.btl_pha == 6, 60), h.Report());
+		var box = FrameCapture.Strings.First(d => d.Text == "Allen" && d.Y > 400 && d.X > 300);   // his target box
+		h.Tap(box.X + 20, box.Y + 10);
+		Assert.True(h.RunUntil(() => app.btl_chr_hp[0] > hp, 900), "no heal: " + h.Report());
+		Assert.Equal(0, app.scr_flg[720 + 24]);
+		// None left: the stock list (scr_hensu[1498], ids from 1499) drops it.
+		Assert.DoesNotContain((short)24, Enumerable.Range(1499, app.scr_hensu[1498]).Select(k => app.scr_hensu[k]));
+		Assert.Empty(PlayerLoopStandIn.Errors);
+	}
+
+	[Fact]
+	public void SwapPutsTheCompanionInTheLeadersPlace()
+	{
+		Host h = Boot.ToField();
+		var app = h.Game.gameLibWork;
+		// The companion NPC (LAYOUT.md): Right, Down x5, Left, Down, Down, Right, Down, Return.
+		h.Run(30);
+		foreach (var k in new[] { KeyCode.RightArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.DownArrow,
+			KeyCode.DownArrow, KeyCode.LeftArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.RightArrow, KeyCode.DownArrow })
+			Press(h, k);
+		Press(h, KeyCode.Return);
+		Assert.True(h.RunUntil(() => h.Find("A companion joins you.") != null, 120), h.Report());
+		for (int i = 0; i < 5 && h.Find("A companion joins you.") != null; i++) h.Tap(480, 320, 40);
+		for (int i = 0; i < 7; i++) Press(h, KeyCode.RightArrow);   // along row 10 into the encounter area
+		ToBattle(h);
+		while (app.btl_act_que_tbl[0] != 0) {  // Allen's turn: he leads (area 0)
+			h.Tap(718, 606);
+			Assert.True(h.RunUntil(() => app.btl_pha == 2, 900), h.Report());
+		}
+		Assert.Equal(2, app.btl_ply_max);
+		Assert.Equal(0, app.btl_chr_area[0]);
+		Boot.Tap(h, "Swap");
+		Assert.True(h.RunUntil(() => h.Find("Swap with whom?") != null, 60), h.Report());
+		Boot.Tap(h, "Rina");                   // the answer; her name in the status box is drawn after it
+		Assert.True(h.RunUntil(() => app.btl_chr_area[1] == 0, 60), h.Report());
+		Assert.Equal(1, app.btl_chr_area[0]);
+		Assert.Empty(PlayerLoopStandIn.Errors);
+	}
 }
