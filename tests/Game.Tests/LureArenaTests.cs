@@ -119,9 +119,8 @@ public class LureArenaTests
 		Press(h, KeyCode.DownArrow);
 		Press(h, KeyCode.Return);
 		Assert.True(h.RunUntil(() => h.Find("Welcome to my shop!") != null, 120), h.Report());
-		Press(h, KeyCode.Return, 30);
-		Assert.True(h.RunUntil(() => h.Find("Buy") != null, 60), h.Report());
-		Press(h, KeyCode.Return);
+		Press(h, KeyCode.Return, 30);          // the shop choice's "Buy"
+		Assert.True(h.RunUntil(() => h.Find("Gobrin Sword") != null, 60), h.Report());
 		while (Gold(g) >= 100)
 		{
 			int before = Gold(g);

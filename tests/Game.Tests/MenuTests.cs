@@ -44,7 +44,7 @@ public class MenuTests
 		for (int i = 0; i < times; i++)
 		{
 			// The greeting and Buy, then the row below the consumable (the first weapon); "Yes" is right of "No".
-			PressUntil(h, KeyCode.Return, () => h.Find("Total:") != null, 6);
+			PressUntil(h, KeyCode.Return, () => h.Find("Gobrin Sword") != null, 6);
 			Press(h, KeyCode.DownArrow);
 			PressUntil(h, KeyCode.Return, () => h.Find("Buy this?") != null);
 			Press(h, KeyCode.RightArrow);
