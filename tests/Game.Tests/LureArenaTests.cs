@@ -97,7 +97,7 @@ public class LureArenaTests
 	}
 
 	[Fact]
-	public void TheFullLureFillsTheGaugeOnceAndOpensTriple()
+	public void TheFullLureFillsTheGaugeOnceAndItsNoneStopsEncounters()
 	{
 		Host h = Boot.ToField();
 		var g = h.Game.gameLibWork;
@@ -113,19 +113,26 @@ public class LureArenaTests
 		Assert.True(h.RunUntil(() => h.Find("The lure gauge is full!") != null, 60), h.Report());
 		Assert.Equal(100, g.scr_hensu[1436]);
 		// All five open now, from None; the cursor starts on Half.
-		for (int i = 0; i < 3; i++) Press(h, KeyCode.RightArrow);
+		Press(h, KeyCode.LeftArrow);
 		Press(h, KeyCode.Return);
 		Assert.True(h.RunUntil(() => h.Find("Good hunting.") != null, 60), h.Report());
-		Assert.Equal(4, g.scr_hensu[1396]);    // "Triple"
+		Assert.Equal(0, g.scr_hensu[1396]);    // "None"
 		for (int i = 0; i < 5 && h.Find("Good hunting.") != null; i++) h.Tap(480, 560, 40);
+		// Twice the steps a first encounter takes at Normal, up and down in the encounter area: no battle.
+		for (int steps = 0; steps < 60; steps++)
+		{
+			Press(h, steps % 2 == 0 ? KeyCode.UpArrow : KeyCode.DownArrow);
+			Assert.Equal(13, h.Phase);
+		}
+		Press(h, KeyCode.DownArrow);
 		// Again: the gauge is already full, so no notice; the back key leaves the setting as it was.
 		Talk(h, "Set the monster lure?");
 		Assert.True(h.RunUntil(() => h.Find("How often should monsters appear here?") != null, 60), h.Report());
-		Assert.NotNull(h.Find("Current: Triple"));
-		Press(h, KeyCode.LeftArrow);
+		Assert.NotNull(h.Find("Current: None"));
+		Press(h, KeyCode.RightArrow);
 		Press(h, KeyCode.Escape);
 		Assert.True(h.RunUntil(() => h.Find("Good hunting.") != null, 60), h.Report());
-		Assert.Equal(4, g.scr_hensu[1396]);
+		Assert.Equal(0, g.scr_hensu[1396]);
 		Assert.Empty(PlayerLoopStandIn.Errors);
 	}
 
