@@ -14,9 +14,9 @@ public class PointShopTests
 			gameSystem.sys_button_key[n, 1] + gameSystem.sys_button_key[n, 3] / 2f, after);
 
 	/// <summary>Talks to the clerk left of the start; on the first visit the shop takes a save file; ends on the shop's top.</summary>
-	internal static Host ToShopTop()
+	internal static Host ToShopTop(Host h = null)
 	{
-		Host h = Boot.ToField();
+		h = h ?? Boot.ToField();
 		h.Run(60);
 		h.KeyAt(h.FrameNo, KeyCode.LeftArrow, 4); h.Run(20);
 		h.KeyAt(h.FrameNo, KeyCode.Return, 2);

@@ -42,6 +42,17 @@ public class StoryTests
 		Assert.Null(h.Find(line));
 	}
 
+	/// <summary>The quest giver (5,11), then the completer (6,11); ends on (6,10).</summary>
+	static void TakeAndClearQuest14(Host h)
+	{
+		WalkToRow9(h, 4);
+		WalkToRow11(h, 5);
+		Talk(h, "Please take this quest.");
+		Press(h, KeyCode.RightArrow);
+		Press(h, KeyCode.DownArrow);
+		Talk(h, "Quest complete!");
+	}
+
 	static void OpenMenu(Host h)
 	{
 		h.Run(60);
@@ -115,12 +126,7 @@ public class StoryTests
 	{
 		Host h = Boot.ToField();
 		var g = h.Game.gameLibWork;
-		WalkToRow9(h, 4);
-		WalkToRow11(h, 5);
-		Talk(h, "Please take this quest.");
-		Press(h, KeyCode.RightArrow);
-		Press(h, KeyCode.DownArrow);
-		Talk(h, "Quest complete!");
+		TakeAndClearQuest14(h);
 		Assert.Equal(2, g.scr_flg[414]);
 		OpenMenu(h);
 		Entry(h, 1);
@@ -215,12 +221,7 @@ public class StoryTests
 	{
 		Host h = Boot.ToField();
 		var g = h.Game.gameLibWork;
-		WalkToRow9(h, 4);
-		WalkToRow11(h, 5);
-		Talk(h, "Please take this quest.");
-		Press(h, KeyCode.RightArrow);
-		Press(h, KeyCode.DownArrow);
-		Talk(h, "Quest complete!");
+		TakeAndClearQuest14(h);
 		OpenMenu(h);
 		TapSlot(h, gameSystem.KEY_DIR_22, 40);  // the trophy button
 		Assert.True(h.RunUntil(() => h.Find("Rewards can be earned for meeting conditions.") != null, 60), h.Report());
@@ -232,20 +233,11 @@ public class StoryTests
 		for (int i = 0; i < 3 && g.mnuFlg != 0; i++) { h.KeyAt(h.FrameNo, KeyCode.Escape); h.RunUntil(() => g.mnuFlg == 0 || g.mnuFlg == 32, 60); h.Run(20); }
 		Assert.Equal(0, g.mnuFlg);
 
-		// From (6,10) back to the clerk at (1,3): Left x3, Up x2, Left, Up x5, then face Left.
+		// From (6,10) back to the start (3,3): Left x3, Up x2, Left, Up x5, Right; the shop is left of it.
 		foreach (var k in new[] { KeyCode.LeftArrow, KeyCode.LeftArrow, KeyCode.LeftArrow, KeyCode.UpArrow, KeyCode.UpArrow, KeyCode.LeftArrow,
-			KeyCode.UpArrow, KeyCode.UpArrow, KeyCode.UpArrow, KeyCode.UpArrow, KeyCode.UpArrow, KeyCode.LeftArrow }) Press(h, k);
-		Assert.Equal((120, 180), (g.gchr_x[g.plyIdx], g.gchr_y[g.plyIdx]));
-		h.KeyAt(h.FrameNo, KeyCode.Return, 2); h.Run(20);
-		Assert.True(h.RunUntil(() => h.Find("Welcome!") != null, 120), h.Report());
-		h.Run(30);
-		h.KeyAt(h.FrameNo, KeyCode.Return, 2); h.Run(40);
-		Boot.Tap(h, "OK", 30);
-		Assert.True(h.RunUntil(() => gameSystem.sys_button_key[18, 0] != -1, 60), h.Report());
-		TapSlot(h, 18);
-		Boot.Tap(h, "Yes", 20);
-		TapSlot(h, 14, 30);
-		Assert.True(h.RunUntil(() => h.Find("Summon") != null, 60), h.Report());
+			KeyCode.UpArrow, KeyCode.UpArrow, KeyCode.UpArrow, KeyCode.UpArrow, KeyCode.UpArrow, KeyCode.RightArrow }) Press(h, k);
+		Assert.Equal((180, 180), (g.gchr_x[g.plyIdx], g.gchr_y[g.plyIdx]));
+		PointShopTests.ToShopTop(h);
 		int points = Points(h), held = g.scr_hensu[1860];
 		Boot.Tap(h, "Summon");
 		Boot.Tap(h, "Summon", 20);
