@@ -148,6 +148,10 @@ public class StoryTests
 		OpenMenu(h);
 		Entry(h, 6);
 		Assert.True(h.RunUntil(() => h.Find("Companion List") != null, 60), h.Report());
+		h.Tap(480, 600, 30);                   // the first visit's explanation
+		// Slot 1's list: companion 0 is named, the ones not met yet are "???".
+		for (int i = 0; i < 3 && h.Find("【Companions】") == null; i++) Press(h, KeyCode.Return, 30);
+		Assert.True(h.RunUntil(() => h.Find("Kero Suke") != null, 60), h.Report());
 		Assert.Empty(PlayerLoopStandIn.Errors);
 	}
 
