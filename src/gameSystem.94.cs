@@ -479,6 +479,8 @@ public partial class gameSystem
 		app.scr_btl_field = app.mem_scr_btl_field;
 		bgm_stop(app);
 		app.btl_retry_flg = 1;
+		// The snapshot is from before a chain's first battle, so the party is read from it again.
+		app.btl_mayose_next_btl_flg = 0;
 		if (app.mayose_btl_flg)
 		{
 			bool b_auto = app.btl_auto_flg;

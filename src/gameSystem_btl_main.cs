@@ -17,8 +17,8 @@
  *   KEY_DIR_18 (32)    waits for the damage numbers (dam_draw), then btl_act_end applies them
  *                      and moves to 5.
  *   5                  closes the turn: deaths are staged, a wiped-out party leads to the
- *                      game-over screen (gamPha 38), no enemy left to the results; otherwise
- *                      back to 0.
+ *                      game-over screen (gamPha 38), no enemy left to the results (in a chain
+ *                      with battles left, to the next battle: gamPha 49); otherwise back to 0.
  *   KEY_DIR_5 (19)     results (btl_pha_result_ini_set / blt_pha_result_control), which leave
  *                      through gamPha KEY_DIR_ASTER (47).
  *   KEY_DIR_2 (16)     a successful flight: the battle ends (gamPha 47).
@@ -710,6 +710,16 @@ public partial class gameSystem
 	/// </summary>
 	private void btl_main_win(GameLib app)
 	{
+		// A chained battle with battles left goes on to the next (pha_btl_retry_ini, gamPha 49),
+		// keeping the party and the totals; the results come after the last. A retried chain's
+		// next battle is no retry (pha_btl_ini_map2 counts it on, the groups are drawn anew).
+		if (app.mayose_btl_num > 1) {
+			app.mayose_btl_num--;
+			app.btl_mayose_next_btl_flg = 1;
+			app.btl_retry_flg = 0;
+			app.gamPha = 49;
+			return;
+		}
 		app.battle_flg = false;
 		app.battle_end_flg = true;
 		app.btl_end_flg = true;

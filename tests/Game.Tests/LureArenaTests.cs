@@ -32,17 +32,62 @@ public class LureArenaTests
 		Press(h, KeyCode.DownArrow);
 	}
 
-	/// <summary>Attacks the single monster until the results are up, taps through them; ends back in the field.</summary>
-	static void WinBattle(Host h)
+	/// <summary>Attacks the single monster of a battle until it is won: the results are up, or the next battle of a chain loads.</summary>
+	static void WinRound(Host h)
 	{
 		var g = h.Game.gameLibWork;
 		Assert.True(h.RunUntil(() => h.Phase == 34 && g.btl_pha == 2, 600), "no battle: " + h.Report());
 		h.Tap(882, 530);                       // Attack
 		Assert.True(h.RunUntil(() => g.btl_pha == 7, 60), h.Report());
 		h.Tap(546, 602);                       // the single monster
-		Assert.True(h.RunUntil(() => g.btl_pha == 19, 600), "no result: " + h.Report());
+		Assert.True(h.RunUntil(() => g.btl_pha == 19 || h.Phase != 34, 600), "no result: " + h.Report());
+	}
+
+	/// <summary>Wins the battle, taps through the results; ends back in the field.</summary>
+	static void WinBattle(Host h)
+	{
+		var g = h.Game.gameLibWork;
+		WinRound(h);
+		Assert.Equal(19, g.btl_pha);
 		for (int i = 0; i < 40 && h.Phase == 34; i++) h.Tap(480, 320, 20);
 		Assert.True(h.RunUntil(() => h.Phase == 13, 300), h.Report());
+	}
+
+	/// <summary>Wins a cup's battles before its last: each win loads the next battle, with no results between.</summary>
+	static void WinToLastRound(Host h)
+	{
+		var g = h.Game.gameLibWork;
+		for (int round = 0; round < 2; round++)
+		{
+			WinRound(h);
+			Assert.NotEqual(19, g.btl_pha);
+			Assert.Equal(2 - round, g.mayose_btl_num);
+			Assert.True(h.RunUntil(() => h.Phase == 34, 600), h.Report());
+			Assert.Equal(round + 1, g.mayose_btl_chk);
+			Assert.Null(h.Find("You won!"));
+		}
+	}
+
+	/// <summary>Guards until the party falls, then taps on to the game-over screen.</summary>
+	static void LoseBattle(Host h)
+	{
+		var g = h.Game.gameLibWork;
+		Assert.True(h.RunUntil(() => h.Phase == 34 && g.btl_pha == 2, 600), "no battle: " + h.Report());
+		while (h.Phase == 34 && !g.zenmetu_flg)
+			if (h.RunUntil(() => g.btl_pha == 2 || g.zenmetu_flg, 600) && !g.zenmetu_flg) h.Tap(718, 606);   // Guard
+		Assert.True(h.RunUntil(() => g.btl_pha == 5, 600), h.Report());
+		h.Tap(480, 320);
+		Assert.True(h.RunUntil(() => h.Find("Quit Battle") != null, 120), "no game over: " + h.Report());
+	}
+
+	/// <summary>On the game-over screen: the option (first tap moves the cursor onto it, the second picks it), then "Yes".</summary>
+	static void GameOverChoice(Host h, string option)
+	{
+		Boot.Tap(h, option);
+		Boot.Tap(h, option);
+		Assert.True(h.RunUntil(() => h.Find("Is this okay?") != null, 60), h.Report());
+		Boot.Tap(h, "Yes");
+		Boot.Tap(h, "Yes");
 	}
 
 	/// <summary>To the arena NPC (6,9), cup "Bronze", difficulty "Easy", then the confirm line tapped twice (the
@@ -148,6 +193,7 @@ public class LureArenaTests
 		Assert.Equal(0, g.scr_hensu[269]);
 		Assert.Equal(0, g.scr_hensu[270]);
 		Assert.Equal(2, g.scr_flg[142]);
+		WinToLastRound(h);                     // a cup is three battles
 		WinBattle(h);
 		// The script reads the result: a won Bronze Easy opens Bronze Normal (scr_flg[120]) and ends the entry.
 		Assert.True(h.RunUntil(() => h.Find("You won!") != null, 120), h.Report());
@@ -163,22 +209,35 @@ public class LureArenaTests
 		var g = h.Game.gameLibWork;
 		EnterBronzeEasy(h);
 		StartCupBattle(h);
-		Assert.True(h.RunUntil(() => h.Phase == 34 && g.btl_pha == 2, 600), "no battle: " + h.Report());
-		while (h.Phase == 34 && !g.zenmetu_flg)
-			if (h.RunUntil(() => g.btl_pha == 2 || g.zenmetu_flg, 600) && !g.zenmetu_flg) h.Tap(718, 606);   // Guard
-		Assert.True(h.RunUntil(() => g.btl_pha == 5, 600), h.Report());
-		h.Tap(480, 320);
 		// A battle the script survives offers "Quit Battle" where a field battle offers the title.
-		Assert.True(h.RunUntil(() => h.Find("Quit Battle") != null, 120), "no game over: " + h.Report());
-		Boot.Tap(h, "Quit Battle");
-		Boot.Tap(h, "Quit Battle");
-		Assert.True(h.RunUntil(() => h.Find("Is this okay?") != null, 60), h.Report());
-		Boot.Tap(h, "Yes");
-		Boot.Tap(h, "Yes");
+		LoseBattle(h);
+		GameOverChoice(h, "Quit Battle");
 		Assert.True(h.RunUntil(() => h.Find("You lost.") != null, 300), h.Report());
 		Assert.Equal(13, h.Phase);
 		Assert.Equal(0, g.scr_flg[120]);
 		Assert.Equal(0, g.scr_flg[142]);
+		Assert.Empty(PlayerLoopStandIn.Errors);
+	}
+
+	[Fact]
+	public void ACupLostInRoundTwoAndRetriedStartsOverAndIsWonInThreeRounds()
+	{
+		Host h = Boot.ToField();
+		var g = h.Game.gameLibWork;
+		EnterBronzeEasy(h);
+		StartCupBattle(h);
+		WinRound(h);
+		LoseBattle(h);
+		GameOverChoice(h, "Retry");
+		// Round 1 again, with the party as before the cup (not as it fell in round 2).
+		Assert.True(h.RunUntil(() => h.Phase == 34 && (g.btl_pha == 2 || g.zenmetu_flg), 600), h.Report());
+		Assert.False(g.zenmetu_flg);
+		Assert.Equal(3, g.mayose_btl_num);
+		Assert.Equal(0, g.mayose_btl_chk);
+		WinToLastRound(h);
+		WinBattle(h);
+		Assert.True(h.RunUntil(() => h.Find("You won!") != null, 120), h.Report());
+		Assert.Equal(1, g.scr_flg[120]);
 		Assert.Empty(PlayerLoopStandIn.Errors);
 	}
 
