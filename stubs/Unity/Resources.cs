@@ -7,6 +7,7 @@
 //   .prefab                    -> GameObject built from a text placeholder, one object a line:
 //                                   <two spaces per depth><object name>[: <Component type> <Component type> ...]
 //                                 e.g. "TextInputMenu: Canvas TextInput" / "  Field: InputField" / "    Label: Text".
+//                                 A "<property>=<value>" after a type sets what the inspector would on that component.
 //                                 Component fields left null (public or [SerializeField]) get the first
 //                                 component of their type in the prefab, as the inspector would have wired them.
 //   .controller                -> RuntimeAnimatorController (optional lines "<state> <seconds>"; the first
@@ -182,6 +183,15 @@ namespace UnityEngine
 					if (parts.Length > 1)
 						foreach (string typeName in parts[1].Split((char[])null, StringSplitOptions.RemoveEmptyEntries))
 						{
+							string[] set = typeName.Split(new[] { '=' }, 2);
+							if (set.Length == 2)
+							{
+								Component last = go.m_components[go.m_components.Count - 1];
+								PropertyInfo p = last.GetType().GetProperty(set[0]);
+								if (p == null) throw new InvalidDataException("Unknown property '" + typeName + "' in " + file);
+								p.SetValue(last, Convert.ChangeType(set[1], p.PropertyType, System.Globalization.CultureInfo.InvariantCulture));
+								continue;
+							}
 							Type t = FindComponentType(typeName);
 							if (t == null) throw new InvalidDataException("Unknown component '" + typeName + "' in " + file);
 							go.AddComponent(t);

@@ -54,14 +54,22 @@ namespace UnityEngine.UI
 	public class InputField : Selectable
 	{
 		[SerializeField] Text m_TextComponent;
+		[SerializeField] int m_CharacterLimit;
 		string m_text = "";
 		bool m_activateNextUpdate, m_allSelected;
 		public Text textComponent { get { return m_TextComponent; } set { m_TextComponent = value; } }
 		public string text
 		{
 			get { return m_text; }
-			set { m_text = value ?? ""; if (m_TextComponent != null) m_TextComponent.text = m_text; }
+			set
+			{
+				m_text = value ?? "";
+				if (m_CharacterLimit > 0 && m_text.Length > m_CharacterLimit) m_text = m_text.Substring(0, m_CharacterLimit);
+				if (m_TextComponent != null) m_TextComponent.text = m_text;
+			}
 		}
+		/// <summary>As Unity's: 0 is none; text set or typed past it is cut. A view sets it in its inspector.</summary>
+		public int characterLimit { get { return m_CharacterLimit; } set { m_CharacterLimit = System.Math.Max(0, value); } }
 		public bool isFocused { get; private set; }
 		/// <summary>Disabling the field ends the edit, as Unity's OnDisable does (this stand-in sends no OnDisable).</summary>
 		public new bool enabled { get { return base.enabled; } set { base.enabled = value; if (!value) DeactivateInputField(); } }
