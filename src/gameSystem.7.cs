@@ -5,7 +5,8 @@ public partial class gameSystem  {
 
 
 
-	private short[] map_bgm_tbl;
+	// The BGM of map n at [n - 1], one row per map (KEY_DIR_19); the data has one tune a map: 0, as on map 0.
+	private short[] map_bgm_tbl = new short[KEY_DIR_19];
 	private int[] map_item_max_sum;
 
 	/// <summary>

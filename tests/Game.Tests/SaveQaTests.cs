@@ -65,4 +65,31 @@ public class SaveQaTests
 		Assert.Equal(new[] { "Barth", second }, new[] { g2.ply_name_tbl[0], g2.ply_name_tbl[1] });
 		Assert.Empty(PlayerLoopStandIn.Errors);
 	}
+
+	[Fact]
+	public void TheClearDataContinuedWalkedAndContinuedAgainComesBackWhereTheWalkEnded()
+	{
+		Host h = Boot.ToField();
+		// The end-code-7 NPC at (1,9): Right, Down x5, Left x3, Down (to face it), Return; its line, then the notice.
+		h.Run(30);
+		foreach (KeyCode k in new[] { KeyCode.RightArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.DownArrow,
+			KeyCode.DownArrow, KeyCode.LeftArrow, KeyCode.LeftArrow, KeyCode.LeftArrow, KeyCode.DownArrow, KeyCode.Return }) Press(h, k);
+		Assert.True(h.RunUntil(() => h.Find("The journey ends here.") != null, 120), h.Report());
+		for (int i = 0; i < 5 && h.Find("The journey ends here.") != null; i++) h.Tap(480, 320, 40);
+		Assert.True(h.RunUntil(() => h.Phase == 44, 900), h.Report());
+		for (int i = 0; i < 40 && !(h.Phase == 25 && h.Find("Save") != null); i++) Press(h, KeyCode.Return, 30);
+		Boot.Tap(h, "Save");
+		Assert.True(h.RunUntil(() => h.Find("Save to File 1?") != null, 60), h.Report());
+		Boot.Tap(h, "Yes");
+		Assert.True(h.RunUntil(() => h.Find("Saved to File 1.") != null, 60), h.Report());
+
+		// The clear save also wrote the quick save: Continue starts the clear data; a step left autosaves.
+		h = Continue();
+		var g = h.Game.gameLibWork;
+		Assert.Equal((29, 7020), (g.scr_hensu[460], g.gchr_object_x[g.plyIdx]));
+		Press(h, KeyCode.LeftArrow, 40);
+		var g2 = Continue().Game.gameLibWork;
+		Assert.Equal((29, 6960, 480), (g2.scr_hensu[460], g2.gchr_object_x[g2.plyIdx], g2.gchr_object_y[g2.plyIdx]));
+		Assert.Empty(PlayerLoopStandIn.Errors);
+	}
 }
