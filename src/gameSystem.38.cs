@@ -627,6 +627,9 @@ public partial class gameSystem
                 long now = now_get_game_time(app);
                 ticket_zero = false;
                 app.startGameTime = currentTimeMillis();
+                // Opened from an event (kakin_shop_flg 0), the saves hold the field, not the event, as the menu save's do.
+                short[] keep = { app.scr_hensu[437], app.scr_hensu[438], app.scr_hensu[258] };
+                if (app.kakin_shop_flg == 0) { app.scr_hensu[437] = 0; app.scr_hensu[438] = 0; app.scr_hensu[258] = 1; }
                 // When sys_save[4] is below 3 the save goes to that slot; when it is 3 or more it
                 // goes one higher. This first save therefore never targets 3, which is always
                 // written next.
@@ -640,6 +643,7 @@ public partial class gameSystem
                 }
 
                 game_save(app, now, 3);
+                app.scr_hensu[437] = keep[0]; app.scr_hensu[438] = keep[1]; app.scr_hensu[258] = keep[2];
                 data_idx_save_short(app, app.kakin_hensu, 6, 0, app.kakin_hensu.Length);
                 kakin_point_update(app);
                 requestNotifySaveNow(app, false);
@@ -769,6 +773,8 @@ public partial class gameSystem
                 {
                     long save_time = now_get_game_time(app);
                     app.startGameTime = currentTimeMillis();
+                    short[] keep = { app.scr_hensu[437], app.scr_hensu[438], app.scr_hensu[258] };
+                    if (app.kakin_shop_flg == 0) { app.scr_hensu[437] = 0; app.scr_hensu[438] = 0; app.scr_hensu[258] = 1; }
                     if (app.sys_save[4] < 3)
                     {
                         game_save(app, save_time, app.sys_save[4]);
@@ -779,6 +785,7 @@ public partial class gameSystem
                     }
 
                     game_save(app, save_time, 3);
+                    app.scr_hensu[437] = keep[0]; app.scr_hensu[438] = keep[1]; app.scr_hensu[258] = keep[2];
                     ticket_zero = false;
                     // A ticket is spent only outside events and when kakin_gatya_flg is not 1.
                     // ticket_zero marks that this draw used the last one. When no ticket is spent,

@@ -92,4 +92,29 @@ public class SaveQaTests
 		Assert.Equal((29, 6960, 480), (g2.scr_hensu[460], g2.gchr_object_x[g2.plyIdx], g2.gchr_object_y[g2.plyIdx]));
 		Assert.Empty(PlayerLoopStandIn.Errors);
 	}
+
+	[Fact]
+	public void AGachaDrawAtTheClerksShopSavesAGameWhoseShopCanBeLeftAfterContinue()
+	{
+		Host h = PointShopTests.ToShopTop();   // the clerk's shop (message-game 8); its first visit saves to File 1
+		Boot.Tap(h, "Summon");
+		Boot.Tap(h, "Summon", 20);
+		TapSlot(h, 14);                       // a single draw, which saves
+		Boot.Tap(h, "Yes", 10);
+		Assert.True(h.RunUntil(() => h.Find("Skip") != null, 120), h.Report());
+		Boot.Tap(h, "Skip");
+		Assert.True(h.RunUntil(() => h.Strings.Exists(s => s.Contains("received!")), 300), h.Report());
+
+		h = Continue();
+		var g = h.Game.gameLibWork;
+		// The clerk's talk goes on into the shop, which Back leaves for the field, where a step down walks.
+		for (int i = 0; i < 4 && h.Find("Buy ALP") == null; i++) h.Tap(480, 320, 40);
+		Assert.True(h.RunUntil(() => h.Find("Buy ALP") != null, 60), h.Report());
+		Press(h, KeyCode.Escape, 60);
+		Assert.Null(h.Find("Return to title?"));
+		int y = g.gchr_object_y[g.plyIdx];
+		Press(h, KeyCode.DownArrow, 40);
+		Assert.Equal(y + 60, g.gchr_object_y[g.plyIdx]);
+		Assert.Empty(PlayerLoopStandIn.Errors);
+	}
 }
