@@ -735,6 +735,8 @@ public partial class gameSystem
 		long trg = app.joyTrg;
 		int ans = -1;
 
+		// Back (the soft key "戻る", as in the target choice) answers no.
+		app.sftKeyChg = 3;
 		if ((trg & _KEY_DIR_4) != 0L) {
 			ans = 0;
 		} else if ((trg & (1L << (KEY_DIR_4 + 1))) != 0L || (trg & _KEY_DIR_SOFT1) != 0L) {
@@ -769,6 +771,7 @@ public partial class gameSystem
 		int sel = -1;
 		int other;
 
+		app.sftKeyChg = 3;
 		if ((trg & _KEY_DIR_SOFT1) != 0L) {
 			snd_req_sub(app, 10, 1);
 			btl_main_ret_pha(app);
