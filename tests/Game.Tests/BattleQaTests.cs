@@ -19,22 +19,34 @@ public class BattleQaTests
 		h.Run(after);
 	}
 
+	/// <summary>With the companion (NPC (4,11)) in the party, Back in the swap and the flee questions
+	/// returns to the commands (not the title prompt); then Yes to fleeing ends in the field.</summary>
 	[Fact]
-	public void BackInTheFleeQuestionAnswersNoAndYesFleesToTheField()
+	public void BackInTheSwapAndFleeQuestionsReturnsToTheCommandsAndYesFlees()
 	{
 		Host h = Boot.ToField();
 		var app = h.Game.gameLibWork;
 		h.Run(30);
-		Press(h, KeyCode.UpArrow);
-		Press(h, KeyCode.UpArrow);
-		for (int i = 0; i < 9; i++) Press(h, KeyCode.RightArrow);
+		foreach (var k in new[] { KeyCode.RightArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.DownArrow,
+			KeyCode.DownArrow, KeyCode.LeftArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.RightArrow, KeyCode.DownArrow })
+			Press(h, k);
+		Press(h, KeyCode.Return);
+		Assert.True(h.RunUntil(() => h.Find("A companion joins you.") != null, 120), h.Report());
+		for (int i = 0; i < 5 && h.Find("A companion joins you.") != null; i++) h.Tap(480, 320, 40);
+		for (int i = 0; i < 7; i++) Press(h, KeyCode.RightArrow);   // along row 10 into the encounter area
 		ToBattle(h);
+		void Back(string question)
+		{
+			Assert.True(h.RunUntil(() => h.Find(question) != null, 60), h.Report());
+			h.KeyAt(h.FrameNo, KeyCode.Escape);
+			Assert.True(h.RunUntil(() => app.btl_pha == 2 && h.Find(question) == null, 60), question + ": " + h.Report());
+			h.Run(20);
+			Assert.Null(h.Find("Return to title?"));
+		}
+		Boot.Tap(h, "Swap");
+		Back(app.btl_act_que_tbl[0] == 0 ? "Swap with whom?" : "Swap with the hero?");
 		Boot.Tap(h, "Flee");
-		Assert.True(h.RunUntil(() => h.Find("Flee from battle?") != null, 60), h.Report());
-		h.KeyAt(h.FrameNo, KeyCode.Escape);
-		Assert.True(h.RunUntil(() => app.btl_pha == 2 && h.Find("Flee from battle?") == null, 60), h.Report());
-		h.Run(20);
-		Assert.Null(h.Find("Return to title?"));
+		Back("Flee from battle?");
 		Boot.Tap(h, "Flee");
 		Boot.Tap(h, "Yes");
 		Assert.True(h.RunUntil(() => h.Phase == 13, 600), h.Report());
