@@ -1,4 +1,5 @@
-// Battle faults found playing from the start: the back key in the battle's questions.
+// Battle and gacha faults found playing from the start: the back key in the battle's questions; a summon's
+// effect that never ended.
 using UnityEngine;
 using Xunit;
 
@@ -50,6 +51,31 @@ public class BattleQaTests
 		Boot.Tap(h, "Flee");
 		Boot.Tap(h, "Yes");
 		Assert.True(h.RunUntil(() => h.Phase == 13, 600), h.Report());
+		Assert.Empty(PlayerLoopStandIn.Errors);
+	}
+
+	/// <summary>Single summons at the clerk's point shop, left to play (no Skip): each ends with its reward,
+	/// the rarer ones too, whose effect chains (anime_link_tbl rows 2 to 4) show ef5100..ef5104.</summary>
+	[Fact]
+	public void EverySingleSummonsEffectEndsByItself()
+	{
+		Host h = PointShopTests.ToShopTop();
+		var g = h.Game.gameLibWork;
+		Boot.Tap(h, "Summon");
+		Boot.Tap(h, "Summon", 20);
+		h.Tap(gameSystem.sys_button_key[14, 0] + gameSystem.sys_button_key[14, 2] / 2f,
+			gameSystem.sys_button_key[14, 1] + gameSystem.sys_button_key[14, 3] / 2f, 20);   // a single draw
+		Boot.Tap(h, "Yes", 10);
+		// The rarity is random (time-seeded): up to nine draws (900 of the 1000 points) until a rarer one has played.
+		for (int d = 0; d < 9; d++)
+		{
+			Assert.True(h.RunUntil(() => h.Strings.Exists(s => s.Contains("received!")), 900), "draw " + d + ", rarity " + g.gatya_rare + ": " + h.Report());
+			if (g.gatya_rare >= 1) break;
+			for (int i = 0; i < 5 && h.Find("Summon again?") == null; i++) h.Tap(480, 320, 30);
+			Boot.Tap(h, "Yes");
+			if (h.Find("Summon again?") != null) Boot.Tap(h, "Yes");
+		}
+		Assert.Equal(0, h.Game.req_efe_idx);
 		Assert.Empty(PlayerLoopStandIn.Errors);
 	}
 }
