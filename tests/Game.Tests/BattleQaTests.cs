@@ -28,14 +28,14 @@ public class BattleQaTests
 		Host h = Boot.ToField();
 		var app = h.Game.gameLibWork;
 		h.Run(30);
-		foreach (var k in new[] { KeyCode.RightArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.DownArrow,
-			KeyCode.DownArrow, KeyCode.LeftArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.RightArrow, KeyCode.DownArrow })
-			Press(h, k);
+		// The companion (LAYOUT.md), then along row 10 into the encounter area.
+		foreach (char c in "RDDDDDLDDRD") Press(h, c == 'R' ? KeyCode.RightArrow : c == 'L' ? KeyCode.LeftArrow : KeyCode.DownArrow);
 		Press(h, KeyCode.Return);
 		Assert.True(h.RunUntil(() => h.Find("A companion joins you.") != null, 120), h.Report());
 		for (int i = 0; i < 5 && h.Find("A companion joins you.") != null; i++) h.Tap(480, 320, 40);
-		for (int i = 0; i < 7; i++) Press(h, KeyCode.RightArrow);   // along row 10 into the encounter area
+		for (int i = 0; i < 7; i++) Press(h, KeyCode.RightArrow);
 		ToBattle(h);
+		Assert.Equal(2, app.btl_ply_max);
 		void Back(string question)
 		{
 			Assert.True(h.RunUntil(() => h.Find(question) != null, 60), h.Report());
