@@ -2082,7 +2082,8 @@ public partial class gameSystem
 		{
 			app.cptDrw |= 1;
 		}
-		// Every mnuFlg bit is mirrored into cptDrw at the end of each frame.
-		app.cptDrw |= app.mnuFlg;
+		// Every mnuFlg bit is mirrored into cptDrw at the end of each frame; the item and skill use
+		// layers (bits 128, 8192, 268435456) also go when their mnuFlg bit is cleared.
+		app.cptDrw = app.cptDrw & ~268443776 | app.mnuFlg;
 	}
 }

@@ -1,0 +1,59 @@
+// Field and field-menu faults found by playing a new game: each test walks to the fault with keys and taps.
+using UnityEngine;
+using Xunit;
+
+public class FieldMenuQaTests
+{
+	static void Press(Host h, KeyCode key, int after = 20)
+	{
+		h.KeyAt(h.FrameNo, key, key == KeyCode.Return ? 2 : 4);
+		h.Run(after);
+	}
+
+	static void Entry(Host h, int i) => h.Tap(138 + (i % 5) * 172, 146 + (i / 5) * 140, 40);
+
+	static void OpenMenu(Host h)
+	{
+		h.Run(60);
+		h.KeyAt(h.FrameNo, KeyCode.Menu);
+		h.Run(40);
+		Assert.Equal(32, h.Game.gameLibWork.mnuFlg);
+	}
+
+	/// <summary>Two steps down to the shopkeeper; buys one Moonlight Sprig (the buy list's first row).</summary>
+	static Host WithASprig()
+	{
+		Host h = Boot.ToField();
+		h.Run(30);
+		Press(h, KeyCode.DownArrow);
+		Press(h, KeyCode.DownArrow);
+		Press(h, KeyCode.Return);
+		Assert.True(h.RunUntil(() => h.Find("Sell Other") != null, 120), h.Report());
+		Press(h, KeyCode.Return, 30);
+		Assert.True(h.RunUntil(() => h.Find("Moonlight Sprig") != null, 60), h.Report());
+		foreach (var k in new[] { KeyCode.Return, KeyCode.Return, KeyCode.RightArrow, KeyCode.Return, KeyCode.Return }) Press(h, k, 30);
+		Press(h, KeyCode.Escape, 60);
+		Assert.Equal(1, h.Game.gameLibWork.scr_flg[744]);
+		return h;
+	}
+
+	[Fact]
+	public void BackFromUseOnWhomDrawsTheItemListAndTheMenu()
+	{
+		Host h = WithASprig();
+		var g = h.Game.gameLibWork;
+		OpenMenu(h);
+		Entry(h, 0);
+		Assert.True(h.RunUntil(() => h.Find("Moonlight Sprig") != null, 60), h.Report());
+		for (int i = 0; i < 3 && h.Find("Use on whom?") == null; i++) Press(h, KeyCode.Return, 30);
+		Assert.NotNull(h.Find("Use on whom?"));
+		Press(h, KeyCode.Escape, 40);
+		// The item list again, not a blank screen (the use layer was left on and threw each frame).
+		Assert.Null(h.Find("Use on whom?"));
+		Assert.NotNull(h.Find("Moonlight Sprig"));
+		Press(h, KeyCode.Escape, 40);
+		Assert.Equal(32, g.mnuFlg);
+		Assert.NotNull(h.Find("Customise"));
+		Assert.Empty(PlayerLoopStandIn.Errors);
+	}
+}
