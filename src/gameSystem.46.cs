@@ -4,7 +4,7 @@ public partial class gameSystem
 	/// Corner codes: 0 is the box origin, 1 adds width-1, 2 adds height-1 and 3 adds both. Each row
 	/// lists the corners tested for one vec.
 	/// </summary>
-	private sbyte[][] move_point_tbl = new sbyte[][]{new sbyte[]{1, 3}, new sbyte[]{3, 2}, new sbyte[]{0, 2}, new sbyte[]{2, 1}, new sbyte[]{0, 1, 2, 3}, new sbyte[]{0, 2}, new sbyte[]{1, 3}, new sbyte[]{2, 3}, new sbyte[]{3, 0}, new sbyte[]{3, 1}, new sbyte[]{0, 1}, new sbyte[]{1, 2}};
+	private sbyte[][] move_point_tbl = new sbyte[][]{new sbyte[]{1, 3}, new sbyte[]{0, 3}, new sbyte[]{0, 2}, new sbyte[]{2, 1}, new sbyte[]{0, 1, 2, 3}, new sbyte[]{0, 2}, new sbyte[]{1, 3}, new sbyte[]{2, 3}, new sbyte[]{3, 0}, new sbyte[]{3, 1}, new sbyte[]{0, 1}, new sbyte[]{1, 2}};
 	/// <summary>
 	/// Four-corner order for each of the four values of vec &amp; 3, used when the whole box is
 	/// tested.

@@ -56,4 +56,18 @@ public class FieldMenuQaTests
 		Assert.NotNull(h.Find("Customise"));
 		Assert.Empty(PlayerLoopStandIn.Errors);
 	}
+
+	[Fact]
+	public void TheVillagerTalksWhenFacedFromBelow()
+	{
+		Host h = Boot.ToField();
+		var g = h.Game.gameLibWork;
+		h.Run(30);
+		// From the start (3,3): Down, Right, Right to (5,4), under the villager (5,3); Up only turns to face him.
+		foreach (var k in new[] { KeyCode.DownArrow, KeyCode.RightArrow, KeyCode.RightArrow, KeyCode.UpArrow }) Press(h, k, 24);
+		Assert.Equal((300, 240, 1), (g.gchr_x[g.plyIdx], g.gchr_y[g.plyIdx], g.gchr_muki[g.plyIdx]));
+		Press(h, KeyCode.Return);
+		Assert.True(h.RunUntil(() => h.Find("Hello!") != null, 60), h.Report());
+		Assert.Empty(PlayerLoopStandIn.Errors);
+	}
 }
