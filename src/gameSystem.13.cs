@@ -1667,7 +1667,7 @@ public partial class gameSystem
 					}
 					if (this.delegate_idx == 0)
 					{
-						// This path closes the whole menu and copies selEqu, selUse and selSubMnu
+						// This path closes the whole menu and copies selOpt, selUse and selSubMnu
 						// back into selSys, selGrp and selAsk before kakin_sel_ctrl_init runs.
 						if (app.kakin_jump_flg != 0 || app.review_flg != 0)
 						{
@@ -1677,10 +1677,10 @@ public partial class gameSystem
 							app.kakin_jump_flg = 0;
 							app.map_rewrite_flg = 1;
 							app.mnuFlg = 0;
-							app.cptDrw &= -33;
+							app.cptDrw &= -49;
 							app.scr_hensu[258] = 0;
 							app.joyTrg &= -257L;
-							app.selSys = app.selEqu;
+							app.selSys = app.selOpt;
 							app.selGrp = app.selUse;
 							app.selAsk = app.selSubMnu;
 							this.kakin_sel_ctrl_init(app, app.selGrp);

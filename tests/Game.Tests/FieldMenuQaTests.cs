@@ -70,4 +70,26 @@ public class FieldMenuQaTests
 		Assert.True(h.RunUntil(() => h.Find("Hello!") != null, 60), h.Report());
 		Assert.Empty(PlayerLoopStandIn.Errors);
 	}
+
+	[Fact]
+	public void BackFromTheShopsFirstSaveListReturnsToTheShopThenTheFieldMenuDraws()
+	{
+		Host h = Boot.ToField();
+		var g = h.Game.gameLibWork;
+		h.Run(60);
+		Press(h, KeyCode.LeftArrow);           // the clerk, left of the start
+		Press(h, KeyCode.Return);
+		Assert.True(h.RunUntil(() => h.Find("Welcome!") != null, 120), h.Report());
+		h.Run(30);
+		Press(h, KeyCode.Return, 40);
+		Boot.Tap(h, "OK", 30);                 // the first visit asks for a save file
+		Assert.True(h.RunUntil(() => h.Find("Save Data") != null, 60), h.Report());
+		Press(h, KeyCode.Escape, 40);
+		Assert.NotNull(h.Find("Summon"));      // the shop's top, not a blank screen
+		Press(h, KeyCode.Escape, 40);
+		Assert.Null(h.Find("Summon"));
+		OpenMenu(h);
+		Assert.NotNull(h.Find("Customise"));
+		Assert.Empty(PlayerLoopStandIn.Errors);
+	}
 }
