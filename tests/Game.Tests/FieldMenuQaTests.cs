@@ -92,4 +92,14 @@ public class FieldMenuQaTests
 		Assert.NotNull(h.Find("Customise"));
 		Assert.Empty(PlayerLoopStandIn.Errors);
 	}
+
+	[Fact]
+	public void AFirstVisitExplanationDrawsItsImage()
+	{
+		Host h = Boot.ToField();
+		OpenMenu(h);
+		Entry(h, 4);                           // customisation explains itself with image set1_040
+		Assert.True(h.RunUntil(() => h.Find("Weapons can be upgraded here.") != null, 60), h.Report());
+		Assert.Contains("set1_040", h.Textures);
+	}
 }
