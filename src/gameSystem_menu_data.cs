@@ -229,8 +229,8 @@ public partial class gameSystem
 		tbl[5] = new short[][] { new short[] { 7, 8 }, new short[] { 3, 4, 5 } };		//ステータス (主人公以外)
 		tbl[6] = new short[][] { new short[] { 7, 8 } };								//ステータス 詳細表示
 		tbl[7] = new short[][] { new short[] { 3, 4 } };								//並び順 (枠キーなし): 陣形詳細, 戻す
-		tbl[8] = new short[][] { new short[] { 3, 0, 1 }, new short[] { 4 } };		//並び順 リーダー2人まで (列数はリーダー数+1)
-		tbl[9] = new short[][] { new short[] { 3, 0, 1, 2 }, new short[] { 4 } };	//並び順 リーダー3人
+		tbl[8] = new short[][] { new short[] { 3, 0, 1 }, new short[] { 4, 4, 4 } };		//並び順 リーダー2人まで (列数はリーダー数+1)
+		tbl[9] = new short[][] { new short[] { 3, 0, 1, 2 }, new short[] { 4, 4, 4, 4 } };	//並び順 リーダー3人
 		short[][] nakama = {
 			new short[] { 13, 13, 13, 14 },		//で強化, 決定/外す
 			new short[] {  8,  9,  6, 12 },		//検索 2つ, スキル, 人物紹介

@@ -102,4 +102,27 @@ public class FieldMenuQaTests
 		Assert.True(h.RunUntil(() => h.Find("Weapons can be upgraded here.") != null, 60), h.Report());
 		Assert.Contains("set1_040", h.Textures);
 	}
+
+	[Fact]
+	public void TheFormationCursorMovesBelowTheLeaders()
+	{
+		Host h = Boot.ToField();
+		var g = h.Game.gameLibWork;
+		h.Run(30);
+		// The progress NPC (4,9) (requests/LAYOUT.md) raises the story to the formation's layout with the leaders' row.
+		foreach (var k in new[] { KeyCode.RightArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.DownArrow }) Press(h, k);
+		Press(h, KeyCode.Return);
+		Assert.True(h.RunUntil(() => h.Find("The way is open.") != null, 120), h.Report());
+		for (int i = 0; i < 5 && h.Find("The way is open.") != null; i++) Press(h, KeyCode.Return, 40);
+		OpenMenu(h);
+		Entry(h, 3);
+		for (int i = 0; i < 3 && h.Find("Please choose a place.") == null; i++) Press(h, KeyCode.Return, 30);
+		Assert.NotNull(h.Find("Please choose a place."));
+		Press(h, KeyCode.DownArrow, 30);       // to the row below the leaders
+		Assert.NotNull(h.Find("Please choose a place."));
+		Press(h, KeyCode.UpArrow, 30);
+		for (int i = 0; i < 4 && g.mnuFlg != 32; i++) Press(h, KeyCode.Escape, 40);
+		Assert.NotNull(h.Find("Customise"));
+		Assert.Empty(PlayerLoopStandIn.Errors);
+	}
 }
