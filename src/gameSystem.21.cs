@@ -32,11 +32,13 @@ public partial class gameSystem
 
     /// <summary>
     /// Point (ALP) item shop rows: {price in points, unused, item number, items per purchase,
-    /// most that can be held}. 快癒草 and 月光草, 10 points each.
+    /// most that can be held}. 快癒草, 月光草 and the old key (item 243, which opens a timed chest
+    /// early), 10 points each.
     /// </summary>
     private static short[,] kakin_item_para = {
         { 10, 0, 23, 1, 99 },
         { 10, 0, 24, 1, 99 },
+        { 10, 0, 243, 1, 99 },
     };
 
 

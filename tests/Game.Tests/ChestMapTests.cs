@@ -16,12 +16,12 @@ public class ChestMapTests
 	static int Points(Host h) => (int)typeof(gameSystem).GetMethod("kakin_dat_get", BindingFlags.NonPublic | BindingFlags.Instance)
 		.Invoke(h.Game, new object[] { h.Game.gameLibWork });
 
-	static void Walk(Host h, KeyCode k) { h.KeyAt(h.FrameNo, k, k == KeyCode.Return ? 2 : 4); h.Run(20); }
+	internal static void Walk(Host h, KeyCode k) { h.KeyAt(h.FrameNo, k, k == KeyCode.Return ? 2 : 4); h.Run(20); }
 
 	/// <summary>A new game that has talked to the progress NPC at (4,9) from (4,8) (requests/LAYOUT.md).</summary>
-	static Host Progressed()
+	internal static Host Progressed(Host h = null)
 	{
-		Host h = Boot.ToField();
+		h = h ?? Boot.ToField();
 		h.Run(30);
 		foreach (var k in new[] { KeyCode.RightArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.DownArrow,
 			KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.Return }) Walk(h, k);
@@ -41,7 +41,7 @@ public class ChestMapTests
 	}
 
 	/// <summary>The chest screen from the quick menu, showing `shown`; a tap closes its first-visit explanation.</summary>
-	static void ChestScreen(Host h, string shown)
+	internal static void ChestScreen(Host h, string shown)
 	{
 		QuickMenu(h, 18);
 		Assert.True(h.RunUntil(() => h.Phase == 83 && h.Find(shown) != null, 60), h.Report());
@@ -49,7 +49,7 @@ public class ChestMapTests
 	}
 
 	/// <summary>Back (Escape) returns to the field, and nothing threw on the way.</summary>
-	static void BackToField(Host h)
+	internal static void BackToField(Host h)
 	{
 		h.KeyAt(h.FrameNo, KeyCode.Escape);
 		Assert.True(h.RunUntil(() => h.Phase == 13, 60), h.Report());
@@ -61,7 +61,7 @@ public class ChestMapTests
 	/// chest (kind 1, which the code lets open at once), set in the first empty space; other chests are
 	/// discarded. Returns its kind.
 	/// </summary>
-	static int ChestFromBattles(Host h, bool timed)
+	internal static int ChestFromBattles(Host h, bool timed)
 	{
 		var app = h.Game.gameLibWork;
 		for (int battle = 0; battle < 40; battle++)

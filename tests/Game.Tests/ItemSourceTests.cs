@@ -1,0 +1,44 @@
+// Old keys and hope stones (items 243 and 242): where a new game gets them, and what they open.
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class ItemSourceTests
+{
+	static void Press(Host h, KeyCode key, int after = 30) { h.KeyAt(h.FrameNo, key, key == KeyCode.Return ? 2 : 4); h.Run(after); }
+
+	[Fact]
+	public void AnOldKeyFromThePointShopOpensAChestThatIsNotReady()
+	{
+		Host h = ChestMapTests.Progressed();
+		var app = h.Game.gameLibWork;
+		foreach (var k in new[] { KeyCode.UpArrow, KeyCode.UpArrow, KeyCode.UpArrow, KeyCode.UpArrow, KeyCode.UpArrow, KeyCode.LeftArrow }) ChestMapTests.Walk(h, k);
+		PointShopTests.ToShopTop(h);
+		// eight keys, one a purchase (the longest chest, 8 hours, costs one a started hour): the list's third row,
+		// Buy, then Yes in "Exchange for these?"
+		for (int n = 1; n <= 8; n++)
+		{
+			Boot.Tap(h, "Item Shop", 30);
+			Assert.NotNull(h.Find("Old Key"));
+			foreach (var k in new[] { KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.Return, KeyCode.Return, KeyCode.RightArrow, KeyCode.Return }) Press(h, k);
+			Assert.NotNull(h.Find("Made the exchange!"));
+			Assert.Equal(n, app.scr_flg[600 + 243 - 220]);
+			for (int i = 0; i < 4 && h.Find("Item Shop") == null; i++) Press(h, KeyCode.Escape);
+		}
+		for (int i = 0; i < 8 && (h.Phase != 13 || app.mnuFlg != 0 || h.Strings.Count > 0); i++) Press(h, KeyCode.Escape, 40);
+		foreach (var k in new[] { KeyCode.RightArrow, KeyCode.RightArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.DownArrow }) ChestMapTests.Walk(h, k);
+		int kind = ChestMapTests.ChestFromBattles(h, true);
+		ChestMapTests.ChestScreen(h, "Open Now");
+		ChestMapTests.Walk(h, KeyCode.Return);     // after taps, the first key only turns key input on
+		ChestMapTests.Walk(h, KeyCode.Return);     // "Open Now" of the first space
+		int cost = new[] { 1, 2, 4, 8 }[kind - 1];   // its hours to open, just begun
+		Assert.True(h.RunUntil(() => h.Find("Use " + cost + " Ticket(s) to open it?") != null, 30), h.Report());
+		ChestMapTests.Walk(h, KeyCode.RightArrow);
+		ChestMapTests.Walk(h, KeyCode.Return);
+		Assert.True(h.RunUntil(() => h.Strings.Any(s => s.EndsWith(" received!")), 600), h.Report());
+		Assert.Equal(8 - cost, app.scr_flg[600 + 243 - 220]);
+		Assert.Equal(0, app.scr_hensu[3696]);      // the space is empty again
+		h.Tap(480, 320, 20);
+		ChestMapTests.BackToField(h);
+	}
+}
