@@ -61,7 +61,7 @@ public class ChestMapTests
 	/// chest (kind 1, which the code lets open at once), set in the first empty space; other chests are
 	/// discarded. Returns its kind.
 	/// </summary>
-	internal static int ChestFromBattles(Host h, bool timed)
+	internal static int ChestFromBattles(Host h, bool timed, System.Func<bool> done = null)
 	{
 		var app = h.Game.gameLibWork;
 		for (int battle = 0; battle < 40; battle++)
@@ -87,13 +87,13 @@ public class ChestMapTests
 			bool keep = kind != 0 && (kind >= 2) == timed;
 			if (h.Find("Set in Empty Space") != null)
 			{
-				Slot(h, keep ? 14 : 15);           // Set in Empty Space, or Discard
+				Slot(h, keep && done == null ? 14 : 15);           // Set in Empty Space, or Discard
 				Assert.NotNull(h.Find("Yes"));
 				Slot(h, 15);                       // Yes
 			}
 			for (int i = 0; i < 10 && h.Phase == 34; i++) h.Tap(480, 320, 20);
 			Assert.True(h.RunUntil(() => h.Phase == 13, 300), h.Report());
-			if (keep) return kind;
+			if (done != null ? done() : keep) return kind;
 		}
 		Assert.Fail("no such chest in 40 battles");
 		return 0;

@@ -41,4 +41,34 @@ public class ItemSourceTests
 		h.Tap(480, 320, 20);
 		ChestMapTests.BackToField(h);
 	}
+
+	[Fact]
+	public void AHopeStoneFromBattlesUnlocksABondArea()
+	{
+		Host h = ChestMapTests.Progressed();
+		var app = h.Game.gameLibWork;
+		// the companion at (4,11) (requests/LAYOUT.md), then back to (4,8)
+		foreach (var k in new[] { KeyCode.LeftArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.RightArrow, KeyCode.DownArrow, KeyCode.Return }) ChestMapTests.Walk(h, k);
+		Assert.True(h.RunUntil(() => h.Find("A companion joins you.") != null, 120), h.Report());
+		for (int i = 0; i < 5 && h.Strings.Count > 0; i++) h.Tap(480, 320, 40);
+		foreach (var k in new[] { KeyCode.LeftArrow, KeyCode.UpArrow, KeyCode.UpArrow, KeyCode.RightArrow }) ChestMapTests.Walk(h, k);
+		// after story progress every fifth battle won gives a hope stone (item 242)
+		ChestMapTests.ChestFromBattles(h, false, () => app.scr_flg[600 + 242 - 220] > 0);
+		h.Run(60);
+		h.KeyAt(h.FrameNo, KeyCode.Menu);
+		h.Run(40);
+		h.Tap(138 + 2 * 172, 146 + 140, 40);       // the system menu
+		Boot.Tap(h, "Bonds", 20);
+		for (int i = 0; i < 4 && h.Find("Place companions in bond areas.") != null; i++) Press(h, KeyCode.Return);
+		Assert.NotNull(h.Find("Unlock"));
+		Boot.Tap(h, "Bond Area 1", 30);
+		if (h.Find("Learn this formation?") == null) Boot.Tap(h, "Bond Area 1", 30);
+		Assert.NotNull(h.Find("Learn this formation?"));
+		Press(h, KeyCode.RightArrow);              // from No to Yes
+		Press(h, KeyCode.Return);
+		Assert.NotNull(h.Find("Unlocked 【Bond Area 1】 bond!"));
+		Assert.Equal(0, app.scr_flg[600 + 242 - 220]);
+		Assert.Equal(1, app.scr_hensu[1162] & 1);  // area 0's unlock bit
+		Assert.Empty(PlayerLoopStandIn.Errors);
+	}
 }
