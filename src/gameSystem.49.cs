@@ -912,7 +912,7 @@ public partial class gameSystem
                                     // negative and scr_hensu[425] is 0, it becomes 2.
                                     if ((app.joyTrg & _KEY_DIR_4) != 0L || app.selAsk == 0)
                                     {
-                                        app.scr_hensu[254] = KEY_DIR_19;
+                                        app.scr_hensu[254] = 19;
                                         app.scr_hensu[251] = 1;
                                         app.scr_hensu[258] = 0;
                                         app.map_rewrite_flg = 1;
@@ -1153,9 +1153,9 @@ public partial class gameSystem
                                 shared_data.syswindow_key_on_wait = 1;
                                 shared_data.sys_window_flg &= -17;
                             }
-                            else if (app.movKey == 0 && app.ply_next_pos_x == -1 && app.ply_next_pos_y == -1 && app.menu_open_flg == 1 && (app.joy & _KEY_DIR_25) != 0L)
+                            else if (app.movKey == 0 && app.ply_next_pos_x == -1 && app.ply_next_pos_y == -1 && app.menu_open_flg == 1 && (app.joy & _KEY_DIR_11) != 0L)
                             {
-                                if ((app.joyTrg & _KEY_DIR_25) != 0L && map_escape_tbl[(int)app.scr_hensu[421]][0] >= 0 && app.scr_hensu[425] == 0 && app.riremito_pha == 0)
+                                if ((app.joyTrg & _KEY_DIR_11) != 0L && map_escape_tbl[(int)app.scr_hensu[421]][0] >= 0 && app.scr_hensu[425] == 0 && app.riremito_pha == 0)
                                 {
                                     snd_req_sub(app, KEY_DIR_10, 1);
                                     app.riremito_pha = 1;
