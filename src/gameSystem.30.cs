@@ -702,9 +702,9 @@ public partial class gameSystem
 						__setColor(app, 0xffffff);
 						if(app.riremito_pha == 1){
 							if( japan ){
-								sel_window_draw(app, 5,220, menu_sel_str_tbl[1],  menu_sel_ans_str_tbl[1], 2, (app.selAsk+1)&1, 5 , 1);
+								sel_window_draw(app, 5,220, menu_sel_str_tbl[KEY_DIR_1],  menu_sel_ans_str_tbl[KEY_DIR_1], 2, (app.selAsk+1)&1, KEY_DIR_5 , 1);
 							}else{
-								sel_window_draw(app, 5,220, e_menu_sel_str_tbl[1],  e_menu_sel_ans_str_tbl[1], 2, (app.selAsk+1)&1, 5 , 1);
+								sel_window_draw(app, 5,220, e_menu_sel_str_tbl[KEY_DIR_1],  e_menu_sel_ans_str_tbl[KEY_DIR_1], 2, (app.selAsk+1)&1, KEY_DIR_5 , 1);
 							}
 						}
 					}
