@@ -146,7 +146,7 @@ public partial class gameSystem
                 }
             }
         }
-        else if (menu_item == KEY_DIR_21)
+        else if (menu_item == 21)
         {
             if (app.menu_open_flg != 1)
             {
