@@ -57,7 +57,7 @@ public class MenuTests
 	}
 
 	/// <summary>New game, then the progress NPC (LAYOUT.md: Right, Down x5, face down, talk) opens the locked entries.</summary>
-	static Host Progressed()
+	internal static Host Progressed()
 	{
 		Host h = Boot.ToField();
 		h.Run(30);
