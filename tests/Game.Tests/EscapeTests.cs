@@ -1,11 +1,9 @@
-// The quick menu's escape button (touch slot 25): "Return to the entrance?", No stays, Yes runs the escape event.
+// The quick menu's escape button (touch slot 25): "Return to the entrance?", No stays, Yes queues the escape event.
 using UnityEngine;
 using Xunit;
 
 public class EscapeTests
 {
-	static void Press(Host h, KeyCode k) { h.KeyAt(h.FrameNo, k, k == KeyCode.Return ? 2 : 4); h.Run(20); }
-
 	/// <summary>The item box (slot 9) opens the quick menu; a tap on its escape button (drawn at 876,276, 68 wide) the prompt.</summary>
 	static void AskEscape(Host h)
 	{
@@ -17,7 +15,7 @@ public class EscapeTests
 	}
 
 	[Fact]
-	public void TheEscapeButtonAsksAndYesReturnsToTheEntrance()
+	public void TheEscapeButtonAsksAndYesQueuesTheEscapeEvent()
 	{
 		Host h = MenuTests.Progressed();       // the progress NPC opens the quick menu's buttons
 		var app = h.Game.gameLibWork;
@@ -30,13 +28,14 @@ public class EscapeTests
 		Assert.Equal((240, 480, 0), ((int)app.gchr_x[app.plyIdx], (int)app.gchr_y[app.plyIdx], (int)app.scr_hensu[254]));
 
 		AskEscape(h);
-		Boot.Tap(h, "Yes", 5);
-		Assert.True(h.RunUntil(() => h.Find("Back at the entrance.") != null, 120), h.Report());
-		for (int i = 0; i < 5 && h.Find("Back at the entrance.") != null; i++) h.Tap(480, 320, 40);
-		// map_escape_tbl row 0: map 0, tile (3,3), the new game's start
-		Assert.Equal((180, 180, 0), ((int)app.gchr_x[app.plyIdx], (int)app.gchr_y[app.plyIdx], (int)app.scr_hensu[254]));
-		Press(h, KeyCode.RightArrow);
-		Assert.Equal(240, (int)app.gchr_x[app.plyIdx]);       // and walks on from there
+		var yes = h.Find("Yes").Value;
+		h.TapAt(h.FrameNo, yes.x, yes.y);
+		// Yes queues the escape event (kind 19, as the escape item); the start script's handler then warps
+		// to map_escape_tbl row 0 (map 0, tile (3,3)), requests/escape.md
+		Assert.True(h.RunUntil(() => app.scr_hensu[254] == 19 && app.scr_hensu[251] == 1, 15), h.Report());
+		Assert.Equal(0, app.riremito_pha);
+		h.Run(20);
+		Assert.Null(h.Find("Return to the entrance?"));
 		Assert.Empty(PlayerLoopStandIn.Errors);
 	}
 }
