@@ -2,6 +2,7 @@
 // effect that never ended.
 using UnityEngine;
 using Xunit;
+using static Boot;
 
 public class BattleQaTests
 {
@@ -12,12 +13,6 @@ public class BattleQaTests
 		for (int steps = 0; steps < 200 && h.Phase == 13; steps++) { h.KeyAt(h.FrameNo, steps % 2 == 0 ? KeyCode.RightArrow : KeyCode.LeftArrow); h.Run(20); }
 		Assert.True(h.RunUntil(() => h.Phase == 34 && app.btl_pha == 2, 600), "no battle: " + h.Report());
 		return h;
-	}
-
-	static void Press(Host h, KeyCode key, int after = 20)
-	{
-		h.KeyAt(h.FrameNo, key, key == KeyCode.Return ? 2 : 4);
-		h.Run(after);
 	}
 
 	/// <summary>With the companion (NPC (4,11)) in the party, Back in the swap and the flee questions

@@ -2,6 +2,7 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Boot;
 
 public class BattleTests
 {
@@ -117,12 +118,6 @@ public class BattleTests
 		Boot.Tap(h, "Yes");
 		Assert.True(h.RunUntil(() => h.Phase == 7 && h.Find("New Game") != null, 600), h.Report());
 		Assert.Empty(PlayerLoopStandIn.Errors);
-	}
-
-	static void Press(Host h, KeyCode key, int after = 20)
-	{
-		h.KeyAt(h.FrameNo, key, key == KeyCode.Return ? 2 : 4);
-		h.Run(after);
 	}
 
 	[Fact]

@@ -1,15 +1,10 @@
 // Events in the field: the script interpreter runs the start map's NPCs, a message and the item shop.
 using UnityEngine;
 using Xunit;
+using static Boot;
 
 public class EventTests
 {
-	static void Press(Host h, KeyCode key, int after = 20)
-	{
-		h.KeyAt(h.FrameNo, key, key == KeyCode.Return ? 2 : 4);
-		h.Run(after);
-	}
-
 	static int Gold(gameSystem.GameLib g) => (g.scr_hensu[469] & 0xffff) + g.scr_hensu[470] * 65536;
 
 	[Fact]

@@ -1,15 +1,10 @@
 // Field and field-menu faults found by playing a new game: each test walks to the fault with keys and taps.
 using UnityEngine;
 using Xunit;
+using static Boot;
 
 public class FieldMenuQaTests
 {
-	static void Press(Host h, KeyCode key, int after = 20)
-	{
-		h.KeyAt(h.FrameNo, key, key == KeyCode.Return ? 2 : 4);
-		h.Run(after);
-	}
-
 	static void Entry(Host h, int i) => h.Tap(138 + (i % 5) * 172, 146 + (i / 5) * 140, 40);
 
 	static void OpenMenu(Host h)

@@ -1,6 +1,7 @@
 // Helpers shared by the tests: a fresh host per test, with its own save folder.
 using System;
 using System.IO;
+using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -24,6 +25,13 @@ public static class Boot
 		Host h = NewHost();
 		Assert.True(h.RunUntil(() => h.Phase == 7 && h.Find("New Game") != null, 1200), "title not reached: " + h.Report());
 		return h;
+	}
+
+	/// <summary>Presses a key as a player would (Return held 2 frames, others 4), then runs `after` frames.</summary>
+	public static void Press(Host h, KeyCode key, int after = 20)
+	{
+		h.KeyAt(h.FrameNo, key, key == KeyCode.Return ? 2 : 4);
+		h.Run(after);
 	}
 
 	/// <summary>Taps the centre of a drawn string.</summary>

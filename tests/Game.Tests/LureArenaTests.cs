@@ -1,15 +1,10 @@
 // The story NPCs' message games: the monster lure (mode 11), the arena (mode 5) and the gacha event (mode 10).
 using UnityEngine;
 using Xunit;
+using static Boot;
 
 public class LureArenaTests
 {
-	static void Press(Host h, KeyCode key, int after = 20)
-	{
-		h.KeyAt(h.FrameNo, key, key == KeyCode.Return ? 2 : 4);
-		h.Run(after);
-	}
-
 	static int Gold(gameSystem.GameLib g) => (g.scr_hensu[469] & 0xffff) + g.scr_hensu[470] * 65536;
 
 	/// <summary>Talks to the NPC faced and waits for its line, then taps the line on to its message game.</summary>

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static Boot;
 
 public class MenuTests
 {
@@ -17,12 +18,6 @@ public class MenuTests
 	}
 
 	static void Entry(Host h, int i) => h.Tap(138 + (i % 5) * 172, 146 + (i / 5) * 140, 40);
-
-	static void Press(Host h, KeyCode key, int after = 20)
-	{
-		h.KeyAt(h.FrameNo, key, key == KeyCode.Return ? 2 : 4);
-		h.Run(after);
-	}
 
 	/// <summary>Presses the key (a screen may skip input for a few frames after it changes) until `until` holds.</summary>
 	static void PressUntil(Host h, KeyCode key, System.Func<bool> until, int tries = 4)

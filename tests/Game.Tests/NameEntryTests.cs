@@ -3,15 +3,10 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Boot;
 
 public class NameEntryTests
 {
-	static void Press(Host h, KeyCode key, int after = 20)
-	{
-		h.KeyAt(h.FrameNo, key, key == KeyCode.Return ? 2 : 4);
-		h.Run(after);
-	}
-
 	static void Type(Host h, string text)
 	{
 		h.TypeAt(h.FrameNo, text);

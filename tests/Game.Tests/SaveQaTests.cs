@@ -1,15 +1,10 @@
 // Save/load, title and name entry as a new user meets them: what a save holds comes back after a restart.
 using UnityEngine;
 using Xunit;
+using static Boot;
 
 public class SaveQaTests
 {
-	static void Press(Host h, KeyCode key, int after = 20)
-	{
-		h.KeyAt(h.FrameNo, key, key == KeyCode.Return ? 2 : 4);
-		h.Run(after);
-	}
-
 	static void TapSlot(Host h, int n, int after = 10) =>
 		h.Tap(gameSystem.sys_button_key[n, 0] + gameSystem.sys_button_key[n, 2] / 2f,
 			gameSystem.sys_button_key[n, 1] + gameSystem.sys_button_key[n, 3] / 2f, after);

@@ -3,15 +3,10 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Boot;
 
 public class StoryTests
 {
-	static void Press(Host h, KeyCode key, int after = 20)
-	{
-		h.KeyAt(h.FrameNo, key, key == KeyCode.Return ? 2 : 4);
-		h.Run(after);
-	}
-
 	/// <summary>From the start (3,3): Right, Down x5 to (4,8), then along row 8 to column x, then Down to face row 9.</summary>
 	static void WalkToRow9(Host h, int x)
 	{
