@@ -49,7 +49,8 @@ public class ParticleScript2 : MonoBehaviour
 
 	/// <summary>
 	/// Touch effect at the touch point (x, y) in game screen coordinates, the same space as the 2D
-	/// effects: instantiates touch_effect there.
+	/// effects: instantiates touch_effect there, removed when its particle system's duration is over. It
+	/// takes no request slot, so it carries none of star2-4, which give one back (req_efe_idx) as they end.
 	/// </summary>
 	public void make_particle(int x, int y)
 	{
@@ -57,6 +58,7 @@ public class ParticleScript2 : MonoBehaviour
 		{
 			return;
 		}
-		UnityEngine.Object.Instantiate<GameObject>(touch_effect, new Vector3(x, y, 0f), Quaternion.identity);
+		GameObject obj = UnityEngine.Object.Instantiate<GameObject>(touch_effect, new Vector3(x, y, 0f), Quaternion.identity);
+		UnityEngine.Object.Destroy(obj, obj.GetComponent<ParticleSystem>().duration);
 	}
 }

@@ -43,6 +43,13 @@ namespace UnityEngine
 			PlayerLoopStandIn.s_pendingDestroy.Add(obj);
 		}
 
+		/// <summary>Marks the object for destruction at the end of the frame t seconds from now, as Unity does.</summary>
+		public static void Destroy(Object obj, float t)
+		{
+			if ((object)obj == null) return;
+			PlayerLoopStandIn.s_timedDestroy.Add(new KeyValuePair<Object, float>(obj, Time.time + t));
+		}
+
 		/// <summary>Every live component of type T on an active scene object, in creation order.</summary>
 		public static T[] FindObjectsOfType<T>() where T : Object
 		{

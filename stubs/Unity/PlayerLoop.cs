@@ -37,6 +37,7 @@ namespace UnityEngine
 	{
 		internal static readonly List<MonoBehaviour> s_behaviours = new List<MonoBehaviour>();
 		internal static readonly List<Object> s_pendingDestroy = new List<Object>();
+		internal static readonly List<KeyValuePair<Object, float>> s_timedDestroy = new List<KeyValuePair<Object, float>>();
 		static readonly List<Coroutine> s_coroutines = new List<Coroutine>();
 		static readonly Dictionary<string, MethodInfo> s_methods = new Dictionary<string, MethodInfo>();
 
@@ -76,6 +77,7 @@ namespace UnityEngine
 			GameObject.s_all.Clear();
 			s_behaviours.Clear();
 			s_pendingDestroy.Clear();
+			s_timedDestroy.Clear();
 			s_coroutines.Clear();
 			Errors.Clear();
 			Time.ResetClock();
@@ -111,6 +113,8 @@ namespace UnityEngine
 
 		static void DestroyPending()
 		{
+			foreach (KeyValuePair<Object, float> d in s_timedDestroy) if (d.Value <= Time.time) s_pendingDestroy.Add(d.Key);
+			s_timedDestroy.RemoveAll(d => d.Value <= Time.time);
 			while (s_pendingDestroy.Count > 0)
 			{
 				Object[] list = s_pendingDestroy.ToArray();

@@ -1,4 +1,4 @@
-// The touch effect: with the option on (as for a new game), a tap spawns the touch particle's effect there.
+// The touch effect: with the option on (as for a new game), a tap spawns the touch particle's effect there; it ends by itself.
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -6,7 +6,7 @@ using Xunit;
 public class TouchEffectTests
 {
 	[Fact]
-	public void ATapInTheFieldSpawnsTheTouchEffectWhereItTouched()
+	public void ATapInTheFieldSpawnsTheTouchEffectWhereItTouchedAndItEndsByItself()
 	{
 		Host h = Boot.ToField();
 		h.Run(30);
@@ -17,6 +17,8 @@ public class TouchEffectTests
 		Vector3 p = after[^1].position;
 		Assert.Equal((700f, 300f), (p.x, p.y));
 		Assert.True(after[^1].GetComponent<ParticleSystem>().IsAlive());
+		Assert.True(h.RunUntil(() => h.TouchEffects.Length == 0, 400), h.Report());   // its particle system's 5 s
+		Assert.Equal(0, h.Game.req_efe_idx);   // no effect slot given back that the touch never took
 		Assert.Equal(13, h.Phase);
 		Assert.Empty(PlayerLoopStandIn.Errors);
 	}
