@@ -32,7 +32,7 @@ public class ItemSourceTests
 		ChestMapTests.Walk(h, KeyCode.Return);     // after taps, the first key only turns key input on
 		ChestMapTests.Walk(h, KeyCode.Return);     // "Open Now" of the first space
 		int cost = new[] { 1, 2, 4, 8 }[kind - 1];   // its hours to open, just begun
-		Assert.True(h.RunUntil(() => h.Find("Use " + cost + " Ticket(s) to open it?") != null, 30), h.Report());
+		Assert.True(h.RunUntil(() => h.Find("Use " + cost + " Old Key(s) to open it?") != null, 30), h.Report());
 		ChestMapTests.Walk(h, KeyCode.RightArrow);
 		ChestMapTests.Walk(h, KeyCode.Return);
 		Assert.True(h.RunUntil(() => h.Strings.Any(s => s.EndsWith(" received!")), 600), h.Report());

@@ -227,8 +227,10 @@ public class StoryTests
 		// Goal 0 (one cleared quest) pays item 245; the first key after the screen opens is taken by its opening.
 		for (int i = 0; i < 3 && g.farm_efe_set == 0 && Tickets(h) == 0; i++) Press(h, KeyCode.Return, 40);
 		Assert.True(h.RunUntil(() => Tickets(h) == 1, 600), h.Report());
+		Assert.True(h.RunUntil(() => h.Find("Ticket received as a reward!") != null, 30), h.Report());
 		Assert.Equal(1, g.scr_hensu[4710]);
 		for (int i = 0; i < 3 && g.dialogFlg != 0; i++) Press(h, KeyCode.Return, 30);   // the reward's dialog
+		Assert.NotNull(h.Find("●Next Reward: Ticket"));
 		for (int i = 0; i < 3 && g.mnuFlg != 0; i++) { h.KeyAt(h.FrameNo, KeyCode.Escape); h.RunUntil(() => g.mnuFlg == 0 || g.mnuFlg == 32, 60); h.Run(20); }
 		Assert.Equal(0, g.mnuFlg);
 
