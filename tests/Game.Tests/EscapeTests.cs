@@ -1,6 +1,7 @@
-// The quick menu's escape button (touch slot 25): "Return to the entrance?", No stays, Yes queues the escape event.
+// The quick menu's escape button (touch slot 25): "Return to the entrance?", No stays, Yes warps to the entrance.
 using UnityEngine;
 using Xunit;
+using static Boot;
 
 public class EscapeTests
 {
@@ -15,7 +16,7 @@ public class EscapeTests
 	}
 
 	[Fact]
-	public void TheEscapeButtonAsksAndYesQueuesTheEscapeEvent()
+	public void TheEscapeButtonAsksNoStaysAndYesReturnsToTheEntrance()
 	{
 		Host h = MenuTests.Progressed();       // the progress NPC opens the quick menu's buttons
 		var app = h.Game.gameLibWork;
@@ -30,12 +31,16 @@ public class EscapeTests
 		AskEscape(h);
 		var yes = h.Find("Yes").Value;
 		h.TapAt(h.FrameNo, yes.x, yes.y);
-		// Yes queues the escape event (kind 19, as the escape item); the start script's handler then warps
-		// to map_escape_tbl row 0 (map 0, tile (3,3)), requests/escape.md
+		// Yes queues the escape event (kind 19, as the escape item); the start script's kind-19 line warps
+		// to map_escape_tbl row 0: map 0, the entrance tile (3,3)
 		Assert.True(h.RunUntil(() => app.scr_hensu[254] == 19 && app.scr_hensu[251] == 1, 15), h.Report());
-		Assert.Equal(0, app.riremito_pha);
+		Assert.True(h.RunUntil(() => app.gchr_x[app.plyIdx] == 180 && app.gchr_y[app.plyIdx] == 180, 120), h.Report());
 		h.Run(20);
+		Assert.Equal((0, 0, 0, 0), (app.riremito_pha, (int)app.scr_hensu[254], (int)app.scr_hensu[251], (int)app.scr_hensu[460]));
 		Assert.Null(h.Find("Return to the entrance?"));
+		// and walks on from there
+		Press(h, KeyCode.RightArrow);
+		Assert.Equal((240, 180), ((int)app.gchr_x[app.plyIdx], (int)app.gchr_y[app.plyIdx]));
 		Assert.Empty(PlayerLoopStandIn.Errors);
 	}
 }
