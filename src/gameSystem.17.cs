@@ -13,7 +13,7 @@ using UnityEngine.Analytics;
 
 public partial class gameSystem
 {
-    short[][] map_monster_group_tbl = { new short[] { 0 } };	//[encounter area (map_emy_data)] monster groups (monster_group_tbl rows), one drawn at random
+    short[][] map_monster_group_tbl = { new short[] { 0 }, new short[] { 0 } };	//[encounter area (map_emy_data)] monster groups (monster_group_tbl rows), one drawn at random
     short[][] map_area_name_tbl;
     // [map number scr_hensu[460], 0..99 (tbox_all_close)] treasure boxes kept per map: 10 each. The
     // opened bits go 16 per word from scr_hensu[481]; 1000 bits end at scr_hensu[543], below [554].
@@ -77,7 +77,7 @@ public partial class gameSystem
 				else if (app.scr_hensu[1396 + map_mayose_dat_tbl[tmp * 2]] == 3)
 					encoff *= 2;
 				else if (app.scr_hensu[1396 + map_mayose_dat_tbl[tmp * 2]] == 4)
-					encoff *= 2;
+					encoff *= 3;
 			}
 		}
 

@@ -382,10 +382,17 @@ public partial class gameSystem
         app.selEqu = 1;
         app.selAsk = 0;
         app.selSubMnu = 0;
-        int mayose_idx = mayose_idx_get(app);
+        int mayose_idx = -1;
 
-        if(mayose_idx >= 0)
+        if(app.scr_hensu[460] > 0)
         {
+            int grp_idx = monster_group_get(app, app.gchr_x[app.plyIdx] / app.map_cel_size, app.gchr_y[app.plyIdx] / app.map_cel_size, 1);
+            if(grp_idx >= 0)
+            {
+                // Only even positions of map_mayose_dat_tbl are read. For example, group 3 reads
+                // index 6.
+                mayose_idx = map_mayose_dat_tbl[(grp_idx * 2)];
+            }
             if(app.scr_hensu[438] == KEY_DIR_SC_UP && app.scr_hensu[1436 + mayose_idx] != 100)
             {
                 // Value 100 widens the level bounds to 0..5 (see mayose_lv_min_get and
@@ -416,8 +423,9 @@ public partial class gameSystem
     }
 
     /// <summary>
-    /// Lure input. The cursor selEqu counts from the lowest open button (mayose_lv_min_get) up to
-    /// the last one below mayose_lv_max_get. Confirming stores the button in scr_hensu[1396 + idx],
+    /// Lure input. The cursor is the button in selGrp, which starts on the current setting; selEqu
+    /// counts it from the lowest open button (mayose_lv_min_get) up to the last one below
+    /// mayose_lv_max_get. Confirming stores the button in scr_hensu[1396 + idx],
     /// the setting the encounter check reads; back leaves it as it was. Either way the message
     /// game ends. Off the encounter area there is nothing to set and it ends at once.
     /// </summary>
@@ -433,7 +441,8 @@ public partial class gameSystem
         if(mayose_idx >= 0)
         {
             lv_min = mayose_lv_min_get(app, mayose_idx);
-            sel_ctrl_init(app, 1, app.selEqu, mayose_lv_max_get(app, mayose_idx) - lv_min);
+            // selGrp is the button under the cursor: mayose_init starts it on the current setting.
+            sel_ctrl_init(app, 1, app.selGrp - lv_min, mayose_lv_max_get(app, mayose_idx) - lv_min);
             app.selEqu = (sbyte)app.selNum;
 
             // Touching an open button moves the cursor there (the highlighted one takes no
@@ -445,6 +454,7 @@ public partial class gameSystem
                 if(app.selEqu != old_sel)
                 {
                     app.selEqu = (sbyte)old_sel;
+                    sel_ctrl_init(app, 1, app.selEqu, app.selMax);
                     snd_req_sub(app, KEY_DIR_9, 1);
                 }
             }
@@ -461,6 +471,7 @@ public partial class gameSystem
             else if((app.joyTrg & _KEY_DIR_SOFT1) == 0)
             {
                 app.selEqu = (sbyte)sel_ctrl(app);
+                app.selGrp = lv_min + app.selEqu;
                 return;
             }
             snd_req_sub(app, KEY_DIR_10, 1);

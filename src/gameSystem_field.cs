@@ -58,6 +58,8 @@ public partial class gameSystem
 	/// </summary>
 	private static readonly string[][] map_ptn_file_tbl = {
 		new string[] { "map/map_000_0", "", "", "map/map_000_3", "map/map_000_4", "map/map_000_5", "", "map/map_000_7" },
+		// マップ 2（魔寄せの野原）は同じ広い野原（119×39）に、x 10～19・y 0～13 のモンスター出現範囲（群れ 1）
+		new string[] { "map/map_001_0", "", "", "map/map_000_3", "map/map_000_4", "map/map_001_5", "", "map/map_001_7" },
 		// クリアデータのマップ（マップ KEY_DIR_15 と KEY_DIR_17、clear_save_make）は同じ広い野原（119×39）
 		new string[] { "map/map_001_0", "", "", "map/map_000_3", "map/map_000_4", "", "", "map/map_001_7" },
 		new string[] { "map/map_001_0", "", "", "map/map_000_3", "map/map_000_4", "", "", "map/map_001_7" },

@@ -1,4 +1,4 @@
-// The story NPCs' message games: the monster lure (mode 11), the arena (mode 5) and the gacha event (mode 10).
+// The message games: the monster lures of the lure field (map 2; modes 11, 12), the arena (mode 5) and the gacha event (mode 10).
 using UnityEngine;
 using Xunit;
 using static Boot;
@@ -108,71 +108,158 @@ public class LureArenaTests
 		h.Tap(480, 560, 40);
 	}
 
+	/// <summary>From the start (3,3): Up x2 to (3,1), facing the guide at (2,1), who takes the player to the lure
+	/// field (map 2), on its tile (3,3). The guide back stands on the same tile there.</summary>
+	static void ToLureField(Host h, int map = 2)
+	{
+		var g = h.Game.gameLibWork;
+		h.Run(30);
+		Press(h, KeyCode.UpArrow);
+		Press(h, KeyCode.UpArrow);
+		Press(h, KeyCode.LeftArrow);
+		Press(h, KeyCode.Return);
+		Assert.True(h.RunUntil(() => g.scr_hensu[460] == map && h.Phase == 13 && g.gchr_x[g.plyIdx] == 180 && g.gchr_y[g.plyIdx] == 180, 300), h.Report());
+	}
+
+	/// <summary>Faces a lure NPC, talks and presses on to its screen.</summary>
+	static void OpenLure(Host h)
+	{
+		Press(h, KeyCode.Return);
+		Assert.True(h.RunUntil(() => h.Find("Set the monster lure?") != null, 60), h.Report());
+		Press(h, KeyCode.Return, 40);
+		Assert.True(h.RunUntil(() => h.Find("Current: ") != null, 60), h.Report());
+	}
+
+	/// <summary>Closes "Good hunting." with OK.</summary>
+	static void CloseLure(Host h)
+	{
+		Assert.True(h.RunUntil(() => h.Find("Good hunting.") != null, 60), h.Report());
+		Assert.Null(h.Find("Current: "));
+		for (int i = 0; i < 5 && h.Find("Good hunting.") != null; i++) Press(h, KeyCode.Return, 40);
+		Assert.Null(h.Find("Good hunting."));
+	}
+
+	[Fact]
+	public void TheGuidesLeadToTheLureFieldAndBack()
+	{
+		Host h = Boot.ToField();
+		ToLureField(h);
+		ToLureField(h, 0);
+		Assert.Empty(PlayerLoopStandIn.Errors);
+	}
+
 	[Fact]
 	public void TheLureRaisesTheEncounterRateAndItsBattleReturnsToTheField()
 	{
 		Host h = Boot.ToField();
 		var g = h.Game.gameLibWork;
-		h.Run(30);
-		// Up, along row 2 to (10,2), Down to (10,3): the lure NPC stands right of it, at (11,3).
-		Press(h, KeyCode.UpArrow);
-		for (int i = 3; i < 10; i++) Press(h, KeyCode.RightArrow);
-		Press(h, KeyCode.DownArrow);
-		Press(h, KeyCode.RightArrow);
-		Talk(h, "Set the monster lure?");
-		Assert.True(h.RunUntil(() => h.Find("How often should monsters appear here?") != null, 60), h.Report());
+		ToLureField(h);
+		// Along row 3 to (10,3), in the encounter area (x 10..19, lure slot 2), facing the lure NPC at (11,3).
+		for (int i = 3; i < 11; i++) Press(h, KeyCode.RightArrow);
+		OpenLure(h);
 		Assert.NotNull(h.Find("Current: Normal"));
 		// At the gauge's start (50) only Half, Normal and Double are open; the cursor starts on Normal.
 		Press(h, KeyCode.RightArrow);
 		Press(h, KeyCode.Return);
-		Assert.True(h.RunUntil(() => h.Find("Good hunting.") != null, 60), h.Report());
-		Assert.Null(h.Find("How often should monsters appear here?"));
-		Assert.Equal(3, g.scr_hensu[1396]);    // "Double" for the encounter group the player stands in
-		for (int i = 0; i < 5 && h.Find("Good hunting.") != null; i++) h.Tap(480, 560, 40);
-		Assert.Null(h.Find("Good hunting."));
+		CloseLure(h);
+		Assert.Equal(3, g.scr_hensu[1398]);    // "Double"
 		for (int steps = 0; steps < 100 && h.Phase == 13; steps++) Press(h, steps % 2 == 0 ? KeyCode.UpArrow : KeyCode.DownArrow);
 		WinBattle(h);
-		Assert.Equal(3, g.scr_hensu[1396]);
+		Assert.Equal((2, 3), (g.scr_hensu[460], g.scr_hensu[1398]));
 		Assert.Empty(PlayerLoopStandIn.Errors);
 	}
 
 	[Fact]
-	public void TheFullLureFillsTheGaugeOnceAndItsNoneStopsEncounters()
+	public void TheFullLureOpensOnTheCurrentSettingAndItsNoneStopsEncounters()
 	{
 		Host h = Boot.ToField();
 		var g = h.Game.gameLibWork;
-		h.Run(30);
-		// Up x2, along row 1 to (13,1), Down to (13,2), facing the second lure NPC at (13,3).
-		Press(h, KeyCode.UpArrow);
+		ToLureField(h);
+		// Up, along row 2 to (13,2), facing the second lure NPC at (13,3).
 		Press(h, KeyCode.UpArrow);
 		for (int i = 3; i < 13; i++) Press(h, KeyCode.RightArrow);
 		Press(h, KeyCode.DownArrow);
-		Press(h, KeyCode.DownArrow);
-		Assert.Equal(50, g.scr_hensu[1436]);
-		Talk(h, "Set the monster lure?");
-		Assert.True(h.RunUntil(() => h.Find("The lure gauge is full!") != null, 60), h.Report());
-		Assert.Equal(100, g.scr_hensu[1436]);
-		// All five open now, from None; the cursor starts on Half.
+		Assert.Equal(50, g.scr_hensu[1438]);
+		OpenLure(h);
+		Assert.NotNull(h.Find("The lure gauge is full!"));
+		Assert.Equal(100, g.scr_hensu[1438]);
+		// All five open now; the cursor starts on the current setting, Normal: two steps left is None.
+		Press(h, KeyCode.LeftArrow);
 		Press(h, KeyCode.LeftArrow);
 		Press(h, KeyCode.Return);
-		Assert.True(h.RunUntil(() => h.Find("Good hunting.") != null, 60), h.Report());
-		Assert.Equal(0, g.scr_hensu[1396]);    // "None"
-		for (int i = 0; i < 5 && h.Find("Good hunting.") != null; i++) h.Tap(480, 560, 40);
+		CloseLure(h);
+		Assert.Equal(0, g.scr_hensu[1398]);    // "None"
 		// Twice the steps a first encounter takes at Normal, up and down in the encounter area: no battle.
 		for (int steps = 0; steps < 60; steps++)
 		{
 			Press(h, steps % 2 == 0 ? KeyCode.UpArrow : KeyCode.DownArrow);
 			Assert.Equal(13, h.Phase);
 		}
+		// Again: the screen opens on None, so OK at once keeps it.
 		Press(h, KeyCode.DownArrow);
-		// Again: the gauge is already full, so no notice; the back key leaves the setting as it was.
-		Talk(h, "Set the monster lure?");
-		Assert.True(h.RunUntil(() => h.Find("How often should monsters appear here?") != null, 60), h.Report());
+		OpenLure(h);
 		Assert.NotNull(h.Find("Current: None"));
-		Press(h, KeyCode.RightArrow);
-		Press(h, KeyCode.Escape);
+		Assert.Null(h.Find("The lure gauge is full!"));
+		Press(h, KeyCode.Return);
+		CloseLure(h);
+		Assert.Equal(0, g.scr_hensu[1398]);
+		Assert.Empty(PlayerLoopStandIn.Errors);
+	}
+
+	/// <summary>Taps the middle of lure button i (0 None .. 4 Triple, touch slot 14 + i).</summary>
+	static void TapButton(Host h, int slot) =>
+		h.Tap(gameSystem.sys_button_key[slot, 0] + gameSystem.sys_button_key[slot, 2] / 2f, gameSystem.sys_button_key[slot, 1] + gameSystem.sys_button_key[slot, 3] / 2f, 20);
+
+	/// <summary>Taps the middle of map tile (tx, ty), wherever the view has scrolled.</summary>
+	static void TapTile(Host h, int tx, int ty, int frames)
+	{
+		var g = h.Game.gameLibWork;
+		h.Tap(tx * 60 + 30 - g.scr_x, ty * 60 + 30 - g.scr_y, frames);
+	}
+
+	[Fact]
+	public void WithTapsOnlyTheLureTakesATappedTripleWhichTriplesTheRateAndBackLeavesIt()
+	{
+		// Options, page 3, Movement: Pad -> Free Pad -> Touch; then a new game.
+		Host h = Boot.ToTitle();
+		Assert.True(h.RunUntil(() => h.Find("Option") != null, 300), h.Report());
+		Boot.Tap(h, "Option");
+		Boot.Tap(h, "Option");
+		Assert.True(h.RunUntil(() => h.Phase == 19, 60), h.Report());
+		h.Tap(516, 500, 30);
+		h.Tap(694, 190, 5);
+		h.Tap(694, 190, 5);
+		h.KeyAt(h.FrameNo, KeyCode.Escape);
+		Assert.True(h.RunUntil(() => h.Phase == 7, 120), h.Report());
+		Boot.ToField(h);
+		var g = h.Game.gameLibWork;
+		h.Run(30);
+		TapTile(h, 2, 1, 200);                 // the guide: to the lure field
+		Assert.True(h.RunUntil(() => g.scr_hensu[460] == 2 && h.Phase == 13, 300), h.Report());
+		TapTile(h, 13, 3, 300);                // walks next to the second lure NPC and talks
+		Assert.True(h.RunUntil(() => h.Find("Set the monster lure?") != null, 60), h.Report());
+		h.Tap(480, 560, 40);
+		Assert.True(h.RunUntil(() => h.Find("The lure gauge is full!") != null, 60), h.Report());
+		TapButton(h, 18);                      // Triple: the cursor moves there and stays
+		h.Tap(480, 560, 40);                   // the message window confirms
 		Assert.True(h.RunUntil(() => h.Find("Good hunting.") != null, 60), h.Report());
-		Assert.Equal(0, g.scr_hensu[1396]);
+		Assert.Equal(4, g.scr_hensu[1398]);
+		h.Tap(480, 560, 40);
+		// A step in the encounter area takes three times Normal's 8 off the steps to the next battle.
+		int left = g.scr_hensu[1253];
+		TapTile(h, 12, 2, 60);
+		Assert.Equal(left - 24, g.scr_hensu[1253]);
+		// Again: the screen opens on Triple; Half tapped, then the back button keeps Triple.
+		TapTile(h, 13, 3, 300);
+		Assert.True(h.RunUntil(() => h.Find("Set the monster lure?") != null, 60), h.Report());
+		h.Tap(480, 560, 40);
+		Assert.True(h.RunUntil(() => h.Find("Current: Triple") != null, 60), h.Report());
+		Assert.Equal(4, g.selEqu);
+		TapButton(h, 15);
+		Assert.Equal(1, g.selEqu);
+		TapButton(h, 8);
+		Assert.True(h.RunUntil(() => h.Find("Good hunting.") != null, 60), h.Report());
+		Assert.Equal(4, g.scr_hensu[1398]);
 		Assert.Empty(PlayerLoopStandIn.Errors);
 	}
 
