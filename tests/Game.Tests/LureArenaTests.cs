@@ -6,6 +6,7 @@ using static Boot;
 public class LureArenaTests
 {
 	static int Gold(gameSystem.GameLib g) => (g.scr_hensu[469] & 0xffff) + g.scr_hensu[470] * 65536;
+	static int Coins(gameSystem.GameLib g) => (g.scr_hensu[416] & 0xffff) + g.scr_hensu[417] * 65536;
 
 	/// <summary>Talks to the NPC faced and waits for its line, then taps the line on to its message game.</summary>
 	static void Talk(Host h, string line)
@@ -86,8 +87,8 @@ public class LureArenaTests
 	}
 
 	/// <summary>To the arena NPC (6,9), cup "Bronze", difficulty "Easy", then the confirm line tapped twice (the
-	/// first tap moves the cursor onto it, the second confirms).</summary>
-	static void EnterBronzeEasy(Host h)
+	/// first tap moves the cursor onto it, the second confirms). Returns the coins the cup screen promises.</summary>
+	static int EnterBronzeEasy(Host h)
 	{
 		ToRow9Npc(h, 6);
 		Talk(h, "Welcome to the arena.");
@@ -95,8 +96,10 @@ public class LureArenaTests
 		Boot.Tap(h, "Bronze Cup", 20);
 		Boot.Tap(h, "Easy", 20);
 		Assert.True(h.RunUntil(() => h.Find("Challenge this difficulty?") != null, 60), h.Report());
+		int coins = int.Parse(h.Strings[h.Strings.IndexOf("Coins: ") + 1]);
 		Boot.Tap(h, "Press A to confirm.", 20);
 		Boot.Tap(h, "Press A to confirm.", 20);
+		return coins;
 	}
 
 	/// <summary>After an entry: the script's fight line replaces the arena screen; a tap starts the cup's battle.</summary>
@@ -264,12 +267,13 @@ public class LureArenaTests
 	}
 
 	[Fact]
-	public void AnArenaCupTakesItsFeeAndItsBattleResultComesBackToTheScript()
+	public void AnArenaCupTakesItsFeeAndItsWinComesBackToTheScriptWithTheShownCoins()
 	{
 		Host h = Boot.ToField();
 		var g = h.Game.gameLibWork;
-		int gold = Gold(g);
-		EnterBronzeEasy(h);
+		int gold = Gold(g), before = Coins(g);
+		int coins = EnterBronzeEasy(h);
+		Assert.Equal(10, coins);
 		StartCupBattle(h);
 		Assert.Equal(gold - 50, Gold(g));
 		Assert.Equal(0, g.scr_hensu[269]);
@@ -277,8 +281,10 @@ public class LureArenaTests
 		Assert.Equal(2, g.scr_flg[142]);
 		WinToLastRound(h);                     // a cup is three battles
 		WinBattle(h);
-		// The script reads the result: a won Bronze Easy opens Bronze Normal (scr_flg[120]) and ends the entry.
+		// The script reads the result: a won Bronze Easy gives its coins, opens Bronze Normal (scr_flg[120]) and
+		// ends the entry.
 		Assert.True(h.RunUntil(() => h.Find("You won!") != null, 120), h.Report());
+		Assert.Equal(before + coins, Coins(g));
 		Assert.Equal(1, g.scr_flg[120]);
 		Assert.Equal(0, g.scr_flg[142]);
 		Assert.Empty(PlayerLoopStandIn.Errors);
