@@ -98,6 +98,9 @@ public partial class gameSystem
 			}
 			app.btl_start_mov_wait = 0;
 			app.btl_start_mov = false;
+			// The slide ends a retried battle's set-up: from here it draws its text as any other
+			// (btl_moji_disp), and pha_btl no longer needs to force btl_main.
+			app.btl_retry_flg = 0;
 		}
 		if (app.command_ini_wait_time > 0) {
 			app.command_ini_wait_time--;
