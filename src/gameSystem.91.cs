@@ -10,7 +10,9 @@ public partial class gameSystem
     short[][] monster_group_tbl = { new short[] { 0, 0, 0, 0, 1, 1, -1, -1 } };
 
 
-    short[][] monster_dat_tbl2 = { new short[] { 0, 0, 8, 1, 0, 0 } };
+    // Type (column 1) 2: a large monster, filling the enemy grid (area_emy_idx_set), which every
+    // target type reaches, front-row skills included; a lone monster otherwise stands in the rear.
+    short[][] monster_dat_tbl2 = { new short[] { 0, 2, 8, 1, 0, 0 } };
 
     short[][] ran_efe_draw_tbl;
 	short[][] ran_end_efe_draw_tbl;
