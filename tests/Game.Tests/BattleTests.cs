@@ -1,4 +1,4 @@
-// Battles: a random encounter in the field, the command buttons, results back to the field, and game over.
+// Battles: a random encounter in the field, the command buttons, results back to the field, game over and retry.
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -29,9 +29,27 @@ public class BattleTests
 		h.Tap(882, 530);                       // Attack
 		Assert.True(h.RunUntil(() => app.btl_pha == 7, 60), h.Report());
 		h.Tap(546, 602);                       // target box D: the single monster
+		ResultsToTheField(h);
+	}
+
+	/// <summary>Waits for the results of a won battle and taps them through back to the field.</summary>
+	static void ResultsToTheField(Host h)
+	{
+		var app = h.Game.gameLibWork;
 		Assert.True(h.RunUntil(() => app.btl_pha == 19, 600), "no result: " + h.Report());
 		for (int i = 0; i < 40 && h.Phase == 34; i++) h.Tap(480, 320, 20);
 		Assert.True(h.RunUntil(() => h.Phase == 13, 300), h.Report());
+	}
+
+	/// <summary>Guards every turn until the party falls ("The party has fallen..." drawn), then taps on to the game-over screen.</summary>
+	static void GuardToGameOver(Host h)
+	{
+		var app = h.Game.gameLibWork;
+		while (h.Phase == 34 && !app.zenmetu_flg)
+			if (h.RunUntil(() => app.btl_pha == 2 || app.zenmetu_flg, 600) && !app.zenmetu_flg) h.Tap(718, 606);   // Guard
+		Assert.True(h.RunUntil(() => app.btl_pha == 5 && h.Find("The party has fallen...") != null, 600), h.Report());
+		h.Tap(480, 320);
+		Assert.True(h.RunUntil(() => h.Phase == 39 && h.Find("Retry") != null, 120), "no game over: " + h.Report());
 	}
 
 	[Fact]
@@ -73,31 +91,63 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void ALearnedSkillIsListedWithItsTextAndUsedOnTheMonsterForItsCost()
+	public void EachLearnedSkillIsListedWithItsTextAndDealsDamageToTheMonsterForItsCost()
 	{
 		Host h = ToBattle();
 		var app = h.Game.gameLibWork;
-		AttackToTheField(h);                   // the first win teaches skills 0 to 3
-		ToBattle(h);
-		Boot.Tap(h, "Skill");
-		Assert.True(h.RunUntil(() => h.Find("Skill 2") != null && h.Find("Cost 2") != null, 60), h.Report());
-		int bp = app.btl_chr_bp_write[0], hp = app.btl_chr_hp[1];
-		// The first tap moves the cursor onto the entry (its text shows at the top), the second picks it.
-		void Pick() {
-			for (int i = 0; i < 2 && app.btl_pha == 2; i++) {
-				var e = FrameCapture.Strings.Last(d => d.Text == "Skill 2");
-				h.Tap(e.X + 30, e.Y + 10);
+		AttackToTheField(h);                   // the first win teaches skills 0 to 3, each costing 2 BP
+		for (int s = 0; s < 4; s++) {
+			string name = "Skill " + s;
+			ToBattle(h);
+			Boot.Tap(h, "Skill");
+			Assert.True(h.RunUntil(() => h.Find(name) != null && h.Find("Cost 2") != null, 60), h.Report());
+			int bp = app.btl_chr_bp_write[0];
+			// The first tap moves the cursor onto the entry (its text shows at the top), the second picks it.
+			void Pick() {
+				for (int i = 0; i < 2 && app.btl_pha == 2; i++) {
+					var e = FrameCapture.Strings.Last(d => d.Text == name);
+					h.Tap(e.X + 30, e.Y + 10);
+				}
+				Assert.True(h.RunUntil(() => app.btl_pha == 7 && h.Find("Rearguard D") != null, 60), h.Report());
+				Assert.Null(h.Find("Cost 2"));     // the list steps aside for the target boxes
 			}
-			Assert.True(h.RunUntil(() => app.btl_pha == 7 && h.Find("Rearguard D") != null, 60), h.Report());
-			Assert.Null(h.Find("Cost 2"));     // the list steps aside for the target boxes
+			Pick();
+			if (s == 0) {
+				h.KeyAt(h.FrameNo, KeyCode.Escape);    // Back brings the list again
+				Assert.True(h.RunUntil(() => app.btl_pha == 2 && h.Find("Cost 2") != null, 60), h.Report());
+				Pick();
+			}
+			Boot.Tap(h, "Rearguard D");
+			// The skill's power (100%) on the computed damage fells the 36-HP monster at once.
+			Assert.True(h.RunUntil(() => app.btl_chr_hp[1] == 0, 300), name + " dealt no damage: " + h.Report());
+			Assert.Equal(bp - 2, app.btl_chr_bp_write[0]);
+			ResultsToTheField(h);
 		}
-		Pick();
-		h.KeyAt(h.FrameNo, KeyCode.Escape);    // Back brings the list again
-		Assert.True(h.RunUntil(() => app.btl_pha == 2 && h.Find("Cost 2") != null, 60), h.Report());
-		Pick();
-		Boot.Tap(h, "Rearguard D");
-		Assert.True(h.RunUntil(() => app.btl_chr_hp[1] < hp, 300), "no damage: " + h.Report());
-		Assert.Equal(bp - 2, app.btl_chr_bp_write[0]);
+		Assert.Empty(PlayerLoopStandIn.Errors);
+	}
+
+	[Fact]
+	public void ARetriedBattleDrawsItsTextSpawnsItsEffectsAndCanBeLostAgain()
+	{
+		Host h = ToBattle();
+		var app = h.Game.gameLibWork;
+		void Retry() {
+			Boot.Tap(h, "Retry");
+			Boot.Tap(h, "Retry");
+			Assert.True(h.RunUntil(() => h.Find("Is this okay?") != null, 60), h.Report());
+			Boot.Tap(h, "Yes");
+			Boot.Tap(h, "Yes");
+			Assert.True(h.RunUntil(() => h.Phase == 34 && app.btl_pha == 2, 900), "no retried battle: " + h.Report());
+			Assert.Equal(app.btl_chr_hp_max[0], app.btl_chr_hp[0]);
+		}
+		GuardToGameOver(h);
+		Retry();
+		GuardToGameOver(h);                    // the retried battle's loss draws its text again
+		Retry();
+		h.Tap(882, 530);                       // Attack
+		Assert.True(h.RunUntil(() => app.btl_pha == 7, 60), h.Report());
+		h.Tap(546, 602);
+		Assert.True(h.RunUntil(() => GameObject.Find("ef004(Clone)") != null, 120), "no attack effect: " + h.Report());
 		Assert.Empty(PlayerLoopStandIn.Errors);
 	}
 
@@ -105,12 +155,7 @@ public class BattleTests
 	public void GuardingUntilThePartyFallsIsGameOverAndBackToTitle()
 	{
 		Host h = ToBattle();
-		var app = h.Game.gameLibWork;
-		while (h.Phase == 34 && !app.zenmetu_flg)
-			if (h.RunUntil(() => app.btl_pha == 2 || app.zenmetu_flg, 600) && !app.zenmetu_flg) h.Tap(718, 606);   // Guard
-		Assert.True(h.RunUntil(() => app.btl_pha == 5, 600), h.Report());
-		h.Tap(480, 320);
-		Assert.True(h.RunUntil(() => h.Phase == 39 && h.Find("Retry") != null, 120), "no game over: " + h.Report());
+		GuardToGameOver(h);
 		Boot.Tap(h, "Return to Title");
 		Boot.Tap(h, "Return to Title");
 		Assert.True(h.RunUntil(() => h.Find("Yes") != null, 60), h.Report());
