@@ -127,7 +127,7 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void ARetriedBattleDrawsItsTextSpawnsItsEffectsAndCanBeLostAgain()
+	public void ARetriedBattleSpawnsItsAttackEffectAndALossDrawsItsTextAgain()
 	{
 		Host h = ToBattle();
 		var app = h.Game.gameLibWork;
@@ -142,12 +142,15 @@ public class BattleTests
 		}
 		GuardToGameOver(h);
 		Retry();
-		GuardToGameOver(h);                    // the retried battle's loss draws its text again
-		Retry();
-		h.Tap(882, 530);                       // Attack
+		h.Tap(882, 530);                       // Attack, at once: the lost battle's effects may not count against it
 		Assert.True(h.RunUntil(() => app.btl_pha == 7, 60), h.Report());
 		h.Tap(546, 602);
 		Assert.True(h.RunUntil(() => GameObject.Find("ef004(Clone)") != null, 120), "no attack effect: " + h.Report());
+		ResultsToTheField(h);
+		ToBattle(h);
+		GuardToGameOver(h);
+		Retry();
+		GuardToGameOver(h);                    // the retried battle draws its text: "The party has fallen..."
 		Assert.Empty(PlayerLoopStandIn.Errors);
 	}
 
