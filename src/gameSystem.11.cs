@@ -603,11 +603,11 @@ private int cock_wrt(GameLib app,int flg){
 					for(i=0;i<2;i++){
 						if(japan){
 							menu_button_draw(app,265+258*i,328,0,0,
-								(i == app.selAsk) ? 1 :0,100,32+i,0,
+								(i == app.selAsk) ? 1 :0,100,KEY_DIR_20+i,0,
 								menu_sel_ans_str_tbl[4+1][i],0,0xffffff);
 						}else{
 							menu_button_draw(app,265+258*i,328,0,0,
-								(i == app.selAsk) ? 1 :0,100,32+i,0,
+								(i == app.selAsk) ? 1 :0,100,KEY_DIR_20+i,0,
 								e_menu_sel_ans_str_tbl[4+1][i],0,0xffffff);
 						}
 					}

@@ -109,7 +109,9 @@ public partial class gameSystem
 	/// Question window: the lines of str (empty lines keep their place) in a window from x to
 	/// 960 - x starting at y, and below them the answers ans[0 .. num-1] as buttons, three to a row.
 	/// Button i gets touch slot key + i (mode 1: key - i), so a tap sets bit (key +/- i) in
-	/// joyOldOffTrg as the callers test; key below 1 registers no touch area. The button of sel is
+	/// joyOldOffTrg as the callers test; key below 1 registers no touch area. The shop's questions
+	/// pass KEY_DIR_18, but select_shop_item reads their answers on KEY_DIR_20 + i, so that key
+	/// registers from KEY_DIR_20. The button of sel is
 	/// highlighted while the cursor is shown (sys_save[KEY_DIR_17]) unless csr_mode is negative.
 	/// dspend[i] != 0 greys answer i. win_type 2 leaves out the frame (the caller has drawn its own
 	/// window around it). Empty answers are skipped but keep their index. opt3 and opt4 are passed
@@ -137,6 +139,9 @@ public partial class gameSystem
 		}
 		if (num < 0) {
 			num = 0;
+		}
+		if (key == KEY_DIR_18) {
+			key = KEY_DIR_20;
 		}
 		if (str != null) {
 			for (i = 0; i < str.Length; i++) {
