@@ -134,8 +134,7 @@ public class BattleTests
 		Press(h, KeyCode.Return);              // the sprig, first in the list
 		Press(h, KeyCode.Return);
 		Assert.True(h.RunUntil(() => h.Find("Buy this?") != null, 60), h.Report());
-		Press(h, KeyCode.RightArrow);
-		Press(h, KeyCode.Return);
+		StoryTests.Answer(h, "Yes", false);
 		Assert.True(h.RunUntil(() => h.Find("Made the purchase!") != null, 60), h.Report());
 		Press(h, KeyCode.Return);
 		Press(h, KeyCode.Escape, 40);

@@ -41,8 +41,7 @@ public class EventTests
 		Press(h, KeyCode.Return);
 		Press(h, KeyCode.Return);
 		Assert.True(h.RunUntil(() => h.Find("Buy this?") != null, 60), h.Report());
-		Press(h, KeyCode.RightArrow);          // the answer "Yes"
-		Press(h, KeyCode.Return);
+		StoryTests.Answer(h, "Yes", false);
 		Assert.True(h.RunUntil(() => h.Find("Made the purchase!") != null, 60), h.Report());
 		Assert.Equal(gold - 100, Gold(g));
 		Assert.Equal(-1, held);

@@ -26,7 +26,9 @@ public class FieldMenuQaTests
 		Assert.True(h.RunUntil(() => h.Find("Sell Other") != null, 120), h.Report());
 		Press(h, KeyCode.Return, 30);
 		Assert.True(h.RunUntil(() => h.Find("Moonlight Sprig") != null, 60), h.Report());
-		foreach (var k in new[] { KeyCode.Return, KeyCode.Return, KeyCode.RightArrow, KeyCode.Return, KeyCode.Return }) Press(h, k, 30);
+		foreach (var k in new[] { KeyCode.Return, KeyCode.Return }) Press(h, k, 30);
+		StoryTests.Answer(h, "Yes", false);
+		Press(h, KeyCode.Return, 30);
 		Press(h, KeyCode.Escape, 60);
 		Assert.Equal(1, h.Game.gameLibWork.scr_flg[744]);
 		return h;

@@ -20,7 +20,8 @@ public class ItemSourceTests
 		{
 			Boot.Tap(h, "Item Shop", 30);
 			Assert.NotNull(h.Find("Old Key"));
-			foreach (var k in new[] { KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.Return, KeyCode.Return, KeyCode.RightArrow, KeyCode.Return }) Press(h, k);
+			foreach (var k in new[] { KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.Return, KeyCode.Return }) Press(h, k);
+			StoryTests.Answer(h, "Yes", false);
 			Assert.NotNull(h.Find("Made the exchange!"));
 			Assert.Equal(n, app.scr_flg[600 + 243 - 220]);
 			for (int i = 0; i < 4 && h.Find("Item Shop") == null; i++) Press(h, KeyCode.Escape);
@@ -64,8 +65,12 @@ public class ItemSourceTests
 		Boot.Tap(h, "Bond Area 1", 30);
 		if (h.Find("Learn this formation?") == null) Boot.Tap(h, "Bond Area 1", 30);
 		Assert.NotNull(h.Find("Learn this formation?"));
-		Press(h, KeyCode.RightArrow);              // from No to Yes
-		Press(h, KeyCode.Return);
+		Boot.Tap(h, "No", 30);                     // backs out: still locked, the stone kept
+		Assert.Null(h.Find("Learn this formation?"));
+		Assert.Equal(0, app.scr_hensu[1162] & 1);
+		Assert.True(app.scr_flg[600 + 242 - 220] > 0);
+		Boot.Tap(h, "Bond Area 1", 30);
+		Boot.Tap(h, "Yes", 30);
 		Assert.NotNull(h.Find("Unlocked 【Bond Area 1】 bond!"));
 		Assert.Equal(0, app.scr_flg[600 + 242 - 220]);
 		Assert.Equal(1, app.scr_hensu[1162] & 1);  // area 0's unlock bit

@@ -253,8 +253,7 @@ public class LureArenaTests
 		for (int i = 1; i < Gold(g) / 100; i++) Press(h, KeyCode.DownArrow);
 		Press(h, KeyCode.Return);
 		Assert.True(h.RunUntil(() => h.Find("Buy this?") != null, 60), h.Report());
-		Press(h, KeyCode.RightArrow);
-		Press(h, KeyCode.Return);
+		StoryTests.Answer(h, "Yes", false);
 		Assert.True(h.RunUntil(() => h.Find("Made the purchase!") != null, 60), h.Report());
 		Press(h, KeyCode.Return);
 		for (int i = 0; i < 3 && h.Find("Moonlight Sprig") != null; i++) Press(h, KeyCode.Escape, 40);

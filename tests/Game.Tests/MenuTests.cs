@@ -38,11 +38,11 @@ public class MenuTests
 		Press(h, KeyCode.DownArrow);
 		for (int i = 0; i < times; i++)
 		{
-			// The greeting and Buy, then the row below the consumable (the first weapon); "Yes" is right of "No".
+			// The greeting and Buy, then the row below the consumable (the first weapon).
 			PressUntil(h, KeyCode.Return, () => h.Find("Gobrin Sword") != null, 6);
 			Press(h, KeyCode.DownArrow);
 			PressUntil(h, KeyCode.Return, () => h.Find("Buy this?") != null);
-			Press(h, KeyCode.RightArrow);
+			StoryTests.Answer(h, "Yes", false);
 			PressUntil(h, KeyCode.Return, () => h.Find("Made the purchase!") != null);
 			Press(h, KeyCode.Return);
 			Press(h, KeyCode.Escape, 40);
@@ -176,7 +176,8 @@ public class MenuTests
 		PressUntil(h, KeyCode.Return, () => g.shop_all_price > 0);   // marks the other weapon
 		TapSlot(h, 20, 30);                    // Synthesize
 		Assert.True(h.RunUntil(() => h.Find("Upgrade?") != null, 60), h.Report());
-		PressUntil(h, KeyCode.Return, () => h.Find("Synthesized.") != null);
+		Boot.Tap(h, "Yes");
+		Assert.True(h.RunUntil(() => h.Find("Synthesized.") != null, 60), h.Report());
 		// The material is used up and its experience goes to the base weapon.
 		PressUntil(h, KeyCode.Return, () => Enumerable.Range(1860, 150).Count(i => g.scr_hensu[i] != -1) == 1);
 		var param = typeof(gameSystem).GetMethod("get_wep_param", BindingFlags.NonPublic | BindingFlags.Instance);

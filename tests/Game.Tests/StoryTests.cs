@@ -177,8 +177,7 @@ public class StoryTests
 		Press(h, KeyCode.DownArrow);           // 2
 		Press(h, KeyCode.Return);
 		Assert.True(h.RunUntil(() => h.Find("Buy this?") != null, 60), h.Report());
-		Press(h, KeyCode.RightArrow);
-		Press(h, KeyCode.Return);
+		Answer(h, "Yes", false);
 		Assert.True(h.RunUntil(() => h.Find("Made the purchase!") != null, 60), h.Report());
 		Assert.Equal(2, g.scr_flg[744]);
 		Assert.Equal(gold - 200, Gold(g));
@@ -194,8 +193,7 @@ public class StoryTests
 		Press(h, KeyCode.DownArrow);           // 2 of 2
 		Press(h, KeyCode.Return);
 		Assert.True(h.RunUntil(() => h.Find("Sell this?") != null, 60), h.Report());
-		Press(h, KeyCode.RightArrow);
-		Press(h, KeyCode.Return);
+		Answer(h, "Yes", false);
 		Assert.True(h.RunUntil(() => h.Find("Made the sale!") != null, 60), h.Report());
 		Assert.Equal(0, g.scr_flg[744]);
 		Assert.Equal(gold - 200 + 100, Gold(g));   // sold at half the price
@@ -203,6 +201,59 @@ public class StoryTests
 		Press(h, KeyCode.Escape, 60);
 		Assert.Equal(0, g.scr_hensu[448]);
 		Assert.Equal(13, h.Phase);
+		Assert.Empty(PlayerLoopStandIn.Errors);
+	}
+
+	/// <summary>The answer of the open question drawn in the cursor's yellow.</summary>
+	static string Lit(Host h) => FrameCapture.Strings.Single(s => (s.Text == "Yes" || s.Text == "No") && s.Color.b == 0f).Text;
+
+	/// <summary>Answers the open question by its label: a tap on it, or Right until it is lit and Return.</summary>
+	internal static void Answer(Host h, string label, bool tap)
+	{
+		if (tap) { Tap(h, label, 20); return; }
+		for (int i = 0; i < 2 && Lit(h) != label; i++) Press(h, KeyCode.RightArrow);
+		Assert.Equal(label, Lit(h));
+		Press(h, KeyCode.Return);
+	}
+
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void TheShopDealsOnYesAndBacksOutOnNo(bool tap)
+	{
+		Host h = Boot.ToField();
+		var g = h.Game.gameLibWork;
+		h.Run(30);
+		Press(h, KeyCode.DownArrow);
+		Press(h, KeyCode.DownArrow);
+		int gold = Gold(g);
+		ShopChoice(h, 0);                      // Buy: the sword, below the sprig
+		Assert.True(h.RunUntil(() => h.Find("Gobrin Sword") != null, 60), h.Report());
+		Press(h, KeyCode.DownArrow);
+		foreach (var label in new[] { "No", "Yes" })
+		{
+			for (int i = 0; i < 3 && h.Find("Buy this?") == null; i++) Press(h, KeyCode.Return);   // the roll, at 1
+			Answer(h, label, tap);
+			Assert.Null(h.Find("Buy this?"));
+			Assert.Equal(label == "Yes" ? gold - 100 : gold, Gold(g));
+		}
+		Assert.NotNull(h.Find("Made the purchase!"));
+		int sword = g.scr_hensu[1860];
+		// Sell Weapon (after taps the first key only turns key input on): mark the sword, then Sell below the list.
+		for (int i = 0; i < 5 && h.Find("Gobrin Sword") != null; i++) Press(h, KeyCode.Escape, 40);
+		for (int i = 0; i < 3 && h.Find("Sell Other") == null; i++) { Press(h, KeyCode.Return); h.RunUntil(() => h.Find("Sell Other") != null, 120); }
+		Press(h, KeyCode.DownArrow);
+		Press(h, KeyCode.Return, 30);
+		Assert.True(h.RunUntil(() => h.Find("Gobrin Sword") != null, 60), h.Report());
+		Press(h, KeyCode.Return);
+		foreach (var label in new[] { "No", "Yes" })
+		{
+			for (int i = 0; i < 4 && h.Find("Sell the above?") == null; i++) Press(h, g.selOdr == 0 ? KeyCode.DownArrow : KeyCode.Return);
+			Answer(h, label, tap);
+			Assert.Null(h.Find("Sell the above?"));
+			Assert.Equal(label == "Yes" ? -1 : sword, g.scr_hensu[1860]);
+		}
+		Assert.Equal(gold - 100 + 50, Gold(g));   // sold at half the price
 		Assert.Empty(PlayerLoopStandIn.Errors);
 	}
 
@@ -262,7 +313,9 @@ public class StoryTests
 		Press(h, KeyCode.DownArrow);
 		ShopChoice(h, 0);
 		Assert.True(h.RunUntil(() => h.Find("Moonlight Sprig") != null, 60), h.Report());
-		foreach (var k in new[] { KeyCode.Return, KeyCode.Return, KeyCode.RightArrow, KeyCode.Return }) Press(h, k, 30);
+		foreach (var k in new[] { KeyCode.Return, KeyCode.Return }) Press(h, k, 30);
+		Answer(h, "Yes", false);
+		h.Run(10);
 		Assert.Equal(1, g.scr_flg[744]);
 		Press(h, KeyCode.Return);
 		Press(h, KeyCode.Escape, 60);
