@@ -61,7 +61,8 @@ public class BattleQaTests
 		h.Tap(gameSystem.sys_button_key[14, 0] + gameSystem.sys_button_key[14, 2] / 2f,
 			gameSystem.sys_button_key[14, 1] + gameSystem.sys_button_key[14, 3] / 2f, 20);   // a single draw
 		Boot.Tap(h, "Yes", 10);
-		// The rarity is random (time-seeded): up to nine draws (900 of the 1000 points) until a rarer one has played.
+		// The rarity is random (time-seeded): draws until a rarer one has played. After nine commons the last Yes
+		// starts a tenth draw (the 1000 points), still playing when the loop ends: its effects are waited out below.
 		for (int d = 0; d < 9; d++)
 		{
 			Assert.True(h.RunUntil(() => h.Strings.Exists(s => s.Contains("received!")), 900), "draw " + d + ", rarity " + g.gatya_rare + ": " + h.Report());
@@ -70,7 +71,7 @@ public class BattleQaTests
 			Boot.Tap(h, "Yes");
 			if (h.Find("Summon again?") != null) Boot.Tap(h, "Yes");
 		}
-		Assert.Equal(0, h.Game.req_efe_idx);
+		Assert.True(h.RunUntil(() => h.Game.req_efe_idx == 0 && h.Strings.Exists(s => s.Contains("received!")), 900), "rarity " + g.gatya_rare + ", req_efe_idx " + h.Game.req_efe_idx + ": " + h.Report());
 		Assert.Empty(PlayerLoopStandIn.Errors);
 	}
 }
