@@ -772,10 +772,10 @@ private int cock_wrt(GameLib app,int flg){
 								col = icade_col_par_get();
 							}
 							if(japan){
-								menu_button_draw(app,144+74,216+98,192,60,(app.selMnu != 0) ? 0: 1,col,20,0,
+								menu_button_draw(app,144+74,216+98,192,60,(app.selMnu != 0) ? 0: 1,col,KEY_DIR_20,0,
 									"キャンセル",0,0xffffff);
 							}else{
-								menu_button_draw(app,144+74,216+98,192,60,(app.selMnu != 0) ? 0: 1,col,20,0,
+								menu_button_draw(app,144+74,216+98,192,60,(app.selMnu != 0) ? 0: 1,col,KEY_DIR_20,0,
 									"Cancel",0,0xffffff);
 							}
 							x = 265;

@@ -174,6 +174,10 @@ public class StoryTests
 		Assert.True(h.RunUntil(() => h.Find("Moonlight Sprig") != null, 60), h.Report());
 		Press(h, KeyCode.Return);              // the roll opens at 1
 		Assert.True(h.RunUntil(() => h.Find("How many Buy?") != null, 60), h.Report());
+		Tap(h, "Cancel", 20);                  // the first tap lights Cancel, the second backs out as Escape does
+		Tap(h, "Cancel", 20);
+		Assert.True(h.Find("How many Buy?") == null && g.shop_buy_num_list[g.menu_csr] == 0 && Gold(g) == gold, h.Report());
+		for (int i = 0; i < 3 && h.Find("How many Buy?") == null; i++) Press(h, KeyCode.Return);   // after taps the first key turns key input on
 		Press(h, KeyCode.DownArrow);           // 2
 		Press(h, KeyCode.Return);
 		Assert.True(h.RunUntil(() => h.Find("Buy this?") != null, 60), h.Report());
