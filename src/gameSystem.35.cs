@@ -736,6 +736,22 @@ public partial class gameSystem
 										UnityEngine.Object.Destroy(gameObject);
 									}
 								}
+								// A single draw shows its chain (anime_link_tbl row gatya_rare +
+								// rareOffset, drawn as 5100 + that row) as "ef5106(Clone)" and the
+								// like, which the names above miss: those are removed too, or their
+								// star2 would give back a req_efe_idx slot after the clear below.
+								if (this.GatyaObject == null)
+								{
+									int[] chain = anime_link_tbl[(int)app.gatya_rare + rareOffset];
+									for (i = 0; chain[i * 2] != -1; i++)
+									{
+										GameObject step = GameObject.Find("ef" + string.Format("{0:D3}", chain[i * 2]) + "(Clone)");
+										if (step != null)
+										{
+											UnityEngine.Object.Destroy(step);
+										}
+									}
+								}
 								// The effect and camera shake statics are cleared so the next draw
 								// starts without leftover effects or shaking.
 								req_efe_idx = 0;

@@ -90,6 +90,32 @@ public class PointShopTests
 		Assert.Empty(PlayerLoopStandIn.Errors);
 	}
 
+	/// <summary>A single summon skipped while its chain's first step (wait 0) is on screen: the Skip removes the chain's
+	/// effects, so none gives back a slot after it cleared req_efe_idx, and the trophy screen opened just after still closes.</summary>
+	[Fact]
+	public void ASkippedSummonLeavesNoEffectToHoldTheTrophyScreen()
+	{
+		Host h = ToShopTop();
+		var g = h.Game.gameLibWork;
+		Boot.Tap(h, "Summon");
+		Boot.Tap(h, "Summon", 20);
+		TapSlot(h, 14);                        // a single draw
+		Boot.Tap(h, "Yes", 10);
+		Assert.True(h.RunUntil(() => h.Find("Skip") != null, 120), h.Report());
+		Boot.Tap(h, "Skip");
+		for (int i = 0; i < 5 && h.Find("Summon again?") == null; i++) h.Tap(480, 320, 30);
+		Boot.Tap(h, "No", 30);
+		for (int i = 0; i < 4 && h.Find("Buy ALP") != null; i++) { h.KeyAt(h.FrameNo, KeyCode.Escape); h.Run(30); }
+		h.KeyAt(h.FrameNo, KeyCode.Menu); h.Run(40);
+		TapSlot(h, gameSystem.KEY_DIR_22, 40);  // the trophy button
+		Assert.True(h.RunUntil(() => h.Find("Rewards can be earned for meeting conditions.") != null, 60), h.Report());
+		h.Run(300);                            // past the 5 s of the chain's first step
+		Assert.Equal(0, h.Game.req_efe_idx);
+		h.KeyAt(h.FrameNo, KeyCode.Escape);
+		Assert.True(h.RunUntil(() => g.mnuFlg == 32, 60), h.Report());
+		Assert.Empty(PlayerLoopStandIn.Errors);
+	}
+
 	[Fact]
 	public void ElevenDrawsPlayTheResultAnimationAndGiveElevenWeapons()
 	{
