@@ -219,12 +219,7 @@ public class MenuTests
 	public void AfterAGachaDrawTheFieldMenuDrawsItsTiles()
 	{
 		Host h = PointShopTests.ToShopTop();
-		Boot.Tap(h, "Summon");
-		Boot.Tap(h, "Summon", 20);
-		TapSlot(h, 14);                        // a single draw
-		Boot.Tap(h, "Yes", 10);
-		Assert.True(h.RunUntil(() => h.Find("Skip") != null, 120), h.Report());
-		Boot.Tap(h, "Skip");
+		PointShopTests.SkipASingleDraw(h);
 		Assert.True(h.RunUntil(() => h.Strings.Any(s => s.Contains("received!")), 300), h.Report());
 		for (int i = 0; i < 6 && (h.Strings.Count > 0 || h.Game.gameLibWork.mnuFlg != 0); i++) Press(h, KeyCode.Escape, 60);
 		Assert.Equal(13, h.Phase);

@@ -90,6 +90,17 @@ public class PointShopTests
 		Assert.Empty(PlayerLoopStandIn.Errors);
 	}
 
+	/// <summary>From the shop's top: a single summon, Yes, then Skip.</summary>
+	internal static void SkipASingleDraw(Host h)
+	{
+		Boot.Tap(h, "Summon");
+		Boot.Tap(h, "Summon", 20);
+		TapSlot(h, 14);                        // a single draw
+		Boot.Tap(h, "Yes", 10);
+		Assert.True(h.RunUntil(() => h.Find("Skip") != null, 120), h.Report());
+		Boot.Tap(h, "Skip");
+	}
+
 	/// <summary>A single summon skipped while its chain's first step (wait 0) is on screen: the Skip removes the chain's
 	/// effects, so none gives back a slot after it cleared req_efe_idx, and the trophy screen opened just after still closes.</summary>
 	[Fact]
@@ -97,12 +108,7 @@ public class PointShopTests
 	{
 		Host h = ToShopTop();
 		var g = h.Game.gameLibWork;
-		Boot.Tap(h, "Summon");
-		Boot.Tap(h, "Summon", 20);
-		TapSlot(h, 14);                        // a single draw
-		Boot.Tap(h, "Yes", 10);
-		Assert.True(h.RunUntil(() => h.Find("Skip") != null, 120), h.Report());
-		Boot.Tap(h, "Skip");
+		SkipASingleDraw(h);
 		for (int i = 0; i < 5 && h.Find("Summon again?") == null; i++) h.Tap(480, 320, 30);
 		Boot.Tap(h, "No", 30);
 		for (int i = 0; i < 4 && h.Find("Buy ALP") != null; i++) { h.KeyAt(h.FrameNo, KeyCode.Escape); h.Run(30); }

@@ -295,12 +295,7 @@ public class StoryTests
 		Assert.Equal((180, 180), (g.gchr_x[g.plyIdx], g.gchr_y[g.plyIdx]));
 		PointShopTests.ToShopTop(h);
 		int points = Points(h), held = g.scr_hensu[1860];
-		Boot.Tap(h, "Summon");
-		Boot.Tap(h, "Summon", 20);
-		TapSlot(h, 14);                        // a single draw
-		Boot.Tap(h, "Yes", 10);
-		Assert.True(h.RunUntil(() => h.Find("Skip") != null, 120), h.Report());
-		Boot.Tap(h, "Skip");
+		PointShopTests.SkipASingleDraw(h);
 		Assert.True(h.RunUntil(() => h.Strings.Any(s => s.Contains("received!")), 300), h.Report());
 		Assert.Equal(0, Tickets(h));           // the ticket paid, not the points
 		Assert.Equal(points, Points(h));
