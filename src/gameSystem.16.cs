@@ -6,7 +6,7 @@ public partial class gameSystem {
     short[][] map_bit_tbl = { new short[] { 0, -1 } };	//発見ビット番号 ×2（-1 = なし）
     int[][] world_point_tbl = { new int[] { 200, 100, 0 } };	//地図上の印 {x, y, 印の種類}
     short[][] map_pos_tbl;
-    sbyte[][] encount_hosuu_tbl = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat(new sbyte[] { KEY_DIR_11, KEY_DIR_5 }, KEY_DIR_19));	//[マップ番号] エンカウントまでの歩数 {基本, 最小}（マップ 0 の値と同じ）
+    sbyte[][] encount_hosuu_tbl = { new sbyte[] { 25, 19 }, new sbyte[] { 25, 19 }, new sbyte[] { 25, 19 } };	//[マップ番号] エンカウントまでの歩数 {基本, 最小}（マップ 0 の値と同じ）
     string[] seisoku_point_name = { "はじまりの草原" };
     string[] e_seisoku_point_name = { "Starting Plains" };
     static readonly string[] mini_map_str = { "はじまりの草原" };
