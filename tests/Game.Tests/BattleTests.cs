@@ -6,12 +6,12 @@ using static Boot;
 
 public class BattleTests
 {
-	/// <summary>From the field (a new game, or `h` back in the encounter area), walks the encounter area (the map's
+	/// <summary>From the field (a new game on `level`, or `h` back in the encounter area), walks the encounter area (the map's
 	/// right half) until a battle's commands are up.</summary>
-	static Host ToBattle(Host h = null)
+	static Host ToBattle(Host h = null, string level = "Normal")
 	{
 		bool fresh = h == null;
-		h = h ?? Boot.ToField();
+		h = h ?? Boot.ToField(null, level);
 		var app = h.Game.gameLibWork;
 		h.Run(30);
 		KeyCode[] path = { KeyCode.UpArrow, KeyCode.UpArrow, KeyCode.RightArrow, KeyCode.RightArrow, KeyCode.RightArrow,
@@ -50,6 +50,47 @@ public class BattleTests
 		Assert.True(h.RunUntil(() => app.btl_pha == 5 && h.Find("The party has fallen...") != null, 600), h.Report());
 		h.Tap(480, 320);
 		Assert.True(h.RunUntil(() => h.Phase == 39 && h.Find("Retry") != null, 120), "no game over: " + h.Report());
+	}
+
+	/// <summary>Game over: Retry, Yes, until the battle's commands are up again with the leader's HP full.</summary>
+	static void Retry(Host h)
+	{
+		var app = h.Game.gameLibWork;
+		Boot.Tap(h, "Retry");
+		Boot.Tap(h, "Retry");
+		Assert.True(h.RunUntil(() => h.Find("Is this okay?") != null, 60), h.Report());
+		Boot.Tap(h, "Yes");
+		Boot.Tap(h, "Yes");
+		Assert.True(h.RunUntil(() => h.Phase == 34 && app.btl_pha == 2, 900), "no retried battle: " + h.Report());
+		Assert.Equal(app.btl_chr_hp_max[0], app.btl_chr_hp[0]);
+	}
+
+	/// <summary>Picks learned skill `s` (its text and "Cost 2" listed), aims it at Rearguard D (with Back once from the
+	/// target boxes to the list when `back`) and waits until it fells the 36-HP monster.</summary>
+	static void SkillOnTheMonster(Host h, int s, bool back = false)
+	{
+		var app = h.Game.gameLibWork;
+		string name = "Skill " + s;
+		Boot.Tap(h, "Skill");
+		Assert.True(h.RunUntil(() => h.Find(name) != null && h.Find("Cost 2") != null, 60), h.Report());
+		// The first tap moves the cursor onto the entry (its text shows at the top), the second picks it.
+		void Pick() {
+			for (int i = 0; i < 2 && app.btl_pha == 2; i++) {
+				var e = FrameCapture.Strings.Last(d => d.Text == name);
+				h.Tap(e.X + 30, e.Y + 10);
+			}
+			Assert.True(h.RunUntil(() => app.btl_pha == 7 && h.Find("Rearguard D") != null, 60), h.Report());
+			Assert.Null(h.Find("Cost 2"));     // the list steps aside for the target boxes
+		}
+		Pick();
+		if (back) {
+			h.KeyAt(h.FrameNo, KeyCode.Escape);    // Back brings the list again
+			Assert.True(h.RunUntil(() => app.btl_pha == 2 && h.Find("Cost 2") != null, 60), h.Report());
+			Pick();
+		}
+		Boot.Tap(h, "Rearguard D");
+		// The skill's power (100%) on the computed damage fells the monster at once.
+		Assert.True(h.RunUntil(() => app.btl_chr_hp[1] == 0, 300), name + " dealt no damage: " + h.Report());
 	}
 
 	[Fact]
@@ -97,29 +138,9 @@ public class BattleTests
 		var app = h.Game.gameLibWork;
 		AttackToTheField(h);                   // the first win teaches skills 0 to 3, each costing 2 BP
 		for (int s = 0; s < 4; s++) {
-			string name = "Skill " + s;
 			ToBattle(h);
-			Boot.Tap(h, "Skill");
-			Assert.True(h.RunUntil(() => h.Find(name) != null && h.Find("Cost 2") != null, 60), h.Report());
 			int bp = app.btl_chr_bp_write[0];
-			// The first tap moves the cursor onto the entry (its text shows at the top), the second picks it.
-			void Pick() {
-				for (int i = 0; i < 2 && app.btl_pha == 2; i++) {
-					var e = FrameCapture.Strings.Last(d => d.Text == name);
-					h.Tap(e.X + 30, e.Y + 10);
-				}
-				Assert.True(h.RunUntil(() => app.btl_pha == 7 && h.Find("Rearguard D") != null, 60), h.Report());
-				Assert.Null(h.Find("Cost 2"));     // the list steps aside for the target boxes
-			}
-			Pick();
-			if (s == 0) {
-				h.KeyAt(h.FrameNo, KeyCode.Escape);    // Back brings the list again
-				Assert.True(h.RunUntil(() => app.btl_pha == 2 && h.Find("Cost 2") != null, 60), h.Report());
-				Pick();
-			}
-			Boot.Tap(h, "Rearguard D");
-			// The skill's power (100%) on the computed damage fells the 36-HP monster at once.
-			Assert.True(h.RunUntil(() => app.btl_chr_hp[1] == 0, 300), name + " dealt no damage: " + h.Report());
+			SkillOnTheMonster(h, s, s == 0);
 			Assert.Equal(bp - 2, app.btl_chr_bp_write[0]);
 			ResultsToTheField(h);
 		}
@@ -131,17 +152,8 @@ public class BattleTests
 	{
 		Host h = ToBattle();
 		var app = h.Game.gameLibWork;
-		void Retry() {
-			Boot.Tap(h, "Retry");
-			Boot.Tap(h, "Retry");
-			Assert.True(h.RunUntil(() => h.Find("Is this okay?") != null, 60), h.Report());
-			Boot.Tap(h, "Yes");
-			Boot.Tap(h, "Yes");
-			Assert.True(h.RunUntil(() => h.Phase == 34 && app.btl_pha == 2, 900), "no retried battle: " + h.Report());
-			Assert.Equal(app.btl_chr_hp_max[0], app.btl_chr_hp[0]);
-		}
 		GuardToGameOver(h);
-		Retry();
+		Retry(h);
 		h.Tap(882, 530);                       // Attack, at once: the lost battle's effects may not count against it
 		Assert.True(h.RunUntil(() => app.btl_pha == 7, 60), h.Report());
 		h.Tap(546, 602);
@@ -149,8 +161,24 @@ public class BattleTests
 		ResultsToTheField(h);
 		ToBattle(h);
 		GuardToGameOver(h);
-		Retry();
+		Retry(h);
 		GuardToGameOver(h);                    // the retried battle draws its text: "The party has fallen..."
+		Assert.Empty(PlayerLoopStandIn.Errors);
+	}
+
+	[Fact]
+	public void OnExpertAttackAndASkillWinAndALostBattleIsRetriedAndWon()
+	{
+		// On Expert a large monster's stats are checked against groups 150-199 of monster_group_tbl.
+		Host h = ToBattle(level: "Expert");
+		AttackToTheField(h);                   // the first win teaches skills 0 to 3
+		ToBattle(h);
+		SkillOnTheMonster(h, 0);
+		ResultsToTheField(h);
+		ToBattle(h);
+		GuardToGameOver(h);
+		Retry(h);
+		AttackToTheField(h);
 		Assert.Empty(PlayerLoopStandIn.Errors);
 	}
 

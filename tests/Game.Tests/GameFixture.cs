@@ -42,8 +42,8 @@ public static class Boot
 		h.Tap(p.Value.x, p.Value.y, after);
 	}
 
-	/// <summary>Title, New Game, the licence prompt, difficulty Normal (tapped twice), into the field (gamPha 13).</summary>
-	public static Host ToField(Host h = null)
+	/// <summary>Title, New Game, the licence prompt, a difficulty (Normal unless named; tapped twice), into the field (gamPha 13).</summary>
+	public static Host ToField(Host h = null, string level = "Normal")
 	{
 		h = h ?? ToTitle();
 		Assert.True(h.RunUntil(() => h.Phase == 7 && h.Find("New Game") != null, 300), h.Report());
@@ -52,8 +52,8 @@ public static class Boot
 		Tap(h, "Agree");
 		Assert.True(h.RunUntil(() => h.Phase == 57 && h.Find("Normal") != null, 120), h.Report());
 		// The first tap selects a difficulty and the second confirms it; Normal starts selected.
-		Tap(h, "Normal", 2);
-		if (h.Phase == 57) Tap(h, "Normal", 2);
+		Tap(h, level, 2);
+		if (h.Phase == 57) Tap(h, level, 2);
 		Assert.True(h.RunUntil(() => h.Phase == 13, 600), "field not reached: " + h.Report());
 		return h;
 	}
