@@ -456,7 +456,7 @@ private int cock_wrt(GameLib app,int flg){
 				}
 				ptn = 0;
 				if(app.shop_sel_flg == 0 && app.dialogFlg == 0){
-					ptn = 16 + i;
+					ptn = KEY_DIR_10 + i;
 				}
 				if(japan){
 					menu_button_draw(app,8,544,80,80,
@@ -516,7 +516,7 @@ private int cock_wrt(GameLib app,int flg){
 			}
 			ptn = 0;
 			if(app.shop_sel_flg == 0 && app.dialogFlg == 0){
-				ptn = 12;
+				ptn = KEY_DIR_12;
 			}
 			menu_button_draw(app,8,544,80,80,
 				((app.selOdr != 0 &&  app.selGrp == 0) ) ? 1 :0 ,col,ptn,0,
@@ -997,9 +997,9 @@ private int cock_wrt(GameLib app,int flg){
 					}
 				}
 				if(app.shop_cheat_flag){
-					dialog_style_msg_draw2(app,msg,msg2,20);
+					dialog_style_msg_draw2(app,msg,msg2,KEY_DIR_20);
 				} else {
-					dialog_style_msg_draw(app,msg,20);
+					dialog_style_msg_draw(app,msg,KEY_DIR_20);
 				}
 			}
 		}

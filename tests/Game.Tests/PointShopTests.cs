@@ -1,4 +1,4 @@
-// The point shop, opened by the clerk NPC's event: buying points ends unpaid, and a gacha draw spends points.
+// The point shop, opened by the clerk NPC's event: buying points ends unpaid, the Item Shop by taps, and a gacha draw spends points.
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -69,6 +69,27 @@ public class PointShopTests
 			Assert.True(h.RunUntil(() => Points(h) == points + 500, 300), h.Report());
 		}
 		finally { Binding.paid = false; Binding.paid_points = 0; }
+	}
+
+	/// <summary>By taps only: Item Shop, the Old Key's row and ＊, the Buy button below the list, Yes, then a tap closes
+	/// the done message.</summary>
+	[Fact]
+	public void TheItemShopGivesAnOldKeyByTaps()
+	{
+		Host h = ToShopTop();
+		var g = h.Game.gameLibWork;
+		int points = Points(h);
+		Boot.Tap(h, "Item Shop", 30);
+		Boot.Tap(h, "Old Key", 20);
+		StoryTests.Star(h);
+		Boot.Tap(h, "Buy", 20);
+		Boot.Tap(h, "Yes", 20);
+		Assert.True(h.RunUntil(() => h.Find("Made the exchange!") != null, 60), h.Report());
+		Assert.Equal(1, g.scr_flg[600 + 243 - 220]);   // item 243
+		Assert.Equal(points - 10, Points(h));
+		h.Tap(480, 320, 20);
+		Assert.True(h.Find("Made the exchange!") == null && g.shop_sel_flg == 0, h.Report());
+		Assert.Empty(PlayerLoopStandIn.Errors);
 	}
 
 	[Fact]

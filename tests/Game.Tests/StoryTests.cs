@@ -152,14 +152,24 @@ public class StoryTests
 
 	static int Gold(gameSystem.GameLib g) => (g.scr_hensu[469] & 0xffff) + g.scr_hensu[470] * 65536;
 
-	/// <summary>Talks to the shopkeeper below the start and picks answer `answer` of the shop choice.</summary>
-	static void ShopChoice(Host h, int answer)
+	static readonly string[] ShopAnswers = { "－　Buy　－", "－　Sell Weapon　－", "－　Sell Other　－" };
+
+	/// <summary>Talks to the shopkeeper below the start and picks answer `answer` of the shop choice: by keys, or by taps
+	/// on the field's A button and on the answer (the first tap may only light it).</summary>
+	static void ShopChoice(Host h, int answer, bool tap = false)
 	{
-		Press(h, KeyCode.Return);
+		if (tap) TapSlot(h, gameSystem.KEY_DIR_SELECT); else Press(h, KeyCode.Return);
 		Assert.True(h.RunUntil(() => h.Find("Welcome to my shop!") != null && h.Find("Sell Other") != null, 120), h.Report());
+		if (tap) { for (int i = 0; i < 2 && h.Find(ShopAnswers[answer]) != null; i++) Tap(h, ShopAnswers[answer], 30); return; }
 		for (int i = 0; i < answer; i++) Press(h, KeyCode.DownArrow);
 		Press(h, KeyCode.Return, 30);
 	}
+
+	/// <summary>Taps the ＊ that adds one to the chosen row of a shop list, at the centre of its 64x64 image (drawn 14 right
+	/// of and 17 below the corner of its touch area, slot KEY_DIR_9): that area reaches into the row below, which the list
+	/// reads first.</summary>
+	internal static void Star(Host h) =>
+		h.Tap(gameSystem.sys_button_key[gameSystem.KEY_DIR_9, 0] + 46, gameSystem.sys_button_key[gameSystem.KEY_DIR_9, 1] + 49, 20);
 
 	[Fact]
 	public void TheShopkeeperBuysBackConsumablesCountedOnTheQuantityRoll()
@@ -220,6 +230,9 @@ public class StoryTests
 		Press(h, KeyCode.Return);
 	}
 
+	/// <summary>Buys a sprig and the sword, sells the sword through Sell Weapon and the sprig through Sell Other: each
+	/// question backs out on No and deals on Yes, and each done message closes. By keys, or with the shop's choice
+	/// tapped and only taps after it.</summary>
 	[Theory]
 	[InlineData(false)]
 	[InlineData(true)]
@@ -231,33 +244,37 @@ public class StoryTests
 		Press(h, KeyCode.DownArrow);
 		Press(h, KeyCode.DownArrow);
 		int gold = Gold(g);
-		ShopChoice(h, 0);                      // Buy: the sword, below the sprig
-		Assert.True(h.RunUntil(() => h.Find("Gobrin Sword") != null, 60), h.Report());
-		Press(h, KeyCode.DownArrow);
-		foreach (var label in new[] { "No", "Yes" })
+		// Puts `item` in the basket (keys: `pick`; taps: its row, then its ＊ except on Sell Weapon, where the row's tap
+		// marks it), asks `question` (keys: Return, or on Sell Weapon Down to its Sell button; taps: the button below
+		// the list), answers No then Yes, and closes `done` (Return; a tap).
+		void Deal(int answer, string item, KeyCode[] pick, string question, string done, System.Func<bool> dealt)
 		{
-			for (int i = 0; i < 3 && h.Find("Buy this?") == null; i++) Press(h, KeyCode.Return);   // the roll, at 1
-			Answer(h, label, tap);
-			Assert.Null(h.Find("Buy this?"));
-			Assert.Equal(label == "Yes" ? gold - 100 : gold, Gold(g));
+			ShopChoice(h, answer, tap);
+			Assert.True(h.RunUntil(() => h.Find(item) != null, 60), h.Report());
+			if (tap) { Tap(h, item, 20); if (answer != 1) Star(h); }
+			else foreach (var k in pick) Press(h, k);
+			foreach (var label in new[] { "No", "Yes" })
+			{
+				for (int i = 0; i < 4 && h.Find(question) == null; i++)
+					if (tap) Tap(h, answer == 0 ? "Buy" : "Sell", 20);
+					else Press(h, answer == 1 && g.selOdr == 0 ? KeyCode.DownArrow : KeyCode.Return);
+				Answer(h, label, tap);
+				Assert.Null(h.Find(question));
+				Assert.Equal(label == "Yes", dealt());
+			}
+			Assert.True(h.RunUntil(() => h.Find(done) != null, 60), h.Report());
+			if (tap) h.Tap(480, 320, 20); else Press(h, KeyCode.Return);
+			Assert.True(h.Find(done) == null && g.shop_sel_flg == 0, h.Report());
+			// leaves the list (cptDrw bit 4096 while it is open): the soft key's Back (slot KEY_DIR_SOFT1) or Escape
+			for (int i = 0; i < 5 && (g.cptDrw & 4096) != 0; i++)
+				if (tap) TapSlot(h, gameSystem.KEY_DIR_SOFT1, 40); else Press(h, KeyCode.Escape, 40);
 		}
-		Assert.NotNull(h.Find("Made the purchase!"));
-		int sword = g.scr_hensu[1860];
-		// Sell Weapon (after taps the first key only turns key input on): mark the sword, then Sell below the list.
-		for (int i = 0; i < 5 && h.Find("Gobrin Sword") != null; i++) Press(h, KeyCode.Escape, 40);
-		for (int i = 0; i < 3 && h.Find("Sell Other") == null; i++) { Press(h, KeyCode.Return); h.RunUntil(() => h.Find("Sell Other") != null, 120); }
-		Press(h, KeyCode.DownArrow);
-		Press(h, KeyCode.Return, 30);
-		Assert.True(h.RunUntil(() => h.Find("Gobrin Sword") != null, 60), h.Report());
-		Press(h, KeyCode.Return);
-		foreach (var label in new[] { "No", "Yes" })
-		{
-			for (int i = 0; i < 4 && h.Find("Sell the above?") == null; i++) Press(h, g.selOdr == 0 ? KeyCode.DownArrow : KeyCode.Return);
-			Answer(h, label, tap);
-			Assert.Null(h.Find("Sell the above?"));
-			Assert.Equal(label == "Yes" ? -1 : sword, g.scr_hensu[1860]);
-		}
-		Assert.Equal(gold - 100 + 50, Gold(g));   // sold at half the price
+		Deal(0, "Moonlight Sprig", new KeyCode[0], "Buy this?", "Made the purchase!", () => g.scr_flg[744] == 1 && Gold(g) == gold - 100);
+		Deal(0, "Gobrin Sword", new[] { KeyCode.DownArrow }, "Buy this?", "Made the purchase!", () => g.scr_hensu[1860] != -1 && Gold(g) == gold - 200);
+		Deal(1, "Gobrin Sword", new[] { KeyCode.Return }, "Sell the above?", "Made the sale!", () => g.scr_hensu[1860] == -1 && Gold(g) == gold - 150);
+		Deal(2, "Moonlight Sprig", new KeyCode[0], "Sell this?", "Made the sale!", () => g.scr_flg[744] == 0 && Gold(g) == gold - 100);
+		Assert.Equal(13, h.Phase);
+		Assert.Equal(0, g.scr_hensu[437]);
 		Assert.Empty(PlayerLoopStandIn.Errors);
 	}
 
