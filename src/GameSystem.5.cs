@@ -697,15 +697,15 @@ public partial class gameSystem
         if (distSq == 0L)
             return 0;
         long sqrt = this.get_sqrt(app, distSq);
-        // The sign-kept vertical component is scaled to 0..65535 per unit length to match
+        // The vertical component's magnitude is scaled to 0..65535 per unit length to match
         // sin90_tbl, which must hold at least 91 entries because index + 1 reaches 90.
-        int y = (int) (((long) y2 - (long) y1) * (long) ushort.MaxValue / sqrt);
+        int y = (int) (Math.Abs((long) y2 - (long) y1) * (long) ushort.MaxValue / sqrt);
         int index = 0;
         while (index < 90)
         {
             if (y >= (int) sin90_tbl[index] && y <= (int) sin90_tbl[index + 1])
             {
-                if (y - (int) sin90_tbl[index] > (int) sin90_tbl[index] - y)
+                if (y - (int) sin90_tbl[index] > (int) sin90_tbl[index + 1] - y)
                     ++index;
                 break;
             }
