@@ -31,9 +31,9 @@ public partial class gameSystem {
 					float spd = 1.0f/app.btl_chr_scale_req2[i, 1];
 					float f_num = 0;
 					// The step shrinks linearly with j, so the scale eases out. With a duration of
-					// 4 and 2 frames elapsed, f_num = 0.25 + 0.1875 = 0.4375.
+					// 4 and 2 frames elapsed, f_num = 0.4375 + 0.3125 = 0.75.
 					for(j=0; j<app.btl_chr_scale_req2[i, 3]; j++){
-						f_num += spd*1-spd*j/app.btl_chr_scale_req2[i, 1];
+						f_num += spd*(2*(app.btl_chr_scale_req2[i, 1]-j)-1)/app.btl_chr_scale_req2[i, 1];
 					}
 					Vector3 scale = Vector3.Lerp(app.btl_chr_scale_req2f[i, 1], app.btl_chr_scale_req2f[i, 0], f_num);
 					if(app.btl_chr_scale_req2[i, 3] >=  app.btl_chr_scale_req2[i, 1]){
