@@ -747,7 +747,7 @@ public partial class gameSystem
 				for (a = a; a < b; a++)
 				{
 					if (app.btl_chr_hp[a] > 0
-						&& (app.btl_chr_flg[idx] & 0x1000000) == 0
+						&& (app.btl_chr_flg[a] & 0x1000000) == 0
 						&& app.btl_chr_pos[a] != 2 && app.btl_chr_pos[a] != 1)
 					{
 						break;
