@@ -88,7 +88,7 @@ public class chr_rot : MonoBehaviour {
 						}
 
 						minus_rate = ((act_time - r_dat[i].wait) / r_dat[i].time);
-						if (minus_rate >= 1.0f) {	//すでに最終位置に到達した場合
+						if (r_dat[i].time <= 0 || minus_rate >= 1.0f) {	//すでに最終位置に到達した場合
 							minus_rate = 1.0f;
 							kp_act_obj.transform.rotation = kp_qua;
 							end_flg[i] = true;
@@ -116,6 +116,7 @@ public class chr_rot : MonoBehaviour {
 							body_pos_get_flg = true;
 
 							kp_qua = kp_act_obj.transform.rotation;
+							kp_pos = kp_act_obj.transform.position;
 						}
 
 						float	r_angle = r_dat[i].angle;
@@ -132,6 +133,7 @@ public class chr_rot : MonoBehaviour {
 							} else { 					//最終位置に達してい無い場合
 								r_angle = r_dat[i].angle * minus_rate;
 							}
+							if (!(r_dat[i].x == 0 && r_dat[i].y != 0 && r_dat[i].z == 0)) { kp_act_obj.transform.position = kp_pos; }
 
 							kp_act_obj.transform.rotation = kp_qua;
 							

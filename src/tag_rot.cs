@@ -88,9 +88,10 @@ public class tag_rot : MonoBehaviour {
 						}
 						if( body_pos_get_flg == false ) {
 							body_pos_get_flg = true;
-							// The base rotation is taken once, on the first axis step, and each
-							// later frame rotates from it.
+							// The base rotation and position are taken once, on the first axis step,
+							// and each later frame rotates from them.
 							kp_qua = kp_act_obj.transform.rotation;
+							kp_pos = kp_act_obj.transform.position;
 						}
 						angle_val = r_dat[i].angle;
 						// A positive time gives a total angle spread over that time, so angle 90
@@ -103,6 +104,9 @@ public class tag_rot : MonoBehaviour {
 								end_flg[i] = true;
 							} else {
 								angle_val = r_dat[i].angle * rot_ratio;
+							}
+							if( !(r_dat[i].x == 0f && r_dat[i].y != 0f && r_dat[i].z == 0f) ) {
+								kp_act_obj.transform.position = kp_pos;
 							}
 							kp_act_obj.transform.rotation = kp_qua;
 						}
