@@ -162,11 +162,24 @@ public partial class gameSystem {
         // Centres the thickness on the line; for h=1 the shift is zero.
         y0 -= h / 2f - 0.5f;
         y1 -= h / 2f - 0.5f;
+        // A vertical line is clipped on its endpoints, since its quad is rotated after clipping.
+        if (this.clip_enable_flg && x0 == x1) {
+            if (x0 < (float)this.clip_x || x0 >= (float)(this.clip_x + this.clip_w)) {
+                return;
+            }
+            float top = System.Math.Max(System.Math.Min(y0, y1), (float)this.clip_y);
+            float end = System.Math.Min(System.Math.Max(y0, y1), (float)(this.clip_y + this.clip_h) - 1.4f);
+            if (end < top) {
+                return;
+            }
+            y0 = top;
+            y1 = end;
+        }
         float len = (float)System.Math.Sqrt((double)((x1 - x0) * (x1 - x0) + (y1 - y0) * (y1 - y0))) + 1.4f;
         // y is negated because screen y grows downward; the divisor is pi/180, converting radians
         // to degrees.
         float angle = (float)(System.Math.Atan2((double)(y0 - y1), (double)(x1 - x0)) / 0.017453292519943295);
-        if (this.clip_enable_flg) {
+        if (this.clip_enable_flg && angle == 0f) {
             if (x0 < (float)this.clip_x) {
                 len -= (float)this.clip_x - x0;
                 x0 = (float)this.clip_x;
@@ -623,7 +636,7 @@ public partial class gameSystem {
         this.gcam.GetComponent<Camera>().near = near;
         this.gcam.GetComponent<Camera>().far = far;
         this.gcam.GetComponent<Camera>().transform.position = new Vector3(0f, 0f, 0f);
-        this.gcam.GetComponent<Camera>().transform.rotation = new Quaternion(0f, 0f, 0f, 0f);
+        this.gcam.GetComponent<Camera>().transform.rotation = Quaternion.identity;
     }
     private void g3d_req_init(float x, float y, float w, float h, float near, float far) {
         this.gcam = this.gcam_tbl[this.cam_layer];

@@ -1166,7 +1166,7 @@ public partial class gameSystem
 		for (i = 0; i < 6; i++) {	
 			if (i < app.sys_save[KEY_DIR_29] && GSYS.cobj_data_obj[i] != null) {
 				chr_btl_animation_all_stop(app,i,-1);
-				GSYS.cobj_data_obj[i].transform.rotation = new Quaternion(0, 0, 0, 0);
+				GSYS.cobj_data_obj[i].transform.rotation = Quaternion.identity;
 				GSYS.cobj_data_obj[i].transform.position = Vector3.zero;
 				g3d_del_req(GSYS.cobj_data_obj[i]); 
                 GSYS.cobj_data_obj[i].GetComponent<Animator>().cullingMode = AnimatorCullingMode.CullCompletely;
