@@ -505,7 +505,7 @@ public partial class gameSystem
                                 {
                                     if (((this.key_flgp[num4] != 0) && (this.key_newidx[num4] != -1)) && (this.old_mv_x[this.key_newidx[num4]] != -1))
                                     {
-                                        this.onTouchEventSub(this.key_newidx[num4], this.old_mv_x[num4], this.old_mv_y[num4], 1);
+                                        this.onTouchEventSub(this.key_newidx[num4], this.old_mv_x[this.key_newidx[num4]], this.old_mv_y[this.key_newidx[num4]], 1);
                                         touchCount--;
                                     }
                                 }
@@ -515,7 +515,7 @@ public partial class gameSystem
                                 num9 = this.key_newidx[num11];
                                 if ((num9 != -1) && (this.old_mv_x[num9] != -1))
                                 {
-                                    this.onTouchEventSub(num9, this.old_mv_x[num11], this.old_mv_y[num11], 1);
+                                    this.onTouchEventSub(num9, this.old_mv_x[num9], this.old_mv_y[num9], 1);
                                 }
                             }
                             this.set_last_touch_pos(this.key_newidx[i], this.key_newx[i], this.key_newy[i]);
