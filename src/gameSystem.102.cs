@@ -303,8 +303,8 @@ public partial class gameSystem
         } else {
             gameLibWork.any_buff[KEY_DIR_27] = 1;
         }
-        data_idx_save(gameLibWork, gameLibWork.sys_save, 0, 0, 356);
         gameLibWork.sys_save[KEY_DIR_27] = gameLibWork.any_buff[KEY_DIR_27];
+        data_idx_save(gameLibWork, gameLibWork.sys_save, 0, 0, 356);
 
     }
 
@@ -956,8 +956,10 @@ public partial class gameSystem
         } else {
             // Draw offsets are added only for a single slot. Bulk requests use their coordinates
             // as given.
-            x += (int)draw_ofx;
-            y += (int)draw_ofy;
+            if (x != -1 || y != -1 || szx != -1 || szy != -1) {
+                x += (int)draw_ofx;
+                y += (int)draw_ofy;
+            }
             
             keep_x = x;
             keep_y = y;
