@@ -329,6 +329,7 @@ public partial class gameSystem
 		_katamuki_key_work.base_degx = _katamuki_key_work.base_degy = _katamuki_key_work.base_degz = 0;
 		_katamuki_key_work.mv_degx = _katamuki_key_work.mv_degy = _katamuki_key_work.mv_degz = 0;
 		_katamuki_key_work._katamuki_key = 0;
+		_katamuki_key_work._key_asobix = asobix;
 		_katamuki_key_work._key_asobiy = asobiy;
 		
 		_katamuki_key_work._katamuki_key_pos.x = _katamuki_key_work._katamuki_key_pos.y = _katamuki_key_work._katamuki_key_pos.z = 9999.0f;
@@ -365,7 +366,7 @@ public partial class gameSystem
 		} else {
 			sy = 1;
 		}
-        degxyz[0] = (short)((line_rad_get(0, 0, x, (int)(sx * Mathf.Sqrt(x * x + z * z)) * 180)) / 3.141592f);
+        degxyz[0] = (short)((line_rad_get(0, 0, x, (int)(sx * Mathf.Sqrt(x * x + z * z))) * 180.0f) / 3.141592f);
         degxyz[0] += 180;
         while(degxyz[0] < 0) degxyz[0] += 360;
         // Atan2 gives -180..180 degrees, so adding 180 gives 0..360 and % 360 folds 360 to 0. For
