@@ -1516,7 +1516,7 @@ public partial class gameSystem
 									split[0] = (split[1] = healVal / 2);
 									for (var side = 0; side < 1; side++)
 									{
-										var charId = app.scr_hensu[1211 + app.selUse + side * 3];
+										var charId = app.scr_hensu[1211 + idx + side * 3];
 										if (charId != -1)
 										{
 											if (split[side] > this.chr_para_get(app, charId, 8) - this.sint_get2(app, app.scr_hensu, 555 + charId, 1276 + charId))
@@ -1540,7 +1540,7 @@ public partial class gameSystem
 									}
 									for (var side = 0; side < 1; side++)
 									{
-										var charId = app.scr_hensu[1211 + app.selUse + side * 3];
+										var charId = app.scr_hensu[1211 + idx + side * 3];
 										if (charId != -1 && this.sint_get2(app, app.scr_hensu, 555 + charId, 1276 + charId) > 0)
 										{
 											var maxHp = this.chr_para_get(app, charId, 8);
