@@ -42,6 +42,7 @@ public partial class gameSystem
                 // With num 0, the number comes from scr_hensu[463], which is consumed by clearing
                 // it.
                 num = app.scr_hensu[463];
+                item_num = num;
                 app.scr_hensu[463] = 0;
             }
         }
@@ -704,7 +705,7 @@ time *= 2;
                     _fillRect(efe_ofx + ii, i * KEY_DIR_6 + KEY_DIR_1, KEY_DIR_2, 3);
                     _fillRect(efe_ofx + ii, i * KEY_DIR_6 + KEY_DIR_4, 8, 2);
 
-                    _fillRect(app.efe_draw_slide_x[i], efe_ofx + i * KEY_DIR_6, 8 + (app.efe_draw_st_time - app.efe_draw_time) * app.efe_draw_slide_spd[i] / KEY_DIR_18, KEY_DIR_6);
+                    _fillRect(efe_ofx + app.efe_draw_slide_x[i], i * KEY_DIR_6, 8 + (app.efe_draw_st_time - app.efe_draw_time) * app.efe_draw_slide_spd[i] / KEY_DIR_18, KEY_DIR_6);
                 }
                 break;
             case 4:
