@@ -328,7 +328,7 @@ public partial class gameSystem{
 
 		// If the remembered item is not in the built list, the first group is shown and no cursor
 		// item is restored.
-		if(have_item_list_idx_get(app, app.scr_hensu[1153 + idx]) == -1){
+		if(have_item_list_idx_get(app, app.scr_hensu[945 + idx]) == -1){
 			koudou = 0;
 			app.selGrp = 0;
 			if(app.use_zoku_max == 0){
