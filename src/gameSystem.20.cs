@@ -290,7 +290,7 @@ public partial class gameSystem
 			// is set or equipment effect 204 is present.
 			if (chr != 200)
 			{
-				if (i != app.plyIdx || (app.scr_hensu[465] == 0 && soubi_kouka_chk(app, -1, 204) == 0))
+				if (chr != app.plyIdx || (app.scr_hensu[465] == 0 && soubi_kouka_chk(app, -1, 204) == 0))
 				{
 					int tblIdx = gctrl_map_png_idx_get(app);
 					int ptnNo = map_ptn_no_get(app, app.gchr_x[chr] + KEY_DIR_16, app.gchr_y[chr] + KEY_DIR_16, (int)KyukaTbl[tblIdx][1]);
@@ -315,7 +315,7 @@ public partial class gameSystem
 			int chr = app.mov_yuka_chk_chr[i];
 			if (chr != 200)
 			{
-				if (i != app.plyIdx || (app.scr_hensu[465] == 0 && soubi_kouka_chk(app, -1, 204) == 0))
+				if (chr != app.plyIdx || (app.scr_hensu[465] == 0 && soubi_kouka_chk(app, -1, 204) == 0))
 				{
 					// Only characters standing on their target, between steps, are checked, so a
 					// slide is never retargeted mid-step.
