@@ -75,7 +75,7 @@ public partial class gameSystem {
 				this.sint_set(app, app.scr_hensu, 907 + idx * 2, this.ply_next_lv[(int)app.scr_hensu[899 + idx]]);
 			}
 		}
-		else if((int)app.scr_hensu[899 + idx] < 98) {
+		else if((int)app.scr_hensu[899 + idx] >= 99) {
 			int num = ((int)app.scr_hensu[899 + idx] - 99) / 100;
 			if(num < 0) {
 				num = 0;
@@ -91,7 +91,7 @@ public partial class gameSystem {
 			}
 		}
 		else {
-			// From level 98 the next-level experience is cleared.
+			// At level 98 the next-level experience is cleared.
 			this.sint_set(app, app.scr_hensu, 907 + idx * 2, 0);
 		}
 	}
@@ -868,6 +868,9 @@ public partial class gameSystem {
 		// The arc is split into 20 wedges, and the colour moves linearly from col toward col2 by
 		// step / 20. Angles are truncated to whole degrees.
 		float num7 = (angle_max - fast_angle) / 20f;
+		if(num7 <= 0f) {
+			return;
+		}
 		float num8 = fast_angle;
 		int num9 = 0;
 		while(num8 <= angle_max) {
