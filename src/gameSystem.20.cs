@@ -209,7 +209,7 @@ public partial class gameSystem
 		{
 			for (int i = 0; i < (int)cel_move_cnt; i++)
 			{
-				hit = mov_hit_chk(app, app.plyIdx, (short)(app.gchr_x[app.plyIdx] + moveX), app.gchr_y[app.plyIdx], app.gchr_move_muki[app.plyIdx], 0);
+				hit = mov_hit_chk(app, app.plyIdx, app.gchr_x[app.plyIdx], (short)(app.gchr_y[app.plyIdx] + moveY), app.gchr_move_muki[app.plyIdx], 0);
 				if (hit >= (int)app.atrWlk[1] || (hit & 8192) != 0)
 				{
 					hit = 2;
@@ -929,7 +929,7 @@ public partial class gameSystem
 		{
 			// Four [place, count] entries. An entry whose place is 0 counts as free. If all four
 			// hold other places, the box is not recorded.
-			if (app.map_item_max_keep_tbl[i][0] == 0 || (int)app.map_item_max_keep_tbl[i][0] == tbox_pla_no || tbox_pla_no == -1)
+			if (app.map_item_max_keep_tbl[i][0] == 0 || (int)app.map_item_max_keep_tbl[i][0] == (tbox_pla_no == -1 ? (int)app.scr_hensu[421] : tbox_pla_no))
 			{
 				if (tbox_pla_no == -1)
 				{
