@@ -683,6 +683,7 @@ public partial class gameSystem
             {
                 i = 1;
                 w = 0;
+                sb.Length = 0;
                 for (; ; )
                 {
                     tmp = get_scr_code(app, start + i, 0);
