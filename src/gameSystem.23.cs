@@ -247,8 +247,8 @@ public partial class gameSystem
 										// Reads three digits and divides by 10, capping at 16. For
 										// example, "120" gives 12. The timer auto-confirms once
 										// kaiwa_time reaches 270.
-										app.kaiwa_time_add = (sbyte)(int.Parse(sjis_to_unicode(app.scr_data, app.scr_msg_idx + 1, 3)));
-										app.kaiwa_time_add /= 10;
+										z = int.Parse(sjis_to_unicode(app.scr_data, app.scr_msg_idx + 1, 3));
+										app.kaiwa_time_add = (sbyte)(z / 10);
 
 										if (app.kaiwa_time_add > 16)
 										{
@@ -2039,7 +2039,7 @@ public partial class gameSystem
 							{ // メイドコイン
 								maidCoin = 1;
 							}
-							else if (item_dat_tbl.Length < r)
+							else if (item_dat_tbl.Length <= r)
 							{ // 黄金
 								gold = 1;
 							}
