@@ -497,6 +497,7 @@ public partial class gameSystem
 								work = slot;
 								if (work > 3)
 								{
+									work -= 4;
 									work %= 3;
 								}
 								app.face_type[work] = 0;
@@ -1448,7 +1449,7 @@ public partial class gameSystem
 								{
 									if (app.scr_hensu[430 + slot] == app.msg_num[0])
 									{
-										app.scr_hensu[1201 + slot] = 0;
+										app.scr_hensu[1201 + app.msg_num[0]] = 0;
 										break;
 									}
 								}
