@@ -74,9 +74,9 @@ public partial class gameSystem
             {
                 rmax = 1;
             }
-            // With rmax 1 the only draw is 0, so excluding 0 would never end the loop; rnot
-            // becomes -1 instead.
-            if (rmax == 1 && rnot == 0)
+            // With rmax 1 the only draw is 0, so excluding 0 (or a current value of 0) would never
+            // end the loop; rnot becomes -1 instead.
+            if (rmax == 1 && (rnot == 0 || rnot == -2))
             {
                 rnot = -1;
             }
@@ -194,7 +194,7 @@ public partial class gameSystem
             {
                 if ((int)c2 == (int)end[i])
                 {
-                    text = str.Substring(num2, 2);
+                    text = num2 + 2 <= length ? str.Substring(num2, 2) : string.Empty;
                     int num3;
                     if (text == "0x")
                     {
@@ -287,7 +287,7 @@ public partial class gameSystem
             {
                 if (c == end[j] || c == '.')
                 {
-                    text = str.Substring(num4, 2);
+                    text = num4 + 2 <= length ? str.Substring(num4, 2) : string.Empty;
                     if (text == "0x" || app.str_num_car == 16)
                     {
                         app.str_num_car = 16;
@@ -708,7 +708,7 @@ public partial class gameSystem
                 }
                 app.worp_para[num4][0] = ((int)app.map_worp[num][6] & 255) * app.map_cel_size + num2;
                 app.worp_para[num4][1] = ((int)app.map_worp[num][7] & 255) * app.map_cel_size + num3;
-                app.worp_para[num4][2] = (int)((sbyte)app.map_worp[num][2]);
+                app.worp_para[num4][2] = (int)((sbyte)app.map_worp[num][8]);
                 app.worp_para_cnt[num4] = 3;
                 app.worp_map_name[num4] = 0;
                 app.worp_bit_num[num4] = 0;
