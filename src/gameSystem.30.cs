@@ -473,7 +473,7 @@ public partial class gameSystem
 								// 90, ..., 30, then held at 26. With the menu open key_alpha stays
 								// 100 before scaling.
 								if(app.cock_half_wait < 26){
-									if(app.cock_draw_alpha > 26){
+									if(app.cock_draw_alpha - 10 > 26){
 										app.cock_draw_alpha -= 10;
 									}else{
 										app.cock_draw_alpha = 26;
