@@ -393,7 +393,7 @@ public partial class gameSystem
                 // index 6.
                 mayose_idx = map_mayose_dat_tbl[(grp_idx * 2)];
             }
-            if(app.scr_hensu[438] == KEY_DIR_SC_UP && app.scr_hensu[1436 + mayose_idx] != 100)
+            if(mayose_idx >= 0 && app.scr_hensu[438] == KEY_DIR_SC_UP && app.scr_hensu[1436 + mayose_idx] != 100)
             {
                 // Value 100 widens the level bounds to 0..5 (see mayose_lv_min_get and
                 // mayose_lv_max_get).
@@ -403,7 +403,7 @@ public partial class gameSystem
             }
         }
 
-        app.selGrp = app.scr_hensu[1396 + mayose_idx];
+        if(mayose_idx >= 0) app.selGrp = app.scr_hensu[1396 + mayose_idx];
         sel_ctrl_init(app, 1, app.selEqu, 3);
         app.sftKeyChg = 3;
         shared_data.key_spr_not_draw = 1;
