@@ -695,10 +695,10 @@ public partial class gameSystem
 	private void otomon_job_bonus_reset(GameLib app, int otomon_idx)
 	{
 		int num = (int)this.otomon_para_tbl[otomon_idx][14];
-		// Compares the share before and after a one-step increase. For example, a value of 3 gives
+		// Compares the share before and after a one-step increase. For example, a value of 8 gives
 		// 0 before and 1 after, so the total is adjusted only when a step boundary is crossed.
-		int num2 = ((int)app.scr_hensu[3759 + otomon_idx] - 1 + 2) / 5;
-		int num3 = ((int)app.scr_hensu[3759 + otomon_idx] + 2) / 5;
+		int num2 = ((int)app.scr_hensu[3759 + otomon_idx] - 1 + 2) / 10;
+		int num3 = ((int)app.scr_hensu[3759 + otomon_idx] + 2) / 10;
 		if (num2 != num3)
 		{
 			// If subtracting would drive the total below zero, it is rebuilt from all creatures
