@@ -656,7 +656,7 @@ public partial class gameSystem
                         {
                             ax *= -1;
                         }
-                        app.scr_x += ax + app.add_scr_y_work;
+                        app.scr_x += ax + app.add_scr_x_work;
                     }
 
                     if (ayy + app.add_scr_y_work <= dp_wpos) app.scr_y = app.scr_now_y + app.add_scr_y;
