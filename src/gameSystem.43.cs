@@ -352,6 +352,7 @@ public partial class gameSystem {
 				speed = 0;
 			}
 			code = app.gchr_old_move [num];
+			r_code = code;
 		}
 
 		app.gchr_spd [num] = (short) speed;
