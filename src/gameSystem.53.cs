@@ -269,6 +269,7 @@ public partial class gameSystem
 		if (app.menu_csr >= app.selEqu)
 		{
 			app.menu_csr = 0;
+			app.menu_idx_start = 0;
 		}
 		menu_flick_init(app);
 		page_window_touch_init(app);

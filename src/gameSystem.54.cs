@@ -413,6 +413,7 @@ public partial class gameSystem {
         app.selEqu = 5;
         if (app.menu_csr >= app.selEqu) {
             app.menu_csr = 0;
+            app.menu_idx_start = 0;
         }
         this.menu_flick_init(app);
         this.page_window_touch_init(app);
