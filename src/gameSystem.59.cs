@@ -168,8 +168,8 @@ public partial class gameSystem{
 						}else{
 							app.itemIdx += app.itemIdxSta-i;
 						}
-						if(app.itemIdx>=app.have_item_list_max){
-							app.itemIdx=app.have_item_list_max-1;
+						if(app.itemIdx>=app.have_item_list_max2){
+							app.itemIdx=app.have_item_list_max2-1;
 						}
 					}
 				}
