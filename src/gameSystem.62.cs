@@ -374,9 +374,9 @@ public partial class gameSystem {
                             }
                         }
                         if (japan){
-                            this.drawString(item_nam_tbl[this.trophy_housyuu_tbl[(baseIdx + row) * 3 + reward]], 75 + reward * 300, 61);
+                            this.drawString(text, 75 + reward * 300, 61);
                         } else {
-                            this.drawString(e_item_nam_tbl[this.trophy_housyuu_tbl[(baseIdx + row) * 3 + reward]], 75 + reward * 300, 61);
+                            this.drawString(text, 75 + reward * 300, 61);
                         }
                     }
                     this.setFont(0, KEY_DIR_16);
