@@ -596,7 +596,7 @@ public partial class gameSystem {
                                     this.draw_ptn(app, 0xcf, ((base_x + 126) - 90) + KEY_DIR_12, base_y + 300 + KEY_DIR_4);
                                 }
                                 __setColor(app, 0xffffff);
-                                if (app.have_item_list[app.itemIdx] != -1) {
+                                if (btn_c != 100) {
                                     __setColor(app, 0x949494);
                                 }
                                 if (japan) {
