@@ -306,7 +306,7 @@ public partial class gameSystem  {
 				app.worpWalk = 0 ;
 				app.quick_save_flg =  2 ;
 			}
-			else if( warpFlg == 1 )
+			else if( app.worpFlg == 1 )
 			{
 				warpFlg = 1 ;
 			}
