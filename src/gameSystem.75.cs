@@ -733,9 +733,9 @@ public partial class gameSystem
                                                 // 300.
                                                 app.btl_damage_point = app.btl_damage_point * bskill_pw_get(app, app.scr_hensu[1211 + fly_cnt], app.skillIdxSta, skill_data_tbl[app.skillIdxSta][8], 0) / 100;
                                                 app.btl_damage_point = damage_counter_stop(app, app.btl_damage_point, 0);
-                                                // Unlike the other extra hits, this one is drawn on
-                                                // idx rather than eff_eno.
-                                                dam_draw_req_sub(app, idx, app.btl_damage_point * -1, prm + KEY_DIR_16, 0);
+                                                // Like the other extra hits, this one is drawn on
+                                                // eff_eno.
+                                                dam_draw_req_sub(app, eff_eno, app.btl_damage_point * -1, prm + KEY_DIR_16, 0);
                                                 app.btl_com_dat = 1;
                                             }
                                         }
