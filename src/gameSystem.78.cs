@@ -253,7 +253,7 @@ public partial class gameSystem {
 				int get_p;
 
 				get_p = 100;
-				if(app.btl_chr_lv_ave > app.btl_chr_lv[idx]){
+				if(app.btl_chr_lv_ave > app.btl_chr_lv[idx]+a){
 					// This scales rewards down when the party outlevels the enemy. For example, an
 					// average level of 20, an enemy at level 15 and a = 0 give 100 - 10*5 = 50%,
 					// which is also the floor.

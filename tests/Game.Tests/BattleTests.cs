@@ -26,9 +26,11 @@ public class BattleTests
 	static void AttackToTheField(Host h)
 	{
 		var app = h.Game.gameLibWork;
-		h.Tap(882, 530);                       // Attack
-		Assert.True(h.RunUntil(() => app.btl_pha == 7, 60), h.Report());
-		h.Tap(546, 602);                       // target box D: the single monster
+		do {                                   // an attack may miss: attack again on the next turn
+			h.Tap(882, 530);                   // Attack
+			Assert.True(h.RunUntil(() => app.btl_pha == 7, 60), h.Report());
+			h.Tap(546, 602);                   // target box D: the single monster
+		} while (h.RunUntil(() => app.btl_pha == 2 || app.btl_pha == 19, 600) && app.btl_pha == 2);
 		ResultsToTheField(h);
 	}
 
