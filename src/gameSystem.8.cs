@@ -88,6 +88,7 @@ public partial class gameSystem {
             if(dw > 0 && dh > 0) {
                 app.trans_mode = 0;
             }
+            app.trans_mode = 0;
             break;
         }
         shared_data.sprite_hanten_flg = 0;
