@@ -837,10 +837,10 @@ public partial class gameSystem
 		// Walks back from the last living slot, shifting entries down until idx's time count is
 		// not above the one ahead or its old slot is reached, so idx never moves earlier. Ties put
 		// idx behind.
-		for(num = (app.btl_chr_max - app.btl_chr_death) - 1;num > 0;num--)
+		for(num = (app.btl_chr_max - app.btl_chr_death) - 1;num >= 0;num--)
 		{
-			if(app.btl_act_que_time_cnt[idx] <= app.btl_act_que_time_cnt[app.btl_act_que_tbl[num - 1]] ||
-			   num == i)
+			if(num == 0 || num == i ||
+			   app.btl_act_que_time_cnt[idx] <= app.btl_act_que_time_cnt[app.btl_act_que_tbl[num - 1]])
 			{
 				app.btl_act_que_tbl[num] = (Int16)idx;
 				break;
