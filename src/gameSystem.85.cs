@@ -168,6 +168,8 @@ public partial class gameSystem
 
                             break;
                         }
+
+                        emy = btl_area_chr_get(app, app.area_check);
                     }
                 }
 
@@ -627,7 +629,7 @@ public partial class gameSystem
                 y = y + btl_mon_tap_aera_ofs_tbl[app.btl_chr_img_no[idx]][4];
             }
             x -= (int)((app.btl_chr_scale[idx, 0] - size_x) * app.btl_chr_width[idx]) / 2;
-            y -= (int)((app.btl_chr_scale[idx, 1] - size_y) * app.btl_chr_height[idx]) / 2 - (int)(app.btl_chr_pos_ofsz[idx] * 90f);
+            y -= (int)((app.btl_chr_scale[idx, 1] - size_y) * app.btl_chr_height[idx]) / 2 + (int)(app.btl_chr_pos_ofsz[idx] * 90f);
             ofsx = app.btl_chr_width[idx] + r + (int)((app.btl_chr_scale[idx, 0] - size_x) * (app.btl_chr_width[idx] + r));
         }
 
