@@ -59,7 +59,7 @@ public partial class gameSystem
 	};
 
 	/// <summary>
-	/// Columns 0 and 1 are read as an inclusive range and column 2 as the background row. The first
+	/// Columns 1 and 2 are read as an inclusive range and column 0 as the background row. The first
 	/// match wins.
 	/// </summary>
 	short[][] world_ptn_btl_btbg_tbl = new short[][] {
@@ -760,7 +760,7 @@ public partial class gameSystem
 	short GetNextFP(GameLib app, int idx)
 	{
 		int lv = app.scr_hensu[3759+idx];
-		int fp = ply_next_skill_lv[lv];
+		int fp = ply_next_skill_lv[Math.Min(lv, ply_next_skill_lv.Length - 1)];
 		if (GetCharaAverageLevel(app) >= lv + 5)
 		{
 			// Example: lv 10 costs 93. With an average of 22 the gap is 12, and 12/5 = 2, so 93 -
@@ -1209,9 +1209,9 @@ public partial class gameSystem
 					map_data = app.map_ex_data[x][y];
 					for (var i = 0; i < world_ptn_btl_btbg_tbl2.Length; i++)
 					{
-						if (map_data >= world_ptn_btl_btbg_tbl2[i][0] && map_data <= world_ptn_btl_btbg_tbl2[i][1])
+						if (map_data >= world_ptn_btl_btbg_tbl2[i][1] && map_data <= world_ptn_btl_btbg_tbl2[i][2])
 						{
-							bgID = world_ptn_btl_btbg_tbl2[i][2];
+							bgID = world_ptn_btl_btbg_tbl2[i][0];
 							break;
 						}
 					}
@@ -1221,9 +1221,9 @@ public partial class gameSystem
 						map_data = app.map_data_put[x][y] & 0xFFFF;
 						for (var i = 0; i < world_ptn_btl_btbg_tbl.Length; i++)
 						{
-							if (map_data >= world_ptn_btl_btbg_tbl[i][0] && map_data <= world_ptn_btl_btbg_tbl[i][1])
+							if (map_data >= world_ptn_btl_btbg_tbl[i][1] && map_data <= world_ptn_btl_btbg_tbl[i][2])
 							{
-								bgID = world_ptn_btl_btbg_tbl[i][2];
+								bgID = world_ptn_btl_btbg_tbl[i][0];
 								break;
 							}
 						}
