@@ -63,11 +63,11 @@ public partial class gameSystem
 						// speed of 999 with a 10% formation bonus gives 1098.
 						if( 999 < def )
 						{
-							def = 999;
+							def = defBase = 999;
 						}
 						if( 999 < atk )
 						{
-							atk = 999;
+							atk = atkBase = 999;
 						}
 						if( 999 < spd )
 						{
