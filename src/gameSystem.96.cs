@@ -45,7 +45,7 @@ public partial class gameSystem {
     // ctg_sub, and it is floored at KEY_DIR_ANA_ALL. For example, average 30, enemy 25 and ctg_sub
     // 0 give 100 - 10*5 = 50.
     int per_tbl = 100;
-    if (app.btl_chr_lv_ave > app.btl_chr_lv[idx]) {
+    if (app.btl_chr_lv_ave > app.btl_chr_lv[idx] + ctg_sub) {
       per_tbl -= 10 * (app.btl_chr_lv_ave - (app.btl_chr_lv[idx] + ctg_sub));
       if (per_tbl < KEY_DIR_ANA_ALL) {
         per_tbl = KEY_DIR_ANA_ALL;
@@ -87,7 +87,7 @@ public partial class gameSystem {
     }
 
     int per_tbl = 100;
-    if (app.btl_chr_lv_ave > app.btl_chr_lv[idx]) {
+    if (app.btl_chr_lv_ave > app.btl_chr_lv[idx] + ctg_sub) {
       per_tbl -= 10 * (app.btl_chr_lv_ave - (app.btl_chr_lv[idx] + ctg_sub));
       if (per_tbl < KEY_DIR_ANA_ALL) {
         per_tbl = KEY_DIR_ANA_ALL;
@@ -1021,9 +1021,9 @@ public partial class gameSystem {
         drawLayoutPtn(app, li, lir, ref rect, act, sca, alp, rgb, ofsx, ofsy);
         break;
       case LayoutItem.LayoutItemType.Str:
-        col = getRGBColorCalc(col, rgb);
-        cols = getRGBColorCalc(cols, rgb);
-        drawLayoutStr(app, li, lir, ref rect, sca, col, cols, dtype, ofsx);
+        int colStr = getRGBColorCalc(col, rgb);
+        int colsStr = (cols != 0) ? getRGBColorCalc(cols, rgb) : 0;
+        drawLayoutStr(app, li, lir, ref rect, sca, colStr, colsStr, dtype, ofsx);
         break;
       case LayoutItem.LayoutItemType.Win:
         // active_flg draws the window with bit 16384 set.
