@@ -221,7 +221,7 @@ public partial class gameSystem
 			int failed = 0;
 			try
 			{
-				using FileStream fileStream = new FileStream(mem_path + path, FileMode.OpenOrCreate, FileAccess.Write);
+				using FileStream fileStream = new FileStream(mem_path + path, FileMode.Create, FileAccess.Write);
 				fileStream.Write(buf, 0, len);
 			}
 			catch (Exception)
@@ -304,7 +304,7 @@ public partial class gameSystem
 			int failed = 0;
 			try
 			{
-				using FileStream fileStream = new FileStream(mem_path + path, FileMode.OpenOrCreate, FileAccess.Write);
+				using FileStream fileStream = new FileStream(mem_path + path, FileMode.Create, FileAccess.Write);
 				fileStream.Write(buf, 0, len);
 			}
 			catch (Exception)
