@@ -305,9 +305,7 @@ private void draw_end_dialog (gameSystem.GameLib app)
 
 		if (Glb.Wk.mv_nexus_flg == 0) {
 			Handheld.PlayFullScreenMovie (fname, Color.black, FullScreenMovieControlMode.CancelOnInput, FullScreenMovieScalingMode.AspectFill);
-			Handheld.PlayFullScreenMovie (fname, Color.black, FullScreenMovieControlMode.CancelOnInput, FullScreenMovieScalingMode.AspectFill);
 		} else {
-			Handheld.PlayFullScreenMovie (fname, Color.black, FullScreenMovieControlMode.CancelOnInput, FullScreenMovieScalingMode.Fill);
 			Handheld.PlayFullScreenMovie (fname, Color.black, FullScreenMovieControlMode.CancelOnInput, FullScreenMovieScalingMode.Fill);
 		}
 	}
