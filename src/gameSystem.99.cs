@@ -901,6 +901,7 @@ public partial class gameSystem
 			}
 			int rd_size;
 			tex_tbl[no].LoadImage(sysFile.fread_buff(name, out rd_size, japan));
+			cobj_tex_del_flg[no] = false;
 			ret = no;
 
 		}
@@ -961,8 +962,14 @@ public partial class gameSystem
 		{
 			// On a miss, the texture loads into tex_idx and the name is stored there for later
 			// reuse.
-			makeTexture_png(tex_idx, tex_name, 1);
-			keep_read_tex_name[tex_idx] = tex_name;
+			if (makeTexture_png(tex_idx, tex_name, 1) >= 0)
+			{
+				keep_read_tex_name[tex_idx] = tex_name;
+			}
+			else
+			{
+				keep_read_tex_name[tex_idx] = null;
+			}
 			find_idx = tex_idx;
 		}
 		GSYS.set_material(obj_idx, find_idx, dblend, flg, reset_mode);
