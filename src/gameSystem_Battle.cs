@@ -80,8 +80,8 @@ public partial class gameSystem : MonoBehaviour
 													"Acid",					"Beast Claw",			"Sting",					"Revival Sprig",			"Moonlight Sprig",		//	20〜24
 													"Moonlight",			"Eyeless Worm",			"Sharp Demon Horn",			"Stone Chip",				"Goblin Horn",			//	25〜29
 													"Grawlax Onyx Jaw",		"Electric Sting",		"Plant Seed",				"Toxic Sting",				"Beast Mane",			//	30〜34
-													"Grawrax Jewel Fang",	"Vampire Plant Seeds",	"Vampire Plant Vine",		"Vampire Plant Blossom",	"Glittering Red Flower","Toxic Gas Sting",	//	35〜39
-													"Destroyer Claw",		"Demon Beetle Antennae","Immense Sting",			"Aquamarine Carapace",		"Goblin Fur",			//	40〜44
+													"Grawrax Jewel Fang",	"Vampire Plant Seeds",	"Vampire Plant Vine",		"Vampire Plant Blossom",	"Glittering Red Flower","Toxic Gas Sting",	//	35〜40
+													"Destroyer Claw",		"Demon Beetle Antennae",			"Aquamarine Carapace",		"Goblin Fur",			//	41〜44
 													"Shadow Beast Mace",	"Toxic Bone Fin",		"Blazing Bone Fin",			"Sharper Demon Fang",		"Glowing Demon Horn",	//	45〜49
 													"Stone Golem Claw",		"Quartz Soldier Spear",	"Fire Origin Incinerator",	"Vile Beetle Carapace",		"Hooligan's Hoof",		//	50〜54
 													"Crafty Man's Sweat",	"Cold Sweat",			"Charm Beryl Carapace",		"Smaller Goblin Horn",		"Larger Goblin Horn",	//	55〜59	
@@ -121,14 +121,14 @@ public partial class gameSystem : MonoBehaviour
 													"", "", "", "", "",																//	226〜230
 													"", "", "", "", "",																//	231〜235
 													"", "", "", "", "",																//	236〜240
-													"Hope Stone", "Old Key", "", "Ticket", "",																//	241〜245
+													"", "Hope Stone", "Old Key", "", "Ticket",																//	241〜245
 													"", "", "", "", "",																//	246〜250
 													"", "", "", "", "",																//	251〜255
 													"Apocalyptic Respiration",		"World-Line Debris",		"Void Dark-Heart Boulder",		"Alluring Dawn's Shine",		"Niji Cloak",		//	256〜260
 													"Ma-vera Material",				"Magaras Material",			"Neckland",						"Scales Keeper Armor",			"Scales Keeper Headgear",	//	261〜265
 													"Birth Wind",					"Exterminator Revolver",	"Rusty Brush",					"Flare Dragon Claw",			"Bloom Wolf Fang",	//	267〜270
 													"Hawk Gigant Feather",			"The Old Fishery Screw",	"Chronicle of Time",			"Perfect Frisbee",				"Blade of Eternity",//	271〜275
-													"Dare Devil Blade",				"Time Turbulence Image",	"Skyside's Eye",				"Zero Aegis",					"Sworder of the Sky",//	276〜281
+													"Dare Devil Blade",				"Time Turbulence Image",	"Skyside's Eye",				"Zero Aegis",					"Sworder of the Sky","",//	276〜281
 													"Break Rewind",					"Universal Point of Other",	"Scales Keeper Armor"	//	282
 													};
 	//282まで

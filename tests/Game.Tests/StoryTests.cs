@@ -230,7 +230,7 @@ public class StoryTests
 		Press(h, KeyCode.Return);
 	}
 
-	/// <summary>Buys a sprig and the sword, sells the sword through Sell Weapon and the sprig through Sell Other: each
+	/// <summary>Buys a sprig and the spear, sells the spear through Sell Weapon and the sprig through Sell Other: each
 	/// question backs out on No and deals on Yes, and each done message closes. By keys, or with the shop's choice
 	/// tapped and only taps after it.</summary>
 	[Theory]
@@ -270,8 +270,8 @@ public class StoryTests
 				if (tap) TapSlot(h, gameSystem.KEY_DIR_SOFT1, 40); else Press(h, KeyCode.Escape, 40);
 		}
 		Deal(0, "Moonlight Sprig", new KeyCode[0], "Buy this?", "Made the purchase!", () => g.scr_flg[744] == 1 && Gold(g) == gold - 100);
-		Deal(0, "Gobrin Sword", new[] { KeyCode.DownArrow }, "Buy this?", "Made the purchase!", () => g.scr_hensu[1860] != -1 && Gold(g) == gold - 200);
-		Deal(1, "Gobrin Sword", new[] { KeyCode.Return }, "Sell the above?", "Made the sale!", () => g.scr_hensu[1860] == -1 && Gold(g) == gold - 150);
+		Deal(0, "Mythril Spear", new[] { KeyCode.DownArrow }, "Buy this?", "Made the purchase!", () => g.scr_hensu[1860] != -1 && Gold(g) == gold - 200);
+		Deal(1, "Mythril Spear", new[] { KeyCode.Return }, "Sell the above?", "Made the sale!", () => g.scr_hensu[1860] == -1 && Gold(g) == gold - 150);
 		Deal(2, "Moonlight Sprig", new KeyCode[0], "Sell this?", "Made the sale!", () => g.scr_flg[744] == 0 && Gold(g) == gold - 100);
 		Assert.Equal(13, h.Phase);
 		Assert.Equal(0, g.scr_hensu[437]);
