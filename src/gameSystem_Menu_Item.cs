@@ -181,6 +181,9 @@ public partial class gameSystem {
                         app.itemIdx = 0;
                         app.itemIdxSta = 0;
                         item_list_make(app, this.item_grp_tbl[app.selGrp]);
+                        if(this.item_grp_tbl[app.selGrp] == 2) {
+                            item_list_make_sub(app, 3);
+                        }
                         app.item_dust_flg = 0;
                         if(app.selGrp == 1) {
                             app.item_dust_flg = 1;
@@ -698,6 +701,11 @@ public partial class gameSystem {
         } else {
             app.mnuFlg &= -134217729;
             app.use_item_num = -1;
+            app.genCnt = 0;
+            if(app.have_item_list_max <= 0) {
+                app.selSys = 0;
+                sel_ctrl_init(app, 1, app.selGrp, 4);
+            }
         }
 
     }
