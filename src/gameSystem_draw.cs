@@ -191,7 +191,7 @@ public partial class gameSystem  {
 			img_load_type[i] = 0;
 		}
 		font_init();
-		app.shadow_use_flg = false;
+		app.shadow_use_flg = true;
 		app.sys_img_read = false;
 		app.map_loop_worp_flg = false;
 			if (hard_shadow_chk(0) == 0) {
