@@ -801,7 +801,7 @@ public partial class gameSystem {
 					if(j>0&&sys_button_key[i,KEY_DIR_SC_DN]==5) break;
 					if(ok&&icade_not_flip_flg==0) {
 						long add;
-						add=1<<(int)sys_button_key[i,11];
+						add=1L<<(int)sys_button_key[i,11];
 						// Bits reach joy only once the counter is positive. icade_joy_mem always
 						// gets them, which raises the counter for the next frame.
 						if(icade_btn_on_cnt>0) {
@@ -1028,7 +1028,7 @@ public partial class gameSystem {
 			if(num!=-1) {
 				int shift=(int)sys_button_key[num,11];
 				// A shift of 0 yields no bit, the same as a missing tag.
-				if(shift!=0) key=1<<shift;
+				if(shift!=0) key=1L<<shift;
 			}
 		}
 		return key;
