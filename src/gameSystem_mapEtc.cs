@@ -403,6 +403,7 @@ public partial class gameSystem
 				photon_www_time_out = DateTime.Now;
 				photon_www_time_out = photon_www_time_out.AddSeconds(10);
 				
+				www.Dispose();
 				www = new WWW(url + fname);
 				// After the first change in bytes received, the deadline drops to one second and
 				// moves forward on every later change. The data file gets 10 s to start, then
@@ -626,7 +627,7 @@ public partial class gameSystem
 			
 			data_download_end_flg = 1;
 			
-			if (i == 9999) System.IO.File.WriteAllBytes(path, data);
+			if (i == 9999 || old_data.Length < data.Length) System.IO.File.WriteAllBytes(path, data);
 		}
 		catch (Exception)
 		{
