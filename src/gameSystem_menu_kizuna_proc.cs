@@ -393,7 +393,8 @@ public partial class gameSystem
 						break;
 					}
 				}
-				else if(sint_bit_get(g,g.scr_hensu,3751,8,jinkei_kumiawase_tbl[jinkei_no][j]+1)!=0)//単体指定
+				else if(sint_bit_get(g,g.scr_hensu,3751,8,jinkei_kumiawase_tbl[jinkei_no][j]+1)!=0
+					&& Array.IndexOf(saved,(int)jinkei_kumiawase_tbl[jinkei_no][j])<0)//単体指定
 				{
 					saved[j]=jinkei_kumiawase_tbl[jinkei_no][j];
 					if(j==sta)type=0;
