@@ -87,7 +87,7 @@ public partial class gameSystem
 					tmp_y = app.scr_ofs_y - app.scr_y % app.map_cel_size + app.map_write_ofy;
 					if(tmp_x > 0)
 					{
-						_fillRect(0,tmp_y,tmp_x,240);
+						_fillRect(0,tmp_y,tmp_x,640);
 					}
 				}
 			}
@@ -209,8 +209,8 @@ public partial class gameSystem
 			if((max_x - min_x) < (app.map_put_size_x * app.map_cel_size))
 			{
 				app.map_stop_err_flg = 2;
-				// This is the ceiling of screen_width / 60: 960 gives 16 and 961 gives 17.
-				app.map_stop_err_sizex = (short)((screen_width + 59) / 60);
+				// This is the ceiling of the bounds width / 60: 600 gives 10 and 601 gives 11.
+				app.map_stop_err_sizex = (short)(((max_x - min_x) + 59) / 60);
 				// Half the gap between the view width and the bounds width centres the narrower
 				// area: 16 cells of 60 is 960, and bounds 600 wide give an offset of 180.
 				app.map_stop_err_ofx = (short)(((app.map_put_size_x * app.map_cel_size) - (max_x - min_x)) / 2);
