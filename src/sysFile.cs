@@ -62,8 +62,8 @@ public class sysFile {
 		}
 		//_BaseName取得
 		wp = pName.IndexOf(".");
-		// Only the base name before the first dot picks the bundle, while the asset itself is
-		// loaded by the full name.
+		// Only the base name before the first dot picks the bundle and names the asset to
+		// load.
 		pName = pName.Substring(0,wp);
 
 		len = 0;
@@ -71,9 +71,9 @@ public class sysFile {
 			resource_path = Glb.Wk.game_system.get_data_bundle_name(pName);
 			if ( resource_path != null ) {
 				bundle = AssetBundle.LoadFromFile( resource_path );
-				res = bundle.LoadAsset(name) as TextAsset;
+				res = bundle.LoadAsset(pName) as TextAsset;
 			} else {
-				res = Resources.Load(name) as TextAsset;
+				res = Resources.Load(pName) as TextAsset;
 			}
 			if( res != null ) {
 				// The copy fails for assets larger than the shared buffer, and the catch then sets
