@@ -43,6 +43,7 @@ public class tag_rot : MonoBehaviour {
 	void Start( ) {
 		act_time  = 0f;
 		body_pos_get_flg = false;
+		kp_qua   = kp_act_obj.transform.rotation;
 		trans    = kp_act_obj.GetComponentsInChildren<Transform>();
 		fset_flg = new bool[tbl_len];
 		end_flg  = new bool[tbl_len];
@@ -66,7 +67,7 @@ public class tag_rot : MonoBehaviour {
 							}
 							fset_flg[i] = true;
 						}
-						rot_ratio = (( act_time - r_dat[i].wait ) / r_dat[i].time );			//0.0～1.0に余計な部分をカットして渡す
+						rot_ratio = ( r_dat[i].time != 0f ) ? (( act_time - r_dat[i].wait ) / r_dat[i].time ) : 1f;			//0.0～1.0に余計な部分をカットして渡す
 						if( 1f <= rot_ratio ) {
 							rot_ratio = 1f;										//これを超えたら丸めること
 							kp_act_obj.transform.rotation = kp_qua;
