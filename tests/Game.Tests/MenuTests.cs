@@ -202,6 +202,22 @@ public class MenuTests
 	}
 
 	[Fact]
+	public void TheFavoritesTabTappedKeepsTheCursorOnItsThreeChoices()
+	{
+		Host h = OpenMenu();
+		var g = h.Game.gameLibWork;
+		Entry(h, 4);
+		h.Tap(480, 300, 20);
+		Assert.True(h.RunUntil(() => h.Find("Whose weapon will you upgrade?") != null, 60), h.Report());
+		Boot.Tap(h, "Favorites", 30);
+		Assert.True(h.RunUntil(() => h.Find("Whose favorites will you set?") != null, 60), h.Report());
+		// Member 1..3 are drawn; three steps right come round to Member 1, as after the tab is reached by keys.
+		for (int i = 0; i < 3; i++) Press(h, KeyCode.RightArrow, 30);
+		Assert.Equal(0, g.show_chr);
+		Assert.Empty(PlayerLoopStandIn.Errors);
+	}
+
+	[Fact]
 	public void AfterTheShopkeeperThePadAndTheItemBoxWork()
 	{
 		Host h = BuyWeapons(1);
