@@ -22,8 +22,9 @@ public class BattleTests
 		return h;
 	}
 
-	/// <summary>Attack on the single monster (target box D) until the results, tapped through back to the field.</summary>
-	static void AttackToTheField(Host h)
+	/// <summary>Attack on the single monster (target box D) until the results, tapped through back to the field; returns the
+	/// battle's experience.</summary>
+	static int AttackToTheField(Host h)
 	{
 		var app = h.Game.gameLibWork;
 		do {                                   // an attack may miss: attack again on the next turn
@@ -31,16 +32,19 @@ public class BattleTests
 			Assert.True(h.RunUntil(() => app.btl_pha == 7, 60), h.Report());
 			h.Tap(546, 602);                   // target box D: the single monster
 		} while (h.RunUntil(() => app.btl_pha == 2 || app.btl_pha == 19, 600) && app.btl_pha == 2);
-		ResultsToTheField(h);
+		return ResultsToTheField(h);
 	}
 
-	/// <summary>Waits for the results of a won battle and taps them through back to the field.</summary>
-	static void ResultsToTheField(Host h)
+	/// <summary>Waits for the results of a won battle and taps them through back to the field; returns the battle's
+	/// experience (the results count it away).</summary>
+	static int ResultsToTheField(Host h)
 	{
 		var app = h.Game.gameLibWork;
 		Assert.True(h.RunUntil(() => app.btl_pha == 19, 600), "no result: " + h.Report());
+		int exp = app.btl_get_exp;
 		for (int i = 0; i < 40 && h.Phase == 34; i++) h.Tap(480, 320, 20);
 		Assert.True(h.RunUntil(() => h.Phase == 13, 300), h.Report());
+		return exp;
 	}
 
 	/// <summary>Guards every turn until the party falls ("The party has fallen..." drawn), then taps on to the game-over screen.</summary>
@@ -173,10 +177,11 @@ public class BattleTests
 	{
 		// On Expert a large monster's stats are checked against groups 150-199 of monster_group_tbl.
 		Host h = ToBattle(level: "Expert");
-		AttackToTheField(h);                   // the first win teaches skills 0 to 3
+		int exp = AttackToTheField(h);         // the first win teaches skills 0 to 3; level 1 against the level-1 monster
 		ToBattle(h);
 		SkillOnTheMonster(h, 0);
-		ResultsToTheField(h);
+		// Now level 2 against level 1: outlevelling by less than Expert's 14 levels leaves the reward as it was.
+		Assert.Equal(exp, ResultsToTheField(h));
 		ToBattle(h);
 		GuardToGameOver(h);
 		Retry(h);
