@@ -185,6 +185,35 @@ public class MenuTests
 		Assert.Empty(PlayerLoopStandIn.Errors);
 	}
 
+	/// <summary>Items, Weapon tab, by keys: a marked weapon is discarded on Yes; back closes "Discarded.", and the next
+	/// discard asks again and keeps the weapon on No.</summary>
+	[Fact]
+	public void AfterBackOnDiscardedTheNextDiscardAsksAgain()
+	{
+		Host h = MenuAfter(BuyWeapons(2));
+		var g = h.Game.gameLibWork;
+		Entry(h, 0);
+		h.Run(40);
+		Press(h, KeyCode.RightArrow, 30);      // the Weapon tab
+		Press(h, KeyCode.DownArrow, 30);       // its discard icon
+		// Down into the list, mark the first row, Up to the icon and confirm.
+		void AskDiscard()
+		{
+			foreach (var k in new[] { KeyCode.DownArrow, KeyCode.Return, KeyCode.UpArrow, KeyCode.Return }) Press(h, k, 30);
+			Assert.True(h.Find("Discard the marked items?") != null, h.Report());
+		}
+		AskDiscard();
+		StoryTests.Answer(h, "Yes", false);
+		Assert.True(h.RunUntil(() => h.Find("Discarded.") != null, 60), h.Report());
+		Press(h, KeyCode.Escape, 30);
+		Assert.Null(h.Find("Discarded."));
+		AskDiscard();
+		StoryTests.Answer(h, "No", false);
+		Assert.Null(h.Find("Discard the marked items?"));
+		Assert.Equal(1, Enumerable.Range(1860, 150).Count(i => g.scr_hensu[i] != -1));
+		Assert.Empty(PlayerLoopStandIn.Errors);
+	}
+
 	[Fact]
 	public void WithNoWeaponTheBaseWeaponScreenBacksOut()
 	{
