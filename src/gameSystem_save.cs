@@ -3,7 +3,7 @@ using System.IO;
 
 /// <summary>
 /// Save records. Record N is the file mem_path + "savedata" + N, written and read by setRecord /
-/// getRecord (gameSystem.97.cs). Records in use: 0 = sys_save (356 bytes), 2..5 and 7..8 = game
+/// getRecord (gameSystem_spr_req.cs). Records in use: 0 = sys_save (356 bytes), 2..5 and 7..8 = game
 /// slots (19000 bytes: 7000 flag bytes, then 6000 shorts), 6 = kakin_hensu (20 shorts).
 /// </summary>
 public partial class gameSystem

@@ -369,7 +369,7 @@ public partial class gameSystem
         int i;
         int r_key = -1;
 
-        // Index i is user-key slot 14 + i (sc_key_tbl of gameSystem.63.cs maps hard keys, not slots).
+        // Index i is user-key slot 14 + i (sc_key_tbl of gameSystem_menu_skill.cs maps hard keys, not slots).
         for (i = 0; 14 + i < KEY_ALL_WORK_IDX; i++)
         {
             if ((key & key_idx_flg_tbl[14 + i]) != 0)
