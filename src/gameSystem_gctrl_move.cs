@@ -733,7 +733,7 @@ public partial class gameSystem {
 						if (app.gchr_char_type [talk_num] == 1 && app.gchr_hp [talk_num] > 0) {
 							if (num == 0) {
 								if ((app.scr_hensu [4084] & KEY_DIR_SC_UP) != 0
-									|| !char_atr_chk (app, num, talk_num == talk_num ? talk_muki : talk_muki, talk_num)) {
+									|| !char_atr_chk (app, num, talk_muki, talk_num)) {
 									if (app.gchr_stp_cnt [talk_num] != 0
 										 && app.gchr_out_cnt [talk_num] == 0
 										 && app.gchr_move_type [talk_num] != 9) {
