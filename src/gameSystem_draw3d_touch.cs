@@ -10,35 +10,35 @@ public partial class gameSystem
     /// </summary>
     private void g3d_col_set_chr_sub(gameSystem.GameLib app, int chr_idx, float r, float g, float b, float a, int max_ofs, int hako_idx, string ren_name)
     {
-        int num2;
-        int num3;
-        int num4;
-        float num5 = a;
-        num4 = btl_area_chr_get(app, chr_idx);
+        int gobj_idx;
+        int shadow_idx;
+        int chr_no;
+        float alpha = a;
+        chr_no = btl_area_chr_get(app, chr_idx);
         if (chr_idx < (6 + max_ofs))
         {
-            num2 = app.scr_hensu[0x4bb + chr_idx];
+            gobj_idx = app.scr_hensu[0x4bb + chr_idx];
             // An empty ren_name tints every renderer under the object. Otherwise only renderers
             // with exactly that name are tinted.
             if (ren_name == string.Empty)
             {
-                this.g3d_col_set(num2, new Color(btl_chr_amb_light_col_tbl[app.keep_btl_field][0] * r, btl_chr_amb_light_col_tbl[app.keep_btl_field][1] * g, btl_chr_amb_light_col_tbl[app.keep_btl_field][2] * b, btl_chr_amb_light_col_tbl[app.keep_btl_field][3] * a));
+                this.g3d_col_set(gobj_idx, new Color(btl_chr_amb_light_col_tbl[app.keep_btl_field][0] * r, btl_chr_amb_light_col_tbl[app.keep_btl_field][1] * g, btl_chr_amb_light_col_tbl[app.keep_btl_field][2] * b, btl_chr_amb_light_col_tbl[app.keep_btl_field][3] * a));
             }
             else
             {
-                this.g3d_col_set2(num2, new Color(btl_chr_amb_light_col_tbl[app.keep_btl_field][0] * r, btl_chr_amb_light_col_tbl[app.keep_btl_field][1] * g, btl_chr_amb_light_col_tbl[app.keep_btl_field][2] * b, btl_chr_amb_light_col_tbl[app.keep_btl_field][3] * a), ren_name);
+                this.g3d_col_set2(gobj_idx, new Color(btl_chr_amb_light_col_tbl[app.keep_btl_field][0] * r, btl_chr_amb_light_col_tbl[app.keep_btl_field][1] * g, btl_chr_amb_light_col_tbl[app.keep_btl_field][2] * b, btl_chr_amb_light_col_tbl[app.keep_btl_field][3] * a), ren_name);
             }
         }
         else
         {
-            num2 = 8 + (num4 - app.btl_ply_max);
+            gobj_idx = 8 + (chr_no - app.btl_ply_max);
             if (ren_name == string.Empty)
             {
-                this.g3d_col_set(num2, new Color(btl_chr_amb_light_col_tbl[app.keep_btl_field][0] * r, btl_chr_amb_light_col_tbl[app.keep_btl_field][1] * g, btl_chr_amb_light_col_tbl[app.keep_btl_field][2] * b, btl_chr_amb_light_col_tbl[app.keep_btl_field][3] * a));
+                this.g3d_col_set(gobj_idx, new Color(btl_chr_amb_light_col_tbl[app.keep_btl_field][0] * r, btl_chr_amb_light_col_tbl[app.keep_btl_field][1] * g, btl_chr_amb_light_col_tbl[app.keep_btl_field][2] * b, btl_chr_amb_light_col_tbl[app.keep_btl_field][3] * a));
             }
             else
             {
-                this.g3d_col_set2(num2, new Color(btl_chr_amb_light_col_tbl[app.keep_btl_field][0] * r, btl_chr_amb_light_col_tbl[app.keep_btl_field][1] * g, btl_chr_amb_light_col_tbl[app.keep_btl_field][2] * b, btl_chr_amb_light_col_tbl[app.keep_btl_field][3] * a), ren_name);
+                this.g3d_col_set2(gobj_idx, new Color(btl_chr_amb_light_col_tbl[app.keep_btl_field][0] * r, btl_chr_amb_light_col_tbl[app.keep_btl_field][1] * g, btl_chr_amb_light_col_tbl[app.keep_btl_field][2] * b, btl_chr_amb_light_col_tbl[app.keep_btl_field][3] * a), ren_name);
             }
         }
         // The shadow object is tinted white only when max_ofs is 0 and shadow_use_flg is off. It
@@ -47,19 +47,19 @@ public partial class gameSystem
         {
             if (chr_idx < (6 + max_ofs))
             {
-                num3 = KEY_DIR_28 + app.scr_hensu[0x4bb + chr_idx];
+                shadow_idx = KEY_DIR_28 + app.scr_hensu[0x4bb + chr_idx];
             }
             else
             {
-                num3 = 0x3b + (num4 - app.btl_ply_max);
+                shadow_idx = 0x3b + (chr_no - app.btl_ply_max);
             }
-            this.g3d_col_set(num3, new Color(1f, 1f, 1f, a * 0.7f));
+            this.g3d_col_set(shadow_idx, new Color(1f, 1f, 1f, a * 0.7f));
         }
         // Alpha is stored only for max_ofs 0, so calls with an offset leave btl_chr_alpha_now
         // unchanged.
         if (max_ofs == 0)
         {
-            app.btl_chr_alpha_now[num4] = num5;
+            app.btl_chr_alpha_now[chr_no] = alpha;
         }
     }
 
@@ -76,18 +76,18 @@ public partial class gameSystem
     {
         if (obj != null)
         {
-            int num;
-            int num2;
-            int num3;
-            int num4;
+            int ren_idx;
+            int mat_idx;
+            int ren_cnt;
+            int mat_cnt;
             Renderer[] componentsInChildren = obj.GetComponentsInChildren<Renderer>();
-            num3 = componentsInChildren.Length;
-            for (num = 0; num < num3; num++)
+            ren_cnt = componentsInChildren.Length;
+            for (ren_idx = 0; ren_idx < ren_cnt; ren_idx++)
             {
-                num4 = componentsInChildren[num].materials.Length;
-                for (num2 = 0; num2 < num4; num2++)
+                mat_cnt = componentsInChildren[ren_idx].materials.Length;
+                for (mat_idx = 0; mat_idx < mat_cnt; mat_idx++)
                 {
-                    componentsInChildren[num].materials[num2].color = col;
+                    componentsInChildren[ren_idx].materials[mat_idx].color = col;
                 }
             }
         }
@@ -102,20 +102,20 @@ public partial class gameSystem
     {
         if (obj != null)
         {
-            int num;
-            int num2;
-            int num3;
-            int num4;
+            int ren_idx;
+            int mat_idx;
+            int ren_cnt;
+            int mat_cnt;
             Renderer[] componentsInChildren = obj.GetComponentsInChildren<Renderer>();
-            num3 = componentsInChildren.Length;
-            for (num = 0; num < num3; num++)
+            ren_cnt = componentsInChildren.Length;
+            for (ren_idx = 0; ren_idx < ren_cnt; ren_idx++)
             {
-                if (ren_name == componentsInChildren[num].name)
+                if (ren_name == componentsInChildren[ren_idx].name)
                 {
-                    num4 = componentsInChildren[num].materials.Length;
-                    for (num2 = 0; num2 < num4; num2++)
+                    mat_cnt = componentsInChildren[ren_idx].materials.Length;
+                    for (mat_idx = 0; mat_idx < mat_cnt; mat_idx++)
                     {
-                        componentsInChildren[num].materials[num2].color = col;
+                        componentsInChildren[ren_idx].materials[mat_idx].color = col;
                     }
                 }
             }
@@ -157,18 +157,18 @@ public partial class gameSystem
     /// </summary>
     private Vector3 shake_cam_chk(Vector3 cam_vec)
     {
-        int num;
+        int phase;
         if (this.cam_shake_flg)
         {
             // The phase steps through 0 to 3, changing every 2 calls. Calls 0-1 raise y by 0.1,
             // calls 4-5 shift x by 0.2 and lower y by 0.1, and phases 1 and 3 leave the camera in
             // place.
-            num = (this.cam_shake_time / 2) & 3;
-            if (num == 0)
+            phase = (this.cam_shake_time / 2) & 3;
+            if (phase == 0)
             {
                 cam_vec.y += 0.1f;
             }
-            else if (num == 2)
+            else if (phase == 2)
             {
                 cam_vec.x += 0.2f;
                 cam_vec.y -= 0.1f;
@@ -179,13 +179,13 @@ public partial class gameSystem
         {
             // cam_shake_time2 counts down to zero, one per call. The offset applies while bit 1 of
             // the count is clear.
-            num = this.cam_shake_time2 & 2;
-            if (num == 0)
+            phase = this.cam_shake_time2 & 2;
+            if (phase == 0)
             {
                 cam_vec.y += 0.01f;
                 cam_vec.x += 0.01f;
             }
-            else if (num == 1)
+            else if (phase == 1)
             {
                 cam_vec.x -= 0.01f;
                 cam_vec.y -= 0.01f;
@@ -201,27 +201,27 @@ public partial class gameSystem
     /// </summary>
     private void cam_aspect_chk()
     {
-        float num = ((float)this.screen_height) / ((float)this.screen_width);
+        float target_ratio = ((float)this.screen_height) / ((float)this.screen_width);
         Camera component = this.gcam.GetComponent<Camera>();
         // The rect is reset first so pixelWidth and pixelHeight measure the full screen, not last
         // frame's viewport.
         component.rect = new Rect(0f, 0f, 1f, 1f);
-        float num2 = ((float)this.gcam.GetComponent<Camera>().pixelHeight) / ((float)this.gcam.GetComponent<Camera>().pixelWidth);
-        float height = 0f;
-        if (num > num2)
+        float device_ratio = ((float)this.gcam.GetComponent<Camera>().pixelHeight) / ((float)this.gcam.GetComponent<Camera>().pixelWidth);
+        float view_frac = 0f;
+        if (target_ratio > device_ratio)
         {
             // A target taller than the device narrows the view and centres it horizontally. A
             // target ratio of 1.5 on a 1.0 device gives width 0.667 starting at 0.167.
-            height = num2 / num;
+            view_frac = device_ratio / target_ratio;
             component = this.gcam.GetComponent<Camera>();
-            component.rect = new Rect((1f - height) * 0.5f, 0f, height, 1f);
+            component.rect = new Rect((1f - view_frac) * 0.5f, 0f, view_frac, 1f);
         }
         else
         {
             // A target ratio of 0.5 on a 0.75 device gives height 0.667 starting at 0.167.
-            height = num / num2;
+            view_frac = target_ratio / device_ratio;
             component = this.gcam.GetComponent<Camera>();
-            component.rect = new Rect(0f, (1f - height) * 0.5f, 1f, height);
+            component.rect = new Rect(0f, (1f - view_frac) * 0.5f, 1f, view_frac);
         }
     }
 
@@ -300,29 +300,29 @@ public partial class gameSystem
     private int hard_shadow_chk(int mode)
     {
         string str;
-        int num = 0;
+        int ret = 0;
         if (mode == 0)
         {
             str = SystemInfo.operatingSystem;
             if (str.Contains("OS 2"))
             {
-                num = 0;
+                ret = 0;
             }
             str = SystemInfo.graphicsDeviceName;
             if (str.Contains("Tegra"))
             {
-                num = 0;
+                ret = 0;
             }
             if (str.Contains("Adreno (TM) 205") || str.Contains("Adreno (TM) 220"))
             {
-                num = 0;
+                ret = 0;
             }
             if (str.Contains("PowerVR"))
             {
-                num = 0;
+                ret = 0;
             }
         }
-        return num;
+        return ret;
     }
 
     /// <summary>
@@ -335,11 +335,11 @@ public partial class gameSystem
         int x = 0;
         int y = 0;
         int num3 = 0;
-        int num4 = -1;
-        int num8;
-        int num9;
-        int num10;
-        int num11;
+        int j = -1;
+        int ofs_add;
+        int slot;
+        int ofs;
+        int changed_idx;
         int touchCount;
         // Positions are cleared every frame, so touch_pos holds only this frame's touches.
         this.touch_pos_clr();
@@ -370,7 +370,7 @@ public partial class gameSystem
                 if (i < 3)
                 {
                     Touch touch = Input.GetTouch(i);
-                    num11 = i;
+                    changed_idx = i;
                     Vector2 position = touch.position;
                     x = (int)position.x;
                     y = (int)touch.position.y;
@@ -386,12 +386,12 @@ public partial class gameSystem
                     // gives 240.
                     this.key_newx[i] = (int)((x - this.view_x) / this.view_scale);
                     this.key_newy[i] = (int)((y - this.view_y) / this.view_scale);
-                    num10 = 0;
-                    num8 = 80;
+                    ofs = 0;
+                    ofs_add = 80;
                     if (touch.phase != TouchPhase.Moved)
                     {
-                        num10 = KEY_DIR_12;
-                        num8 = KEY_DIR_12;
+                        ofs = KEY_DIR_12;
+                        ofs_add = KEY_DIR_12;
                     }
                     // With this setting at 0, fingerId is used as the slot directly. Ids of 3 or
                     // more don't fit, so they are looked up by position with the search range
@@ -405,7 +405,7 @@ public partial class gameSystem
                             int k = 1;
                             while ((this.key_newidx[i] == -1) && (k < 3))
                             {
-                                this.key_newidx[i] = this.getPointerId(this.key_newx[i], this.key_newy[i], num10 * k, num8 * k);
+                                this.key_newidx[i] = this.getPointerId(this.key_newx[i], this.key_newy[i], ofs * k, ofs_add * k);
                                 k++;
                             }
                         }
@@ -417,13 +417,13 @@ public partial class gameSystem
                     }
                     else
                     {
-                        this.key_newidx[i] = this.getPointerId(this.key_newx[i], this.key_newy[i], num10, num8);
+                        this.key_newidx[i] = this.getPointerId(this.key_newx[i], this.key_newy[i], ofs, ofs_add);
                     }
                 }
             }
             for (i = 0; i < touchCount; i++)
             {
-                num11 = i;
+                changed_idx = i;
                 Touch touch2 = Input.GetTouch(i);
                 TouchPhase phase = touch2.phase;
                 switch (phase)
@@ -431,31 +431,31 @@ public partial class gameSystem
                     case TouchPhase.Began:
                     case TouchPhase.Stationary:
                         {
-                            for (num4 = 0; num4 < 3; num4++)
+                            for (j = 0; j < 3; j++)
                             {
-                                this.key_flgp[num4] = 0;
+                                this.key_flgp[j] = 0;
                             }
-                            for (num4 = 0; num4 < touchCount; num4++)
+                            for (j = 0; j < touchCount; j++)
                             {
-                                x = this.key_newx[num4];
-                                y = this.key_newy[num4];
-                                num9 = this.key_newidx[num4];
-                                if (num9 != -1)
+                                x = this.key_newx[j];
+                                y = this.key_newy[j];
+                                slot = this.key_newidx[j];
+                                if (slot != -1)
                                 {
-                                    this.key_flgp[num4] = 1;
+                                    this.key_flgp[j] = 1;
                                 }
                             }
                             if (sys_key_old_cnt < 0L)
                             {
                                 sys_key_old_cnt = 0L;
                             }
-                            for (num4 = 0; num4 < 3; num4++)
+                            for (j = 0; j < 3; j++)
                             {
                                 // A down event is sent only for slots not already held, so a
                                 // Stationary touch does not repeat it.
-                                if ((this.key_flgp[num4] != 0) && (this.old_mv_x[this.key_newidx[num4]] == -1))
+                                if ((this.key_flgp[j] != 0) && (this.old_mv_x[this.key_newidx[j]] == -1))
                                 {
-                                    this.onTouchEventSub(this.key_newidx[num4], this.key_newx[num4], this.key_newy[num4], 0);
+                                    this.onTouchEventSub(this.key_newidx[j], this.key_newx[j], this.key_newy[j], 0);
                                     sys_key_old_cnt += 1L;
                                 }
                             }
@@ -477,82 +477,82 @@ public partial class gameSystem
                     case TouchPhase.Ended:
                     case TouchPhase.Canceled:
                         {
-                            int num12 = touchCount;
+                            int touch_cnt_save = touchCount;
                             // All flags start set, present touches clear theirs, and the ending
                             // touch's slot is set again. Every flagged, held slot is then
                             // released, which also covers slots whose touch has gone.
                             if (sys_key_old_cnt >= touchCount)
                             {
-                                for (num4 = 0; num4 < 3; num4++)
+                                for (j = 0; j < 3; j++)
                                 {
-                                    this.key_flgp[num4] = 1;
+                                    this.key_flgp[j] = 1;
                                 }
-                                for (num4 = 0; num4 < touchCount; num4++)
+                                for (j = 0; j < touchCount; j++)
                                 {
-                                    x = this.key_newx[num4];
-                                    y = this.key_newy[num4];
-                                    num9 = this.key_newidx[num4];
-                                    if (num9 != -1)
+                                    x = this.key_newx[j];
+                                    y = this.key_newy[j];
+                                    slot = this.key_newidx[j];
+                                    if (slot != -1)
                                     {
-                                        this.key_flgp[num4] = 0;
+                                        this.key_flgp[j] = 0;
                                     }
                                 }
-                                if (this.key_newidx[num11] != -1)
+                                if (this.key_newidx[changed_idx] != -1)
                                 {
-                                    this.key_flgp[this.key_newidx[num11]] = 1;
+                                    this.key_flgp[this.key_newidx[changed_idx]] = 1;
                                 }
-                                for (num4 = 0; num4 < 3; num4++)
+                                for (j = 0; j < 3; j++)
                                 {
-                                    if (((this.key_flgp[num4] != 0) && (this.key_newidx[num4] != -1)) && (this.old_mv_x[this.key_newidx[num4]] != -1))
+                                    if (((this.key_flgp[j] != 0) && (this.key_newidx[j] != -1)) && (this.old_mv_x[this.key_newidx[j]] != -1))
                                     {
-                                        this.onTouchEventSub(this.key_newidx[num4], this.old_mv_x[this.key_newidx[num4]], this.old_mv_y[this.key_newidx[num4]], 1);
+                                        this.onTouchEventSub(this.key_newidx[j], this.old_mv_x[this.key_newidx[j]], this.old_mv_y[this.key_newidx[j]], 1);
                                         touchCount--;
                                     }
                                 }
                             }
                             else
                             {
-                                num9 = this.key_newidx[num11];
-                                if ((num9 != -1) && (this.old_mv_x[num9] != -1))
+                                slot = this.key_newidx[changed_idx];
+                                if ((slot != -1) && (this.old_mv_x[slot] != -1))
                                 {
-                                    this.onTouchEventSub(num9, this.old_mv_x[num9], this.old_mv_y[num9], 1);
+                                    this.onTouchEventSub(slot, this.old_mv_x[slot], this.old_mv_y[slot], 1);
                                 }
                             }
                             this.set_last_touch_pos(this.key_newidx[i], this.key_newx[i], this.key_newy[i]);
                             // The down count becomes the number of touches still held. touchCount
                             // is restored so the move pass below covers every touch.
                             sys_key_old_cnt = touchCount;
-                            touchCount = num12;
+                            touchCount = touch_cnt_save;
                             break;
                         }
                 }
-                // num11 keeps the touch that just changed phase out of the move pass. A Moved
+                // changed_idx keeps the touch that just changed phase out of the move pass. A Moved
                 // touch keeps none out.
                 if (touch2.phase == TouchPhase.Moved)
                 {
-                    num11 = -1;
+                    changed_idx = -1;
                 }
-                for (num4 = 0; num4 < touchCount; num4++)
+                for (j = 0; j < touchCount; j++)
                 {
-                    if (this.key_newidx[num4] != -1)
+                    if (this.key_newidx[j] != -1)
                     {
-                        x = this.key_newx[num4];
-                        y = this.key_newy[num4];
-                        num9 = this.key_newidx[num4];
-                        if ((num4 != num11) && (this.old_mv_x[num9] != -1))
+                        x = this.key_newx[j];
+                        y = this.key_newy[j];
+                        slot = this.key_newidx[j];
+                        if ((j != changed_idx) && (this.old_mv_x[slot] != -1))
                         {
                             // A move is sent on a position change or a Moved phase. The 3-unit
                             // dead zone in onTouchEventSub still applies.
-                            if (((this.old_mv_x[num9] != x) || (this.old_mv_y[num9] != y)) || (touch2.phase == TouchPhase.Moved))
+                            if (((this.old_mv_x[slot] != x) || (this.old_mv_y[slot] != y)) || (touch2.phase == TouchPhase.Moved))
                             {
-                                this.onTouchEventSub(num9, x, y, 2);
-                                if (num4 < 2)
+                                this.onTouchEventSub(slot, x, y, 2);
+                                if (j < 2)
                                 {
                                     if (this.gameLibWork.sys_save[KEY_DIR_MENU] != 0)
                                     {
                                         Glb.Wk.touch_particle.make_particle(x, y);
                                     }
-                                    this.set_touch_pos(this.key_newidx[num4], this.key_newx[num4], this.key_newy[num4]);
+                                    this.set_touch_pos(this.key_newidx[j], this.key_newx[j], this.key_newy[j]);
                                 }
                             }
                         }
@@ -568,27 +568,27 @@ public partial class gameSystem
                 // 9999 means there is no reference distance yet.
                 if (this.pinch_old_dist != 9999f)
                 {
-                    float num13 = this.pinch_dist - this.pinch_old_dist;
+                    float dist_diff = this.pinch_dist - this.pinch_old_dist;
                     if (this.pinch_flg == 0)
                     {
-                        if (num13 < 0f)
+                        if (dist_diff < 0f)
                         {
-                            num13 *= -1f;
+                            dist_diff *= -1f;
                         }
                         // A pinch starts once the distance differs from the reference by more than
                         // 50 pixels. Positions are cleared so the two fingers are not read as
                         // taps.
-                        if (num13 > 50f)
+                        if (dist_diff > 50f)
                         {
                             this.pinch_flg = 1;
                             this.touch_pos_clr();
                         }
                     }
-                    else if (num13 > 3f)
+                    else if (dist_diff > 3f)
                     {
                         this.pinch_flg = 3;
                     }
-                    else if (num13 < -3f)
+                    else if (dist_diff < -3f)
                     {
                         this.pinch_flg = 2;
                     }
@@ -619,14 +619,14 @@ public partial class gameSystem
         }
         else if (Input.GetMouseButtonDown(0) || (Input.GetMouseButtonUp(0) || Input.GetMouseButton(0)))
         {
-            num11 = i = 0;
+            changed_idx = i = 0;
             touchCount = 1;
-            num10 = 0;
-            num8 = 80;
+            ofs = 0;
+            ofs_add = 80;
             if (!Input.GetMouseButton(0))
             {
-                num10 = KEY_DIR_12;
-                num8 = KEY_DIR_12;
+                ofs = KEY_DIR_12;
+                ofs_add = KEY_DIR_12;
             }
             Vector3 mousePosition = Input.mousePosition;
             x = (int)mousePosition.x;
@@ -644,12 +644,12 @@ public partial class gameSystem
                 this.key_newidx[i] = 0;
                 if (this.key_newidx[i] >= 3)
                 {
-                    this.key_newidx[i] = this.getPointerId(this.key_newx[i], this.key_newy[i], num10, num8);
+                    this.key_newidx[i] = this.getPointerId(this.key_newx[i], this.key_newy[i], ofs, ofs_add);
                 }
             }
             else
             {
-                this.key_newidx[i] = this.getPointerId(this.key_newx[i], this.key_newy[i], num10, num8);
+                this.key_newidx[i] = this.getPointerId(this.key_newx[i], this.key_newy[i], ofs, ofs_add);
             }
             if (Input.GetMouseButtonDown(0) || Input.GetMouseButton(0))
             {
@@ -659,14 +659,14 @@ public partial class gameSystem
                     this.key_flgp[i] = 0;
                     i++;
                 }
-                for (num4 = 0; num4 < touchCount; num4++)
+                for (j = 0; j < touchCount; j++)
                 {
-                    x = this.key_newx[num4];
-                    y = this.key_newy[num4];
-                    num9 = this.key_newidx[num4];
-                    if (num9 != -1)
+                    x = this.key_newx[j];
+                    y = this.key_newy[j];
+                    slot = this.key_newidx[j];
+                    if (slot != -1)
                     {
-                        this.key_flgp[num9] = 1;
+                        this.key_flgp[slot] = 1;
                     }
                 }
                 if (sys_key_old_cnt < 0L)
@@ -693,7 +693,7 @@ public partial class gameSystem
             }
             else if (Input.GetMouseButtonUp(0))
             {
-                int num15 = touchCount;
+                int touch_cnt_save = touchCount;
                 if (sys_key_old_cnt >= touchCount)
                 {
                     i = 0;
@@ -702,19 +702,19 @@ public partial class gameSystem
                         this.key_flgp[i] = 1;
                         i++;
                     }
-                    for (num4 = 0; num4 < touchCount; num4++)
+                    for (j = 0; j < touchCount; j++)
                     {
-                        x = this.key_newx[num4];
-                        y = this.key_newy[num4];
-                        num9 = this.key_newidx[num4];
-                        if (num9 != -1)
+                        x = this.key_newx[j];
+                        y = this.key_newy[j];
+                        slot = this.key_newidx[j];
+                        if (slot != -1)
                         {
-                            this.key_flgp[num9] = 0;
+                            this.key_flgp[slot] = 0;
                         }
                     }
-                    if (this.key_newidx[num11] != -1)
+                    if (this.key_newidx[changed_idx] != -1)
                     {
-                        this.key_flgp[this.key_newidx[num11]] = 1;
+                        this.key_flgp[this.key_newidx[changed_idx]] = 1;
                     }
                     for (i = 0; i < 3; i++)
                     {
@@ -727,19 +727,19 @@ public partial class gameSystem
                 }
                 else
                 {
-                    num9 = this.key_newidx[num11];
-                    if ((num9 != -1) && (this.old_mv_x[num9] != -1))
+                    slot = this.key_newidx[changed_idx];
+                    if ((slot != -1) && (this.old_mv_x[slot] != -1))
                     {
-                        this.onTouchEventSub(num9, this.old_mv_x[num9], this.old_mv_y[num9], 1);
+                        this.onTouchEventSub(slot, this.old_mv_x[slot], this.old_mv_y[slot], 1);
                     }
                 }
                 this.set_last_touch_pos(this.key_newidx[0], this.key_newx[0], this.key_newy[0]);
                 sys_key_old_cnt = touchCount;
-                touchCount = num15;
+                touchCount = touch_cnt_save;
             }
             if (Input.GetMouseButton(0))
             {
-                num11 = -1;
+                changed_idx = -1;
             }
             for (i = 0; i < touchCount; i++)
             {
@@ -747,12 +747,12 @@ public partial class gameSystem
                 {
                     x = this.key_newx[i];
                     y = this.key_newy[i];
-                    num9 = this.key_newidx[i];
-                    if ((i != num11) && (this.old_mv_x[num9] != -1))
+                    slot = this.key_newidx[i];
+                    if ((i != changed_idx) && (this.old_mv_x[slot] != -1))
                     {
-                        if ((this.old_mv_x[num9] != x) || (this.old_mv_y[num9] != y))
+                        if ((this.old_mv_x[slot] != x) || (this.old_mv_y[slot] != y))
                         {
-                            this.onTouchEventSub(num9, x, y, 2);
+                            this.onTouchEventSub(slot, x, y, 2);
                         }
                     }
                     if (i == 0)
@@ -774,24 +774,24 @@ public partial class gameSystem
     /// </summary>
     public void onTouchEventSub(int idx, int x, int y, int ev)
     {
-        int num;
-        int num2;
+        int dx;
+        int dy;
         if (ev == 2)
         {
-            num = this.old_mv_x[idx] - x;
-            num2 = this.old_mv_y[idx] - y;
-            if (num < 0)
+            dx = this.old_mv_x[idx] - x;
+            dy = this.old_mv_y[idx] - y;
+            if (dx < 0)
             {
-                num *= -1;
+                dx *= -1;
             }
-            if (num2 < 0)
+            if (dy < 0)
             {
-                num2 *= -1;
+                dy *= -1;
             }
             // A move under 3 units on both axes returns before old_mv_x is updated, so a slow drag
             // builds up until it crosses 3. With an old x of 100, a new x of 102 is dropped and
             // 103 is sent.
-            if ((num < 3) && (num2 < 3))
+            if ((dx < 3) && (dy < 3))
             {
                 return;
             }
@@ -823,7 +823,7 @@ public partial class gameSystem
         y = (int)(y / this.canvas_scale);
         this.old_mv_x2[idx] = x;
         this.old_mv_y2[idx] = y;
-        int num3 = sys_touch_on_cnt[sys_touch_swap];
+        int buf_idx = sys_touch_on_cnt[sys_touch_swap];
         // The slot is taken before the increment and wraps at SYS_TOUCH_MAX. With a limit of 16,
         // the 17th event in this half lands in slot 0 again and overwrites the first.
         sys_touch_on_cnt[sys_touch_swap] = (sys_touch_on_cnt[sys_touch_swap] + 1) % SYS_TOUCH_MAX;
@@ -831,17 +831,17 @@ public partial class gameSystem
         {
             case 0:
                 this.shared_data.touch_sensor_flg = 1;
-                sys_touch_on_buff[sys_touch_swap, num3, 0] = 0;
-                sys_touch_on_buff[sys_touch_swap, num3, 1] = x;
-                sys_touch_on_buff[sys_touch_swap, num3, 2] = y;
+                sys_touch_on_buff[sys_touch_swap, buf_idx, 0] = 0;
+                sys_touch_on_buff[sys_touch_swap, buf_idx, 1] = x;
+                sys_touch_on_buff[sys_touch_swap, buf_idx, 2] = y;
                 break;
 
             case 1:
                 // Stored codes differ from the ev numbers: a release (ev 1) is buffered as 2 and a
                 // move (ev 2) as 1 further down. A down event is 0 in both.
-                sys_touch_on_buff[sys_touch_swap, num3, 0] = 2;
-                sys_touch_on_buff[sys_touch_swap, num3, 1] = x;
-                sys_touch_on_buff[sys_touch_swap, num3, 2] = y;
+                sys_touch_on_buff[sys_touch_swap, buf_idx, 0] = 2;
+                sys_touch_on_buff[sys_touch_swap, buf_idx, 1] = x;
+                sys_touch_on_buff[sys_touch_swap, buf_idx, 2] = y;
                 // -1 in old_mv_x marks the slot as not held. onTouchEvent sends a down event only
                 // for slots in this state.
                 this.old_mv_x[idx] = -1;
@@ -851,9 +851,9 @@ public partial class gameSystem
                 break;
 
             case 2:
-                sys_touch_on_buff[sys_touch_swap, num3, 0] = 1;
-                sys_touch_on_buff[sys_touch_swap, num3, 1] = x;
-                sys_touch_on_buff[sys_touch_swap, num3, 2] = y;
+                sys_touch_on_buff[sys_touch_swap, buf_idx, 0] = 1;
+                sys_touch_on_buff[sys_touch_swap, buf_idx, 1] = x;
+                sys_touch_on_buff[sys_touch_swap, buf_idx, 2] = y;
                 break;
         }
     }
@@ -953,8 +953,8 @@ public partial class gameSystem
     public void game_exec()
     {
         int num;
-        int num2;
-        int num3 = 0;
+        int lang;
+        int keep_key_deg = 0;
         // Touch input is read only while rendering. The rest of the input chain still runs every
         // frame.
         if (this.not_render_flg == 0)
@@ -1028,10 +1028,10 @@ public partial class gameSystem
                     if (!this.lang_flg)
                     {
                         this.lang_flg = true;
-                        num2 = this.game_language_get();
-                        if (num2 >= 0)
+                        lang = this.game_language_get();
+                        if (lang >= 0)
                         {
-                            if (num2 == 0)
+                            if (lang == 0)
                             {
                                 japan = true;
                             }
@@ -1063,7 +1063,7 @@ public partial class gameSystem
 
             default:
                 {
-                    num3 = 0;
+                    keep_key_deg = 0;
                     this.xplay_ctrl();
                     int arg = -1;
                     int mode = -1;
@@ -1077,16 +1077,16 @@ public partial class gameSystem
                         }
                         if ((this.gameLibWork.heal_auto_pha == 0) && ((this.shared_data.syswindow_key_on_wait > 0) || (((this.shared_data.sys_window_flg & 0x101) == 0) && ((((this.shared_data.sys_window_flg & KEY_DIR_18) == 0) && ((this.shared_data.sys_window_flg & KEY_DIR_2) != 0)) || ((this.shared_data.sys_window_flg & KEY_DIR_ASTER) == 0)))))
                         {
-                            int num4;
+                            int scale_pct;
                             int x;
                             int y;
                             key_set = true;
                             if (this.select_btn_typ_get(this.gameLibWork) != 0)
                             {
-                                num4 = 100;
+                                scale_pct = 100;
                                 x = 0x2d6 + this.disp_size_ofs;
                                 y = 0x1c0 + this.screen_ofy;
-                                this.sys_key_req(10, x, y, ((this.get_sys_image_size(0, 0) + KEY_DIR_26) * num4) / 100, ((this.get_sys_image_size(0, 1) + KEY_DIR_26) * num4) / 100, 1, 2);
+                                this.sys_key_req(10, x, y, ((this.get_sys_image_size(0, 0) + KEY_DIR_26) * scale_pct) / 100, ((this.get_sys_image_size(0, 1) + KEY_DIR_26) * scale_pct) / 100, 1, 2);
                             }
                             if ((this.gameLibWork.sys_save[KEY_DIR_14] > 1) && (this.gameLibWork.sys_save[KEY_DIR_17] == 0))
                             {
@@ -1094,7 +1094,7 @@ public partial class gameSystem
                                 {
                                     this.shared_data.syswindow_key_on_wait = KEY_DIR_SC_DN;
                                 }
-                                num4 = 100;
+                                scale_pct = 100;
                                 x = 0xac;
                                 y = 0x7f;
                                 if ((this.gameLibWork.joy & DEF_KEY_MOVE) == 0L)
@@ -1103,7 +1103,7 @@ public partial class gameSystem
                                 }
                                 x = (KEY_DIR_30 + this.shared_data.key_disp_ofs[0].ofsX) - this.disp_size_ofs;
                                 y = (340 + this.shared_data.key_disp_ofs[0].ofsY) + this.screen_ofy;
-                                int num7 = 180;
+                                int margin = 180;
                                 int w = this.get_sys_image_size(2, 0);
                                 int h = this.get_sys_image_size(2, 1);
                                 w = (w * 100) / 100;
@@ -1114,13 +1114,13 @@ public partial class gameSystem
                                     w = (w * KEY_ALL_WORK_IDX) / 100;
                                     h = (h * KEY_ALL_WORK_IDX) / 100;
                                 }
-                                // num3 = 1 keeps key_deg from being forced to -1 after the switch.
-                                num3 = 1;
+                                // keep_key_deg = 1 keeps key_deg from being forced to -1 after the switch.
+                                keep_key_deg = 1;
                                 this.sys_key_req_num_tag(0, 6);
                                 // The move key area is the pad image plus 180 in each dimension,
                                 // centred on x and y. A 120-wide image gives a 300-wide area
                                 // starting 90 left of x.
-                                this.sys_key_req(KEY_DIR_MOVE, x - (num7 / 2), y - (num7 / 2), w + num7, h + num7, 1, 3);
+                                this.sys_key_req(KEY_DIR_MOVE, x - (margin / 2), y - (margin / 2), w + margin, h + margin, 1, 3);
                                 if (this.shared_data.key_deg != -1)
                                 {
                                     long[] numArray = new long[] { 0x40L, 0x41L, 1L, 0x81L, 0x80L, 0x88L, 8L, 0x48L };
@@ -1171,7 +1171,7 @@ public partial class gameSystem
                 }
         }
         this.notify_ctrl();
-        if (num3 == 0)
+        if (keep_key_deg == 0)
         {
             this.shared_data.key_deg = -1;
         }
