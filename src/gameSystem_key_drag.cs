@@ -119,52 +119,42 @@ public partial class gameSystem
 		// unmatched label leaves its slot at 0.
 		gameLibWork.menu_return[0] = gameLibWork.menu_return[1] = 0;
 		gameLibWork.menu_end[0] = gameLibWork.menu_end[1] = 0;
-		long num = 0L;
-		bool flag = gameLibWork.soft_label[0] != null;
-		if (flag)
+		long up_key = 0L;
+		if (gameLibWork.soft_label[0] != null)
 		{
-			bool flag2 = gameLibWork.soft_label[0] == "戻る" || gameLibWork.soft_label[0] == "やめる";
-			if (flag2)
+			if (gameLibWork.soft_label[0] == "戻る" || gameLibWork.soft_label[0] == "やめる")
 			{
 				gameLibWork.menu_return[0] = 1;
 			}
-			bool flag3 = gameLibWork.soft_label[0] == "終了";
-			if (flag3)
+			if (gameLibWork.soft_label[0] == "終了")
 			{
 				gameLibWork.menu_end[0] = 1;
 			}
-			bool flag4 = gameLibWork.soft_label[0] == "BACK";
-			if (flag4)
+			if (gameLibWork.soft_label[0] == "BACK")
 			{
 				gameLibWork.menu_return[0] = 1;
 			}
-			bool flag5 = gameLibWork.soft_label[0] == "EXIT";
-			if (flag5)
+			if (gameLibWork.soft_label[0] == "EXIT")
 			{
 				gameLibWork.menu_end[0] = 1;
 			}
 		}
-		bool flag6 = gameLibWork.soft_label[1] != null;
-		if (flag6)
+		if (gameLibWork.soft_label[1] != null)
 		{
 			// Slot 1 matches fewer return labels than slot 0.
-			bool flag7 = gameLibWork.soft_label[1] == "戻る";
-			if (flag7)
+			if (gameLibWork.soft_label[1] == "戻る")
 			{
 				gameLibWork.menu_return[1] = 1;
 			}
-			bool flag8 = gameLibWork.soft_label[1] == "終了";
-			if (flag8)
+			if (gameLibWork.soft_label[1] == "終了")
 			{
 				gameLibWork.menu_end[1] = 1;
 			}
-			bool flag9 = gameLibWork.soft_label[1] == "BACK";
-			if (flag9)
+			if (gameLibWork.soft_label[1] == "BACK")
 			{
 				gameLibWork.menu_return[1] = 1;
 			}
-			bool flag10 = gameLibWork.soft_label[1] == "EXIT";
-			if (flag10)
+			if (gameLibWork.soft_label[1] == "EXIT")
 			{
 				gameLibWork.menu_end[1] = 1;
 			}
@@ -172,43 +162,39 @@ public partial class gameSystem
 		int usrkey_idx = this.sys_key_buff_idx_chg();
 		// When chk_key_req_ana returns 0, the analog direction is dropped before the tilt sensor
 		// step runs.
-		bool flag11 = this.chk_key_req_ana() == 0;
-		if (flag11)
+		if (this.chk_key_req_ana() == 0)
 		{
 			this.shared_data.analog_key_dir_flg = 0L;
 		}
 		this.sys_katamui_sensor_ctrl();
 		gameSystem.gameWork.key = this.shared_data.analog_key_dir_flg;
-		long num2 = this.sys_key_ctrl(usrkey_idx, out num);
+		long now_key = this.sys_key_ctrl(usrkey_idx, out up_key);
 		// A result of -1 from sys_key_ctrl discards all input this frame, including the carried
 		// triggers and the released-key mask.
-		bool flag12 = num2 == -1L;
-		if (flag12)
+		if (now_key == -1L)
 		{
 			this.shared_data.analog_key_dir_flg = 0L;
 			gameSystem.gameWork.key = 0L;
 			gameSystem.gameWork.key_trg = 0L;
 			this.gameLibWork.joyTrg = 0L;
 			this.gameLibWork.joyNowTrg = 0L;
-			num2 = 0L;
-			num = 0L;
+			now_key = 0L;
+			up_key = 0L;
 		}
-		gameSystem.gameWork.key |= num2;
-		gameSystem.gameWork.up_key = num;
+		gameSystem.gameWork.key |= now_key;
+		gameSystem.gameWork.up_key = up_key;
 		// _key_set must run first: it moves the previous joy into joyKeyOld before _key_make
 		// derives triggers from the new joy.
 		this._key_set(this.gameLibWork, gameSystem.gameWork.key, gameSystem.gameWork.up_key);
 		this._key_make(this.gameLibWork);
 		gameSystem.gameWork.key_trg = this.gameLibWork.joyTrg;
 		this.gameLibWork.joyOldOffTrg = this.gameLibWork.joyTrg;
-		bool flag13 = this.shared_data.not_sel_cnt > 0;
-		if (flag13)
+		if (this.shared_data.not_sel_cnt > 0)
 		{
 			this.shared_data.not_sel_cnt -= 1;
 		}
 		// Holding any key in mask 201 resets old_key. drag_ctrl cancels a drag on the same mask.
-		bool flag14 = (this.gameLibWork.joy & 201L) != 0L;
-		if (flag14)
+		if ((this.gameLibWork.joy & 201L) != 0L)
 		{
 			gameSystem.old_key = 0L;
 		}
@@ -232,8 +218,7 @@ public partial class gameSystem
 		// backKeyOnFlg is set only when a back trigger and the pad flag from onKeyEventBack meet
 		// in the same frame. The pad flag is cleared right after, so each back event counts once.
 		gameSystem.backKeyOnFlg = 0;
-		bool flag = gameSystem.backKeyTrg != 0L && gameSystem.backKeyPadFlg != 0;
-		if (flag)
+		if (gameSystem.backKeyTrg != 0L && gameSystem.backKeyPadFlg != 0)
 		{
 			gameSystem.backKeyOnFlg = 1;
 		}
@@ -251,8 +236,7 @@ public partial class gameSystem
 		// joyJustTrg is taken before the blocking below, so it still reports input in frames where
 		// joyTrg is zeroed.
 		app.joyJustTrg = app.joyTrg;
-		bool flag2 = this.gameLibWork.not_flip_cnt != 0 || this.gameLibWork.not_flip_cnt_w != 0;
-		if (flag2)
+		if (this.gameLibWork.not_flip_cnt != 0 || this.gameLibWork.not_flip_cnt_w != 0)
 		{
 			app.joyTrg = 0L;
 			app.joy = 0L;
@@ -265,12 +249,10 @@ public partial class gameSystem
 		}
 		else
 		{
-			bool flag3 = app.joy_wait > 0L;
-			if (flag3)
+			if (app.joy_wait > 0L)
 			{
 				app.joy_wait -= 1L;
-				bool flag4 = app.joy_wait > 0L;
-				if (flag4)
+				if (app.joy_wait > 0L)
 				{
 					app.joyTrg = 0L;
 					app.joy = 0L;
@@ -295,57 +277,49 @@ public partial class gameSystem
 	/// </summary>
 	public void onKeyEventBack(int mode)
 	{
-		int num = 0;
-		bool flag = this.gameLibWork.menu_return[0] == 1;
-		if (flag)
+		int matched = 0;
+		if (this.gameLibWork.menu_return[0] == 1)
 		{
 			gameSystem.backKeyTrg |= 256L;
-			num = 1;
+			matched = 1;
 		}
 		else
 		{
-			bool flag2 = this.gameLibWork.menu_return[1] == 1;
-			if (flag2)
+			if (this.gameLibWork.menu_return[1] == 1)
 			{
 				gameSystem.backKeyTrg |= 512L;
-				num = 1;
+				matched = 1;
 			}
 			else
 			{
-				bool flag3 = this.gameLibWork.dialogFlg != 0 || this.gameLibWork.ret_sel_flg != 0;
-				if (flag3)
+				if (this.gameLibWork.dialogFlg != 0 || this.gameLibWork.ret_sel_flg != 0)
 				{
 					gameSystem.backKeyTrg |= 1024L;
-					num = 1;
+					matched = 1;
 				}
 				else
 				{
-					bool flag4 = gameSystem.backKeyChk != 0L;
-					if (flag4)
+					if (gameSystem.backKeyChk != 0L)
 					{
 						gameSystem.backKeyTrg |= gameSystem.backKeyChk;
 						gameSystem.backKeyChk = 0L;
-						num = 1;
+						matched = 1;
 					}
 					else
 					{
-						bool flag5 = mode == 0;
-						if (flag5)
+						if (mode == 0)
 						{
-							int num2 = 0;
-							bool flag6 = this.twitter_req_stat != 0;
-							if (flag6)
+							int handled = 0;
+							if (this.twitter_req_stat != 0)
 							{
 								// While twitter_req_stat is nonzero, the press acts like soft
 								// label slot 0 and the end-game steps are skipped.
 								gameSystem.backKeyTrg |= 256L;
-								num2 = 1;
+								handled = 1;
 							}
-							bool flag7 = num2 == 0;
-							if (flag7)
+							if (handled == 0)
 							{
-								bool flag8 = this.gameLibWork.game_end_flg == 0 && this.back_enable_flg != 0;
-								if (flag8)
+								if (this.gameLibWork.game_end_flg == 0 && this.back_enable_flg != 0)
 								{
 									this.gameLibWork.game_end_flg = 1;
 									// joy_wait 3 blocks key input for the next two _key_make
@@ -356,12 +330,10 @@ public partial class gameSystem
 								{
 									// An end state above 2, other than 5, moves to 4. In game
 									// phase 7 the key work and the cursor are also reset.
-									bool flag9 = this.gameLibWork.game_end_flg > 2 && this.gameLibWork.game_end_flg != 5;
-									if (flag9)
+									if (this.gameLibWork.game_end_flg > 2 && this.gameLibWork.game_end_flg != 5)
 									{
 										this.gameLibWork.game_end_flg = 4;
-										bool flag10 = this.gameLibWork.gamPha == 7;
-										if (flag10)
+										if (this.gameLibWork.gamPha == 7)
 										{
 											this.sys_key_work_init();
 											this.check_dem_key_csr_pos_set(this.gameLibWork.selNum, -1);
@@ -381,8 +353,7 @@ public partial class gameSystem
 
 	public void onKeyEventMenu()
 	{
-		bool flag = this.shared_data.menuKeyChk != 0L;
-		if (flag)
+		if (this.shared_data.menuKeyChk != 0L)
 		{
 			gameSystem.menuKeyTrg |= this.shared_data.menuKeyChk;
 			this.shared_data.menuKeyChk = 0L;
@@ -427,8 +398,7 @@ public partial class gameSystem
 	{
 		for (int i = 0; i < 3; i++)
 		{
-			bool flag = this.drag_set_flg[i] == 1 && this.drag_reset_flg[i] == 1;
-			if (flag)
+			if (this.drag_set_flg[i] == 1 && this.drag_reset_flg[i] == 1)
 			{
 				this.drag_set_flg[i] = 0;
 				this.drag_start_x[i] = -1;
@@ -458,47 +428,40 @@ public partial class gameSystem
 	/// </summary>
 	public void drag_ctrl_start_pos_set(int drag_id, int ofx, int ofy)
 	{
-		bool flag = this.drag_start_x[drag_id] != -1;
-		if (flag)
+		if (this.drag_start_x[drag_id] != -1)
 		{
-			int num = this.drag_area_x[drag_id];
-			int num2 = this.drag_area_y[drag_id];
-			int num3 = this.drag_area_wh[drag_id];
-			int num4 = this.drag_area_ht[drag_id];
+			int area_x = this.drag_area_x[drag_id];
+			int area_y = this.drag_area_y[drag_id];
+			int area_w = this.drag_area_wh[drag_id];
+			int area_h = this.drag_area_ht[drag_id];
 			int i;
 			for (i = 0; i < 3; i++)
 			{
 				// Only a touch this slot already tracks can match, and it must lie strictly inside
 				// the primary area.
-				bool flag2 = this.touch_pos_x[i] != -1 && this.last_touch_pos_x[i] == -1 && (this.drag_idx[drag_id] == -1 || this.drag_idx[drag_id] == i) && this.drag_idx[drag_id] != -1 && this.touch_pos_x[i] > num && this.touch_pos_x[i] < num + num3 && this.touch_pos_y[i] > num2 && this.touch_pos_y[i] < num2 + num4;
-				if (flag2)
+				if (this.touch_pos_x[i] != -1 && this.last_touch_pos_x[i] == -1 && (this.drag_idx[drag_id] == -1 || this.drag_idx[drag_id] == i) && this.drag_idx[drag_id] != -1 && this.touch_pos_x[i] > area_x && this.touch_pos_x[i] < area_x + area_w && this.touch_pos_y[i] > area_y && this.touch_pos_y[i] < area_y + area_h)
 				{
 					break;
 				}
 			}
-			bool flag3 = i < 3;
-			if (flag3)
+			if (i < 3)
 			{
 				this.drag_start_x[drag_id] = this.touch_pos_x[i] + ofx;
 				this.drag_start_y[drag_id] = this.touch_pos_y[i] + ofy;
 				this.drag_sub_dist_x[drag_id] = 0;
 				this.drag_sub_dist_y[drag_id] = 0;
-				bool flag4 = ofx != 0 || ofy != 0;
-				if (flag4)
+				if (ofx != 0 || ofy != 0)
 				{
-					bool flag5 = this.get_distance(this.drag_start_x[drag_id], this.drag_start_y[drag_id], this.touch_pos_x[i], this.touch_pos_y[i]) >= 5;
-					if (flag5)
+					if (this.get_distance(this.drag_start_x[drag_id], this.drag_start_y[drag_id], this.touch_pos_x[i], this.touch_pos_y[i]) >= 5)
 					{
 						this.drag_mode[drag_id] = 1;
 						this.drag_sub_dist_x[drag_id] = ofx;
-						bool flag6 = this.drag_sub_dist_x[drag_id] < 0;
-						if (flag6)
+						if (this.drag_sub_dist_x[drag_id] < 0)
 						{
 							this.drag_sub_dist_x[drag_id] *= -1;
 						}
 						this.drag_sub_dist_y[drag_id] = ofy;
-						bool flag7 = this.drag_sub_dist_y[drag_id] < 0;
-						if (flag7)
+						if (this.drag_sub_dist_y[drag_id] < 0)
 						{
 							this.drag_sub_dist_y[drag_id] *= -1;
 						}
@@ -559,25 +522,23 @@ public partial class gameSystem
 		}
 		else
 		{
-			bool flag2 = this.drag_wait[drag_id] > 0;
-			if (flag2)
+			if (this.drag_wait[drag_id] > 0)
 			{
 				this.drag_wait[drag_id]--;
 				result2 = 0;
 			}
 			else
 			{
-				int num2 = this.drag_area_x[drag_id];
-				int num3 = this.drag_area_y[drag_id];
-				int num4 = this.drag_area_wh[drag_id];
-				int num5 = this.drag_area_ht[drag_id];
-				int num6 = this.drag_area_x2[drag_id];
-				int num7 = this.drag_area_y2[drag_id];
-				int num8 = this.drag_area_wh2[drag_id];
-				int num9 = this.drag_area_ht2[drag_id];
+				int area_x = this.drag_area_x[drag_id];
+				int area_y = this.drag_area_y[drag_id];
+				int area_w = this.drag_area_wh[drag_id];
+				int area_h = this.drag_area_ht[drag_id];
+				int area_x2 = this.drag_area_x2[drag_id];
+				int area_y2 = this.drag_area_y2[drag_id];
+				int area_w2 = this.drag_area_wh2[drag_id];
+				int area_h2 = this.drag_area_ht2[drag_id];
 				this.drag_reset_flg[drag_id] = 0;
-				bool flag3 = (this.gameLibWork.joy & 201L) != 0L;
-				if (flag3)
+				if ((this.gameLibWork.joy & 201L) != 0L)
 				{
 					this.drag_start_x[drag_id] = -1;
 					this.drag_start_y[drag_id] = -1;
@@ -588,52 +549,46 @@ public partial class gameSystem
 				}
 				else
 				{
-					int num10;
-					for (num10 = 0; num10 < 3; num10++)
+					int i;
+					for (i = 0; i < 3; i++)
 					{
 						// A touch is live while touch_pos_x is set and last_touch_pos_x is still
 						// -1. A new touch must have started strictly inside the primary area. A
 						// touch this slot already follows may also continue inside the second
 						// area.
-						bool flag4 = this.touch_pos_x[num10] != -1 && this.last_touch_pos_x[num10] == -1 && (this.drag_idx[drag_id] == -1 || this.drag_idx[drag_id] == num10) && ((this.first_touch_pos_x[num10] > num2 && this.first_touch_pos_x[num10] < num2 + num4 && this.first_touch_pos_y[num10] > num3 && this.first_touch_pos_y[num10] < num3 + num5) || (this.drag_idx[drag_id] != -1 && this.touch_pos_x[num10] > num6 && this.touch_pos_x[num10] < num6 + num8 && this.touch_pos_y[num10] > num7 && this.touch_pos_y[num10] < num7 + num9));
-						if (flag4)
+						if (this.touch_pos_x[i] != -1 && this.last_touch_pos_x[i] == -1 && (this.drag_idx[drag_id] == -1 || this.drag_idx[drag_id] == i) && ((this.first_touch_pos_x[i] > area_x && this.first_touch_pos_x[i] < area_x + area_w && this.first_touch_pos_y[i] > area_y && this.first_touch_pos_y[i] < area_y + area_h) || (this.drag_idx[drag_id] != -1 && this.touch_pos_x[i] > area_x2 && this.touch_pos_x[i] < area_x2 + area_w2 && this.touch_pos_y[i] > area_y2 && this.touch_pos_y[i] < area_y2 + area_h2)))
 						{
 							break;
 						}
 					}
-					bool flag5 = num10 < 3;
-					if (flag5)
+					if (i < 3)
 					{
-						this.drag_idx[drag_id] = num10;
-						bool flag6 = this.drag_time[drag_id] < 100;
-						if (flag6)
+						this.drag_idx[drag_id] = i;
+						if (this.drag_time[drag_id] < 100)
 						{
 							// Capped at 100. The flick test compares it with flick_time.
 							this.drag_time[drag_id]++;
 						}
-						int num11 = this.touch_pos_x[num10];
-						int num12 = this.touch_pos_y[num10];
-						this.drag_end_x[drag_id] = num11;
-						this.drag_end_y[drag_id] = num12;
-						move_ofs_x = num11 - num2;
-						move_ofs_y = num12 - num3;
-						bool flag7 = this.drag_start_x[drag_id] == -1;
-						if (flag7)
+						int touch_x = this.touch_pos_x[i];
+						int touch_y = this.touch_pos_y[i];
+						this.drag_end_x[drag_id] = touch_x;
+						this.drag_end_y[drag_id] = touch_y;
+						move_ofs_x = touch_x - area_x;
+						move_ofs_y = touch_y - area_y;
+						if (this.drag_start_x[drag_id] == -1)
 						{
-							this.drag_start_x[drag_id] = num11;
-							this.drag_start_y[drag_id] = num12;
+							this.drag_start_x[drag_id] = touch_x;
+							this.drag_start_y[drag_id] = touch_y;
 						}
 						else
 						{
-							move_add_pos_x = num11 - this.drag_start_x[drag_id];
-							move_add_pos_y = num12 - this.drag_start_y[drag_id];
-							bool flag8 = this.drag_mode[drag_id] == 0;
-							if (flag8)
+							move_add_pos_x = touch_x - this.drag_start_x[drag_id];
+							move_add_pos_y = touch_y - this.drag_start_y[drag_id];
+							if (this.drag_mode[drag_id] == 0)
 							{
 								// Movement is reported as zero until the touch is dist or more
 								// from the start. After that, drag_mode stays 1 until release.
-								bool flag9 = this.get_distance(this.drag_start_x[drag_id], this.drag_start_y[drag_id], num11, num12) >= dist;
-								if (flag9)
+								if (this.get_distance(this.drag_start_x[drag_id], this.drag_start_y[drag_id], touch_x, touch_y) >= dist)
 								{
 									this.drag_mode[drag_id] = 1;
 								}
@@ -651,32 +606,28 @@ public partial class gameSystem
 						// A release without movement past dist is a tap. drag_end still holds the
 						// last touched position, and that position is tested against the key
 						// cells.
-						bool flag10 = this.drag_mode[drag_id] == 0 && this.drag_start_x[drag_id] != -1;
-						if (flag10)
+						if (this.drag_mode[drag_id] == 0 && this.drag_start_x[drag_id] != -1)
 						{
-							move_ofs_x = this.drag_end_x[drag_id] - num2;
-							move_ofs_y = this.drag_end_y[drag_id] - num3;
-							bool flag11 = this.drag_key_area_max[drag_id] > 0;
-							if (flag11)
+							move_ofs_x = this.drag_end_x[drag_id] - area_x;
+							move_ofs_y = this.drag_end_y[drag_id] - area_y;
+							if (this.drag_key_area_max[drag_id] > 0)
 							{
-								num2 += this.drag_key_area_ofx[drag_id];
-								num3 += this.drag_key_area_ofy[drag_id];
-								int num13 = this.drag_key_area_max[drag_id];
-								for (num10 = 0; num10 < num13; num10++)
+								area_x += this.drag_key_area_ofx[drag_id];
+								area_y += this.drag_key_area_ofy[drag_id];
+								int cell_max = this.drag_key_area_max[drag_id];
+								for (i = 0; i < cell_max; i++)
 								{
 									// Cell n sits in column n % xlen and row n / xlen. With xlen
 									// 4, addx 50 and addy 40, cell 6 has its left edge at area x +
 									// ofx + 100 and its top at area y + ofy + 40. xlen must be
 									// nonzero whenever key_area_max is above 0.
-									bool flag12 = this.drag_end_x[drag_id] > num2 + num10 % this.drag_key_area_xlen[drag_id] * this.drag_key_area_addx[drag_id] && this.drag_end_x[drag_id] < num2 + num10 % this.drag_key_area_xlen[drag_id] * this.drag_key_area_addx[drag_id] + this.drag_key_area_width[drag_id] && this.drag_end_y[drag_id] > num3 + num10 / this.drag_key_area_xlen[drag_id] * this.drag_key_area_addy[drag_id] && this.drag_end_y[drag_id] < num3 + num10 / this.drag_key_area_xlen[drag_id] * this.drag_key_area_addy[drag_id] + this.drag_key_area_height[drag_id];
-									if (flag12)
+									if (this.drag_end_x[drag_id] > area_x + i % this.drag_key_area_xlen[drag_id] * this.drag_key_area_addx[drag_id] && this.drag_end_x[drag_id] < area_x + i % this.drag_key_area_xlen[drag_id] * this.drag_key_area_addx[drag_id] + this.drag_key_area_width[drag_id] && this.drag_end_y[drag_id] > area_y + i / this.drag_key_area_xlen[drag_id] * this.drag_key_area_addy[drag_id] && this.drag_end_y[drag_id] < area_y + i / this.drag_key_area_xlen[drag_id] * this.drag_key_area_addy[drag_id] + this.drag_key_area_height[drag_id])
 									{
-										key_on_area = num10;
+										key_on_area = i;
 										break;
 									}
 								}
-								bool flag13 = key_on_area >= 0;
-								if (flag13)
+								if (key_on_area >= 0)
 								{
 									result = 18;
 								}
@@ -686,49 +637,40 @@ public partial class gameSystem
 						{
 							// A flick needs flick_on, a moving drag, and fewer than flick_time
 							// touched frames.
-							bool flag14 = flick_on && this.drag_time[drag_id] < flick_time && this.drag_mode[drag_id] == 1;
-							if (flag14)
+							if (flick_on && this.drag_time[drag_id] < flick_time && this.drag_mode[drag_id] == 1)
 							{
-								for (num10 = 0; num10 < 3; num10++)
+								for (i = 0; i < 3; i++)
 								{
-									bool flag15 = this.last_touch_pos_x[num10] != -1 && this.drag_idx[drag_id] == num10;
-									if (flag15)
+									if (this.last_touch_pos_x[i] != -1 && this.drag_idx[drag_id] == i)
 									{
 										break;
 									}
 								}
-								bool flag16 = num10 < 3;
-								if (flag16)
+								if (i < 3)
 								{
-									int num14 = this.drag_start_x[drag_id] - this.last_touch_pos_x[num10];
-									bool flag17 = num14 < 0;
-									if (flag17)
+									int dist_x = this.drag_start_x[drag_id] - this.last_touch_pos_x[i];
+									if (dist_x < 0)
 									{
-										num14 *= -1;
+										dist_x *= -1;
 									}
-									int num15 = this.drag_start_y[drag_id] - this.last_touch_pos_y[num10];
-									bool flag18 = num15 < 0;
-									if (flag18)
+									int dist_y = this.drag_start_y[drag_id] - this.last_touch_pos_y[i];
+									if (dist_y < 0)
 									{
-										num15 *= -1;
+										dist_y *= -1;
 									}
-									bool flag19 = this.drag_sub_dist_x[drag_id] != 0;
-									if (flag19)
+									if (this.drag_sub_dist_x[drag_id] != 0)
 									{
-										num14 -= this.drag_sub_dist_x[drag_id];
+										dist_x -= this.drag_sub_dist_x[drag_id];
 									}
-									bool flag20 = this.drag_sub_dist_y[drag_id] != 0;
-									if (flag20)
+									if (this.drag_sub_dist_y[drag_id] != 0)
 									{
-										num15 -= this.drag_sub_dist_y[drag_id];
+										dist_y -= this.drag_sub_dist_y[drag_id];
 									}
 									// If neither axis is above 20 after subtraction, the result
 									// stays 0. A tie goes to the horizontal axis.
-									bool flag21 = num14 > 20 || num15 > 20;
-									if (flag21)
+									if (dist_x > 20 || dist_y > 20)
 									{
-										bool flag22 = num14 >= num15;
-										if (flag22)
+										if (dist_x >= dist_y)
 										{
 											// Base codes are 10 when x decreased, 2 when x
 											// increased, 6 when y decreased and 14 when y
@@ -736,27 +678,23 @@ public partial class gameSystem
 											// 3 above 100. Start x 200 and release x 80 give a
 											// distance of 120 and code 13.
 											result = 10;
-											bool flag23 = this.drag_start_x[drag_id] - this.last_touch_pos_x[num10] < 0;
-											if (flag23)
+											if (this.drag_start_x[drag_id] - this.last_touch_pos_x[i] < 0)
 											{
 												result = 2;
 											}
-											bool flag24 = num14 > 100;
-											if (flag24)
+											if (dist_x > 100)
 											{
 												result += 3;
 											}
 											else
 											{
-												bool flag25 = num14 > 70;
-												if (flag25)
+												if (dist_x > 70)
 												{
 													result += 2;
 												}
 												else
 												{
-													bool flag26 = num14 > 30;
-													if (flag26)
+													if (dist_x > 30)
 													{
 														result++;
 													}
@@ -766,27 +704,23 @@ public partial class gameSystem
 										else
 										{
 											result = 6;
-											bool flag27 = this.drag_start_y[drag_id] - this.last_touch_pos_y[num10] < 0;
-											if (flag27)
+											if (this.drag_start_y[drag_id] - this.last_touch_pos_y[i] < 0)
 											{
 												result = 14;
 											}
-											bool flag28 = num15 > 100;
-											if (flag28)
+											if (dist_y > 100)
 											{
 												result += 3;
 											}
 											else
 											{
-												bool flag29 = num15 > 70;
-												if (flag29)
+												if (dist_y > 70)
 												{
 													result += 2;
 												}
 												else
 												{
-													bool flag30 = num15 > 30;
-													if (flag30)
+													if (dist_y > 30)
 													{
 														result++;
 													}
@@ -800,13 +734,12 @@ public partial class gameSystem
 							}
 							else
 							{
-								bool flag31 = this.drag_mode[drag_id] == 1;
-								if (flag31)
+								if (this.drag_mode[drag_id] == 1)
 								{
 									move_add_pos_x = this.drag_end_x[drag_id] - this.drag_start_x[drag_id];
 									move_add_pos_y = this.drag_end_y[drag_id] - this.drag_start_y[drag_id];
-									move_ofs_x = this.drag_end_x[drag_id] - num2;
-									move_ofs_y = this.drag_end_y[drag_id] - num3;
+									move_ofs_x = this.drag_end_x[drag_id] - area_x;
+									move_ofs_y = this.drag_end_y[drag_id] - area_y;
 								}
 							}
 						}
@@ -852,13 +785,11 @@ public partial class gameSystem
 
 	private void drag_button_idx_chk(int drag_id, int list_start)
 	{
-		bool flag = this.drag_set_flg[drag_id] == 0;
-		if (!flag)
+		if (this.drag_set_flg[drag_id] != 0)
 		{
 			// The list start index is adopted only while the button list is idle: no state, no
 			// speed and no correction.
-			bool flag2 = this.drag_btn_stat[drag_id] == 0 && this.drag_btn_spdx[drag_id] == 0 && this.drag_btn_spdy[drag_id] == 0 && this.drag_btn_hoseix[drag_id] == 0 && this.drag_btn_hoseiy[drag_id] == 0 && list_start != this.drag_btn_idx[drag_id];
-			if (flag2)
+			if (this.drag_btn_stat[drag_id] == 0 && this.drag_btn_spdx[drag_id] == 0 && this.drag_btn_spdy[drag_id] == 0 && this.drag_btn_hoseix[drag_id] == 0 && this.drag_btn_hoseiy[drag_id] == 0 && list_start != this.drag_btn_idx[drag_id])
 			{
 				this.drag_btn_idx[drag_id] = list_start;
 			}
@@ -877,8 +808,7 @@ public partial class gameSystem
 		else
 		{
 			// State 18 counts as idle, like 0. Any nonzero speed or correction counts as busy.
-			bool flag2 = (this.drag_btn_stat[drag_id] != 0 && this.drag_btn_stat[drag_id] != 18) || (this.drag_btn_spdx[drag_id] != 0 || this.drag_btn_spdy[drag_id] != 0 || this.drag_btn_hoseix[drag_id] != 0 || this.drag_btn_hoseiy[drag_id] != 0);
-			if (flag2)
+			if ((this.drag_btn_stat[drag_id] != 0 && this.drag_btn_stat[drag_id] != 18) || (this.drag_btn_spdx[drag_id] != 0 || this.drag_btn_spdy[drag_id] != 0 || this.drag_btn_hoseix[drag_id] != 0 || this.drag_btn_hoseiy[drag_id] != 0))
 			{
 				result = 1;
 			}
