@@ -138,16 +138,16 @@ public partial class gameSystem {
 		
 		// Records the selected cell's id as the option-change target and leaves cursor mode.
 		if(((tag_typ_flg&4096)!=0)&&sys_key_flg==1&&icade_btn_num>=4) {
-			int num;
-			num=check_key_dim_tbl[check_dim_key_csr_x][check_dim_key_csr_y];
+			int btn;
+			btn=check_key_dim_tbl[check_dim_key_csr_x][check_dim_key_csr_y];
 			
-			if(num!=-1) {
-				int j2;
-				j2=(int)sys_button_key[num,KEY_DIR_SC_DN];
-				if(j2==KEY_DIR_SC_UP) {
-					int num2;
-					num2=(int)sys_button_key[num,KEY_DIR_SC_UP];
-					icade_opt_chg_num=num2;
+			if(btn!=-1) {
+				int btn_tag;
+				btn_tag=(int)sys_button_key[btn,KEY_DIR_SC_DN];
+				if(btn_tag==KEY_DIR_SC_UP) {
+					int btn_id;
+					btn_id=(int)sys_button_key[btn,KEY_DIR_SC_UP];
+					icade_opt_chg_num=btn_id;
 					icade_opt_chg_btn=icade_btn_num;
 					sys_key_flg=0;
 				}
@@ -162,10 +162,10 @@ public partial class gameSystem {
 			sys_key_flg=0;
 			sys_menu_csr_select=2;
 			if(old_dim_key_flg!=0) {
-				int num;
-				num=check_key_dim_tbl[check_dim_key_csr_x][check_dim_key_csr_y];
-				sys_menu_csr_select_idx=num;
-				sys_key_chk((int)sys_button_key[num,0],(int)sys_button_key[num,1],1);
+				int btn;
+				btn=check_key_dim_tbl[check_dim_key_csr_x][check_dim_key_csr_y];
+				sys_menu_csr_select_idx=btn;
+				sys_key_chk((int)sys_button_key[btn,0],(int)sys_button_key[btn,1],1);
 			}
 			else {
 				long add;
@@ -182,9 +182,9 @@ public partial class gameSystem {
 			sys_key_flg=0;
 			sys_menu_csr_select=0;
 			if(old_dim_key_flg!=0) {
-				int num;
-				num=sys_menu_csr_select_idx;
-				sys_key_chk((int)sys_button_key[num,0],(int)sys_button_key[num,1],2);
+				int btn;
+				btn=sys_menu_csr_select_idx;
+				sys_key_chk((int)sys_button_key[btn,0],(int)sys_button_key[btn,1],2);
 			}
 			sys_menu_csr_add_x=sys_menu_csr_add_y=0;
 		}
@@ -530,7 +530,7 @@ public partial class gameSystem {
 	/// </summary>
 	private void check_dim_key_get() {
 		int y;
-		int num;
+		int btn;
 		int ret=0;
 		
 		check_key_dim_min_idx=-1;
@@ -540,15 +540,15 @@ public partial class gameSystem {
 		check_key_dim_y_max=0;
 		
 		while(ret==0) {
-			num=chk_dim_near_idx(check_key_dim_min_idx);
+			btn=chk_dim_near_idx(check_key_dim_min_idx);
 			
-			if(check_key_dim_min_idx==-1&&num!=-1) {
+			if(check_key_dim_min_idx==-1&&btn!=-1) {
 				check_key_dim_sx=0;
 				check_key_dim_sy=0;
-				check_key_dim_min_idx=num;
+				check_key_dim_min_idx=btn;
 			}
-			else if(num!=-1) {
-				y=(int)sys_button_key[num,1]/4;
+			else if(btn!=-1) {
+				y=(int)sys_button_key[btn,1]/4;
 				if(y>check_key_dim_min_y) {
 					int i2;
 					for(i2=check_key_dim_x;i2<10;i2++) {
@@ -560,7 +560,7 @@ public partial class gameSystem {
 					if(check_key_dim_x_max<check_key_dim_x) check_key_dim_x_max=check_key_dim_x;
 					check_key_dim_x=0;
 				}
-				check_key_dim_min_idx=num;
+				check_key_dim_min_idx=btn;
 			}
 			else {
 				ret=1;
@@ -599,8 +599,8 @@ public partial class gameSystem {
 							// check_key_dim_min_idx is reused here as scratch.
 							check_key_dim_min_idx=check_key_dim_tbl[i2][j2];
 							if(check_key_dim_min_idx!=-1) {
-								int num2=(int)sys_button_key[check_key_dim_min_idx,KEY_DIR_SC_UP];
-								if(num2==check_dim_key_csr_num) {
+								int btn_id=(int)sys_button_key[check_key_dim_min_idx,KEY_DIR_SC_UP];
+								if(btn_id==check_dim_key_csr_num) {
 									tmpX=i2;
 									tmpY=j2;
 									findFlg=1;
@@ -626,11 +626,11 @@ public partial class gameSystem {
 		int i;
 		int min;
 		int x,y;
-		int num;
+		int near_idx;
 		
 		min=9999999;
 		x=y=0;
-		num=-1;
+		near_idx=-1;
 		
 		if(idx!=-1) {
 			x=(int)sys_button_key[idx,0]/4;
@@ -675,23 +675,23 @@ public partial class gameSystem {
 				case 43:
 				case 44:
 					{
-						int tmp;
+						int pos_key;
 						int x2=(int)sys_button_key[i,0]/4;
 						int y2=(int)sys_button_key[i,1]/4;
-						tmp=y2*SYS_KEY_BUTTON_MOVE_END+x2;
+						pos_key=y2*SYS_KEY_BUTTON_MOVE_END+x2;
 						// Strictly greater than idx: a second button with the same key is never
 						// picked. A start index of -1 uses key -1, so the first pick is the
 						// smallest key.
-						if(tmp<min&&tmp>idx) {
-							min=tmp;
-							num=i;
+						if(pos_key<min&&pos_key>idx) {
+							min=pos_key;
+							near_idx=i;
 						}
 						break;
 					}
 				}
 			}
 		}
-		return num;
+		return near_idx;
 	}
 	
 	/// <summary>
@@ -950,7 +950,7 @@ public partial class gameSystem {
 		int i;
 		int j;
 		int pos;
-		int num;
+		int slot;
 		sbyte[]step_tbl=new sbyte[7]{
 			0,0,0,1,1,1,1
 		};
@@ -975,9 +975,9 @@ public partial class gameSystem {
 			}
 			
 			if(pos!=-1) {
-				num=pos-102;
-				icade_joy_data_idx[i]=(sbyte)(4+num);
-				icade_joy_act_chk[i]=step_tbl[num];
+				slot=pos-102;
+				icade_joy_data_idx[i]=(sbyte)(4+slot);
+				icade_joy_act_chk[i]=step_tbl[slot];
 			}
 		}
 		icase_joy_act_clr();
@@ -1024,9 +1024,9 @@ public partial class gameSystem {
 	private long dim_key_tag_joy_get(int tag) {
 		long key=0;
 		if(tag!=0) {
-			int num=sys_button_key_idx_get(KEY_DIR_SC_DN,tag);
-			if(num!=-1) {
-				int shift=(int)sys_button_key[num,11];
+			int btn=sys_button_key_idx_get(KEY_DIR_SC_DN,tag);
+			if(btn!=-1) {
+				int shift=(int)sys_button_key[btn,11];
 				// A shift of 0 yields no bit, the same as a missing tag.
 				if(shift!=0) key=1L<<shift;
 			}
@@ -1058,27 +1058,27 @@ public partial class gameSystem {
 	}
 	
 	private int icade_pos_num_get(int x,int y) {
-		int num;
+		int btn;
 	
 		GameLib tmpWork=gameLibWork;
 	
-	 num=check_key_dim_tbl[x][y];
-		int x2=-1;
-		if(num!=-1) {
-			x2=(int)sys_button_key[num,KEY_DIR_SC_UP];
+	 btn=check_key_dim_tbl[x][y];
+		int btn_id=-1;
+		if(btn!=-1) {
+			btn_id=(int)sys_button_key[btn,KEY_DIR_SC_UP];
 		}
-		return x2;
+		return btn_id;
 	}
 	
 	private void icade_csr_move_num_set(int x,int y,int snd) {
-		int num;
+		int btn_id;
 	
 		GameLib tmpWork=gameLibWork;
 	
-		num=icade_pos_num_get(x,y);
+		btn_id=icade_pos_num_get(x,y);
 		// Negative ids leave the selection unchanged.
-		if(num>=0) {
-			tmpWork.selNum=shared_data._selNum=num;
+		if(btn_id>=0) {
+			tmpWork.selNum=shared_data._selNum=btn_id;
 			if(snd!=0) {
 				snd_req_sub(tmpWork,KEY_DIR_9,1);
 			}
