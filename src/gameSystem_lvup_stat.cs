@@ -20,9 +20,9 @@ public partial class gameSystem {
 		}
 		// Tile index to source pixels on a sheet that is map_cel_line_x tiles wide. With 16 per
 		// row and a size of 16, index 35 gives (48, 32). Indices of 256 and up draw nothing.
-		int num = idx % app.map_cel_line_x * app.map_cel_size;
-		int num2 = idx / app.map_cel_line_x * app.map_cel_size;
-		this.drawAtPointMapBuff_Write_id(this.shared_data.map_write_texture, x, y, num, num2, app.map_cel_size, app.map_cel_size, 1);
+		int src_x = idx % app.map_cel_line_x * app.map_cel_size;
+		int src_y = idx / app.map_cel_line_x * app.map_cel_size;
+		this.drawAtPointMapBuff_Write_id(this.shared_data.map_write_texture, x, y, src_x, src_y, app.map_cel_size, app.map_cel_size, 1);
 	}
 	private int lv_base_data_get(gameSystem.GameLib app, int get_stat, int idx, int lv) {
 		int result;
@@ -76,18 +76,18 @@ public partial class gameSystem {
 			}
 		}
 		else if((int)app.scr_hensu[899 + idx] >= 99) {
-			int num = ((int)app.scr_hensu[899 + idx] - 99) / 100;
-			if(num < 0) {
-				num = 0;
+			int next_idx = ((int)app.scr_hensu[899 + idx] - 99) / 100;
+			if(next_idx < 0) {
+				next_idx = 0;
 			}
-			else if(num >= this.ply_next_lv2.Length) {
-				num = this.ply_next_lv2.Length - 1;
+			else if(next_idx >= this.ply_next_lv2.Length) {
+				next_idx = this.ply_next_lv2.Length - 1;
 			}
 			if(exp_flg == 0) {
-				this.sint_add(app, app.scr_hensu, 907 + idx * 2, this.ply_next_lv2[num]);
+				this.sint_add(app, app.scr_hensu, 907 + idx * 2, this.ply_next_lv2[next_idx]);
 			}
 			else if(exp_flg == 2) {
-				this.sint_set(app, app.scr_hensu, 907 + idx * 2, this.ply_next_lv2[num]);
+				this.sint_set(app, app.scr_hensu, 907 + idx * 2, this.ply_next_lv2[next_idx]);
 			}
 		}
 		else {
@@ -96,11 +96,11 @@ public partial class gameSystem {
 		}
 	}
 	private void all_stat_add(gameSystem.GameLib app, int chr, int hp_mode) {
-		int num = 3;
-		int num3;
-		int num2;
-		int[] array = new int[8];
-		int[] array2 = new int[]
+		int slot_num = 3;
+		int add_val;
+		int total;
+		int[] per = new int[8];
+		int[] bonus_idx = new int[]
 		{
 			883,
 			891,
@@ -109,7 +109,7 @@ public partial class gameSystem {
 			1121,
 			1113
 		};
-		int[] array3 = new int[]
+		int[] add_idx = new int[]
 		{
 			707,
 			715,
@@ -120,7 +120,7 @@ public partial class gameSystem {
 			1129,
 			1137
 		};
-		int[] array4 = new int[]
+		int[] base_idx = new int[]
 		{
 			563,
 			579,
@@ -129,17 +129,17 @@ public partial class gameSystem {
 			659,
 			667
 		};
-		num = 3;
+		slot_num = 3;
 		for(int i = 0; i < 8; i++) {
-			array[i] = 0;
+			per[i] = 0;
 		}
-		for(int i = 0; i < num; i++) {
+		for(int i = 0; i < slot_num; i++) {
 			if(i == 0) {
 				// Slot 0 accepts item ids 80 to 139, and the other slots accept 80 to 219. The
 				// tables are indexed by id - 80.
 				if(app.scr_hensu[this.soubi_idx_tbl[i] + chr] >= 80 && app.scr_hensu[this.soubi_idx_tbl[i] + chr] < 140) {
 					for(int j = 0; j < 8; j++) {
-						array[j] += (int)this.equ_up_stat_tbl[app.scr_hensu[this.soubi_idx_tbl[i] + chr] - 80][j];
+						per[j] += (int)this.equ_up_stat_tbl[app.scr_hensu[this.soubi_idx_tbl[i] + chr] - 80][j];
 					}
 					int wep_kind = (int)app.scr_hensu[1855 + chr];
 					for(int j = 0; j < 4; j++) {
@@ -148,24 +148,24 @@ public partial class gameSystem {
 						// nothing.
 						switch(this.get_wep_param(app, wep_kind, 10 + j)) {
 						case 1:
-							num3 = this.get_wep_param(app, wep_kind, 2 + j);
-							array[2] += num3;
+							add_val = this.get_wep_param(app, wep_kind, 2 + j);
+							per[2] += add_val;
 							break;
 						case 2:
-							num3 = this.get_wep_param(app, wep_kind, 2 + j);
-							array[3] += num3;
+							add_val = this.get_wep_param(app, wep_kind, 2 + j);
+							per[3] += add_val;
 							break;
 						case 3:
-							num3 = this.get_wep_param(app, wep_kind, 2 + j);
-							array[4] += num3;
+							add_val = this.get_wep_param(app, wep_kind, 2 + j);
+							per[4] += add_val;
 							break;
 						case 4:
-							num3 = this.get_wep_param(app, wep_kind, 2 + j);
-							array[5] += num3;
+							add_val = this.get_wep_param(app, wep_kind, 2 + j);
+							per[5] += add_val;
 							break;
 						case 5:
-							num3 = this.get_wep_param(app, wep_kind, 2 + j);
-							array[0] += num3;
+							add_val = this.get_wep_param(app, wep_kind, 2 + j);
+							per[0] += add_val;
 							break;
 						}
 					}
@@ -177,44 +177,44 @@ public partial class gameSystem {
 					// its value into stat 2. Effect 259 on character 2 puts its value into stat 4.
 					// Effect 258 on character 1 adds nothing to stat 5.
 					if(j == 2 && this.soubi_kouka_tbl[(int)(app.scr_hensu[this.soubi_idx_tbl[i] + chr] - 80)][0] == 257 && chr == 0) {
-						array[j] += this.soubi_kouka_tbl[(int)(app.scr_hensu[this.soubi_idx_tbl[i] + chr] - 80)][2];
+						per[j] += this.soubi_kouka_tbl[(int)(app.scr_hensu[this.soubi_idx_tbl[i] + chr] - 80)][2];
 					}
 					else if(j == 4 && this.soubi_kouka_tbl[(int)(app.scr_hensu[this.soubi_idx_tbl[i] + chr] - 80)][0] == 259 && chr == 2) {
-						array[j] += this.soubi_kouka_tbl[(int)(app.scr_hensu[this.soubi_idx_tbl[i] + chr] - 80)][2];
+						per[j] += this.soubi_kouka_tbl[(int)(app.scr_hensu[this.soubi_idx_tbl[i] + chr] - 80)][2];
 					}
 					else if(j == 5 && this.soubi_kouka_tbl[(int)(app.scr_hensu[this.soubi_idx_tbl[i] + chr] - 80)][0] == 258 && chr == 1) {
 					}
 					else {
-						array[j] += (int)this.equ_up_stat_tbl[app.scr_hensu[this.soubi_idx_tbl[i] + chr] - 80][j];
+						per[j] += (int)this.equ_up_stat_tbl[app.scr_hensu[this.soubi_idx_tbl[i] + chr] - 80][j];
 					}
 				}
 			}
 		}
-		this.get_nakama_per_up(app, chr, array);
+		this.get_nakama_per_up(app, chr, per);
 		for(int i = 0; i < 8; i++) {
 			// Percentages are floored at -100, so a bonus can at most cancel the base + added
 			// value.
-			if(array[i] < -100) {
-				array[i] = -100;
+			if(per[i] < -100) {
+				per[i] = -100;
 			}
 			if(i < 6) {
 				if(i == 0) {
-					num2 = (int)(this.sint_get2(app, app.scr_hensu, array4[i] + chr, 1284 + chr) + this.sint_get2(app, app.scr_hensu, array3[i] + chr, 1292 + chr));
+					total = (int)(this.sint_get2(app, app.scr_hensu, base_idx[i] + chr, 1284 + chr) + this.sint_get2(app, app.scr_hensu, add_idx[i] + chr, 1292 + chr));
 					// Stat 0 is read and written through the sint_*2 pairs (563/1284, 707/1292,
 					// 883/1300, 555/1276). The other stats are single shorts, so the slot pairs
 					// must be kept together.
-					this.sint_set2(app, app.scr_hensu, array2[i] + chr, 1300 + chr, num2 * array[i] / 100);
+					this.sint_set2(app, app.scr_hensu, bonus_idx[i] + chr, 1300 + chr, total * per[i] / 100);
 				}
 				else {
-					num2 = (int)app.scr_hensu[array4[i] + chr] + (int)app.scr_hensu[array3[i] + chr];
-					app.scr_hensu[array2[i] + chr] = (short)(num2 * array[i] / 100);
+					total = (int)app.scr_hensu[base_idx[i] + chr] + (int)app.scr_hensu[add_idx[i] + chr];
+					app.scr_hensu[bonus_idx[i] + chr] = (short)(total * per[i] / 100);
 				}
 				if(i == 0) {
-					num2 = this.chr_para_get(app, chr, 8);
-					if(num2 >= 9999) {
+					total = this.chr_para_get(app, chr, 8);
+					if(total >= 9999) {
 						// When chr_para_get(.., 8) reaches 9999, the bonus is set so base + added
 						// + bonus equals exactly 9999.
-						this.sint_set2(app, app.scr_hensu, array2[i] + chr, 1300 + chr, 9999 - (this.sint_get2(app, app.scr_hensu, array4[i] + chr, 1284 + chr) + this.sint_get2(app, app.scr_hensu, array3[i] + chr, 1292 + chr)));
+						this.sint_set2(app, app.scr_hensu, bonus_idx[i] + chr, 1300 + chr, 9999 - (this.sint_get2(app, app.scr_hensu, base_idx[i] + chr, 1284 + chr) + this.sint_get2(app, app.scr_hensu, add_idx[i] + chr, 1292 + chr)));
 					}
 					// With hp_mode 0 the current value is lowered to the new maximum, and it is
 					// never raised.
@@ -223,45 +223,45 @@ public partial class gameSystem {
 					}
 				}
 				else if(i == 1) {
-					num2 = (int)(app.scr_hensu[array4[i] + chr] + app.scr_hensu[array3[i] + chr] + app.scr_hensu[array2[i] + chr]);
-					if(num2 > 999) {
-						app.scr_hensu[array2[i] + chr] = (short)(999 - ((int)app.scr_hensu[array4[i] + chr] + (int)app.scr_hensu[array3[i] + chr]));
+					total = (int)(app.scr_hensu[base_idx[i] + chr] + app.scr_hensu[add_idx[i] + chr] + app.scr_hensu[bonus_idx[i] + chr]);
+					if(total > 999) {
+						app.scr_hensu[bonus_idx[i] + chr] = (short)(999 - ((int)app.scr_hensu[base_idx[i] + chr] + (int)app.scr_hensu[add_idx[i] + chr]));
 					}
-					if(hp_mode == 0 && (int)(app.scr_hensu[array4[i] + chr] + app.scr_hensu[array3[i] + chr] + app.scr_hensu[array2[i] + chr]) < (int)app.scr_hensu[571 + chr]) {
-						app.scr_hensu[571 + chr] = (short)((int)app.scr_hensu[array4[i] + chr] + (int)app.scr_hensu[array3[i] + chr] + (int)app.scr_hensu[array2[i] + chr]);
+					if(hp_mode == 0 && (int)(app.scr_hensu[base_idx[i] + chr] + app.scr_hensu[add_idx[i] + chr] + app.scr_hensu[bonus_idx[i] + chr]) < (int)app.scr_hensu[571 + chr]) {
+						app.scr_hensu[571 + chr] = (short)((int)app.scr_hensu[base_idx[i] + chr] + (int)app.scr_hensu[add_idx[i] + chr] + (int)app.scr_hensu[bonus_idx[i] + chr]);
 					}
 				}
 				else {
-					num2 = (int)(app.scr_hensu[array4[i] + chr] + app.scr_hensu[array3[i] + chr] + app.scr_hensu[array2[i] + chr]);
-					if(num2 > 999) {
-						app.scr_hensu[array2[i] + chr] = (short)(999 - ((int)app.scr_hensu[array4[i] + chr] + (int)app.scr_hensu[array3[i] + chr]));
+					total = (int)(app.scr_hensu[base_idx[i] + chr] + app.scr_hensu[add_idx[i] + chr] + app.scr_hensu[bonus_idx[i] + chr]);
+					if(total > 999) {
+						app.scr_hensu[bonus_idx[i] + chr] = (short)(999 - ((int)app.scr_hensu[base_idx[i] + chr] + (int)app.scr_hensu[add_idx[i] + chr]));
 					}
 				}
 			}
 			else {
 				// Entries 6 and 7 are derived from the full totals of stats 2 and 3 plus
 				// equipment. The result, scaled by the percentage, is written to 1129 or 1137.
-				num2 = (int)(app.scr_hensu[array4[2 + (i - 6)] + chr] + app.scr_hensu[array3[2 + (i - 6)] + chr] + app.scr_hensu[array2[2 + (i - 6)] + chr]);
+				total = (int)(app.scr_hensu[base_idx[2 + (i - 6)] + chr] + app.scr_hensu[add_idx[2 + (i - 6)] + chr] + app.scr_hensu[bonus_idx[2 + (i - 6)] + chr]);
 				if(app.scr_hensu[this.soubi_idx_tbl[i - 6] + chr] >= 80 && (int)app.scr_hensu[this.soubi_idx_tbl[i - 6] + chr] < 220) {
 					if(i == 6) {
-						num2 += this.get_equ_wep_atk(app, chr, 3);
+						total += this.get_equ_wep_atk(app, chr, 3);
 					}
 					else {
-						num2 += (int)this.amr_def_tbl[(int)(app.scr_hensu[this.soubi_idx_tbl[i - 6] + chr] - 140)];
+						total += (int)this.amr_def_tbl[(int)(app.scr_hensu[this.soubi_idx_tbl[i - 6] + chr] - 140)];
 						// Entry 7 also adds the next slot, but only when that slot holds an id
 						// from 140 to 219.
 						if((int)app.scr_hensu[this.soubi_idx_tbl[i - 6 + 1] + chr] >= 140 && (int)app.scr_hensu[this.soubi_idx_tbl[i - 6 + 1] + chr] < 220) {
-							num2 += (int)this.amr_def_tbl[(int)(app.scr_hensu[this.soubi_idx_tbl[i - 6 + 1] + chr] - 140)];
+							total += (int)this.amr_def_tbl[(int)(app.scr_hensu[this.soubi_idx_tbl[i - 6 + 1] + chr] - 140)];
 						}
 					}
 				}
-				app.scr_hensu[array3[i] + chr] = (short)(num2 * array[i] / 100);
+				app.scr_hensu[add_idx[i] + chr] = (short)(total * per[i] / 100);
 			}
 		}
 	}
 	private void stat_add_set(gameSystem.GameLib app, int chr, int idx, int num, int mode) {
-		int num3;
-		int[] array = new int[]
+		int total;
+		int[] bonus_idx = new int[]
 		{
 			883,
 			891,
@@ -270,7 +270,7 @@ public partial class gameSystem {
 			1121,
 			1113
 		};
-		int[] array2 = new int[]
+		int[] add_idx = new int[]
 		{
 			707,
 			715,
@@ -279,7 +279,7 @@ public partial class gameSystem {
 			747,
 			739
 		};
-		int[] array3 = new int[]
+		int[] base_idx = new int[]
 		{
 			563,
 			579,
@@ -296,25 +296,25 @@ public partial class gameSystem {
 		// level base, for stats above 1 only.
 		if(mode == 0) {
 			if(idx == 0) {
-				this.sint_set2(app, app.scr_hensu, array2[idx] + chr, 1292 + chr, num);
+				this.sint_set2(app, app.scr_hensu, add_idx[idx] + chr, 1292 + chr, num);
 			}
 			else {
-				app.scr_hensu[array2[idx] + chr] = (short)num;
+				app.scr_hensu[add_idx[idx] + chr] = (short)num;
 			}
 		}
 		else if(mode == 1) {
 			if(idx == 0) {
-				this.sint_add2(app, app.scr_hensu, array2[idx] + chr, 1292 + chr, num);
-				num3 = this.sint_get2(app, app.scr_hensu, array3[idx] + chr, 1284 + chr) + this.sint_get2(app, app.scr_hensu, array2[idx] + chr, 1292 + chr);
-				if(num3 > 9999) {
-					this.sint_set2(app, app.scr_hensu, array3[idx] + chr, 1284 + chr, 9999 - this.sint_get2(app, app.scr_hensu, array2[idx] + chr, 1292 + chr));
+				this.sint_add2(app, app.scr_hensu, add_idx[idx] + chr, 1292 + chr, num);
+				total = this.sint_get2(app, app.scr_hensu, base_idx[idx] + chr, 1284 + chr) + this.sint_get2(app, app.scr_hensu, add_idx[idx] + chr, 1292 + chr);
+				if(total > 9999) {
+					this.sint_set2(app, app.scr_hensu, base_idx[idx] + chr, 1284 + chr, 9999 - this.sint_get2(app, app.scr_hensu, add_idx[idx] + chr, 1292 + chr));
 				}
 			}
 			else {
-				app.scr_hensu[array2[idx] + chr] += (short)num;
-				num3 = (int)(app.scr_hensu[array3[idx] + chr] + app.scr_hensu[array2[idx] + chr]);
-				if(num3 > 999) {
-					app.scr_hensu[array3[idx] + chr] = (short)(999 - (int)app.scr_hensu[array2[idx] + chr]);
+				app.scr_hensu[add_idx[idx] + chr] += (short)num;
+				total = (int)(app.scr_hensu[base_idx[idx] + chr] + app.scr_hensu[add_idx[idx] + chr]);
+				if(total > 999) {
+					app.scr_hensu[base_idx[idx] + chr] = (short)(999 - (int)app.scr_hensu[add_idx[idx] + chr]);
 				}
 			}
 			// This runs before the final clamp below, so the bonus part already reflects the new
@@ -323,41 +323,41 @@ public partial class gameSystem {
 		}
 		else {
 			if(idx > 1) {
-				app.scr_hensu[array3[idx] + chr] = (short)this.lv_base_data_get(app, idx, chr, (int)app.scr_hensu[899 + chr]);
+				app.scr_hensu[base_idx[idx] + chr] = (short)this.lv_base_data_get(app, idx, chr, (int)app.scr_hensu[899 + chr]);
 			}
 		}
 		if(idx == 0) {
 			// Final clamp: the base part is cut so base + added + bonus stays within 9999. The
 			// current value at 555 is then lowered to the new total if it is higher.
-			num3 = (int)(this.sint_get2(app, app.scr_hensu, array3[idx] + chr, 1284 + chr) + this.sint_get2(app, app.scr_hensu, array2[idx] + chr, 1292 + chr) + this.sint_get2(app, app.scr_hensu, array[idx] + chr, 1300 + chr));
-			if(num3 > 9999) {
-				this.sint_set2(app, app.scr_hensu, array3[idx] + chr, 1284 + chr, 9999 - (this.sint_get2(app, app.scr_hensu, array2[idx] + chr, 1292 + chr) + this.sint_get2(app, app.scr_hensu, array[idx] + chr, 1300 + chr)));
+			total = (int)(this.sint_get2(app, app.scr_hensu, base_idx[idx] + chr, 1284 + chr) + this.sint_get2(app, app.scr_hensu, add_idx[idx] + chr, 1292 + chr) + this.sint_get2(app, app.scr_hensu, bonus_idx[idx] + chr, 1300 + chr));
+			if(total > 9999) {
+				this.sint_set2(app, app.scr_hensu, base_idx[idx] + chr, 1284 + chr, 9999 - (this.sint_get2(app, app.scr_hensu, add_idx[idx] + chr, 1292 + chr) + this.sint_get2(app, app.scr_hensu, bonus_idx[idx] + chr, 1300 + chr)));
 			}
-			if(this.sint_get2(app, app.scr_hensu, array3[idx] + chr, 1284 + chr) + this.sint_get2(app, app.scr_hensu, array2[idx] + chr, 1292 + chr) + this.sint_get2(app, app.scr_hensu, array[idx] + chr, 1300 + chr) < this.sint_get2(app, app.scr_hensu, 555 + chr, 1276 + chr)) {
-				this.sint_set2(app, app.scr_hensu, 555 + chr, 1276 + chr, this.sint_get2(app, app.scr_hensu, array3[idx] + chr, 1284 + chr) + this.sint_get2(app, app.scr_hensu, array2[idx] + chr, 1292 + chr) + this.sint_get2(app, app.scr_hensu, array[idx] + chr, 1300 + chr));
+			if(this.sint_get2(app, app.scr_hensu, base_idx[idx] + chr, 1284 + chr) + this.sint_get2(app, app.scr_hensu, add_idx[idx] + chr, 1292 + chr) + this.sint_get2(app, app.scr_hensu, bonus_idx[idx] + chr, 1300 + chr) < this.sint_get2(app, app.scr_hensu, 555 + chr, 1276 + chr)) {
+				this.sint_set2(app, app.scr_hensu, 555 + chr, 1276 + chr, this.sint_get2(app, app.scr_hensu, base_idx[idx] + chr, 1284 + chr) + this.sint_get2(app, app.scr_hensu, add_idx[idx] + chr, 1292 + chr) + this.sint_get2(app, app.scr_hensu, bonus_idx[idx] + chr, 1300 + chr));
 			}
 		}
 		else if(idx == 1) {
 			// The same clamp with a 999 cap. The current value at 571 is pulled down to the new
 			// total. For example, base 900, added 80 and bonus 50 give 1030, so the base becomes
 			// 999 - 130 = 869.
-			num3 = (int)(app.scr_hensu[array3[idx] + chr] + app.scr_hensu[array2[idx] + chr] + app.scr_hensu[array[idx] + chr]);
-			if(num3 > 999) {
-				app.scr_hensu[array3[idx] + chr] = (short)(999 - ((int)app.scr_hensu[array2[idx] + chr] + (int)app.scr_hensu[array[idx] + chr]));
+			total = (int)(app.scr_hensu[base_idx[idx] + chr] + app.scr_hensu[add_idx[idx] + chr] + app.scr_hensu[bonus_idx[idx] + chr]);
+			if(total > 999) {
+				app.scr_hensu[base_idx[idx] + chr] = (short)(999 - ((int)app.scr_hensu[add_idx[idx] + chr] + (int)app.scr_hensu[bonus_idx[idx] + chr]));
 			}
-			if((int)(app.scr_hensu[array3[idx] + chr] + app.scr_hensu[array2[idx] + chr] + app.scr_hensu[array[idx] + chr]) < (int)app.scr_hensu[571 + chr]) {
-				app.scr_hensu[571 + chr] = (short)((int)app.scr_hensu[array3[idx] + chr] + (int)app.scr_hensu[array2[idx] + chr] + (int)app.scr_hensu[array[idx] + chr]);
+			if((int)(app.scr_hensu[base_idx[idx] + chr] + app.scr_hensu[add_idx[idx] + chr] + app.scr_hensu[bonus_idx[idx] + chr]) < (int)app.scr_hensu[571 + chr]) {
+				app.scr_hensu[571 + chr] = (short)((int)app.scr_hensu[base_idx[idx] + chr] + (int)app.scr_hensu[add_idx[idx] + chr] + (int)app.scr_hensu[bonus_idx[idx] + chr]);
 			}
 		}
 		else {
-			num3 = (int)(app.scr_hensu[array3[idx] + chr] + app.scr_hensu[array2[idx] + chr] + app.scr_hensu[array[idx] + chr]);
-			if(num3 > 999) {
-				app.scr_hensu[array3[idx] + chr] = (short)(999 - ((int)app.scr_hensu[array2[idx] + chr] + (int)app.scr_hensu[array[idx] + chr]));
+			total = (int)(app.scr_hensu[base_idx[idx] + chr] + app.scr_hensu[add_idx[idx] + chr] + app.scr_hensu[bonus_idx[idx] + chr]);
+			if(total > 999) {
+				app.scr_hensu[base_idx[idx] + chr] = (short)(999 - ((int)app.scr_hensu[add_idx[idx] + chr] + (int)app.scr_hensu[bonus_idx[idx] + chr]));
 			}
 		}
 	}
 	private int get_stat(gameSystem.GameLib app, int chr, int idx, int mode) {
-		int[] array = new int[]
+		int[] bonus_idx = new int[]
 		{
 			883,
 			891,
@@ -366,7 +366,7 @@ public partial class gameSystem {
 			1121,
 			1113
 		};
-		int[] array2 = new int[]
+		int[] add_idx = new int[]
 		{
 			707,
 			715,
@@ -375,7 +375,7 @@ public partial class gameSystem {
 			747,
 			739
 		};
-		int[] array3 = new int[]
+		int[] base_idx = new int[]
 		{
 			563,
 			579,
@@ -387,54 +387,54 @@ public partial class gameSystem {
 		int result;
 		if(mode == 0) {
 			if(idx == 0) {
-				result = this.sint_get2(app, app.scr_hensu, array3[idx] + chr, 1284 + chr) + this.sint_get2(app, app.scr_hensu, array2[idx] + chr, 1292 + chr) + this.sint_get2(app, app.scr_hensu, array[idx] + chr, 1300 + chr);
+				result = this.sint_get2(app, app.scr_hensu, base_idx[idx] + chr, 1284 + chr) + this.sint_get2(app, app.scr_hensu, add_idx[idx] + chr, 1292 + chr) + this.sint_get2(app, app.scr_hensu, bonus_idx[idx] + chr, 1300 + chr);
 			}
 			else {
-				result = (int)(app.scr_hensu[array3[idx] + chr] + app.scr_hensu[array2[idx] + chr] + app.scr_hensu[array[idx] + chr]);
+				result = (int)(app.scr_hensu[base_idx[idx] + chr] + app.scr_hensu[add_idx[idx] + chr] + app.scr_hensu[bonus_idx[idx] + chr]);
 			}
 		}
 		else if(mode == 2) {
-			int num2;
+			int total;
 			if(idx == 0) {
-				num2 = this.sint_get2(app, app.scr_hensu, array3[idx] + chr, 1284 + chr) + this.sint_get2(app, app.scr_hensu, array2[idx] + chr, 1292 + chr);
+				total = this.sint_get2(app, app.scr_hensu, base_idx[idx] + chr, 1284 + chr) + this.sint_get2(app, app.scr_hensu, add_idx[idx] + chr, 1292 + chr);
 			}
 			else {
-				num2 = (int)app.scr_hensu[array3[idx] + chr] + (int)app.scr_hensu[array2[idx] + chr];
+				total = (int)app.scr_hensu[base_idx[idx] + chr] + (int)app.scr_hensu[add_idx[idx] + chr];
 			}
-			result = num2;
+			result = total;
 		}
 		else if(idx == 0) {
-			result = this.lv_base_data_get(app, idx, chr, (int)app.scr_hensu[899 + chr]) + this.sint_get2(app, app.scr_hensu, array2[idx] + chr, 1292 + chr);
+			result = this.lv_base_data_get(app, idx, chr, (int)app.scr_hensu[899 + chr]) + this.sint_get2(app, app.scr_hensu, add_idx[idx] + chr, 1292 + chr);
 		}
 		else {
-			result = this.lv_base_data_get(app, idx, chr, (int)app.scr_hensu[899 + chr]) + (int)app.scr_hensu[array2[idx] + chr];
+			result = this.lv_base_data_get(app, idx, chr, (int)app.scr_hensu[899 + chr]) + (int)app.scr_hensu[add_idx[idx] + chr];
 		}
 		return result;
 	}
 	private int haichi_kibako_idx(gameSystem.GameLib app, int get_mode) {
 		int result = -1;
-		int num = app.gchr_x[app.plyIdx] / app.map_cel_size;
-		int num2 = app.gchr_y[app.plyIdx] / app.map_cel_size;
-		int num3 = this.monster_group_get(app, num, num2, 0);
-		if(num3 >= 0 || app.scr_flg[37] == 1) {
+		int x = app.gchr_x[app.plyIdx] / app.map_cel_size;
+		int y = app.gchr_y[app.plyIdx] / app.map_cel_size;
+		int group = this.monster_group_get(app, x, y, 0);
+		if(group >= 0 || app.scr_flg[37] == 1) {
 			if(app.scr_flg[37] == 1) {
-				num3 = this.sea_monster_group_get(app, num, num2);
+				group = this.sea_monster_group_get(app, x, y);
 			}
 			if(get_mode == 0) {
 				// Mode 0 takes the fixed entry 0. Other modes pick uniformly among entries 1 to
 				// Length-1.
-				result = (int)this.metal_set_tbl[num3][0];
+				result = (int)this.metal_set_tbl[group][0];
 			}
 			else {
-				int num4 = this.metal_set_tbl[num3].Length;
-				result = (int)this.metal_set_tbl[num3][1 + (int)((long)this.srnd(app) % (long)(num4 - 1))];
+				int tbl_len = this.metal_set_tbl[group].Length;
+				result = (int)this.metal_set_tbl[group][1 + (int)((long)this.srnd(app) % (long)(tbl_len - 1))];
 			}
 		}
 		return result;
 	}
 	private int haichi_iwa_idx(gameSystem.GameLib app) {
-		int num = -1;
-		sbyte[] array = new sbyte[]
+		int iwa_num = -1;
+		sbyte[] rock_tbl = new sbyte[]
 		{
 			-1,
 			-1,
@@ -557,33 +557,32 @@ public partial class gameSystem {
 		};
 		int x = app.gchr_x[app.plyIdx] / app.map_cel_size;
 		int dcd_y = app.gchr_y[app.plyIdx] / app.map_cel_size;
-		int num2 = (int)app.map_emy_data[x][dcd_y];
-		if(num2 >= 0 || app.scr_flg[37] == 1) {
+		int group = (int)app.map_emy_data[x][dcd_y];
+		if(group >= 0 || app.scr_flg[37] == 1) {
 			if(app.scr_flg[37] == 1) {
-				num2 = this.sea_monster_group_get(app, x, dcd_y);
+				group = this.sea_monster_group_get(app, x, dcd_y);
 			}
 			// The table holds one pair per enemy group: the rock count at group*2 and the value
 			// stored in emy_iwa_num at group*2+1. 116 entries cover groups 0 to 57.
-			num = (int)array[num2 * 2];
-			int num3 = (int)array[num2 * 2];
-			int num4 = num3;
-			app.emy_iwa_num = (sbyte)((int)array[num2 * 2 + 1]);
-			for(int i = 0; i < num4; i++) {
+			iwa_num = (int)rock_tbl[group * 2];
+			int tries = (int)rock_tbl[group * 2];
+			app.emy_iwa_num = (sbyte)((int)rock_tbl[group * 2 + 1]);
+			for(int i = 0; i < tries; i++) {
 				// Each pass stops with 75% chance, otherwise lowers the count by one, never below
 				// 0. A table count of 2 gives 2 at 75%, 1 at 18.75% and 0 at 6.25%; a negative
 				// count skips the loop and is returned as is.
-				if(this.srnd(app) % 100 < 75 || num == 0) {
+				if(this.srnd(app) % 100 < 75 || iwa_num == 0) {
 					break;
 				}
-				num--;
+				iwa_num--;
 			}
 		}
-		return num;
+		return iwa_num;
 	}
 	private int monster_lv_chk(gameSystem.GameLib app, int area) {
 		int result = 1;
-		int num = 0;
-		int num2 = 0;
+		int lv_sum = 0;
+		int party_num = 0;
 		if(app.scr_flg[37] == 1 && app.scr_hensu[460] <= 0) {
 			area = this.sea_monster_group_get(app, app.gchr_x[app.plyIdx] / app.map_cel_size, app.gchr_y[app.plyIdx] / app.map_cel_size);
 		}
@@ -592,14 +591,14 @@ public partial class gameSystem {
 				if(app.scr_hensu[430 + i] >= 0) {
 					// The average uses level + 1 over the party slots 430 to 435 that are not
 					// negative.
-					num += (int)(app.scr_hensu[899 + (int)app.scr_hensu[430 + i]] + 1);
-					num2++;
+					lv_sum += (int)(app.scr_hensu[899 + (int)app.scr_hensu[430 + i]] + 1);
+					party_num++;
 				}
 			}
-			num /= num2;
+			lv_sum /= party_num;
 			// Returns 0 once the average reaches the area level scaled by slv_late percent. For
 			// example, 20 * 150 / 100 = 30. Areas outside the table return 1.
-			if(area < this.map_monster_lv_tbl.Length && num >= (int)this.map_monster_lv_tbl[area] * this.slv_late[(int)app.scr_flg[140]] / 100) {
+			if(area < this.map_monster_lv_tbl.Length && lv_sum >= (int)this.map_monster_lv_tbl[area] * this.slv_late[(int)app.scr_flg[140]] / 100) {
 				result = 0;
 			}
 		}
@@ -607,21 +606,21 @@ public partial class gameSystem {
 	}
 	private int monster_lv_chk_sub(gameSystem.GameLib app, int area) {
 		int result = 0;
-		int num = 0;
-		int num2 = 0;
+		int lv_sum = 0;
+		int party_num = 0;
 		if(app.scr_flg[37] == 1 && app.scr_hensu[460] <= 0) {
 			area = this.sea_monster_group_get(app, app.gchr_x[app.plyIdx] / app.map_cel_size, app.gchr_y[app.plyIdx] / app.map_cel_size);
 		}
 		if(area >= 0) {
 			for(int i = 0; i < 6; i++) {
 				if(app.scr_hensu[430 + i] >= 0) {
-					num += (int)(app.scr_hensu[899 + (int)app.scr_hensu[430 + i]] + 1);
-					num2++;
+					lv_sum += (int)(app.scr_hensu[899 + (int)app.scr_hensu[430 + i]] + 1);
+					party_num++;
 				}
 			}
-			num /= num2;
+			lv_sum /= party_num;
 			if(area < this.map_monster_lv_tbl.Length) {
-				result = num - (int)this.map_monster_lv_tbl[area] * this.slv_late[(int)app.scr_flg[140]] / 100;
+				result = lv_sum - (int)this.map_monster_lv_tbl[area] * this.slv_late[(int)app.scr_flg[140]] / 100;
 			}
 		}
 		// Twice the gap between the party average and the scaled area level; 0 when the area is
@@ -629,7 +628,7 @@ public partial class gameSystem {
 		return result * 2;
 	}
 	private int sea_monster_group_get(gameSystem.GameLib app, int emx, int emy) {
-		int[] array = new int[]
+		int[] group_tbl = new int[]
 		{
 			50,
 			50,
@@ -637,24 +636,24 @@ public partial class gameSystem {
 		};
 		// Defaults to group 49. Cells 11..38 by 7..36 give 51; otherwise a value of 230 or more in
 		// slot 2 gives 50.
-		int num = array[(int)app.scr_hensu[460]] - 1;
+		int group = group_tbl[(int)app.scr_hensu[460]] - 1;
 		if(emx >= 11 && emx <= 38 && emy >= 7 && emy <= 36) {
-			num = 51;
+			group = 51;
 		}
 		else if(app.scr_hensu[2] >= 230) {
-			num = 50;
+			group = 50;
 		}
-		return num;
+		return group;
 	}
 	private int monster_group_get(gameSystem.GameLib app, int emx, int emy, int mode = 0) {
 		int result;
 		if(mode != 0) {
-			int num = app.gchr_x[app.plyIdx] / app.map_cel_size;
-			int num2 = app.gchr_y[app.plyIdx] / app.map_cel_size;
+			int ply_x = app.gchr_x[app.plyIdx] / app.map_cel_size;
+			int ply_y = app.gchr_y[app.plyIdx] / app.map_cel_size;
 			result = -1;
 			// In mode 0 the lookup is unchecked. Otherwise it returns -1 unless the player's cell
 			// lies inside the map_emy_data bounds.
-			if(app.map_emy_data_x_st <= num && num <= app.map_emy_data_x_ed && app.map_emy_data_y_st <= num2 && num2 <= app.map_emy_data_y_ed) {
+			if(app.map_emy_data_x_st <= ply_x && ply_x <= app.map_emy_data_x_ed && app.map_emy_data_y_st <= ply_y && ply_y <= app.map_emy_data_y_ed) {
 				result = (int)app.map_emy_data[emx][emy];
 			}
 		}
@@ -679,13 +678,11 @@ public partial class gameSystem {
 	private int fixmul(gameSystem.GameLib app, long x, long y) {
 		// 16.16 fixed point: 1.5 (0x18000) times 2.0 (0x20000) gives 0x30000, which is 3.0. The
 		// high bits are lost in the int cast.
-		long num = x * y;
-		return (int)(num >> 16);
+		return (int)(x * y >> 16);
 	}
 	private int fixdiv(gameSystem.GameLib app, long x, long y) {
 		// 16.16 division: 0x30000 / 0x20000 gives 0x18000. A y of 0 throws DivideByZeroException.
-		long num = x << 16;
-		return (int)(num / y);
+		return (int)((x << 16) / y);
 	}
 	private void j_drawString(gameSystem.GameLib app, string str, int x, int y, int flg) {
 		if((flg & 1) != 0) {
@@ -703,13 +700,13 @@ public partial class gameSystem {
 	private void drawString_sub_font(gameSystem.GameLib app, string str, int x, int y, int type, int f_size) {
 		// Scales the font by f_size percent, rounding up: 20 at 75 gives 15. The previous size is
 		// restored after drawing.
-		int num = this.setFont(0, (this.font_size * f_size + 99) / 100);
+		int old_size = this.setFont(0, (this.font_size * f_size + 99) / 100);
 		if(!japan) {
 			int num2 = this.setFont(0, 999);
 			y += (num2 + 9) / 10;
 		}
 		this.drawString_sub(app, str, x, y, type);
-		this.setFont(0, num);
+		this.setFont(0, old_size);
 	}
 	private void drawString_sub(gameSystem.GameLib app, string str, int x, int y, int type) {
 		int flg = 0;
@@ -781,9 +778,9 @@ public partial class gameSystem {
 		if(idx >= 256) {
 			return;
 		}
-		int num = idx % app.map_cel_line_x * app.map_cel_size;
-		int num2 = idx / app.map_cel_line_x * app.map_cel_size;
-		this.drawAtPointMapBuff_Write(this.shared_data.map_write_texture, x, y, num, num2, app.map_cel_size, app.map_cel_size, 1);
+		int src_x = idx % app.map_cel_line_x * app.map_cel_size;
+		int src_y = idx / app.map_cel_line_x * app.map_cel_size;
+		this.drawAtPointMapBuff_Write(this.shared_data.map_write_texture, x, y, src_x, src_y, app.map_cel_size, app.map_cel_size, 1);
 	}
 	private void _drawImageNum(gameSystem.GameLib app, int idx, int x, int y) {
 		this.java__drawImageNum(idx, x, y);
@@ -804,11 +801,11 @@ public partial class gameSystem {
 		}
 	}
 	private void fillRectPoly(int x, int y, int z, int wh, int ht, int color, int flg) {
-		int[] array = new int[]
+		int[] col_one = new int[]
 		{
 			color
 		};
-		this.drawPoly_col(x, y, wh, ht, 0, array, array.Length, flg);
+		this.drawPoly_col(x, y, wh, ht, 0, col_one, col_one.Length, flg);
 	}
 	private void fillTriangleHalf(gameSystem.GameLib app, int x1, int y1, int x2, int y2, int x3, int y3, int z, int color) {
 		if(this.shared_data.alpha_mode == 0) {
@@ -822,11 +819,11 @@ public partial class gameSystem {
 		}
 	}
 	private void fillTrianglePoly(int x1, int y1, int x2, int y2, int x3, int y3, int z, int color, int flg) {
-		int[] array = new int[]
+		int[] col_one = new int[]
 		{
 			color
 		};
-		int[] array2 = new int[]
+		int[] pos_tbl = new int[]
 		{
 			x1,
 			y1,
@@ -835,7 +832,7 @@ public partial class gameSystem {
 			x3,
 			y3
 		};
-		this.drawTriangle_col(array2, array2.Length, 0, array, array.Length, flg);
+		this.drawTriangle_col(pos_tbl, pos_tbl.Length, 0, col_one, col_one.Length, flg);
 	}
 	private void drawLinePoly(int x, int y, int x2, int y2, int z, int color, int flg) {
 		// The colour is packed as 0xRRGGBB.
@@ -846,48 +843,48 @@ public partial class gameSystem {
 		// Draws 18-degree chords from i to i+18 for each i up to angle_max. A range of 0 to 342
 		// closes a full circle in 20 chords.
 		for(int i = fast_angle; i <= angle_max; i += 18) {
-			int num = i + 18;
+			int next_angle = i + 18;
 			// cos_get and sin_get are scaled by 65536, and dividing brings them back to pixels.
-			int num2 = (int)(this.cos_get(i) * (long)rx / 65536L);
-			int num3 = (int)(this.sin_get(i) * (long)ry / 65536L);
-			int num4 = (int)(this.cos_get(num) * (long)rx / 65536L);
-			int num5 = (int)(this.sin_get(num) * (long)ry / 65536L);
-			this.drawLinePoly(num2 + cen_x, num3 + cen_y, num4 + cen_x, num5 + cen_y, z, color, flg);
+			int x1 = (int)(this.cos_get(i) * (long)rx / 65536L);
+			int y1 = (int)(this.sin_get(i) * (long)ry / 65536L);
+			int x2 = (int)(this.cos_get(next_angle) * (long)rx / 65536L);
+			int y2 = (int)(this.sin_get(next_angle) * (long)ry / 65536L);
+			this.drawLinePoly(x1 + cen_x, y1 + cen_y, x2 + cen_x, y2 + cen_y, z, color, flg);
 		}
 	}
 	private void fillCirclePoly2(int rx, int ry, int cen_x, int cen_y, int z, int col, int col2, float fast_angle, float angle_max, int flg) {
-		int num = (col >> 16) & 255;
-		int num2 = (col >> 8) & 255;
-		int num3 = col & 255;
-		int num4 = (col2 >> 16) & 255;
-		int num5 = (col2 >> 8) & 255;
-		int num6 = col2 & 255;
+		int r1 = (col >> 16) & 255;
+		int g1 = (col >> 8) & 255;
+		int b1 = col & 255;
+		int r2 = (col2 >> 16) & 255;
+		int g2 = (col2 >> 8) & 255;
+		int b2 = col2 & 255;
 		// Both ends are shifted back by 90 degrees before the sweep.
 		fast_angle -= 90f;
 		angle_max -= 90f;
 		// The arc is split into 20 wedges, and the colour moves linearly from col toward col2 by
 		// step / 20. Angles are truncated to whole degrees.
-		float num7 = (angle_max - fast_angle) / 20f;
-		if(num7 <= 0f) {
+		float ang_step = (angle_max - fast_angle) / 20f;
+		if(ang_step <= 0f) {
 			return;
 		}
-		float num8 = fast_angle;
-		int num9 = 0;
-		while(num8 <= angle_max) {
-			float num10 = num8 + num7;
-			if(num10 > angle_max) {
-				num10 = angle_max;
+		float ang = fast_angle;
+		int step = 0;
+		while(ang <= angle_max) {
+			float next_angle = ang + ang_step;
+			if(next_angle > angle_max) {
+				next_angle = angle_max;
 			}
-			int num11 = num + (num4 - num) * num9 / 20;
-			int num12 = num2 + (num5 - num2) * num9 / 20;
-			int num13 = num3 + (num6 - num3) * num9 / 20;
-			int x = (int)(this.cos_get((int)num8) * (long)rx / 65536L);
-			int y = (int)(this.sin_get((int)num8) * (long)ry / 65536L);
-			int x2 = (int)(this.cos_get((int)num10) * (long)rx / 65536L);
-			int y2 = (int)(this.sin_get((int)num10) * (long)ry / 65536L);
-			this.fillTrianglePoly(x + cen_x, y + cen_y, x2 + cen_x, y2 + cen_y, cen_x, cen_y, z, (num11 << 16) + (num12 << 8) + num13, flg);
-			num8 += num7;
-			num9++;
+			int red = r1 + (r2 - r1) * step / 20;
+			int green = g1 + (g2 - g1) * step / 20;
+			int blue = b1 + (b2 - b1) * step / 20;
+			int x = (int)(this.cos_get((int)ang) * (long)rx / 65536L);
+			int y = (int)(this.sin_get((int)ang) * (long)ry / 65536L);
+			int x2 = (int)(this.cos_get((int)next_angle) * (long)rx / 65536L);
+			int y2 = (int)(this.sin_get((int)next_angle) * (long)ry / 65536L);
+			this.fillTrianglePoly(x + cen_x, y + cen_y, x2 + cen_x, y2 + cen_y, cen_x, cen_y, z, (red << 16) + (green << 8) + blue, flg);
+			ang += ang_step;
+			step++;
 		}
 	}
 	private void __setColor(gameSystem.GameLib app, int col) {
