@@ -10,17 +10,17 @@ public partial class gameSystem
     private short[] tbox_data = { -1 };
     private int getItemIconSize()
     {
-        gameSystem.GameLib a = this.gameLibWork;
-        int b = 0;
-        if (a.scr_hensu[479] == 0)
+        gameSystem.GameLib app = this.gameLibWork;
+        int size = 0;
+        if (app.scr_hensu[479] == 0)
         {
-            b = 45;
+            size = 45;
         }
         else
         {
-            b = 40;
+            size = 40;
         }
-        return b;
+        return size;
     }
     /// <summary>
     /// When the party count is 1, moves the first member found in scr_hensu[1211..1216] into slot
@@ -55,20 +55,20 @@ public partial class gameSystem
     /// </summary>
     private void flg_hen_rnd_set(gameSystem.GameLib app, int typ, int ridx, int rmax, int rnot)
     {
-        int num = 0;
-        int num2 = 0;
+        int val = 0;
+        int bad_idx = 0;
         if (typ == 0)
         {
             if (ridx < 0 || ridx >= 7000)
             {
-                num2 = 1;
+                bad_idx = 1;
             }
         }
         else if (ridx < 0 || ridx >= 6000)
         {
-            num2 = 1;
+            bad_idx = 1;
         }
-        if (num2 == 0)
+        if (bad_idx == 0)
         {
             if (rmax <= 0)
             {
@@ -96,16 +96,16 @@ public partial class gameSystem
             }
             do
             {
-                num = this.srnd(app) % rmax;
+                val = this.srnd(app) % rmax;
             }
-            while (num == rnot);
+            while (val == rnot);
             if (typ == 0)
             {
-                app.scr_flg[ridx] = (sbyte)num;
+                app.scr_flg[ridx] = (sbyte)val;
             }
             else
             {
-                app.scr_hensu[ridx] = (short)num;
+                app.scr_hensu[ridx] = (short)val;
             }
         }
     }
@@ -166,84 +166,83 @@ public partial class gameSystem
     /// </summary>
     private void msg_cmd_get(gameSystem.GameLib app, string str, int idx, string end)
     {
-        string text;
-        int num2 = idx;
+        string prefix;
+        int fld_st = idx;
         // str_end_cod stays '\0' and msg_num_cnt stays 0 when no end character is found, so a
         // caller can tell that nothing was read. Without an '=', msg_cmd_str keeps its previous
         // value.
         app.str_end_cod = '\0';
         app.msg_num_cnt = 0;
-        char c = '\0';
+        char eq_flg = '\0';
         int length = str.Length;
-        string text2 = str;
         while (idx < length)
         {
-            char c2 = text2[idx];
-            if (c2 == '=')
+            char ch = str[idx];
+            if (ch == '=')
             {
-                if ((int)c != 0)
+                if ((int)eq_flg != 0)
                 {
                     return;
                 }
-                app.msg_cmd_str = str.Substring(num2, idx - num2);
-                num2 = idx + 1;
-                c = '\u0001';
+                app.msg_cmd_str = str.Substring(fld_st, idx - fld_st);
+                fld_st = idx + 1;
+                eq_flg = '\u0001';
             }
-            int length2 = end.Length;
-            for (int i = 0; i < length2; i++)
+            int end_len = end.Length;
+            for (int i = 0; i < end_len; i++)
             {
-                if ((int)c2 == (int)end[i])
+                if ((int)ch == (int)end[i])
                 {
-                    text = num2 + 2 <= length ? str.Substring(num2, 2) : string.Empty;
-                    int num3;
-                    if (text == "0x")
+                    prefix = fld_st + 2 <= length ? str.Substring(fld_st, 2) : string.Empty;
+                    int val;
+                    if (prefix == "0x")
                     {
-                        num3 = 0;
+                        val = 0;
                         // The loop starts on the "0x" prefix itself. '0' and 'x' count as zero
                         // digits, so they only add leading zeros and "0x1F" still gives 31. Any
                         // other non-hex character is also read as a 0 digit.
-                        for (int j = num2; j < idx; j++)
+                        for (int j = fld_st; j < idx; j++)
                         {
-                            char c3 = text2[j];
-                            int num4 = 0;
-                            if (c3 >= '0' && c3 <= '9')
+                            char digit_ch = str[j];
+                            int digit = 0;
+                            if (digit_ch >= '0' && digit_ch <= '9')
                             {
-                                num4 = (int)(c3 - '0');
+                                digit = (int)(digit_ch - '0');
                             }
-                            else if (c3 >= 'A' && c3 <= 'F')
+                            else if (digit_ch >= 'A' && digit_ch <= 'F')
                             {
-                                num4 = (int)(c3 - 'A' + '\n');
+                                digit = (int)(digit_ch - 'A' + '\n');
                             }
-                            else if (c3 >= 'a' && c3 <= 'f')
+                            else if (digit_ch >= 'a' && digit_ch <= 'f')
                             {
-                                num4 = (int)(c3 - 'a' + '\n');
+                                digit = (int)(digit_ch - 'a' + '\n');
                             }
-                            num3 *= 16;
-                            num3 += num4;
+                            val *= 16;
+                            val += digit;
                         }
                     }
                     else
                     {
                         try
                         {
-                            num3 = int.Parse(str.Substring(num2, idx - num2));
+                            val = int.Parse(str.Substring(fld_st, idx - fld_st));
                         }
                         catch (Exception)
                         {
                             // A decimal field that int.Parse rejects, an empty one for instance,
                             // is stored as 0.
-                            num3 = 0;
+                            val = 0;
                         }
                     }
                     app.str_num_idx = idx + 1;
-                    app.str_end_cod = c2;
-                    app.msg_num[(int)app.msg_num_cnt] = num3;
+                    app.str_end_cod = ch;
+                    app.msg_num[(int)app.msg_num_cnt] = val;
                     app.msg_num_cnt++;
-                    if (c2 != ',')
+                    if (ch != ',')
                     {
                         return;
                     }
-                    num2 = idx + 1;
+                    fld_st = idx + 1;
                 }
             }
             idx++;
@@ -257,19 +256,18 @@ public partial class gameSystem
     /// </summary>
     private int str_num_get(gameSystem.GameLib app, string str, int idx, string end, int def_ret = 0)
     {
-        string text;
-        string empty = string.Empty;
+        string prefix;
         int length = str.Length;
-        int length2 = end.Length;
+        int end_len = end.Length;
         if (idx < length && str[idx] == '+')
         {
             idx++;
         }
-        int num3;
-        // num4 is taken before the apostrophe is skipped, so the hex loop also reads the
+        int val;
+        // fld_st is taken before the apostrophe is skipped, so the hex loop also reads the
         // apostrophe. As a non-digit it adds a leading zero and leaves the value unchanged, e.g.
         // "'1F," gives 31.
-        int num4 = idx;
+        int fld_st = idx;
         app.str_end_cod = '\0';
         int num5 = 0;
         app.str_num_dec = 0;
@@ -279,54 +277,53 @@ public partial class gameSystem
             app.str_num_car = 16;
             idx++;
         }
-        empty = str;
         for (int i = idx; i < length; i++)
         {
-            char c = empty[i];
-            for (int j = 0; j < length2; j++)
+            char ch = str[i];
+            for (int j = 0; j < end_len; j++)
             {
-                if (c == end[j] || c == '.')
+                if (ch == end[j] || ch == '.')
                 {
-                    text = num4 + 2 <= length ? str.Substring(num4, 2) : string.Empty;
-                    if (text == "0x" || app.str_num_car == 16)
+                    prefix = fld_st + 2 <= length ? str.Substring(fld_st, 2) : string.Empty;
+                    if (prefix == "0x" || app.str_num_car == 16)
                     {
                         app.str_num_car = 16;
-                        num3 = 0;
-                        for (int k = num4; k < i; k++)
+                        val = 0;
+                        for (int k = fld_st; k < i; k++)
                         {
-                            char c2 = empty[k];
-                            int num6 = 0;
-                            if (c2 >= '0' && c2 <= '9')
+                            char digit_ch = str[k];
+                            int digit = 0;
+                            if (digit_ch >= '0' && digit_ch <= '9')
                             {
-                                num6 = (int)(c2 - '0');
+                                digit = (int)(digit_ch - '0');
                             }
-                            else if (c2 >= 'A' && c2 <= 'F')
+                            else if (digit_ch >= 'A' && digit_ch <= 'F')
                             {
-                                num6 = (int)(c2 - 'A' + '\n');
+                                digit = (int)(digit_ch - 'A' + '\n');
                             }
-                            else if (c2 >= 'a' && c2 <= 'f')
+                            else if (digit_ch >= 'a' && digit_ch <= 'f')
                             {
-                                num6 = (int)(c2 - 'a' + '\n');
+                                digit = (int)(digit_ch - 'a' + '\n');
                             }
-                            num3 *= 16;
-                            num3 += num6;
+                            val *= 16;
+                            val += digit;
                         }
                     }
                     else
                     {
                         try
                         {
-                            num3 = int.Parse(str.Substring(num4, i - num4));
+                            val = int.Parse(str.Substring(fld_st, i - fld_st));
                         }
                         catch (Exception)
                         {
-                            num3 = def_ret;
+                            val = def_ret;
                         }
                     }
-                    if (c == '.')
+                    if (ch == '.')
                     {
-                        num5 = num3;
-                        num4 = i + 1;
+                        num5 = val;
+                        fld_st = i + 1;
                         app.str_num_dec = 1;
                         // This break only leaves the end-character loop; the scan goes on to read
                         // the fraction.
@@ -334,13 +331,13 @@ public partial class gameSystem
                     }
                     if (app.str_num_dec != 0)
                     {
-                        app.str_num_dec = num3;
-                        num3 = num5;
+                        app.str_num_dec = val;
+                        val = num5;
                         num5 = app.str_num_car;
                         // The fraction's digit count sets the divisor: str_num_car ends as the
                         // base raised to that count. For example, "12.05," returns 12 with
                         // str_num_dec 5 and str_num_car 100, meaning 12 + 5/100.
-                        for (int k = num4 + 1; k < i; k++)
+                        for (int k = fld_st + 1; k < i; k++)
                         {
                             num5 *= app.str_num_car;
                         }
@@ -349,8 +346,8 @@ public partial class gameSystem
                     // str_num_idx points just past the terminator so the next call can continue
                     // from there.
                     app.str_num_idx = i + 1;
-                    app.str_end_cod = c;
-                    return num3;
+                    app.str_end_cod = ch;
+                    return val;
                 }
             }
         }
@@ -363,8 +360,8 @@ public partial class gameSystem
     {
         // Flag 1 requests centered drawing in every branch below. Flag 8 is only passed by the
         // bold 0 branch.
-        int num = 4;
-        int num2 = 0;
+        int huti_type = 4;
+        int type = 0;
         // Counted before the wait check, so text skipped under waits 4 and 8 still adds to
         // all_msg_put_cnt.
         all_msg_put_cnt += str.Length;
@@ -376,11 +373,7 @@ public partial class gameSystem
         {
             if (app.scr_keep_msg_line[(int)app.scr_keep_msg_idx2] >= app.now_scr_msg[(int)app.scr_keep_msg_idx2].Length)
             {
-                string[] expr_100_cp_0 = app.now_scr_msg;
-                string[] expr_100_cp_1 = expr_100_cp_0;
-                short expr_107_cp_0 = app.scr_keep_msg_idx2;
-                int expr_107_cp_1 = (int)expr_107_cp_0;
-                expr_100_cp_0[(int)expr_107_cp_0] = expr_100_cp_1[expr_107_cp_1] + str;
+                app.now_scr_msg[(int)app.scr_keep_msg_idx2] += str;
             }
             app.scr_keep_msg_line[(int)app.scr_keep_msg_idx2] += str.Length;
         }
@@ -398,7 +391,7 @@ public partial class gameSystem
             this.__setColor(app, this.col_tbl[col]);
             if (col != 0 && col < 10)
             {
-                num2 |= 8;
+                type |= 8;
             }
         }
         else
@@ -415,11 +408,11 @@ public partial class gameSystem
             }
             if (cen != 0)
             {
-                this.drawString_sub(app, str, x, y, num2 | 1);
+                this.drawString_sub(app, str, x, y, type | 1);
             }
             else
             {
-                this.drawString_sub(app, str, x, y, num2);
+                this.drawString_sub(app, str, x, y, type);
             }
         }
         else if (bold == 2 || bold == 3 || bold == 4 || bold == 5 || bold == 6)
@@ -435,7 +428,7 @@ public partial class gameSystem
                     this.__setColor(app, 16776960);
                 }
                 this.setHutiColor(app, 0);
-                num = 4;
+                huti_type = 4;
             }
             else if (bold == 5)
             {
@@ -454,11 +447,11 @@ public partial class gameSystem
             }
             if (cen != 0)
             {
-                this.drawString_sub(app, str, x, y, num | 1);
+                this.drawString_sub(app, str, x, y, huti_type | 1);
             }
             else
             {
-                this.drawString_sub(app, str, x, y, num);
+                this.drawString_sub(app, str, x, y, huti_type);
             }
         }
         else if (cen != 0)
@@ -482,32 +475,32 @@ public partial class gameSystem
         app.eveChrCnt = (short)(app.makFlgCnt + this.itemNumTbxTblMax);
         for (int i = 0; i < (int)app.eveChrCnt; i++)
         {
-            int num = (int)app.makFlgIdx[i];
-            short num2 = (short)i;
-            if ((app.gchr_flg[(int)num2] & 1) != 0)
+            int rec = (int)app.makFlgIdx[i];
+            short slot = (short)i;
+            if ((app.gchr_flg[(int)slot] & 1) != 0)
             {
-                if (num == 0 && i < (int)app.makFlgCnt)
+                if (rec == 0 && i < (int)app.makFlgCnt)
                 {
-                    app.gchr_flg[(int)num2] = 0;
-                    this.set_hit_atr(app, (short)((int)app.gchr_old_x[(int)num2]), (short)((int)app.gchr_old_y[(int)num2]), (int)app.gchr_atr_size_x[(int)num2], (int)app.gchr_atr_size_y[(int)num2], false);
+                    app.gchr_flg[(int)slot] = 0;
+                    this.set_hit_atr(app, (short)((int)app.gchr_old_x[(int)slot]), (short)((int)app.gchr_old_y[(int)slot]), (int)app.gchr_atr_size_x[(int)slot], (int)app.gchr_atr_size_y[(int)slot], false);
                     app.map_rewrite_flg = 1;
-                    if (app.gchr_char_type[(int)num2] == 12)
+                    if (app.gchr_char_type[(int)slot] == 12)
                     {
-                        this.mini_map_point_set(app, (int)app.gchr_x[(int)num2], (int)app.gchr_y[(int)num2], (int)app.gchr_atr_size_x[(int)num2], (int)app.gchr_atr_size_y[(int)num2], 1);
+                        this.mini_map_point_set(app, (int)app.gchr_x[(int)slot], (int)app.gchr_y[(int)slot], (int)app.gchr_atr_size_x[(int)slot], (int)app.gchr_atr_size_y[(int)slot], 1);
                     }
-                    if (app.gchr_move_type[(int)num2] == 5)
+                    if (app.gchr_move_type[(int)slot] == 5)
                     {
-                        this.kotei_flo_free(app, num2);
+                        this.kotei_flo_free(app, slot);
                     }
                 }
             }
-            else if (num != 0)
+            else if (rec != 0)
             {
                 // Byte +3 holds two 4-bit fields. The mask keeps both in 0..15 even though the
                 // sbyte shift keeps the sign, e.g. 0xA7 gives 10 and 7. Byte +14 is passed ahead
                 // of byte +13.
-                sbyte b = (sbyte)this.get_byte_code(app, num + 3);
-                this.gchr_Chara(app, i, (short)this.get_byte_code(app, num + 4), (short)this.get_byte_code(app, num + 5), (sbyte)this.get_byte_code(app, num + 1), (sbyte)this.get_byte_code(app, num + 2), (sbyte)((int)(b >> 4) & 15), (sbyte)(b & 15), (short)this.get_byte_code(app, num + 6), (short)this.get_byte_code(app, num + 7), (short)this.get_byte_code(app, num + 8), (short)this.get_byte_code(app, num + 9), (short)this.get_byte_code(app, num + 10), (sbyte)this.get_byte_code(app, num + 11), (sbyte)this.get_byte_code(app, num + 12), (sbyte)this.get_byte_code(app, num + 14), (short)this.get_byte_code(app, num + 13), (sbyte)this.get_byte_code(app, num + 15));
+                sbyte b = (sbyte)this.get_byte_code(app, rec + 3);
+                this.gchr_Chara(app, i, (short)this.get_byte_code(app, rec + 4), (short)this.get_byte_code(app, rec + 5), (sbyte)this.get_byte_code(app, rec + 1), (sbyte)this.get_byte_code(app, rec + 2), (sbyte)((int)(b >> 4) & 15), (sbyte)(b & 15), (short)this.get_byte_code(app, rec + 6), (short)this.get_byte_code(app, rec + 7), (short)this.get_byte_code(app, rec + 8), (short)this.get_byte_code(app, rec + 9), (short)this.get_byte_code(app, rec + 10), (sbyte)this.get_byte_code(app, rec + 11), (sbyte)this.get_byte_code(app, rec + 12), (sbyte)this.get_byte_code(app, rec + 14), (short)this.get_byte_code(app, rec + 13), (sbyte)this.get_byte_code(app, rec + 15));
             }
         }
         app.con_mst_flg = 0;
@@ -535,56 +528,56 @@ public partial class gameSystem
     /// </summary>
     private void tbox_chr_make(gameSystem.GameLib app)
     {
-        int num = 0;
-        int num2 = (int)app.scr_hensu[460];
-        int num3 = 0;
+        int box_cnt = 0;
+        int scene_no = (int)app.scr_hensu[460];
+        int made_cnt = 0;
         int num4 = (int)app.makFlgCnt;
-        int num5 = 0;
-        int num7 = 0;
-        while (num5 < this.tbox_data.Length && (int)this.tbox_data[num5] != -1)
+        int rec_idx = 0;
+        int rec_no = 0;
+        while (rec_idx < this.tbox_data.Length && (int)this.tbox_data[rec_idx] != -1)
         {
-            int num8 = (int)this.tbox_data[num5];
-            int num9 = (int)this.tbox_data[num5 + 1];
-            int num10 = (int)this.tbox_data[num5 + 2];
-            int num11 = (int)this.tbox_data[num5 + 3];
-            int num12 = (int)this.tbox_data[num5 + 4];
-            int num13 = (int)this.tbox_data[num5 + 5];
+            int rec_scene = (int)this.tbox_data[rec_idx];
+            int box_x = (int)this.tbox_data[rec_idx + 1];
+            int box_y = (int)this.tbox_data[rec_idx + 2];
+            int item = (int)this.tbox_data[rec_idx + 3];
+            int num12 = (int)this.tbox_data[rec_idx + 4];
+            int num13 = (int)this.tbox_data[rec_idx + 5];
             /** Response: set up treasure chests in a scene. 
-             * num8: Scene number
-             * num9: x of treasure box
-             * num10: y of treasure box
-             * num11: Item number of the box
+             * rec_scene: Scene number
+             * box_x: x of treasure box
+             * box_y: y of treasure box
+             * item: Item number of the box
              * **/
-            if (num2 == num8)
+            if (scene_no == rec_scene)
             {
-                int num14 = (int)app.eveChrCnt;
-                this.gchr_Chara(app, app.eveChrCnt, (short)num9, (short)num10, 110, (sbyte)3, (sbyte)8, (sbyte)1, (short)num7, (short)0, (short)num13, (short)0, (short)0, (sbyte)0, (sbyte)0, (sbyte)0, (short)0, (sbyte)0);
+                int slot = (int)app.eveChrCnt;
+                this.gchr_Chara(app, app.eveChrCnt, (short)box_x, (short)box_y, 110, (sbyte)3, (sbyte)8, (sbyte)1, (short)rec_no, (short)0, (short)num13, (short)0, (short)0, (sbyte)0, (sbyte)0, (sbyte)0, (short)0, (sbyte)0);
                 // itemNumTbxTbl and itemNumTbxTblMax are indexed by box order within the scene,
                 // not by record number.
-                this.itemNumTbxTbl[num] = num11;
-                gameSystem.ItemTbxPicChangeTbl itemTbxPicChangeTbl = this.getClassItemTbxPicChangeTbl(app, num, -1);
-                num++;
-                this.itemNumTbxTblMax = num;
+                this.itemNumTbxTbl[box_cnt] = item;
+                gameSystem.ItemTbxPicChangeTbl itemTbxPicChangeTbl = this.getClassItemTbxPicChangeTbl(app, box_cnt, -1);
+                box_cnt++;
+                this.itemNumTbxTblMax = box_cnt;
                 // When a picture change entry exists, the image shows whether this box index was
                 // already opened in this scene.
                 if (itemTbxPicChangeTbl != null)
                 {
-                    if (this.tbox_open_chk(app, (int)app.scr_hensu[460], num - 1) != 0)
+                    if (this.tbox_open_chk(app, (int)app.scr_hensu[460], box_cnt - 1) != 0)
                     {
-                        app.gchr_image_num[num14] = (short)itemTbxPicChangeTbl.picOp;
+                        app.gchr_image_num[slot] = (short)itemTbxPicChangeTbl.picOp;
                     }
                     else
                     {
-                        app.gchr_image_num[num14] = (short)itemTbxPicChangeTbl.picCl;
+                        app.gchr_image_num[slot] = (short)itemTbxPicChangeTbl.picCl;
                     }
                 }
                 app.eveChrCnt += 1;
-                num3++;
+                made_cnt++;
             }
-            num5 += 14;
-            // num7 counts every record, matched or not, so it is the record number passed to
+            rec_idx += 14;
+            // rec_no counts every record, matched or not, so it is the record number passed to
             // gchr_Chara. Scr_event_go_chk_sub finds that record again at gchr_para1 * 14.
-            num7++;
+            rec_no++;
         }
     }
     /// <summary>
@@ -596,10 +589,10 @@ public partial class gameSystem
         app.worp_chr_cnt = app.makWorpCnt;
         for (int i = 0; i < (int)app.worp_chr_cnt; i++)
         {
-            int num = (int)app.makWorpIdx[i];
+            int rec = (int)app.makWorpIdx[i];
             if (app.worp_flg[i] != 0)
             {
-                if (num == 0)
+                if (rec == 0)
                 {
                     app.worp_flg[i] = 0;
                     this.mini_map_point_set(app, (int)app.worp_x[i], (int)app.worp_y[i], (int)app.worp_atr_size_x[i], (int)app.worp_atr_size_y[i], 1);
@@ -610,53 +603,53 @@ public partial class gameSystem
                     }
                 }
             }
-            else if (num != 0)
+            else if (rec != 0)
             {
-                int val = this.get_byte_code(app, num + 4);
-                int val2 = this.get_byte_code(app, num + 5);
+                int cel_x = this.get_byte_code(app, rec + 4);
+                int cel_y = this.get_byte_code(app, rec + 5);
                 app.worp_flg[i] = 1;
-                app.worp_x[i] = (short)(val * 60);
-                app.worp_y[i] = (short)(val2 * 60);
-                app.worp_image_num[i] = (sbyte)this.get_byte_code(app, num + 1);
-                app.worp_muki[i] = (sbyte)this.get_byte_code(app, num + 2);
+                app.worp_x[i] = (short)(cel_x * 60);
+                app.worp_y[i] = (short)(cel_y * 60);
+                app.worp_image_num[i] = (sbyte)this.get_byte_code(app, rec + 1);
+                app.worp_muki[i] = (sbyte)this.get_byte_code(app, rec + 2);
                 // Height is the low 4 bits of the map height at the warp's cell.
-                app.worp_height[i] = (sbyte)(app.map_dat_height[val][val2] & 15);
+                app.worp_height[i] = (sbyte)(app.map_dat_height[cel_x][cel_y] & 15);
                 // A size byte above 50 means (byte - 50) cells plus a half-cell shift of 30 in the
                 // position, e.g. 52 gives width 120 with x moved by 30.
-                if (this.get_byte_code(app, num + 6) > 50)
+                if (this.get_byte_code(app, rec + 6) > 50)
                 {
-                    app.worp_atr_size_x[i] = (short)((this.get_byte_code(app, num + 6) - 50) * 60);
+                    app.worp_atr_size_x[i] = (short)((this.get_byte_code(app, rec + 6) - 50) * 60);
                     app.worp_x[i] += (short)30;
                 }
                 else
                 {
-                    app.worp_atr_size_x[i] = (short)(this.get_byte_code(app, num + 6) * 60);
+                    app.worp_atr_size_x[i] = (short)(this.get_byte_code(app, rec + 6) * 60);
                 }
-                if (this.get_byte_code(app, num + 7) > 50)
+                if (this.get_byte_code(app, rec + 7) > 50)
                 {
-                    app.worp_atr_size_y[i] = (short)((this.get_byte_code(app, num + 7) - 50) * 60);
+                    app.worp_atr_size_y[i] = (short)((this.get_byte_code(app, rec + 7) - 50) * 60);
                     app.worp_y[i] += (short)30;
                 }
                 else
                 {
-                    app.worp_atr_size_y[i] = (short)(this.get_byte_code(app, num + 7) * 60);
+                    app.worp_atr_size_y[i] = (short)(this.get_byte_code(app, rec + 7) * 60);
                 }
                 // Destination offsets round down to multiples of 15 and clamp at 0, e.g. 37
                 // becomes 30.
-                int num2 = this.get_byte_code(app, num + 12) / 15 * 15;
-                int num3 = this.get_byte_code(app, num + 13) / 15 * 15;
-                if (num2 < 0)
+                int ofs_x = this.get_byte_code(app, rec + 12) / 15 * 15;
+                int ofs_y = this.get_byte_code(app, rec + 13) / 15 * 15;
+                if (ofs_x < 0)
                 {
-                    num2 = 0;
+                    ofs_x = 0;
                 }
-                if (num3 < 0)
+                if (ofs_y < 0)
                 {
-                    num3 = 0;
+                    ofs_y = 0;
                 }
-                app.worp_para[i][0] = this.get_byte_code(app, num + 8) * 60 + num2;
-                app.worp_para[i][1] = this.get_byte_code(app, num + 9) * 60 + num3;
-                app.worp_para[i][2] = (int)((sbyte)this.get_byte_code(app, num + 10));
-                app.worp_para[i][3] = (int)((sbyte)this.get_byte_code(app, num + 11));
+                app.worp_para[i][0] = this.get_byte_code(app, rec + 8) * 60 + ofs_x;
+                app.worp_para[i][1] = this.get_byte_code(app, rec + 9) * 60 + ofs_y;
+                app.worp_para[i][2] = (int)((sbyte)this.get_byte_code(app, rec + 10));
+                app.worp_para[i][3] = (int)((sbyte)this.get_byte_code(app, rec + 11));
                 // A fourth parameter of -49 marks a warp that uses only three parameters.
                 if (app.worp_para[i][3] == -49)
                 {
@@ -666,8 +659,8 @@ public partial class gameSystem
                 {
                     app.worp_para_cnt[i] = 4;
                 }
-                app.worp_map_name[i] = (sbyte)this.get_byte_code(app, num + 14);
-                app.worp_bit_num[i] = (sbyte)this.get_byte_code(app, num + 15);
+                app.worp_map_name[i] = (sbyte)this.get_byte_code(app, rec + 14);
+                app.worp_bit_num[i] = (sbyte)this.get_byte_code(app, rec + 15);
                 if (app.worp_bit_num[i] != 0)
                 {
                     this.mini_map_point_set(app, (int)app.worp_x[i], (int)app.worp_y[i], (int)app.worp_atr_size_x[i], (int)app.worp_atr_size_y[i], 2);
@@ -680,43 +673,43 @@ public partial class gameSystem
         // call because worp_chr_cnt restarts from makWorpCnt above.
         if (app.map_worp_make_flg == 0)
         {
-            int num4 = (int)app.worp_chr_cnt;
-            int num = 0;
-            while (num < (int)app.map_worp_cnt)
+            int slot = (int)app.worp_chr_cnt;
+            int wi = 0;
+            while (wi < (int)app.map_worp_cnt)
             {
-                app.worp_flg[num4] = 8;
+                app.worp_flg[slot] = 8;
                 // Map warp coordinates are masked to unsigned bytes and scaled by map_cel_size,
                 // while sizes are scaled by 60.
-                app.worp_x[num4] = (short)(((int)app.map_worp[num][0] & 255) * app.map_cel_size);
-                app.worp_y[num4] = (short)(((int)app.map_worp[num][1] & 255) * app.map_cel_size);
-                app.worp_image_num[num4] = 0;
-                app.worp_muki[num4] = (sbyte)app.map_worp[num][2];
-                app.worp_height[num4] = app.map_worp[num][5];
-                app.worp_atr_size_x[num4] = (short)(app.map_worp[num][3] * 60);
-                app.worp_atr_size_y[num4] = (short)(app.map_worp[num][4] * 60);
+                app.worp_x[slot] = (short)(((int)app.map_worp[wi][0] & 255) * app.map_cel_size);
+                app.worp_y[slot] = (short)(((int)app.map_worp[wi][1] & 255) * app.map_cel_size);
+                app.worp_image_num[slot] = 0;
+                app.worp_muki[slot] = (sbyte)app.map_worp[wi][2];
+                app.worp_height[slot] = app.map_worp[wi][5];
+                app.worp_atr_size_x[slot] = (short)(app.map_worp[wi][3] * 60);
+                app.worp_atr_size_y[slot] = (short)(app.map_worp[wi][4] * 60);
                 // Centers the destination inside a target area of that many cells as (size - 1) *
                 // 60 / 2, e.g. 3 cells give 60; sizes 0 and 1 give 0.
-                int num2 = (app.map_worp[num][9] - 1) * 60 / 2;
-                int num3 = (app.map_worp[num][10] - 1) * 60 / 2;
-                if (num2 < 0)
+                int ofs_x = (app.map_worp[wi][9] - 1) * 60 / 2;
+                int ofs_y = (app.map_worp[wi][10] - 1) * 60 / 2;
+                if (ofs_x < 0)
                 {
-                    num2 = 0;
+                    ofs_x = 0;
                 }
-                if (num3 < 0)
+                if (ofs_y < 0)
                 {
-                    num3 = 0;
+                    ofs_y = 0;
                 }
-                app.worp_para[num4][0] = ((int)app.map_worp[num][6] & 255) * app.map_cel_size + num2;
-                app.worp_para[num4][1] = ((int)app.map_worp[num][7] & 255) * app.map_cel_size + num3;
-                app.worp_para[num4][2] = (int)((sbyte)app.map_worp[num][8]);
-                app.worp_para_cnt[num4] = 3;
-                app.worp_map_name[num4] = 0;
-                app.worp_bit_num[num4] = 0;
-                app.worp_target_atr_size_x[num4] = (short)(app.map_worp[num][9] * 60);
-                app.worp_target_atr_size_y[num4] = (short)(app.map_worp[num][10] * 60);
-                this.mini_map_point_set(app, (int)app.worp_x[num4], (int)app.worp_y[num4], (int)app.worp_atr_size_x[num4], (int)app.worp_atr_size_y[num4], 2);
-                num4++;
-                num++;
+                app.worp_para[slot][0] = ((int)app.map_worp[wi][6] & 255) * app.map_cel_size + ofs_x;
+                app.worp_para[slot][1] = ((int)app.map_worp[wi][7] & 255) * app.map_cel_size + ofs_y;
+                app.worp_para[slot][2] = (int)((sbyte)app.map_worp[wi][8]);
+                app.worp_para_cnt[slot] = 3;
+                app.worp_map_name[slot] = 0;
+                app.worp_bit_num[slot] = 0;
+                app.worp_target_atr_size_x[slot] = (short)(app.map_worp[wi][9] * 60);
+                app.worp_target_atr_size_y[slot] = (short)(app.map_worp[wi][10] * 60);
+                this.mini_map_point_set(app, (int)app.worp_x[slot], (int)app.worp_y[slot], (int)app.worp_atr_size_x[slot], (int)app.worp_atr_size_y[slot], 2);
+                slot++;
+                wi++;
             }
             app.map_worp_make_flg = 1;
         }
@@ -732,24 +725,24 @@ public partial class gameSystem
         app.mst_chr_cnt = app.makMstCnt;
         for (int i = 0; i < (int)app.mst_chr_cnt; i++)
         {
-            int num = (int)app.makMstIdx[i];
-            int num2 = i + (int)app.mst_chr_idx;
-            if ((app.gchr_flg[num2] & 1) != 0 && (app.gchr_flg2[num2] & 2) == 0)
+            int rec = (int)app.makMstIdx[i];
+            int slot = i + (int)app.mst_chr_idx;
+            if ((app.gchr_flg[slot] & 1) != 0 && (app.gchr_flg2[slot] & 2) == 0)
             {
-                if (num == 0)
+                if (rec == 0)
                 {
-                    app.gchr_flg[num2] = 17;
-                    app.gchr_flg2[num2] = 2;
-                    app.gchr_char_type[num2] = 2;
+                    app.gchr_flg[slot] = 17;
+                    app.gchr_flg2[slot] = 2;
+                    app.gchr_char_type[slot] = 2;
                     app.map_rewrite_flg = 1;
                 }
             }
-            else if (num != 0 && (app.gchr_flg2[num2] & 2) != 0)
+            else if (rec != 0 && (app.gchr_flg2[slot] & 2) != 0)
             {
-                app.gchr_flg[num2] = 0;
-                app.gchr_flg2[num2] = 0;
-                sbyte b = (sbyte)this.get_byte_code(app, num + 3);
-                this.gchr_Chara(app, num2, (short)this.get_byte_code(app, num + 4), (short)this.get_byte_code(app, num + 5), (sbyte)this.get_byte_code(app, num + 1), (sbyte)this.get_byte_code(app, num + 2), (sbyte)((int)(b >> 4) & 15), (sbyte)(b & 15), (short)this.get_byte_code(app, num + 6), (short)this.get_byte_code(app, num + 7), (short)this.get_byte_code(app, num + 8), (short)this.get_byte_code(app, num + 9), (short)this.get_byte_code(app, num + 10), (sbyte)this.get_byte_code(app, num + 11), (sbyte)this.get_byte_code(app, num + 12), 0, -1, 0);
+                app.gchr_flg[slot] = 0;
+                app.gchr_flg2[slot] = 0;
+                sbyte b = (sbyte)this.get_byte_code(app, rec + 3);
+                this.gchr_Chara(app, slot, (short)this.get_byte_code(app, rec + 4), (short)this.get_byte_code(app, rec + 5), (sbyte)this.get_byte_code(app, rec + 1), (sbyte)this.get_byte_code(app, rec + 2), (sbyte)((int)(b >> 4) & 15), (sbyte)(b & 15), (short)this.get_byte_code(app, rec + 6), (short)this.get_byte_code(app, rec + 7), (short)this.get_byte_code(app, rec + 8), (short)this.get_byte_code(app, rec + 9), (short)this.get_byte_code(app, rec + 10), (sbyte)this.get_byte_code(app, rec + 11), (sbyte)this.get_byte_code(app, rec + 12), 0, -1, 0);
             }
         }
     }
@@ -761,25 +754,25 @@ public partial class gameSystem
         app.obj_chr_cnt = app.makObjCnt;
         for (int i = 0; i < (int)app.obj_chr_cnt; i++)
         {
-            int num = (int)app.makObjIdx[i];
-            int num2 = i + (int)app.obj_chr_idx;
-            if ((app.gchr_flg[num2] & 1) != 0 && (app.gchr_flg2[num2] & 2) == 0)
+            int rec = (int)app.makObjIdx[i];
+            int slot = i + (int)app.obj_chr_idx;
+            if ((app.gchr_flg[slot] & 1) != 0 && (app.gchr_flg2[slot] & 2) == 0)
             {
-                if (num == 0)
+                if (rec == 0)
                 {
-                    app.gchr_flg[num2] = 17;
-                    app.gchr_flg2[num2] = 2;
-                    app.gchr_char_type[num2] = 2;
+                    app.gchr_flg[slot] = 17;
+                    app.gchr_flg2[slot] = 2;
+                    app.gchr_char_type[slot] = 2;
                     app.map_rewrite_flg = 1;
                 }
             }
-            else if (num != 0 && (app.gchr_flg2[num2] & 2) != 0)
+            else if (rec != 0 && (app.gchr_flg2[slot] & 2) != 0)
             {
-                app.gchr_flg[num2] = 0;
-                app.gchr_flg2[num2] = 0;
-                sbyte b = (sbyte)this.get_byte_code(app, num + 3);
+                app.gchr_flg[slot] = 0;
+                app.gchr_flg2[slot] = 0;
+                sbyte b = (sbyte)this.get_byte_code(app, rec + 3);
                 
-                this.gchr_Chara(app, num2, (short)this.get_byte_code(app, num + 4), (short)this.get_byte_code(app, num + 5), (sbyte)this.get_byte_code(app, num + 1), (sbyte)this.get_byte_code(app, num + 2), (sbyte)((int)(b >> 4) & 15), (sbyte)(b & 15), (short)this.get_byte_code(app, num + 6), (short)this.get_byte_code(app, num + 7), (short)this.get_byte_code(app, num + 8), (short)this.get_byte_code(app, num + 9), (short)this.get_byte_code(app, num + 10), (sbyte)this.get_byte_code(app, num + 11), (sbyte)this.get_byte_code(app, num + 12), 0, -1, 0);
+                this.gchr_Chara(app, slot, (short)this.get_byte_code(app, rec + 4), (short)this.get_byte_code(app, rec + 5), (sbyte)this.get_byte_code(app, rec + 1), (sbyte)this.get_byte_code(app, rec + 2), (sbyte)((int)(b >> 4) & 15), (sbyte)(b & 15), (short)this.get_byte_code(app, rec + 6), (short)this.get_byte_code(app, rec + 7), (short)this.get_byte_code(app, rec + 8), (short)this.get_byte_code(app, rec + 9), (short)this.get_byte_code(app, rec + 10), (sbyte)this.get_byte_code(app, rec + 11), (sbyte)this.get_byte_code(app, rec + 12), 0, -1, 0);
             }
         }
     }
@@ -791,9 +784,9 @@ public partial class gameSystem
     /// <param name="ev_num">character id</param>
     private bool Scr_event_go_chk_sub(gameSystem.GameLib app, short ev_num, sbyte mode)
     {
-        int num;
-        int num2;
-        int num3;
+        int rec;
+        int eve_kind;
+        int go;
         bool result = false;
         // An event starts only if bit 0x20000000 of the character flags is clear, no event is
         // pending (scr_flg[KEY_DIR_22] and scr_hensu[254] both 0) and the character type is not 1.
@@ -807,42 +800,42 @@ public partial class gameSystem
             app.scr_hensu[261] = (short)(ev_num & 255);
             app.scr_hensu[455] = (short)app.gchr_object_x[app.plyIdx];
             app.scr_hensu[456] = (short)app.gchr_object_y[app.plyIdx];
-            num2 = -1;
-            num = -1;
+            eve_kind = -1;
+            rec = -1;
             // Images 110 and 112 are treasure boxes. They give event kind 13 with the record
             // number, the item and field 4 of the tbox_data record in makParDat.
             if (app.gchr_image_num[(int)ev_num] == 110 || app.gchr_image_num[(int)ev_num] == 112)
             {
-                num2 = 13;
-                int num4 = (int)(app.gchr_para1[(int)ev_num] * 14);
+                eve_kind = 13;
+                int tbox_idx = (int)(app.gchr_para1[(int)ev_num] * 14);
                 app.makParDat[0] = (short)app.gchr_para1[(int)ev_num];
-                app.makParDat[1] = this.tbox_data[num4 + 3];
-                app.makParDat[2] = this.tbox_data[num4 + 4];
+                app.makParDat[1] = this.tbox_data[tbox_idx + 3];
+                app.makParDat[2] = this.tbox_data[tbox_idx + 4];
             }
             else
             {
-                num = this.scr_action_chk_sub(app, (short)app.scr_hensu[266], this.tbl_make_base[1], this.tbl_make_makFlg[1], mode);
+                rec = this.scr_action_chk_sub(app, (short)app.scr_hensu[266], this.tbl_make_base[1], this.tbl_make_makFlg[1], mode);
             }
-            if (num >= 0 || num2 != -1)
+            if (rec >= 0 || eve_kind != -1)
             {
-                if (num2 == -1)
+                if (eve_kind == -1)
                 {
-                    num2 = this.get_byte_code(app, num + 1);
+                    eve_kind = this.get_byte_code(app, rec + 1);
                 }
                 
                 // Kind 0 means the action record starts no event. Kind 22 also needs a map message
                 // to exist.
-                if (num2 != 0)
+                if (eve_kind != 0)
                 {
-                    num3 = 1;
-                    if (num2 == 22 && !this.eve_msg_go_chk(app))
+                    go = 1;
+                    if (eve_kind == 22 && !this.eve_msg_go_chk(app))
                     {
-                        num3 = 0;
+                        go = 0;
                     }
-                    if (num3 == 1)
+                    if (go == 1)
                     {
                         // Kind 4 clears the parameter count unless set_par_flg is set.
-                        if (num2 == 4 && app.set_par_flg == 0)
+                        if (eve_kind == 4 && app.set_par_flg == 0)
                         {
                             app.makParCnt = 0;
                         }
@@ -852,7 +845,7 @@ public partial class gameSystem
                             //npc chara id. 
                             app.eve_chr_num = ev_num;
                             //response: (now) Event kind id.
-                            app.scr_hensu[254] = (short)num2;
+                            app.scr_hensu[254] = (short)eve_kind;
                             app.scr_hensu[251] = 2;
                             app.scr_flg[KEY_DIR_22] = 1;
                         }
@@ -924,11 +917,11 @@ public partial class gameSystem
         }
         if (app.chr_mov_flg == 2)
         {
-            bool flag = true;
-            while (flag)
+            bool reading = true;
+            while (reading)
             {
-                sbyte b = (sbyte)this.get_byte_code(app, idx + (int)app.chr_mov_idx);
-                switch (b)
+                sbyte cod = (sbyte)this.get_byte_code(app, idx + (int)app.chr_mov_idx);
+                switch (cod)
                 {
                     case -128:
                         if (app.gchr_x[(int)app.chr_mov_num] == app.gchr_object_x[(int)app.chr_mov_num] && app.gchr_y[(int)app.chr_mov_num] == app.gchr_object_y[(int)app.chr_mov_num])
@@ -948,7 +941,7 @@ public partial class gameSystem
                             // end code and it is read again next call.
                             app.map_rewrite_flg = 1;
                         }
-                        flag = false;
+                        reading = false;
                         continue;
                     case -127:
                         //response: specify the chr_mov_num.
@@ -999,7 +992,7 @@ public partial class gameSystem
                         app.chr_mov_ply = 1;
                         app.chr_mov_flg = 1;
                         app.chr_mov_idx += 1;
-                        flag = false;
+                        reading = false;
                         continue;
                     case -122:
                     case -121:
@@ -1018,13 +1011,13 @@ public partial class gameSystem
                         }
                         else
                         {
-                            int num2 = this.talk_chk(app, app.plyIdx, (short)((int)app.gchr_x[(int)app.chr_mov_num]), (short)((int)app.gchr_y[(int)app.chr_mov_num]), (sbyte)((int)app.gchr_move_muki[(int)app.chr_mov_num]), 256);
+                            int talk_idx = this.talk_chk(app, app.plyIdx, (short)((int)app.gchr_x[(int)app.chr_mov_num]), (short)((int)app.gchr_y[(int)app.chr_mov_num]), (sbyte)((int)app.gchr_move_muki[(int)app.chr_mov_num]), 256);
                             if (app.gchr_move_muki[(int)app.chr_mov_num] != app.gchr_muki[(int)app.chr_mov_num])
                             {
-                                app.gchr_muki[(int)app.chr_mov_num] = this.move_muki_get(app, app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx], app.gchr_x[num2], app.gchr_y[num2]);
+                                app.gchr_muki[(int)app.chr_mov_num] = this.move_muki_get(app, app.gchr_x[app.plyIdx], app.gchr_y[app.plyIdx], app.gchr_x[talk_idx], app.gchr_y[talk_idx]);
                             }
-                            app.chr_mov_x = app.gchr_object_x[num2];
-                            app.chr_mov_y = app.gchr_object_y[num2];
+                            app.chr_mov_x = app.gchr_object_x[talk_idx];
+                            app.chr_mov_y = app.gchr_object_y[talk_idx];
                         }
                         app.chr_mov_dis = 60;
                         app.chr_mov_cod = app.gchr_muki[(int)app.chr_mov_num];
@@ -1032,7 +1025,7 @@ public partial class gameSystem
                         app.chr_mov_ply = 1;
                         app.chr_mov_flg = 1;
                         app.chr_mov_idx += 1;
-                        flag = false;
+                        reading = false;
                         continue;
                     case -124:
                         app.scr_flg[KEY_DIR_SC_DN] = 1;
@@ -1059,7 +1052,7 @@ public partial class gameSystem
                                 break;
                         }
                         // -124 keeps the previous direction as the move code.
-                        b = app.chr_mov_cod;
+                        cod = app.chr_mov_cod;
                         break;
                 }
                 // Any other byte is taken as a direction code for one move of chr_mov_dis.
@@ -1068,10 +1061,10 @@ public partial class gameSystem
                 {
                     app.chr_mov_ply = 1;
                 }
-                app.chr_mov_cod = b;
+                app.chr_mov_cod = cod;
                 app.chr_mov_flg = 1;
                 app.chr_mov_idx += 1;
-                flag = false;
+                reading = false;
             }
         }
         return result;
@@ -1107,11 +1100,10 @@ public partial class gameSystem
     {
         if ((int)ev_num != 9999)
         {
-            int num = this.map_eve_msg_key_get(app, (int)ev_num);
-            int num2 = this.chk_scr_msg(app, (int)app.scr_hensu[467], num);
-            if (num2 != -1)
+            int msg_key = this.map_eve_msg_key_get(app, (int)ev_num);
+            if (this.chk_scr_msg(app, (int)app.scr_hensu[467], msg_key) != -1)
             {
-                app.scr_hensu[439] = (short)num;
+                app.scr_hensu[439] = (short)msg_key;
                 this.scr_msg_clr(app, 0);
                 return true;
             }
@@ -1121,7 +1113,6 @@ public partial class gameSystem
     }
     private int map_eve_msg_key_get(gameSystem.GameLib app, int ev_num)
     {
-        int result = 10000 + ev_num;
-        return result;
+        return 10000 + ev_num;
     }
 }
