@@ -927,7 +927,6 @@ public partial class gameSystem
     /***********************************************/
     private void scr_msg_code_set(gameSystem.GameLib app)
     {
-        int mcnt;
         int i;
 
         // Resets the per-message counters, then passes each line (up to three, no further than
@@ -965,9 +964,8 @@ public partial class gameSystem
                 }
                 else
                 {
-                    mcnt = 65534;
                     _code_drawString(app, app.scr_msg[i], 0, 65535, app.scr_msg_x,
-                                     app.scr_msg_y + i * app.fontHeight, 0, mcnt, 0, 0);
+                                     app.scr_msg_y + i * app.fontHeight, 0, 65534, 0, 0);
                 }
             }
         }
@@ -1099,13 +1097,13 @@ public partial class gameSystem
 
     private void scr_hensu_set(gameSystem.GameLib app, int idx, int data)
     {
-        // flag marks indices 5820 to 5859, which are writable even while protected.
-        int flag = 0;
+        // in_5820s marks indices 5820 to 5859, which are writable even while protected.
+        int in_5820s = 0;
 
         //5820番台であること。
         if (idx >= 5820 && idx < 5860)
         {
-            flag = 1;
+            in_5820s = 1;
         }
 
         //スクリプトワーク　パーティフラグ専用
@@ -1138,7 +1136,7 @@ public partial class gameSystem
 
         else if (idx == 9999)/* __scr_unprotect_flg */
             app.scr_unprotect_flg = (sbyte)data;
-        else if (idx >= 0 && idx <= 429 || app.scr_unprotect_flg == 1 || flag == 1)
+        else if (idx >= 0 && idx <= 429 || app.scr_unprotect_flg == 1 || in_5820s == 1)
         {
             // General write for indices 0 to 429, the 5820 block, or any index while unprotected;
             // && binds tighter than ||, so the range test is grouped. The cast to short keeps the
