@@ -663,7 +663,7 @@ public partial class gameSystem
     private int chk_scr_msg(GameLib app, int start, int chknum)
     {
         int i;
-        int w;
+        int non_digit;
         int pos = -1;
         int tmp;
         System.Text.StringBuilder sb = new System.Text.StringBuilder(string.Empty);
@@ -682,7 +682,7 @@ public partial class gameSystem
             if (start >= 0)
             {
                 i = 1;
-                w = 0;
+                non_digit = 0;
                 sb.Length = 0;
                 for (; ; )
                 {
@@ -694,10 +694,10 @@ public partial class gameSystem
                     }
                     else
                     {
-                        w = 1;
+                        non_digit = 1;
                     }
 
-                    if (w != 0)
+                    if (non_digit != 0)
                     {
                         break;
                     }
@@ -739,7 +739,7 @@ public partial class gameSystem
     /// </summary>
     private int cmd_dat_get(GameLib app, sbyte[] str, int idx, int mode = 0)
     {
-        string temp = string.Empty;
+        string dat_str = string.Empty;
         int tmp_idx;
         int search;
         int rtn;
@@ -791,8 +791,8 @@ public partial class gameSystem
                     if (search_code == 44 || search_code == 41)
                     {
                         // The delimiter is included in the text so that str_num_get stops on it.
-                        temp = sjis_to_unicode(str, tmp_idx, (idx - tmp_idx + 1));
-                        app.get_dat = str_num_get(app, temp, 0, ",)", 0);
+                        dat_str = sjis_to_unicode(str, tmp_idx, (idx - tmp_idx + 1));
+                        app.get_dat = str_num_get(app, dat_str, 0, ",)", 0);
                         if (search_code == 44)
                         {
                             app.str_num_idx = idx;
@@ -971,39 +971,39 @@ public partial class gameSystem
                                                         {
                                                             if (app.get_cmd == "ND")
                                                             {
-                                                                int tt = btl_chr_idx_get(app, app.get_dat);
+                                                                int btl_chr = btl_chr_idx_get(app, app.get_dat);
                                                                 // One bit per battle character index, so index 3
                                                                 // sets 8. The bits accumulate and are never cleared
                                                                 // here.
-                                                                app.btl_chr_no_death |= (1 << tt);
+                                                                app.btl_chr_no_death |= (1 << btl_chr);
                                                             }
                                                             else
                                                             {
                                                                 if (app.get_cmd == "OD")
                                                                 {
-                                                                    int tt = btl_chr_idx_get(app, app.get_dat);
-                                                                    app.btl_chr_one_death |= (1 << tt);
+                                                                    int btl_chr = btl_chr_idx_get(app, app.get_dat);
+                                                                    app.btl_chr_one_death |= (1 << btl_chr);
                                                                 }
                                                                 else
                                                                 {
                                                                     if (app.get_cmd == "EC")
                                                                     {
-                                                                        int tt = btl_chr_idx_get(app, app.get_dat);
-                                                                        app.btl_end_chr = tt;
+                                                                        int btl_chr = btl_chr_idx_get(app, app.get_dat);
+                                                                        app.btl_end_chr = btl_chr;
                                                                     }
                                                                     else
                                                                     {
                                                                         if (app.get_cmd == "TGT")
                                                                         {
-                                                                            int tt = btl_chr_idx_get(app, app.get_dat);
-                                                                            app.btl_eve_target = (short)tt;
+                                                                            int btl_chr = btl_chr_idx_get(app, app.get_dat);
+                                                                            app.btl_eve_target = (short)btl_chr;
                                                                         }
                                                                         else
                                                                         {
                                                                             if (app.get_cmd == "SC")
                                                                             {
-                                                                                int tt = btl_chr_idx_get(app, app.get_dat);
-                                                                                app.btl_menu_sel_chr |= (1 << tt);
+                                                                                int btl_chr = btl_chr_idx_get(app, app.get_dat);
+                                                                                app.btl_menu_sel_chr |= (1 << btl_chr);
                                                                             }
                                                                             else
                                                                             {
@@ -1279,10 +1279,10 @@ public partial class gameSystem
                 for (cnt = 0; cnt < 3; cnt++)
                 {
                     int no;
-                    int item_tmp;
+                    int wep_kind;
                     no = (short)((app.scr_hensu[2010 + shop_no * 3 + cnt])) & 255;
                     no += 80;
-                    item_tmp = (short)((app.scr_hensu[2010 + shop_no * 3 + cnt])) >> 8 & 255;
+                    wep_kind = (short)((app.scr_hensu[2010 + shop_no * 3 + cnt])) >> 8 & 255;
                     if (japan)
                     {
                         app.menu_one_page_data[app.mnuMax] = item_nam_tbl[no];
@@ -1299,7 +1299,7 @@ public partial class gameSystem
                     app.shop_price_list[app.mnuMax] = item_price_tbl[no];
                     // Integer math: a base of 600 with parameter 1 at 3 adds 600 * 3 / 6 = 300,
                     // giving 900.
-                    app.shop_price_list[app.mnuMax] += (app.shop_price_list[app.mnuMax] * get_wep_param(app, item_tmp, 1)) / 6;
+                    app.shop_price_list[app.mnuMax] += (app.shop_price_list[app.mnuMax] * get_wep_param(app, wep_kind, 1)) / 6;
                     int param;
                     int sot;
                     int sot_rank;
@@ -1309,10 +1309,10 @@ public partial class gameSystem
                     // of 50 adds 500.
                     for (param = 0; param < 4; param++)
                     {
-                        sot = get_wep_param(app, item_tmp, 10 + param);
+                        sot = get_wep_param(app, wep_kind, 10 + param);
                         if (sot > 0 && sot != 22)
                         {
-                            sot_rank = get_wep_param(app, item_tmp, 2 + param);
+                            sot_rank = get_wep_param(app, wep_kind, 2 + param);
                             if (sot_rank >= 30)
                             {
                                 app.shop_price_list[app.mnuMax] += sot_rank * rank_slot_price_tbl[slot_rank_tbl[sot - 1] * 2 + 1];
@@ -1356,16 +1356,16 @@ public partial class gameSystem
                     wep_sort_list(app, app.have_item_list, 0, app.mnuMax);
                     for (cnt = 0; cnt < app.mnuMax; cnt++)
                     {
-                        int p_tmp;
-                        p_tmp = (short)((app.scr_hensu[1860 + app.have_item_list[cnt]])) & 255;
-                        p_tmp += 80;
-                        app.shop_item_list[cnt] = (short)p_tmp;
-                        if (item_price_tbl[p_tmp] >= 0)
+                        int item_no;
+                        item_no = (short)((app.scr_hensu[1860 + app.have_item_list[cnt]])) & 255;
+                        item_no += 80;
+                        app.shop_item_list[cnt] = (short)item_no;
+                        if (item_price_tbl[item_no] >= 0)
                         {
                             // Half the base price plus 5% per slot, rounded down at each step: a
                             // base of 1000 with 2 slots gives 500 + 500 * 10 / 100 = 550. A weapon
                             // with a negative base price stays listed at -1.
-                            app.shop_price_list[cnt] = item_price_tbl[p_tmp] / 2;
+                            app.shop_price_list[cnt] = item_price_tbl[item_no] / 2;
                             app.shop_price_list[cnt] += (app.shop_price_list[cnt] * (get_wep_slot_num(app, (short)(app.scr_hensu[1860 + app.have_item_list[cnt]] >> 8 & 255)) * 5)) / 100;
                         }
                         else
