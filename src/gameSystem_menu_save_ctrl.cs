@@ -13,23 +13,23 @@ public partial class gameSystem
 	private bool chk_wep_slot_lv(GameLib app, int list_idx, int slot_type, int lv, int sel_list_idx)
 	{
 		bool result = false;
-		int num;
+		int param_idx;
 		if (list_idx >= 180)
 		{
 			// Entries from 180 up store the weapon id whole; lower entries keep it in bits 8 to
 			// 15, so 0x1234 gives 0x12.
-			num = app.scr_hensu[1855 + (list_idx - 180)];
+			param_idx = app.scr_hensu[1855 + (list_idx - 180)];
 		}
 		else
 		{
-			num = (short)(app.scr_hensu[1860 + list_idx] >> 8 & 255);
+			param_idx = (short)(app.scr_hensu[1860 + list_idx] >> 8 & 255);
 		}
 		if (slot_type == 0)
 		{
 			for (int i = 0; i < 4; i++)
 			{
-				int wep_param = get_wep_param(app, num, 10 + i);
-				if (wep_param > 0 && wep_param != 22 && get_wep_param(app, num, 2 + i) >= lv)
+				int wep_param = get_wep_param(app, param_idx, 10 + i);
+				if (wep_param > 0 && wep_param != 22 && get_wep_param(app, param_idx, 2 + i) >= lv)
 				{
 					result = true;
 					// A slot that is already held clears the result and the search goes on; the
@@ -48,7 +48,7 @@ public partial class gameSystem
 		}
 		for (int j = 0; j < 4; j++)
 		{
-			if (get_wep_param(app, num, 10 + j) == slot_type && get_wep_param(app, num, 2 + j) >= lv)
+			if (get_wep_param(app, param_idx, 10 + j) == slot_type && get_wep_param(app, param_idx, 2 + j) >= lv)
 			{
 				result = true;
 				break;
@@ -68,20 +68,20 @@ public partial class gameSystem
 	/// </summary>
 	private int get_now_wep_have_max(GameLib app)
 	{
-		int num = 90;
-		num += get_have_item_num(app, 256, 0) * 10;
+		int have_max = 90;
+		have_max += get_have_item_num(app, 256, 0) * 10;
 		for (int i = 0; i < 3; i++)
 		{
 			if (soubi_wep_chk_tbl[i][0] != 0 && app.scr_hensu[soubi_wep_chk_tbl[i][0]] < soubi_wep_chk_tbl[i][1])
 			{
-				num--;
+				have_max--;
 			}
 		}
-		if (num > 150)
+		if (have_max > 150)
 		{
-			num = 150;
+			have_max = 150;
 		}
-		return num;
+		return have_max;
 	}
 
 	/// <summary>
@@ -95,14 +95,14 @@ public partial class gameSystem
 		if (app.menu_pos_spd_x == 0)
 		{
 			int drag_val1, drag_val2, drag_val3, drag_val4, drag_val5;
-			int num = drag_ctrl(0, out drag_val1, out drag_val2, out drag_val3, out drag_val4, out drag_val5, true, 15, 6);
-			if (num == 0 || num == 19)
+			int drag_state = drag_ctrl(0, out drag_val1, out drag_val2, out drag_val3, out drag_val4, out drag_val5, true, 15, 6);
+			if (drag_state == 0 || drag_state == 19)
 			{
 				app.menu_pos_add_x = 0;
 			}
 			else if (max > 0)
 			{
-				if (num >= 10 && num <= 13)
+				if (drag_state >= 10 && drag_state <= 13)
 				{
 					if (sel == max)
 					{
@@ -115,7 +115,7 @@ public partial class gameSystem
 						result = 1;
 					}
 				}
-				else if (num >= 2 && num <= 5)
+				else if (drag_state >= 2 && drag_state <= 5)
 				{
 					if (sel == 0)
 					{
@@ -145,21 +145,21 @@ public partial class gameSystem
 			// Remaining distance to a full 960 offset in the flick direction. The step is 85% of
 			// it, clamped to ±100; for example, with spd_x = -1 and add_x = 0 the distance is
 			// -960, the raw step is -816 and the clamped step is -100.
-			int num = 960 * app.menu_pos_spd_x - app.menu_pos_add_x;
-			int num2 = num * 85 / 100;
-			if (num2 > 100)
+			int dist = 960 * app.menu_pos_spd_x - app.menu_pos_add_x;
+			int step = dist * 85 / 100;
+			if (step > 100)
 			{
-				num2 = 100;
+				step = 100;
 			}
-			else if (num2 < -100)
+			else if (step < -100)
 			{
-				num2 = -100;
+				step = -100;
 			}
-			app.menu_pos_add_x += num2;
+			app.menu_pos_add_x += step;
 			// The test uses the distance measured before this frame's step. The scroll ends once
 			// fewer than 10 units remain, and the cursor then moves by add against spd_x, so spd_x
 			// = -1 advances it.
-			if ((app.menu_pos_spd_x < 0 && num > -10) || (app.menu_pos_spd_x > 0 && num < 10))
+			if ((app.menu_pos_spd_x < 0 && dist > -10) || (app.menu_pos_spd_x > 0 && dist < 10))
 			{
 				sel -= (short)(app.menu_pos_spd_x * add);
 				app.menu_pos_add_x = 0;
@@ -278,11 +278,10 @@ public partial class gameSystem
 
 	private void menu_save_ctrl(GameLib app)
 	{
-		int num = 0;
-		int num2 = 0;
-		long num3 = 0L;
-		long num4 = 0L;
-		int num5 = 0;
+		int tap_close = 0;
+		int tap_select = 0;
+		long save_time = 0L;
+		int back_done = 0;
 		if (app.kakin_shop_flg == 2 || app.kakin_shop_flg == 3 || app.kakin_gatya_flg > 0)
 		{
 			app.cptDrw |= 67108864;
@@ -391,17 +390,17 @@ public partial class gameSystem
 								}
 								else
 								{
-									num2 = 1;
+									tap_select = 1;
 								}
 							}
 							else
 							{
-								num2 = 1;
+								tap_select = 1;
 							}
 						}
-						if ((app.joyTrg & 0x500L) != 0L || num2 != 0)
+						if ((app.joyTrg & 0x500L) != 0L || tap_select != 0)
 						{
-							if ((app.joyTrg & 0x400L) != 0L || num2 != 0)
+							if ((app.joyTrg & 0x400L) != 0L || tap_select != 0)
 							{
 								snd_req_sub(app, 24, 1);
 								if (app.ShopSaveDialogFlag)
@@ -485,10 +484,10 @@ public partial class gameSystem
 						num6 = get_sc_key_idx(app.joyOldOffTrg & 0x200000L) - 7;
 						if (num6 == 0)
 						{
-							num = 1;
+							tap_close = 1;
 						}
 					}
-					if ((app.joyOldOffTrg & 0x500L) != 0L || num != 0)
+					if ((app.joyOldOffTrg & 0x500L) != 0L || tap_close != 0)
 					{
 						snd_req_sub(app, 24, 1);
 						menu_ret_cancel_flg = 0;
@@ -500,7 +499,7 @@ public partial class gameSystem
 			{
 				// The time is read once and passed to both game_save calls, so both slots record
 				// the same time.
-				num3 = (num4 = now_get_game_time(app));
+				save_time = now_get_game_time(app);
 				if ((app.joyOldOffTrg & 0x600000L) != 0L)
 				{
 					num6 = get_sc_key_idx(app.joyOldOffTrg & 0x600000L) - 7;
@@ -514,12 +513,12 @@ public partial class gameSystem
 						}
 						else
 						{
-							num2 = 1;
+							tap_select = 1;
 						}
 					}
 					else
 					{
-						num2 = 1;
+						tap_select = 1;
 					}
 				}
 				else
@@ -530,17 +529,17 @@ public partial class gameSystem
 				{
 					snd_req_sub(app, 24, 1);
 					app.sys_menu_pha = 25;
-					num5 = 1;
+					back_done = 1;
 					if (app.clr_save_flg != 0)
 					{
 						app.sftKeyChg = 9;
 					}
 					app.sftKeyChg2 = 0;
 				}
-				else if ((app.joyTrg & 0x400L) != 0L || num2 != 0)
+				else if ((app.joyTrg & 0x400L) != 0L || tap_select != 0)
 				{
 					app.sys_menu_pha = 25;
-					num5 = 1;
+					back_done = 1;
 					app.joy_wait = 3L;
 					snd_req_sub(app, 24, 1);
 					if (app.clr_save_flg != 0 || app.taiken_save_flg != 0)
@@ -572,8 +571,8 @@ public partial class gameSystem
 						// Menu rows 0 to 2 map to save slots 0 to 2; rows from 3 map one higher
 						// (row 3 writes slot 4), because slot 3 is written on every save by the
 						// next call.
-						num6 = ((app.menu_sel >= 3) ? game_save(app, num3, app.menu_sel + 1) : game_save(app, num3, app.menu_sel));
-						game_save(app, num3, 3);
+						num6 = ((app.menu_sel >= 3) ? game_save(app, save_time, app.menu_sel + 1) : game_save(app, save_time, app.menu_sel));
+						game_save(app, save_time, 3);
 						save_item_make(app);
 						// A positive game_save result leads to phase 27; anything else leads to
 						// phase 28, which waits for a key and then returns to the list.
@@ -631,7 +630,7 @@ public partial class gameSystem
 					app.sys_menu_pha = 25;
 					app.joy_wait = 3L;
 					menu_ret_cancel_flg = 0;
-					num5 = 1;
+					back_done = 1;
 					if (app.kakin_jump_flg != 0 || app.review_flg != 0)
 					{
 						if (app.kakin_shop_flg != 0)
@@ -668,7 +667,7 @@ public partial class gameSystem
 				app.sys_menu_pha = 25;
 				app.joy_wait = 3L;
 				menu_ret_cancel_flg = 0;
-				num5 = 1;
+				back_done = 1;
 				if (app.kakin_jump_flg != 0 || app.review_flg != 0)
 				{
 					menu_save_ret(app);
@@ -708,9 +707,9 @@ public partial class gameSystem
 				}
 			}
 		}
-		// Cancel on the list while on the title path leaves the save menu. num5 stops a cancel
+		// Cancel on the list while on the title path leaves the save menu. back_done stops a cancel
 		// that has already closed a dialog this frame from also leaving.
-		if (app.title_jump == 0 || app.menu_act_time != 0 || num5 != 0 || app.sys_menu_pha != 25 || app.genCnt != 0 || (app.joyTrg & 0x100L) == 0L)
+		if (app.title_jump == 0 || app.menu_act_time != 0 || back_done != 0 || app.sys_menu_pha != 25 || app.genCnt != 0 || (app.joyTrg & 0x100L) == 0L)
 		{
 			return;
 		}
