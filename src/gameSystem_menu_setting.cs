@@ -67,22 +67,21 @@ public partial class gameSystem
         int i;
         int j;
         int k;
-        int num;
-        int num2;
+        int pageX;
+        int pageY;
         int l;
         int num3;
-        int num4;
-        int num5;
-        int num6;
-        int num7;
+        int valX;
+        int valY;
+        int valIdx;
         int num12;
         string text = string.Empty;
-        int num14 = 1;
+        int passCount = 1;
         int selOptSta;
-        int num15 = 0;
-        int num16 = 0;
-        int num17;
-        int num18 = 1;
+        int baseX = 0;
+        int baseY = 0;
+        int rowCount;
+        int dir = 1;
         num12 = opt_dat_idx.Length;
         selOptSta = app.selOptSta;
         window_draw(app, 0, 0, 960, 536, 1, 0, 100, 100);
@@ -139,20 +138,20 @@ public partial class gameSystem
         if (app.menu_pos_add_x != 0)
         {
             // Pending draws are flushed before the clip is set, so only the sliding list is
-            // clipped to the 840x372 window at (60,148). num15 and num16 then move row positions
+            // clipped to the 840x372 window at (60,148). baseX and baseY then move row positions
             // into that window's local coordinates.
             req_flush(1);
             g2d_req_init(layer_zoom[cam_layer], 60 + screen_ofx, 148 - screen_ofy, 840f, 372f, 420f, 186f);
-            num15 -= 60 + screen_ofx;
-            num16 -= 148 + screen_ofy;
-            num14 = 2;
+            baseX -= 60 + screen_ofx;
+            baseY -= 148 + screen_ofy;
+            passCount = 2;
         }
-        for (k = 0; k < num14; k++)
+        for (k = 0; k < passCount; k++)
         {
-            num = num15 + app.menu_pos_add_x;
+            pageX = baseX + app.menu_pos_add_x;
             if (k != 0 && app.menu_pos_add_x > 0)
             {
-                num18 = -1;
+                dir = -1;
             }
             if (app.menu_flick_jump_idx >= 0 && k > 0)
             {
@@ -160,33 +159,33 @@ public partial class gameSystem
             }
             else
             {
-                selOptSta += 4 * k * num18;
+                selOptSta += 4 * k * dir;
             }
             // While the list slides, a second page is drawn 960 pixels beside the first. A
             // positive menu_pos_add_x puts the previous page (selOptSta minus 4) on the left.
             // Otherwise the next page goes on the right, or the flick jump target when
             // menu_flick_jump_idx is set.
-            num += 960 * (k * num18);
-            num2 = num16;
-            num17 = 4;
+            pageX += 960 * (k * dir);
+            pageY = baseY;
+            rowCount = 4;
             // The page that starts at index 4 always shows 3 rows, not 4.
             if (selOptSta == 4)
             {
-                num17 = 3;
+                rowCount = 3;
             }
-            int num19 = opt_dat_idx.Length;
-            // Rows on the last partial page = count % 4. With 10 options, num20 = 8, so a page
+            int optCount = opt_dat_idx.Length;
+            // Rows on the last partial page = count % 4. With 10 options, lastPageStart = 8, so a page
             // starting at 8 shows 2 rows.
-            int num20 = num19 / 4 * 4;
-            if (num20 == num19)
+            int lastPageStart = optCount / 4 * 4;
+            if (lastPageStart == optCount)
             {
-                num20 -= 4;
+                lastPageStart -= 4;
             }
-            else if (selOptSta >= num20)
+            else if (selOptSta >= lastPageStart)
             {
-                num17 = num19 % 4;
+                rowCount = optCount % 4;
             }
-            for (l = 0; l < num17; l++)
+            for (l = 0; l < rowCount; l++)
             {
                 j = selOptSta + l;
                 num12 = opt_dat_idx[j];
@@ -195,21 +194,20 @@ public partial class gameSystem
                 {
                     num3 = 0;
                 }
-                int num21 = 0;
+                int rowOfsY = 0;
                 // Rows for indices 4 to 7 are pushed down by KEY_DIR_28. The volume key rectangles
-                // and gauges add the same num21.
+                // and gauges add the same rowOfsY.
                 if (j >= 4 && j <= 7)
                 {
-                    num21 = KEY_DIR_28;
+                    rowOfsY = KEY_DIR_28;
                 }
-                int num22 = 4;
-                num4 = 1;
-                int num23 = 0;
+                int winMode = 4;
+                int keyId = 0;
                 if (app.menu_pos_add_x == 0 && app.selSubMnu == 0)
                 {
                     if (j == 5)
                     {
-                        num23 = KEY_DIR_ANA_ALL2;
+                        keyId = KEY_DIR_ANA_ALL2;
                         if (app.selOpt == j && app.selEula == 0)
                         {
                             // These touch rectangles use fixed rows: y 260 = 176 + 84 * 1 and 344
@@ -217,35 +215,35 @@ public partial class gameSystem
                             // 2 of the page starting at 4. When the row is selected, the key
                             // covers only the gauge (x 476, width 436). Otherwise it spans the
                             // full 960-pixel row.
-                            sys_key_req(num23, 476, 260 + num21, 436, KEY_DIR_28, 1, 2);
+                            sys_key_req(keyId, 476, 260 + rowOfsY, 436, KEY_DIR_28, 1, 2);
                         }
                         else
                         {
-                            sys_key_req(num23, 0, 260 + num21, 960, KEY_DIR_28, 1, 2);
+                            sys_key_req(keyId, 0, 260 + rowOfsY, 960, KEY_DIR_28, 1, 2);
                         }
                     }
                     else if (j == 6)
                     {
-                        num23 = KEY_DIR_ANA_ALL3;
+                        keyId = KEY_DIR_ANA_ALL3;
                         if (app.selOpt == j && app.selEula == 0)
                         {
-                            sys_key_req(num23, 476, 344 + num21, 436, KEY_DIR_28, 1, 2);
+                            sys_key_req(keyId, 476, 344 + rowOfsY, 436, KEY_DIR_28, 1, 2);
                         }
                         else
                         {
-                            sys_key_req(num23, 0, 344 + num21, 960, KEY_DIR_28, 1, 2);
+                            sys_key_req(keyId, 0, 344 + rowOfsY, 960, KEY_DIR_28, 1, 2);
                         }
                     }
                     else
                     {
-                        num23 = KEY_DIR_2 + l;
+                        keyId = KEY_DIR_2 + l;
                     }
                 }
                 __setColor(app, 16777215);
                 setShadowColor(app, 0);
                 num3 = 100;
                 // Option 3 is greyed out during a battle jump or from the title. Its value shows
-                // as dashes, and num23 is cleared so it gets no touch key.
+                // as dashes, and keyId is cleared so it gets no touch key.
                 if (j == 3 && (app.btl_jump != 0 || app.title_jump != 0))
                 {
                     __setColor(app, 9737364);
@@ -255,20 +253,20 @@ public partial class gameSystem
                 {
                     if (j >= 5 && j <= 6)
                     {
-                        drawString_sub(app, opt_idx_str[num12], num + KEY_DIR_MAX + KEY_DIR_22, num2 + 176 + 84 * l + num21, 8);
+                        drawString_sub(app, opt_idx_str[num12], pageX + KEY_DIR_MAX + KEY_DIR_22, pageY + 176 + 84 * l + rowOfsY, 8);
                     }
                     else
                     {
-                        drawString_sub(app, opt_idx_str[num12], num + KEY_DIR_MAX + KEY_DIR_22, num2 + 176 + 84 * l + num21, 8);
+                        drawString_sub(app, opt_idx_str[num12], pageX + KEY_DIR_MAX + KEY_DIR_22, pageY + 176 + 84 * l + rowOfsY, 8);
                     }
                 }
                 else if (j >= 5 && j <= 6)
                 {
-                    drawString_sub(app, e_opt_idx_str[num12], num + KEY_DIR_MAX + KEY_DIR_22, num2 + 176 + 84 * l + num21, 8);
+                    drawString_sub(app, e_opt_idx_str[num12], pageX + KEY_DIR_MAX + KEY_DIR_22, pageY + 176 + 84 * l + rowOfsY, 8);
                 }
                 else
                 {
-                    drawString_sub(app, e_opt_idx_str[num12], num + KEY_DIR_MAX + KEY_DIR_22, num2 + 176 + 84 * l + num21, 8);
+                    drawString_sub(app, e_opt_idx_str[num12], pageX + KEY_DIR_MAX + KEY_DIR_22, pageY + 176 + 84 * l + rowOfsY, 8);
                 }
                 num3 = 1;
                 setHutiColor(app, 0);
@@ -278,7 +276,7 @@ public partial class gameSystem
                     {
                         __setColor(app, 16776960);
                         num3 |= 4;
-                        num22 |= 16384;
+                        winMode |= 16384;
                     }
                 }
                 else
@@ -288,47 +286,47 @@ public partial class gameSystem
                 if (j == 3 && (app.btl_jump != 0 || app.title_jump != 0))
                 {
                     __setColor(app, 8947848);
-                    num23 = 0;
+                    keyId = 0;
                 }
                 // Rows 5 and 6 have no value text; they show volume gauges instead. When selected
                 // they get a moving cursor whose x steps through 0 to 3 pixels, one step every 4
                 // ticks of sysTim.
                 if (j < 5 || j > 6)
                 {
-                    num5 = 694;
-                    num6 = 176 + 84 * l + num21;
-                    num7 = 0;
+                    valX = 694;
+                    valY = 176 + 84 * l + rowOfsY;
+                    valIdx = 0;
                     // A negative sys_sav_tbl entry means the option has no saved slot. Its label
                     // then always shows entry 0 of its value strings.
                     if (sys_sav_tbl[num12] >= 0)
                     {
-                        num7 = app.sys_save[(int)sys_sav_tbl[num12]];
+                        valIdx = app.sys_save[(int)sys_sav_tbl[num12]];
                     }
-                    draw_win_cur_area(app, num + 496, num2 + 160 + l * 84 + num21, 396, 64, num22, 1, 100, num23);
+                    draw_win_cur_area(app, pageX + 496, pageY + 160 + l * 84 + rowOfsY, 396, 64, winMode, 1, 100, keyId);
                     if (j == 3 && (app.btl_jump != 0 || app.title_jump != 0))
                     {
-                        drawString_sub(app, "－－－", num + num5, num2 + num6, num3);
+                        drawString_sub(app, "－－－", pageX + valX, pageY + valY, num3);
                     }
                     else if (japan)
                     {
-                        drawString_sub_key(app, opt_dat_str[num12][num7], num + num5, num2 + num6, num3, num23);
+                        drawString_sub_key(app, opt_dat_str[num12][valIdx], pageX + valX, pageY + valY, num3, keyId);
                     }
                     else
                     {
-                        drawString_sub_key(app, e_opt_dat_str[num12][num7], num + num5, num2 + num6, num3, num23);
+                        drawString_sub_key(app, e_opt_dat_str[num12][valIdx], pageX + valX, pageY + valY, num3, keyId);
                     }
                 }
-                else if ((num22 & 16384) != 0)
+                else if ((winMode & 16384) != 0)
                 {
-                    draw_ptn(app, 216, num + 496 - KEY_DIR_6 - KEY_DIR_21 - app.sysTim / 4 % 4, num2 + 160 + l * 84 + num21);
+                    draw_ptn(app, 216, pageX + 496 - KEY_DIR_6 - KEY_DIR_21 - app.sysTim / 4 % 4, pageY + 160 + l * 84 + rowOfsY);
                 }
                 if (j == 5)
                 {
-                    vol_gage_draw(app, app.sys_save[2], 100, num + 500, num2 + 260 + num21, 388);
+                    vol_gage_draw(app, app.sys_save[2], 100, pageX + 500, pageY + 260 + rowOfsY, 388);
                 }
                 else if (j == 6)
                 {
-                    vol_gage_draw(app, app.sys_save[KEY_DIR_12], 100, num + 500, num2 + 260 + 84 + num21, 388);
+                    vol_gage_draw(app, app.sys_save[KEY_DIR_12], 100, pageX + 500, pageY + 260 + 84 + rowOfsY, 388);
                 }
             }
         }
@@ -349,22 +347,22 @@ public partial class gameSystem
         {
             text += "a";
         }
-        string text2;
-        int num24 = KEY_DIR_26;
-        int num25 = 609;
-        int num26 = 10;
+        string verLine;
+        int verX = KEY_DIR_26;
+        int verY = 609;
+        int pad = 10;
         if (app.selEqu == 0)
         {
-            text2 = ver_str + text;
+            verLine = ver_str + text;
         }
         else
         {
-            text2 = "Build:2018/05/23 11:30";
+            verLine = "Build:2018/05/23 11:30";
         }
-        drawString_sub(app, text2, num24, num25, 8);
-        // The version line's touch key is padded by num26 on every side. Its width is the string
+        drawString_sub(app, verLine, verX, verY, 8);
+        // The version line's touch key is padded by pad on every side. Its width is the string
         // width + 20 and its height is font_size + 20.
-        sys_key_req(KEY_DIR_11, num24 - num26, num25 - num26, get_str_width(text2) + num26 * 2, font_size + num26 * 2, 1, 2);
+        sys_key_req(KEY_DIR_11, verX - pad, verY - pad, get_str_width(verLine) + pad * 2, font_size + pad * 2, 1, 2);
         if (app.selSubMnu != 0 && app.selSubMnu == 1)
         {
             back_mesh_draw(app);
@@ -441,16 +439,16 @@ public partial class gameSystem
 
     private void menu_setting_ctrl(GameLib app)
     {
-        int num = 0;
-        int num2 = KEY_DIR_30;
-        int num3 = 340;
+        int tapSelect = 0;
+        int padBaseX = KEY_DIR_30;
+        int padBaseY = 340;
         if (app.menu_act_time == 0 && app.title_menu_end_flg == 0)
         {
             if (app.selGrp != 0 || app.title_jump != 0)
             {
                 // A touch released on one of the on-screen buttons, with none of the mask 1225
                 // keys held, picks that button. In touch mode, or when the button is already
-                // selected, num = 1 also fires it this frame, as if select were pressed.
+                // selected, tapSelect = 1 also fires it this frame, as if select were pressed.
                 if ((app.joyCnt & 1225L) == 0L && (app.joyOldOffTrg & 245760L) != 0L)
                 {
                     int sc_key_idx = get_sc_key_idx(app.joyOldOffTrg & 245760L);
@@ -463,12 +461,12 @@ public partial class gameSystem
                         }
                         else
                         {
-                            num = 1;
+                            tapSelect = 1;
                         }
                     }
                     else
                     {
-                        num = 1;
+                        tapSelect = 1;
                     }
                 }
                 if ((app.joy & _KEY_DIR_ANA_ALL2) != 0L || (app.selItm != 0 && (app.joy & DEF_KEY_MOVE) != 0L))
@@ -485,9 +483,9 @@ public partial class gameSystem
                     if ((app.joy & _KEY_DIR_ANA_ALL2) != 0L)
                     {
                         // Dragging centres the pad on the touch point: offset = touch − half the
-                        // image size − origin (num2, num3).
-                        app.selEqu = shared_data.analog_gage_x_w[1] - sys_image_size / 2 - num2;
-                        app.genCnt = shared_data.analog_gage_y_w[1] - sys_image_size2 / 2 - num3 - this.screen_ofy * 2;
+                        // image size − origin (padBaseX, padBaseY).
+                        app.selEqu = shared_data.analog_gage_x_w[1] - sys_image_size / 2 - padBaseX;
+                        app.genCnt = shared_data.analog_gage_y_w[1] - sys_image_size2 / 2 - padBaseY - this.screen_ofy * 2;
                     }
                     else
                     {
@@ -533,33 +531,33 @@ public partial class gameSystem
                     }
                     // The pad's absolute box is kept inside x from KEY_DIR_16 to 470 and y from
                     // 170 to 610. The y range matches the 440-pixel-high area drawn from y 170.
-                    if (num2 + app.selEqu < KEY_DIR_16)
+                    if (padBaseX + app.selEqu < KEY_DIR_16)
                     {
-                        app.selEqu = KEY_DIR_16 - num2;
+                        app.selEqu = KEY_DIR_16 - padBaseX;
                     }
-                    else if (num2 + app.selEqu + sys_image_size > 470)
+                    else if (padBaseX + app.selEqu + sys_image_size > 470)
                     {
-                        app.selEqu = 470 - num2 - sys_image_size;
+                        app.selEqu = 470 - padBaseX - sys_image_size;
                     }
-                    if (num3 + app.genCnt < 170)
+                    if (padBaseY + app.genCnt < 170)
                     {
-                        app.genCnt = 170 - num3;
+                        app.genCnt = 170 - padBaseY;
                     }
-                    else if (num3 + app.genCnt + sys_image_size2 > 610)
+                    else if (padBaseY + app.genCnt + sys_image_size2 > 610)
                     {
-                        app.genCnt = 610 - num3 - sys_image_size2;
+                        app.genCnt = 610 - padBaseY - sys_image_size2;
                     }
                 }
                 else
                 {
-                    if (app.selItm != 0 && num != 1)
+                    if (app.selItm != 0 && tapSelect != 1)
                     {
                         if ((app.joy & DEF_KEY_MOVE) == 0L)
                         {
                             app.selUse = 0;
                         }
                     }
-                    else if ((app.joyTrg & _KEY_DIR_SELECT) != 0L || num == 1)
+                    else if ((app.joyTrg & _KEY_DIR_SELECT) != 0L || tapSelect == 1)
                     {
                         snd_req_sub(app, KEY_DIR_10, 1);
                         if (app.selAsk == 0)
@@ -595,7 +593,7 @@ public partial class gameSystem
                             {
                                 // After a reset, the enlarged pad is placed so its bottom edge
                                 // sits on the 610 limit.
-                                app.genCnt = 610 - (num3 + get_sys_image_size(2, 1) * 120 / 100);
+                                app.genCnt = 610 - (padBaseY + get_sys_image_size(2, 1) * 120 / 100);
                             }
                         }
                         else if (app.selAsk == 2)
@@ -684,11 +682,11 @@ public partial class gameSystem
 
     private void menu_setting_draw(GameLib app)
     {
-        int num;
-        int num2;
-        int num3;
-        string[] array = new string[] { "決\u3000定", "やりなおし" };
-        string[] array2 = new string[] { "Confirm", "Redo" };
+        int padX;
+        int padY;
+        int padZoom;
+        string[] btnStr = new string[] { "決\u3000定", "やりなおし" };
+        string[] e_btnStr = new string[] { "Confirm", "Redo" };
         window_draw(app, -screen_ofx, -screen_ofy, screen_width, screen_height, 1, 0, 100, 100);
         window_draw(app, 0, 0, 960, 96, KEY_DIR_18, 0, 100, 100);
         window_draw(app, 476, 96, 474, 438, 1, 0, 100, 100);
@@ -696,22 +694,22 @@ public partial class gameSystem
         // are applied the same way here and on the pad sprite, so the pad and its area stay
         // aligned.
         fillRectRGB(KEY_DIR_16 - this.disp_size_ofs, 170 + this.screen_ofy, 440, 440, -855694593, 0, 1);
-        num = KEY_DIR_30 + app.selEqu - this.disp_size_ofs;
-        num2 = 340 + app.genCnt + this.screen_ofy;
-        num3 = 100;
+        padX = KEY_DIR_30 + app.selEqu - this.disp_size_ofs;
+        padY = 340 + app.genCnt + this.screen_ofy;
+        padZoom = 100;
         if (app.sys_save[KEY_DIR_14] == 3 || app.sys_save[KEY_DIR_28] == 1)
         {
-            num3 = num3 * 120 / 100;
+            padZoom = padZoom * 120 / 100;
         }
         // The pad sprite's alpha comes from sys_save[KEY_DIR_30], and the other buttons' alpha
         // comes from sys_save[141].
-        SprReqSub(this.shared_data.sys_tex_font[2], num, num2, -1, -1, -1, -1, 0, 0, num3, num3, 0, -1, 0, (int)app.sys_save[KEY_DIR_30], 100);
+        SprReqSub(this.shared_data.sys_tex_font[2], padX, padY, -1, -1, -1, -1, 0, 0, padZoom, padZoom, 0, -1, 0, (int)app.sys_save[KEY_DIR_30], 100);
         sys_key_req(KEY_DIR_ANA_ALL2, KEY_DIR_16 - this.disp_size_ofs, 170 + this.screen_ofy, 440, 440, 1, 2);
         draw_ptn_sub2(app, 71, KEY_DIR_30, 96, 100, 100, 0, (int)app.sys_save[141], 100, 0, 0, 0, 0, 0, 0);
         __setColor(app, 16777215);
         setShadowColor(app, 0);
-        int num9;
-        int num10;
+        int btnX;
+        int btnY;
         if (japan)
         {
             drawString_sub(app, "操作パッド、ボタンの透明度設定", 710, 116, 1);
@@ -722,29 +720,29 @@ public partial class gameSystem
             drawString_sub(app, "Gamepad Transparency", 710, 116, 1);
             drawString_sub(app, "Other Button Transparency", 710, 232, 1);
         }
-        int b = 4;
-        int b2 = 1;
+        int winMode = 4;
+        int strType = 1;
         __setColor(app, 16777215);
         // Highlights need sys_save[KEY_DIR_17] set and are hidden in move mode (selItm != 0).
         if (app.selAsk == 2 && app.sys_save[KEY_DIR_17] != 0 && app.selItm == 0)
         {
-            b |= 16384;
+            winMode |= 16384;
             __setColor(app, 16776960);
-            b2 |= 4;
+            strType |= 4;
         }
-        draw_win_cur_area(app, 614, 151, 208, 70, b, 1, 100, KEY_DIR_2);
-        drawString_sub_key(app, string.Empty + get_str_large_num(app, (int)app.sys_save[KEY_DIR_30], 1) + "%", 718, 174, b2, KEY_DIR_2);
-        b = 4;
-        b2 = 1;
+        draw_win_cur_area(app, 614, 151, 208, 70, winMode, 1, 100, KEY_DIR_2);
+        drawString_sub_key(app, string.Empty + get_str_large_num(app, (int)app.sys_save[KEY_DIR_30], 1) + "%", 718, 174, strType, KEY_DIR_2);
+        winMode = 4;
+        strType = 1;
         __setColor(app, 16777215);
         if (app.selAsk == 3 && app.sys_save[KEY_DIR_17] != 0 && app.selItm == 0)
         {
-            b |= 16384;
+            winMode |= 16384;
             __setColor(app, 16776960);
-            b2 |= 4;
+            strType |= 4;
         }
-        draw_win_cur_area(app, 614, 268, 208, 70, b, 1, 100, KEY_DIR_3);
-        drawString_sub_key(app, string.Empty + get_str_large_num(app, (int)app.sys_save[141], 1) + "%", 718, 290, b2, KEY_DIR_3);
+        draw_win_cur_area(app, 614, 268, 208, 70, winMode, 1, 100, KEY_DIR_3);
+        drawString_sub_key(app, string.Empty + get_str_large_num(app, (int)app.sys_save[141], 1) + "%", 718, 290, strType, KEY_DIR_3);
         __setColor(app, 16777215);
         if (japan)
         {
@@ -758,26 +756,26 @@ public partial class gameSystem
         }
         for (int i = 0; i < 2; i++)
         {
-            num9 = 564;
-            num10 = 343 + i * 80 + KEY_DIR_10;
-            b = 4;
-            b2 = 1;
+            btnX = 564;
+            btnY = 343 + i * 80 + KEY_DIR_10;
+            winMode = 4;
+            strType = 1;
             __setColor(app, 16777215);
             if (i == app.selAsk && app.sys_save[KEY_DIR_17] != 0 && app.selItm == 0)
             {
-                b |= 16384;
+                winMode |= 16384;
                 __setColor(app, 16776960);
-                b2 |= 4;
+                strType |= 4;
             }
             // Keys 14 and 15 are Confirm and Redo, matching selAsk 0 and 1.
-            draw_win_cur_area(app, num9, num10, 310, 70, b, 1, 100, 14 + i);
+            draw_win_cur_area(app, btnX, btnY, 310, 70, winMode, 1, 100, 14 + i);
             if (japan)
             {
-                drawString_sub_key(app, array[i], num9 + 155, num10 + KEY_DIR_9, b2, 14 + i);
+                drawString_sub_key(app, btnStr[i], btnX + 155, btnY + KEY_DIR_9, strType, 14 + i);
             }
             else
             {
-                drawString_sub_key(app, array2[i], num9 + 155, num10 + KEY_DIR_9, b2, 14 + i);
+                drawString_sub_key(app, e_btnStr[i], btnX + 155, btnY + KEY_DIR_9, strType, 14 + i);
             }
         }
     }
