@@ -13,37 +13,37 @@ using UnityEngine.UI;
         {
             int num;
             int num2;
-            int num3;
+            int oldCsr;
             // Rows per page. It is 6 for the weapon sell list (mode 1, sell type 0) and for mode 0
             // while scr_hensu[464] is 1, and 8 otherwise. The same two cases pick item_csr_ctrl3
             // layout 3 instead of 4 further down, so the two must stay in step.
-            int num11 = 8;
+            int pageRows = 8;
             int num14;
             // Records a touch that should act like the select key: 1 is a second tap on the
             // already chosen row or button, and 10 is one of the two group keys on the weapon sell
             // list.
-            int num15 = 0;
+            int tapSelect = 0;
             int num16;
-            int num17;
-            int num18 = KEY_DIR_8;
-            int num19 = KEY_DIR_22;
+            int lastPageStart;
+            int pageWidth = KEY_DIR_8;
+            int pageOfx = KEY_DIR_22;
             if (app.shop_mode == 1)
             {
                 if (app.shop_sell_type != 0)
                 {
-                    num18 = KEY_DIR_2;
-                    num19 = KEY_DIR_12;
+                    pageWidth = KEY_DIR_2;
+                    pageOfx = KEY_DIR_12;
                 }
                 else
                 {
-                    num11 = 6;
+                    pageRows = 6;
                 }
             }
             else
             {
                 if (app.shop_mode == 0 && app.scr_hensu[464] == 1)
                 {
-                    num11 = 6;
+                    pageRows = 6;
                 }
             }
 
@@ -66,11 +66,11 @@ using UnityEngine.UI;
                             if (app.selGrp != num)
                             {
                                 app.selGrp = num;
-                                num15 = 10;
+                                tapSelect = 10;
                             }
                             else
                             {
-                                num15 = 10;
+                                tapSelect = 10;
                             }
                         }
 
@@ -92,12 +92,12 @@ using UnityEngine.UI;
                                 }
                                 else
                                 {
-                                    num15 = 1;
+                                    tapSelect = 1;
                                 }
                             }
                             else
                             {
-                                num15 = 1;
+                                tapSelect = 1;
                             }
                         }
                     }
@@ -106,7 +106,7 @@ using UnityEngine.UI;
                         if ((app.joyOldOffTrg & 51539607552L) != 0L)
                         {
                             app.selAsk = get_sc_key_idx(app.joyOldOffTrg & 51539607552L) - KEY_DIR_6;
-                            num15 = 1;
+                            tapSelect = 1;
                         }
 
                     }
@@ -222,11 +222,11 @@ using UnityEngine.UI;
                                 }
                                 else
                                 {
-                                    app.shop_buy_num_list[app.menu_csr] = app.have_item_list2[(int)app.itemIdx];
-                                    app.shop_all_price = app.shop_price_list[app.menu_csr] * app.have_item_list2[(int)app.itemIdx];
+                                    app.shop_buy_num_list[app.menu_csr] = app.have_item_list2[app.itemIdx];
+                                    app.shop_all_price = app.shop_price_list[app.menu_csr] * app.have_item_list2[app.itemIdx];
                                 }
 
-                                if ((app.joyTrg & _KEY_DIR_SELECT) != 0L || num15 != 0)
+                                if ((app.joyTrg & _KEY_DIR_SELECT) != 0L || tapSelect != 0)
                                 {
                                     snd_req_sub(app, KEY_DIR_10, 1);
                                     // selMnu 0 is cancel and drops the row back to zero. Any other
@@ -264,7 +264,7 @@ using UnityEngine.UI;
                                     }
                                 }
                             }
-                            else if ((app.joyTrg & _KEY_DIR_SELECT) != 0L || num15 != 0)
+                            else if ((app.joyTrg & _KEY_DIR_SELECT) != 0L || tapSelect != 0)
                             {
                                 // A negative selAsk ignores select.
                                 if (app.selAsk >= 0)
@@ -332,16 +332,16 @@ using UnityEngine.UI;
                                                         if (app.shop_mode == 0 && app.have_item_list[num] >= 150)
                                                         {
                                                             int param_pointS;
-                                                            int num21 = app.have_item_list[num] - 150;
+                                                            int wepIdx = app.have_item_list[num] - 150;
                                                             // Shift binds tighter than &, so this reads bits 8
                                                             // to 15 of the word.
-                                                            param_pointS = (int)(app.scr_hensu[2010 + num21] >> 8 & 255);
-                                                            add_have_wep_item(app, app.shop_item_list[num], 0, new short[] {(short)get_wep_param(app, (int)param_pointS, 1), (short)get_wep_param(app, (int)param_pointS, 10), (short)get_wep_param(app, (int)param_pointS, 2), (short)get_wep_param(app, (int)param_pointS, 11), (short)get_wep_param(app, (int)param_pointS, 3), (short)get_wep_param(app, (int)param_pointS, KEY_DIR_SC_UP), (short)get_wep_param(app, (int)param_pointS, 4), (short)get_wep_param(app, (int)param_pointS, KEY_DIR_SC_DN), (short)get_wep_param(app, (int)param_pointS, 5)});
+                                                            param_pointS = (int)(app.scr_hensu[2010 + wepIdx] >> 8 & 255);
+                                                            add_have_wep_item(app, app.shop_item_list[num], 0, new short[] {(short)get_wep_param(app, param_pointS, 1), (short)get_wep_param(app, param_pointS, 10), (short)get_wep_param(app, param_pointS, 2), (short)get_wep_param(app, param_pointS, 11), (short)get_wep_param(app, param_pointS, 3), (short)get_wep_param(app, param_pointS, KEY_DIR_SC_UP), (short)get_wep_param(app, param_pointS, 4), (short)get_wep_param(app, param_pointS, KEY_DIR_SC_DN), (short)get_wep_param(app, param_pointS, 5)});
                                                             // Three flags are packed per word. For example,
                                                             // weapon 7 sets value 2 (bit 1) in scr_hensu[4322].
                                                             // The buy check on select tests the same bit to
                                                             // refuse a repeat purchase.
-                                                            app.scr_hensu[4320 + num21 / 3] |= (short)(1 << num21 % 3);
+                                                            app.scr_hensu[4320 + wepIdx / 3] |= (short)(1 << wepIdx % 3);
                                                         }
                                                         else
                                                         {
@@ -519,16 +519,16 @@ using UnityEngine.UI;
                                                 // exactly 16 rows, 16/8*8 is 16, which would be an
                                                 // empty page, so the start goes back to 8 and the
                                                 // cursor moves up one.
-                                                if (app.mnuMax <= num11)
+                                                if (app.mnuMax <= pageRows)
                                                 {
                                                     app.menu_idx_start = 0;
                                                 }
-                                                else if (app.menu_idx_start + num11 > app.mnuMax)
+                                                else if (app.menu_idx_start + pageRows > app.mnuMax)
                                                 {
-                                                    app.menu_idx_start = app.mnuMax / num11 * num11;
+                                                    app.menu_idx_start = app.mnuMax / pageRows * pageRows;
                                                     if (app.menu_idx_start == app.mnuMax)
                                                     {
-                                                        app.menu_idx_start -= num11;
+                                                        app.menu_idx_start -= pageRows;
                                                         app.menu_csr -= 1;
                                                     }
 
@@ -600,24 +600,24 @@ using UnityEngine.UI;
                         }
                         // Start index of the last page. With 8 per page, 20 rows give 16 and 16
                         // rows give 8. An empty list gives -8.
-                        num17 = app.mnuMax / num11 * num11;
-                        if (num17 == app.mnuMax)
+                        lastPageStart = app.mnuMax / pageRows * pageRows;
+                        if (lastPageStart == app.mnuMax)
                         {
-                            num17 -= num11;
+                            lastPageStart -= pageRows;
                         }
-                        int num22 = menu_flick_chk(app, app.menu_idx_start, num17);
-                        if (num22 == 0)
+                        int flick = menu_flick_chk(app, app.menu_idx_start, lastPageStart);
+                        if (flick == 0)
                         {
                             // ページカーソル押下
-                            num22 = page_window_touch_ctrl(app, 480, 130, num18, num19, (int)((app.mnuMax + (short)num11 - 1) / num11), (int)(app.menu_idx_start / num11));
-                            if (num22 > 0)
+                            flick = page_window_touch_ctrl(app, 480, 130, pageWidth, pageOfx, (int)((app.mnuMax + (short)pageRows - 1) / pageRows), app.menu_idx_start / pageRows);
+                            if (flick > 0)
                             {
                                 // Touching the page already shown only resets the page control,
                                 // without sliding.
-                                if (num22 - 1 != app.menu_idx_start / num11)
+                                if (flick - 1 != app.menu_idx_start / pageRows)
                                 {
                                     snd_req_sub(app, KEY_DIR_10, 1);
-                                    menu_flick_set(app, num22 - 1, app.menu_idx_start, num11, 0);
+                                    menu_flick_set(app, flick - 1, app.menu_idx_start, pageRows, 0);
                                 }
                                 else
                                 {
@@ -625,18 +625,18 @@ using UnityEngine.UI;
                                 }
                             }
                         }
-                        else if (num22 == 2)
+                        else if (flick == 2)
                         {
                             // フリック先頭
-                            menu_flick_set(app, 0, app.menu_idx_start, num11, 1);
+                            menu_flick_set(app, 0, app.menu_idx_start, pageRows, 1);
                         }
-                        else if (num22 == 3)
+                        else if (flick == 3)
                         {
                             // フリック最終
-                            menu_flick_set(app, num17 / num11, app.menu_idx_start, num11, 1);
+                            menu_flick_set(app, lastPageStart / pageRows, app.menu_idx_start, pageRows, 1);
                         }
 
-                        if (num22 == 0)
+                        if (flick == 0)
                         {
                             //カーソル移動（タップ）
                             if ((app.joyCnt & 1225L) == 0L)
@@ -645,7 +645,7 @@ using UnityEngine.UI;
                                 {
                                     // The touched key index is relative to the page, so the page
                                     // start is added to get the list row.
-                                    num = get_sc_key_idx(app.joyOldOffTrg & 4177920L) + (int)app.menu_idx_start;
+                                    num = get_sc_key_idx(app.joyOldOffTrg & 4177920L) + app.menu_idx_start;
                                     if (app.menu_csr != num)
                                     {
                                         snd_req_sub(app, KEY_DIR_9, 1);
@@ -654,7 +654,7 @@ using UnityEngine.UI;
                                     else
                                     {
                                         // A second tap on the chosen row counts as select.
-                                        num15 = 1;
+                                        tapSelect = 1;
                                     }
 
                                 }
@@ -830,12 +830,12 @@ using UnityEngine.UI;
                             }
                             //<Ent・左ソフトキー押下>
 
-                            if ((app.joyTrg & _KEY_DIR_SELECT) != 0L || num15 != 0)
+                            if ((app.joyTrg & _KEY_DIR_SELECT) != 0L || tapSelect != 0)
                             {
                                 // Select does nothing on an empty list.
                                 if (app.mnuMax > 0)
                                 {
-                                    if (num15 == 1)
+                                    if (tapSelect == 1)
                                     {
                                         // On the weapon sell list, a tap on a row leaves the order
                                         // row so that the tap toggles the row instead of
@@ -848,7 +848,7 @@ using UnityEngine.UI;
                                             }
                                         }
                                     }
-                                    if (app.shop_mode == 1 && app.shop_sell_type == 0 && (app.selOdr != 0 || num15 == 10))
+                                    if (app.shop_mode == 1 && app.shop_sell_type == 0 && (app.selOdr != 0 || tapSelect == 10))
                                     {
                                         //売却-選択中に選択ボタンを押下
                                         //1．売却を選択
@@ -908,7 +908,7 @@ using UnityEngine.UI;
                                             app.shop_buy_num_list[app.menu_csr] = 1;
                                             app.shop_all_price = app.shop_price_list[app.menu_csr];
                                             app.selMnu = 1;
-                                            sel_ctrl_init(app, 1, (int)app.selMnu, 2);
+                                            sel_ctrl_init(app, 1, app.selMnu, 2);
                                             if (app.shop_mode == 0)
                                             {
                                                 app.shop_sel_flg = 1;
@@ -963,7 +963,7 @@ using UnityEngine.UI;
                                         app.shop_sel_flg = 4;
                                         snd_req_sub(app, KEY_DIR_10, 1);
                                         app.selMnu = 1;
-                                        sel_ctrl_init(app, 1, (int)app.selMnu, 2);
+                                        sel_ctrl_init(app, 1, app.selMnu, 2);
                                         app.shop_buy_num_list[app.menu_csr] = 1;
                                         app.shop_all_price = app.shop_price_list[app.menu_csr];
                                         num14 = app.shop_all_price;
@@ -1055,7 +1055,7 @@ using UnityEngine.UI;
                                     // example, start 8, 8 per page and 11 rows go 14, 12, 10.
                                     // Stepping by 2 keeps the index parity that the % 2 further
                                     // down relies on.
-                                    app.menu_csr = (int)(app.menu_idx_start + (short)num11 - 2);
+                                    app.menu_csr = (int)(app.menu_idx_start + (short)pageRows - 2);
                                     while (app.menu_csr >= (int)app.mnuMax)
                                     {
                                         app.menu_csr -= 2;
@@ -1065,7 +1065,7 @@ using UnityEngine.UI;
                                 {
                                     app.selOdr = 0;
                                     snd_req_sub(app, KEY_DIR_9, 1);
-                                    app.menu_csr = (int)app.menu_idx_start;
+                                    app.menu_csr = app.menu_idx_start;
                                 }
 
                             }
@@ -1090,7 +1090,7 @@ using UnityEngine.UI;
                                     {
                                         app.selOdr = 0;
                                         snd_req_sub(app, KEY_DIR_9, 1);
-                                        app.menu_csr = (int)(app.menu_idx_start + (short)num11 - 2);
+                                        app.menu_csr = (int)(app.menu_idx_start + (short)pageRows - 2);
                                         while (app.menu_csr >= (int)app.mnuMax)
                                         {
                                             app.menu_csr -= 2;
@@ -1100,7 +1100,7 @@ using UnityEngine.UI;
                                     {
                                         app.selOdr = 0;
                                         snd_req_sub(app, KEY_DIR_9, 1);
-                                        app.menu_csr = (int)app.menu_idx_start;
+                                        app.menu_csr = app.menu_idx_start;
                                     }
 
                                 }
@@ -1112,7 +1112,7 @@ using UnityEngine.UI;
                                         //売却-出力順選択カーソルの移動（上）
                                         app.selOdr = 0;
                                         snd_req_sub(app, KEY_DIR_9, 1);
-                                        app.menu_csr = (int)(app.menu_idx_start + (short)num11 - 2);
+                                        app.menu_csr = (int)(app.menu_idx_start + (short)pageRows - 2);
                                         while (app.menu_csr >= (int)app.mnuMax)
                                         {
                                             app.menu_csr -= 2;
@@ -1123,7 +1123,7 @@ using UnityEngine.UI;
                                         //売却-出力順選択カーソルの移動（下）
                                         app.selOdr = 0;
                                         snd_req_sub(app, KEY_DIR_9, 1);
-                                        app.menu_csr = (int)app.menu_idx_start;
+                                        app.menu_csr = app.menu_idx_start;
                                     }
 
 
@@ -1131,7 +1131,7 @@ using UnityEngine.UI;
                                 else
                                 {
                                     //カーソル移動（タップしない）
-                                    num3 = app.menu_csr;
+                                    oldCsr = app.menu_csr;
                                     if (app.shop_mode == 1 && app.shop_sell_type == 0 || (app.shop_mode == 0 && app.scr_hensu[464] == 1))
                                     {
                                         item_csr_ctrl3(app, 3, (int)app.mnuMax, 2, ref app.menu_csr, ref app.menu_idx_start);
@@ -1146,15 +1146,15 @@ using UnityEngine.UI;
                                         // Pressing up or down while the cursor cannot move (9 is
                                         // bits 1 and 8) moves focus to the order row, and the
                                         // cursor stays on its row.
-                                        if (app.mnuMax > 0 && (app.joyCnt & 9L) != 0L && num3 == app.menu_csr)
+                                        if (app.mnuMax > 0 && (app.joyCnt & 9L) != 0L && oldCsr == app.menu_csr)
                                         {
-                                            if (num3 == app.menu_csr)
+                                            if (oldCsr == app.menu_csr)
                                             {
                                                 snd_req_sub(app, KEY_DIR_9, 1);
                                             }
                                             app.selOdr = 1;
                                             app.selGrp = 0;
-                                            app.menu_csr = num3;
+                                            app.menu_csr = oldCsr;
                                         }
                                     }
                                     else
@@ -1163,34 +1163,34 @@ using UnityEngine.UI;
                                         {
                                             if (app.shop_mode == 8)
                                             {
-                                                if (app.mnuMax > 0 && (app.joyCnt & 9L) != 0L && num3 == app.menu_csr && !app.tap_key_select)
+                                                if (app.mnuMax > 0 && (app.joyCnt & 9L) != 0L && oldCsr == app.menu_csr && !app.tap_key_select)
                                                 {
-                                                    if (num3 == app.menu_csr)
+                                                    if (oldCsr == app.menu_csr)
                                                     {
                                                         snd_req_sub(app, KEY_DIR_9, 1);
                                                     }
                                                     app.selOdr = 1;
                                                     app.selGrp = 0;
-                                                    app.menu_csr = num3;
+                                                    app.menu_csr = oldCsr;
                                                 }
                                             }
                                             else
                                             {
-                                                if (app.mnuMax > 0 && (app.joyCnt & 9L) != 0L && num3 == app.menu_csr)
+                                                if (app.mnuMax > 0 && (app.joyCnt & 9L) != 0L && oldCsr == app.menu_csr)
                                                 {
-                                                    if (num3 == app.menu_csr)
+                                                    if (oldCsr == app.menu_csr)
                                                     {
                                                         snd_req_sub(app, KEY_DIR_9, 1);
                                                     }
                                                     app.selOdr = 1;
                                                     app.selGrp = 0;
-                                                    app.menu_csr = num3;
+                                                    app.menu_csr = oldCsr;
                                                 }
                                             }
                                         }
                                         else
                                         {
-                                            if (num3 == app.menu_csr && app.mnuMax > 0)
+                                            if (oldCsr == app.menu_csr && app.mnuMax > 0)
                                             {
                                                 if ((app.joyCnt & 1L) != 0L)
                                                 {
@@ -1198,7 +1198,7 @@ using UnityEngine.UI;
                                                     // At an edge with tap_key_select, the cursor wraps
                                                     // to the far end of the page and steps back by 2
                                                     // until it is a valid row.
-                                                    app.menu_csr = (int)(app.menu_csr + (short)num11 - 2);
+                                                    app.menu_csr = (int)(app.menu_csr + (short)pageRows - 2);
                                                     while (app.menu_csr >= (int)app.mnuMax)
                                                     {
                                                         app.menu_csr -= 2;
@@ -1218,11 +1218,11 @@ using UnityEngine.UI;
                             }
 
                         }
-                        num = (int)app.menu_idx_start;
+                        num = app.menu_idx_start;
                         // Keeps the old start so the cursor can follow the slide by the same
                         // distance.
-                        num22 = menu_flick_ctrl(app, ref app.menu_idx_start, num11);
-                        if (num22 != 0)
+                        flick = menu_flick_ctrl(app, ref app.menu_idx_start, pageRows);
+                        if (flick != 0)
                         {
                             // A jump request applies once: the cursor goes to the target, then
                             // both fields are set back to -1.
