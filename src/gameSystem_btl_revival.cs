@@ -35,9 +35,9 @@ public partial class gameSystem {
 			{
 				app.btl_efe_obj_id_ijou[idx].active = false;
 			}
-			int num = app.scr_hensu[1211 + idx];
-			obj_ani_end_set(app, 2, num, 1);
-			obj_nakama_ani_end_set(app, 2, num, 1);
+			int obj_idx = app.scr_hensu[1211 + idx];
+			obj_ani_end_set(app, 2, obj_idx, 1);
+			obj_nakama_ani_end_set(app, 2, obj_idx, 1);
 			app.btl_ply_death--;
 			if (app.btl_chr_area[idx] == 0)
 			{
@@ -88,64 +88,64 @@ public partial class gameSystem {
 	/// </summary>
 	int skill_use_chk(GameLib app, int chr, int skill_no, int skill_tbl_idx, int skill_chr_idx, int sp, int mode)
 	{
-		int num = 0;
-		int num2 = 0;
-		int num3 = 1;
+		int result = 0;
+		int shouhi_sp = 0;
+		int blocked = 1;
 		// While a skill selection is locked, every other skill is blocked.
 		if (app.btl_skl_use_select != -1 && app.btl_skl_use_select != (short)skill_no)
 		{
-			return num3;
+			return blocked;
 		}
-		if (num == 0)
+		if (result == 0)
 		{
 			if (mode == 1)
 			{
 				int chrNum = btl_tidx_get(app, chr);
 				if (!app.bcombo_ply_flg2 && skill_data_tbl[skill_no][10] == 91 && skill_use_item_chk(app, skill_data_tbl[skill_no][KEY_DIR_SC_DN]) == 0)
 				{
-					num = num3;
+					result = blocked;
 				}
 				else if (skill_data_tbl[skill_no][10] == 272 && app.btl_chr_area[chrNum] < 3)
 				{
-					num = num3;
+					result = blocked;
 				}
 				else if (skill_data_tbl[skill_no][9] == 66 && app.scr_hensu[440] != 0)
 				{
-					num = num3;
+					result = blocked;
 				}
 				else if (skill_no >= KEY_DIR_4 && skill_no < KEY_DIR_7)
 				{
 					if (!app.bcombo_ply_flg2)
 					{
-						num = num3;
+						result = blocked;
 					}
 				}
 				else
 				{
-					num2 = ace_shouhi_sp_get(app, chrNum, skill_data_tbl[skill_no][0], skill_no);
-					if (sp < num2)
+					shouhi_sp = ace_shouhi_sp_get(app, chrNum, skill_data_tbl[skill_no][0], skill_no);
+					if (sp < shouhi_sp)
 					{
-						num = num3;
+						result = blocked;
 					}
 					else if (skill_data_tbl[skill_no][KEY_DIR_SC_UP] == -6 && living_chr_get(app, 0) <= 1 && skill_data_tbl[skill_no][9] != KEY_DIR_8)
 					{
-						num = num3;
+						result = blocked;
 					}
 					else if (skill_cool_time_get(app, chrNum, skill_no, skill_tbl_idx, skill_chr_idx) == 0 && !app.bcombo_ply_flg2 && !app.btl_fever_mode_flg)
 					{
-						num = num3;
+						result = blocked;
 					}
 				}
 			}
 			else if (skill_data_tbl[skill_no][3] != 10 && skill_data_tbl[skill_no][3] != KEY_DIR_SC_UP && skill_data_tbl[skill_no][9] != 250 && skill_data_tbl[skill_no][10] != 250 && skill_data_tbl[skill_no][9] != 133 && skill_data_tbl[skill_no][10] != 133)
 			{
-				num = num3;
+				result = blocked;
 			}
 			else if (sp < ace_shouhi_sp_get(app, btl_tidx_get(app, chr), skill_data_tbl[skill_no][0], skill_no))
 			{
-				num = 2;
+				result = 2;
 			}
 		}
-		return num;
+		return result;
 	}
 }
