@@ -20,8 +20,8 @@ public partial class gameSystem
 		/// </summary>
 		private void kyoutuu_stat_set(gameSystem.GameLib app, int tag, int flg, int num, int rnd, int wait, int miss_flg)
 		{
-				int num2 = 0;
-				bool flag = false;
+				int pos_mode = 0;
+				bool already = false;
 				// Cleared first so the ailment branches below act only on a hit from their own
 				// btl_status_set call, not one left over from an earlier action.
 				app.attack_hit_flg = false;
@@ -37,68 +37,68 @@ public partial class gameSystem
 						}
 						app.ply_stat_draw_flg = 1;
 				} else if (flg == 7) {
-						int kanzen2 = -25;
+						int kanzen = -25;
 						if (!app.btl_esc_flg && tag >= app.btl_ply_max) {
-								kanzen2 = -25;
+								kanzen = -25;
 						}
 						if (app.btl_com_dat == 8) {
-								this.para_chg_dat_set(app, tag, num, wait, 7, 5, 5, 18, kanzen2, miss_flg);
+								this.para_chg_dat_set(app, tag, num, wait, 7, 5, 5, 18, kanzen, miss_flg);
 						} else {
-								this.para_chg_dat_set(app, tag, num, wait, 7, 5, 5, 18, kanzen2, miss_flg);
+								this.para_chg_dat_set(app, tag, num, wait, 7, 5, 5, 18, kanzen, miss_flg);
 						}
 						app.ply_stat_draw_flg = 1;
 				} else if (flg == 6) {
-						int kanzen3 = -25;
+						int kanzen = -25;
 						if (!app.btl_esc_flg && tag >= app.btl_ply_max) {
-								kanzen3 = -25;
+								kanzen = -25;
 						}
 						if (app.btl_com_dat == 8) {
-								this.para_chg_dat_set(app, tag, num, wait, 6, 5, 5, 17, kanzen3, miss_flg);
+								this.para_chg_dat_set(app, tag, num, wait, 6, 5, 5, 17, kanzen, miss_flg);
 						} else {
-								this.para_chg_dat_set(app, tag, num, wait, 6, 5, 5, 17, kanzen3, miss_flg);
+								this.para_chg_dat_set(app, tag, num, wait, 6, 5, 5, 17, kanzen, miss_flg);
 						}
 						app.ply_stat_draw_flg = 1;
 				} else if (flg == 5) {
-						int kanzen4 = -25;
+						int kanzen = -25;
 						if (!app.btl_esc_flg && tag >= app.btl_ply_max) {
-								kanzen4 = -25;
+								kanzen = -25;
 						}
 						if (app.btl_com_dat == 8) {
-								this.para_chg_dat_set(app, tag, num, wait, 5, 5, 5, 16, kanzen4, miss_flg);
+								this.para_chg_dat_set(app, tag, num, wait, 5, 5, 5, 16, kanzen, miss_flg);
 						} else {
-								this.para_chg_dat_set(app, tag, num, wait, 5, 5, 5, 16, kanzen4, miss_flg);
+								this.para_chg_dat_set(app, tag, num, wait, 5, 5, 5, 16, kanzen, miss_flg);
 						}
 						app.ply_stat_draw_flg = 1;
 				} else if (flg == 11) {
 						this.btl_status_set(app, tag, flg, rnd);
 						if (app.attack_hit_flg) {
 								this.stat_counter_set(app, tag, 4, 3, 3);
-								this.efe_pos_set(app, tag, num2);
+								this.efe_pos_set(app, tag, pos_mode);
 								this.effect_request2(70, app.efe_pos[0], app.efe_pos[1], app.efe_pos[2], tag + 1, wait, this.btl_efe_size_get(app, tag), new Vector3(0f, 0f, 0f), new Vector3(0f, 0f, 0f), 1);
 						}
 				} else if (flg == 15) {
 						this.btl_status_set(app, tag, flg, rnd);
 						if (app.attack_hit_flg) {
 								this.stat_counter_set(app, tag, 5, 3, 3);
-								this.efe_pos_set(app, tag, num2);
+								this.efe_pos_set(app, tag, pos_mode);
 								this.effect_request2(82, app.efe_pos[0], app.efe_pos[1], app.efe_pos[2], tag + 1, wait, this.btl_efe_size_get(app, tag), new Vector3(0f, 0f, 0f), new Vector3(0f, 0f, 0f), 1);
 						}
 				} else if (flg == 13) {
 						// Read before btl_status_set, which can change the target's status, so
 						// this tells whether bit 8192 was already present before this infliction.
 						if (this.btl_stat_chk(app, tag, 8192) != 0) {
-								flag = true;
+								already = true;
 						}
 						this.btl_status_set(app, tag, flg, rnd);
 						if (app.attack_hit_flg) {
-								if (!flag) {
+								if (!already) {
 										// Bit 134217728 is set only on a hit against a target that
 										// lacked 8192 beforehand, marking a first infliction;
 										// reapplying leaves it untouched.
 										app.btl_chr_flg[tag] |= 134217728;
 								}
 								this.stat_counter_set(app, tag, 32, 3, 3);
-								this.efe_pos_set(app, tag, num2);
+								this.efe_pos_set(app, tag, pos_mode);
 								this.effect_request2(71, app.efe_pos[0], app.efe_pos[1], app.efe_pos[2], tag + 1, wait, this.btl_efe_size_get(app, tag), new Vector3(0f, 0f, 0f), new Vector3(0f, 0f, 0f), 1);
 								app.btl_chr_stat[tag] |= 262144;
 						}
@@ -116,7 +116,7 @@ public partial class gameSystem
 								} else {
 										this.stat_counter_set(app, tag, 2, 3, 3);
 								}
-								this.efe_pos_set(app, tag, num2);
+								this.efe_pos_set(app, tag, pos_mode);
 								this.effect_request2(70, app.efe_pos[0], app.efe_pos[1], app.efe_pos[2], tag + 1, wait, this.btl_efe_size_get(app, tag), new Vector3(0f, 0f, 0f), new Vector3(0f, 0f, 0f), 1);
 						}
 				} else if (flg == 12) {
@@ -132,14 +132,14 @@ public partial class gameSystem
 								} else {
 										this.stat_counter_set(app, tag, 6, 3, 3);
 								}
-								this.efe_pos_set(app, tag, num2);
+								this.efe_pos_set(app, tag, pos_mode);
 								this.effect_request2(69, app.efe_pos[0], app.efe_pos[1], app.efe_pos[2], tag + 1, wait, this.btl_efe_size_get(app, tag), new Vector3(0f, 0f, 0f), new Vector3(0f, 0f, 0f), 1);
 						}
 				} else if (flg == 9) {
 						this.btl_status_set(app, tag, flg, rnd);
 						if (app.attack_hit_flg) {
 								this.stat_counter_set(app, tag, 1, 3, 3);
-								this.efe_pos_set(app, tag, num2);
+								this.efe_pos_set(app, tag, pos_mode);
 								this.effect_request2(69, app.efe_pos[0], app.efe_pos[1], app.efe_pos[2], tag + 1, wait, this.btl_efe_size_get(app, tag), new Vector3(0f, 0f, 0f), new Vector3(0f, 0f, 0f), 1);
 						}
 				}
