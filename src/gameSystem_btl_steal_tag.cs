@@ -11,123 +11,123 @@ public partial class gameSystem
 	/// </summary>
 	private void skill_steal_set(GameLib app, int idx, int mode)
 	{
-		int num = 80;
-		int num2 = 95;
-		int num3 = 0;
-		int num4;
-		int num5 = 1;
-		int num6 = skill_data_tbl[app.skillIdxSta][12];
-		int num7 = skill_data_tbl[app.skillIdxSta][13];
-		bool flag = false;
-		bool flag2 = false;
-		bool flag3 = false;
+		int rate = 80;
+		int slot2_border = 95;
+		int rare = 0;
+		int stolen_item;
+		int mo_flg = 1;
+		int rare_bias = skill_data_tbl[app.skillIdxSta][12];
+		int steal_mode = skill_data_tbl[app.skillIdxSta][13];
+		bool force2 = false;
+		bool force3 = false;
+		bool receive = false;
 		// Skill 116 only switches the wording from steal to receive.
 		if (app.skillIdxSta == 116) {
-			flag3 = true;
+			receive = true;
 		}
-		int num8 = 1;
+		int attempts = 1;
 		if (skill_data_tbl[app.skillIdxSta][3] == 261) {
 			if (app.scr_hensu[1211 + app.btl_act_que_tbl[0] % 3] == skill_data_tbl[app.skillIdxSta][14]) {
-				num = 100;
+				rate = 100;
 			}
 		} else if (skill_data_tbl[app.skillIdxSta][14] == 99) {
-			num = 100;
+			rate = 100;
 		}
 		// Modes 3 and 4 always pass the chance roll and make 2 or 3 attempts, one per drop slot.
-		if (num7 == 4) {
-			num8 = 3;
-			num = 100;
-		} else if (num7 == 3) {
-			num = 100;
-			num8 = 2;
+		if (steal_mode == 4) {
+			attempts = 3;
+			rate = 100;
+		} else if (steal_mode == 3) {
+			rate = 100;
+			attempts = 2;
 		}
-		// When column 3 equals 2, the attempt count comes from column 12 and num6 is cleared, so
+		// When column 3 equals 2, the attempt count comes from column 12 and rare_bias is cleared, so
 		// there is no extra bias toward the rarer slots.
 		if (skill_data_tbl[app.skillIdxSta][3] == 2) {
-			num8 = skill_data_tbl[app.skillIdxSta][12];
-			num6 = 0;
+			attempts = skill_data_tbl[app.skillIdxSta][12];
+			rare_bias = 0;
 		}
-		for (int i = 0; i < num8; i++) {
-			num4 = -1;
+		for (int i = 0; i < attempts; i++) {
+			stolen_item = -1;
 			// At most 16 messages are kept. Later attempts do nothing.
 			if (app.steal_msg_idx < 16) {
 				if (idx >= app.btl_ply_max) {
 					if (!app.steal_end_chk[idx - app.btl_ply_max][0] || !app.steal_end_chk[idx - app.btl_ply_max][1] || !app.steal_end_chk[idx - app.btl_ply_max][2]) {
-						if (srnd(app) % 100 < num) {
-							int num9 = srnd(app) % 100;
-							// num6 1 gives a 25% push to the second slot. num6 2 gives 15% to the
+						if (srnd(app) % 100 < rate) {
+							int roll = srnd(app) % 100;
+							// rare_bias 1 gives a 25% push to the second slot. rare_bias 2 gives 15% to the
 							// third slot, then a fresh 25% roll for the second.
-							if (num6 == 1) {
+							if (rare_bias == 1) {
 								if (srnd(app) % 100 < 25) {
-									flag = true;
+									force2 = true;
 								}
-							} else if (num6 == 2) {
+							} else if (rare_bias == 2) {
 								if (srnd(app) % 100 < 15) {
-									flag2 = true;
+									force3 = true;
 								} else if (srnd(app) % 100 < 25) {
-									flag = true;
+									force2 = true;
 								}
 							}
-							if (num7 == 2) {
-								flag = true;
+							if (steal_mode == 2) {
+								force2 = true;
 							}
-							else if (num7 == 3) {
-								flag = (flag2 = false);
+							else if (steal_mode == 3) {
+								force2 = (force3 = false);
 								if (i == 0) {
-									flag = true;
+									force2 = true;
 								} else {
-									flag2 = true;
+									force3 = true;
 								}
-							} else if (num7 == 4) {
-								flag = (flag2 = false);
+							} else if (steal_mode == 4) {
+								force2 = (force3 = false);
 								if (i == 0) {
-									num9 = 0;
+									roll = 0;
 								} else if (i == 1) {
-									flag = true;
+									force2 = true;
 								} else if (i == 2) {
-									flag2 = true;
+									force3 = true;
 								}
 							}
 							app.steal_item_no[app.steal_msg_idx] = -1;
 							// Once a steal effect has been requested, later drop effects pass 0
 							// instead of 1 here.
 							if (app.item_steal_efe_req_flg) {
-								num5 = 0;
+								mo_flg = 0;
 							}
 							// The 0-99 roll splits 80 to the first slot, 15 to the second (below
-							// num2 = 95) and 5 to the third. flag forces the second slot, flag2
-							// the third, and num7 == 0 always takes the first.
-							if ((num9 < 80 || num7 == 0) && !flag && !flag2) {
+							// slot2_border = 95) and 5 to the third. force2 forces the second slot, force3
+							// the third, and steal_mode == 0 always takes the first.
+							if ((roll < 80 || steal_mode == 0) && !force2 && !force3) {
 								// A chosen slot that is already taken or holds -1 does not fall
 								// through to another slot. steal_item_no stays -1 and a failure
 								// message follows.
 								if (!app.steal_end_chk[idx - app.btl_ply_max][0] && app.monster_dat_tbl[idx - app.btl_ply_max][16] != -1) {
 									app.steal_item_no[app.steal_msg_idx] = (short)app.monster_dat_tbl[idx - app.btl_ply_max][16];
-									num4 = app.steal_item_no[app.steal_msg_idx];
+									stolen_item = app.steal_item_no[app.steal_msg_idx];
 									app.steal_end_chk[idx - app.btl_ply_max][0] = true;
-									num3 = 0;
+									rare = 0;
 									efe_pos_set(app, idx, 0);
-									effect_request2(drop_item_efe_no_get(app, app.monster_dat_tbl[idx - app.btl_ply_max][16], 0), app.efe_pos[0], app.efe_pos[1], app.efe_pos[2], idx + 1, 0, btl_efe_size_get(app, idx), tag_pos_vec_get(app, idx), tag_pos_vec_get(app, idx), num5);
+									effect_request2(drop_item_efe_no_get(app, app.monster_dat_tbl[idx - app.btl_ply_max][16], 0), app.efe_pos[0], app.efe_pos[1], app.efe_pos[2], idx + 1, 0, btl_efe_size_get(app, idx), tag_pos_vec_get(app, idx), tag_pos_vec_get(app, idx), mo_flg);
 									// Only the last attempt sets the request flag, so every
 									// attempt in one call passes the same value.
-									if (i == num8 - 1) {
+									if (i == attempts - 1) {
 										app.item_steal_efe_req_flg = true;
 									}
 									if (app.btl_auto_flg) {
 										app.item_drop_efe_req_flg = true;
 									}
 								}
-							} else if ((num9 < num2 || flag) && !flag2) {
+							} else if ((roll < slot2_border || force2) && !force3) {
 								if (!app.steal_end_chk[idx - app.btl_ply_max][1] && app.monster_dat_tbl[idx - app.btl_ply_max][17] != -1) {
 									app.steal_item_no[app.steal_msg_idx] = (short)app.monster_dat_tbl[idx - app.btl_ply_max][17];
-									num4 = app.steal_item_no[app.steal_msg_idx];
+									stolen_item = app.steal_item_no[app.steal_msg_idx];
 									app.steal_end_chk[idx - app.btl_ply_max][1] = true;
-									num3 = 1;
+									rare = 1;
 									efe_pos_set(app, idx, 0);
 									// i * 5 staggers the effects of successive attempts. The
 									// first-slot effect always uses 0.
-									effect_request2(drop_item_efe_no_get(app, app.monster_dat_tbl[idx - app.btl_ply_max][17], 1), app.efe_pos[0], app.efe_pos[1], app.efe_pos[2], idx + 1, i * 5, btl_efe_size_get(app, idx), tag_pos_vec_get(app, idx), tag_pos_vec_get(app, idx), num5);
-									if (i == num8 - 1) {
+									effect_request2(drop_item_efe_no_get(app, app.monster_dat_tbl[idx - app.btl_ply_max][17], 1), app.efe_pos[0], app.efe_pos[1], app.efe_pos[2], idx + 1, i * 5, btl_efe_size_get(app, idx), tag_pos_vec_get(app, idx), tag_pos_vec_get(app, idx), mo_flg);
+									if (i == attempts - 1) {
 										app.item_steal_efe_req_flg = true;
 									}
 									if (app.btl_auto_flg) {
@@ -136,12 +136,12 @@ public partial class gameSystem
 								}
 							} else if (!app.steal_end_chk[idx - app.btl_ply_max][2] && app.monster_dat_tbl[idx - app.btl_ply_max][18] != -1) {
 								app.steal_item_no[app.steal_msg_idx] = (short)app.monster_dat_tbl[idx - app.btl_ply_max][18];
-								num4 = app.steal_item_no[app.steal_msg_idx];
+								stolen_item = app.steal_item_no[app.steal_msg_idx];
 								app.steal_end_chk[idx - app.btl_ply_max][2] = true;
-								num3 = 2;
+								rare = 2;
 								efe_pos_set(app, idx, 0);
-								effect_request2(drop_item_efe_no_get(app, app.monster_dat_tbl[idx - app.btl_ply_max][18], 2), app.efe_pos[0], app.efe_pos[1], app.efe_pos[2], idx + 1, i * 5, btl_efe_size_get(app, idx), tag_pos_vec_get(app, idx), tag_pos_vec_get(app, idx), num5);
-								if (i == num8 - 1) {
+								effect_request2(drop_item_efe_no_get(app, app.monster_dat_tbl[idx - app.btl_ply_max][18], 2), app.efe_pos[0], app.efe_pos[1], app.efe_pos[2], idx + 1, i * 5, btl_efe_size_get(app, idx), tag_pos_vec_get(app, idx), tag_pos_vec_get(app, idx), mo_flg);
+								if (i == attempts - 1) {
 									app.item_steal_efe_req_flg = true;
 								}
 								if (app.btl_auto_flg) {
@@ -149,38 +149,38 @@ public partial class gameSystem
 								}
 							}
 							if (app.steal_item_no[app.steal_msg_idx] != -1) {
-								steal_item_set(app, app.steal_item_no[app.steal_msg_idx], idx, num3, flag3);
-							} else if (num7 != 4 && num7 != 3) {
+								steal_item_set(app, app.steal_item_no[app.steal_msg_idx], idx, rare, receive);
+							} else if (steal_mode != 4 && steal_mode != 3) {
 								if (app.monster_dat_tbl[idx - app.btl_ply_max][16] == -1 && app.monster_dat_tbl[idx - app.btl_ply_max][17] == -1 && app.monster_dat_tbl[idx - app.btl_ply_max][18] == -1) {
 									if (gameSystem.japan) {
-										if (!flag3) {
+										if (!receive) {
 											app.steal_msg[app.steal_msg_idx] = $"{emy_name_get(app, idx)}は盗める物がない";
 										} else {
 											app.steal_msg[app.steal_msg_idx] = $"{emy_name_get(app, idx)}は貰える物がない";
 										}
-									} else if (!flag3) {
+									} else if (!receive) {
 										app.steal_msg[app.steal_msg_idx] = $"{emy_name_get(app, idx)} has no items to steal...";
 									} else {
 										app.steal_msg[app.steal_msg_idx] = $"{emy_name_get(app, idx)} has no items to get...";
 									}
 								} else if (gameSystem.japan) {
-									if (!flag3) {
+									if (!receive) {
 										app.steal_msg[app.steal_msg_idx] = $"{emy_name_get(app, idx)}から盗めなかった";
 									} else {
 										app.steal_msg[app.steal_msg_idx] = $"{emy_name_get(app, idx)}から貰えなかった";
 									}
-								} else if (!flag3) {
+								} else if (!receive) {
 									app.steal_msg[app.steal_msg_idx] = $"Could not steal from {emy_name_get(app, idx)}...";
 								} else {
 									app.steal_msg[app.steal_msg_idx] = $"{emy_name_get(app, idx)} has no items to get...";
 								}
 							} else if (gameSystem.japan) {
-								if (!flag3) {
+								if (!receive) {
 									app.steal_msg[app.steal_msg_idx] = $"{emy_name_get(app, idx)}は盗める物がない";
 								} else {
 									app.steal_msg[app.steal_msg_idx] = $"{emy_name_get(app, idx)}は貰える物がない";
 								}
-							} else if (!flag3) {
+							} else if (!receive) {
 								app.steal_msg[app.steal_msg_idx] = $"{emy_name_get(app, idx)} has no items to steal...";
 							} else {
 								app.steal_msg[app.steal_msg_idx] = $"{emy_name_get(app, idx)} has no items to get...";
@@ -190,34 +190,34 @@ public partial class gameSystem
 							app.steal_end_chk[idx - app.btl_ply_max][1] = true;
 							app.steal_end_chk[idx - app.btl_ply_max][2] = true;
 							if (gameSystem.japan) {
-								if (!flag3) {
+								if (!receive) {
 									app.steal_msg[app.steal_msg_idx] = $"{emy_name_get(app, idx)}は盗める物がない";
 								} else {
 									app.steal_msg[app.steal_msg_idx] = $"{emy_name_get(app, idx)}は貰える物がない";
 								}
-							} else if (!flag3) {
+							} else if (!receive) {
 								app.steal_msg[app.steal_msg_idx] = $"{emy_name_get(app, idx)} has no items to steal...";
 							} else {
 								app.steal_msg[app.steal_msg_idx] = $"{emy_name_get(app, idx)} has no items to get...";
 							}
 						} else if (gameSystem.japan) {
-							if (!flag3) {
+							if (!receive) {
 								app.steal_msg[app.steal_msg_idx] = $"{emy_name_get(app, idx)}から盗めなかった";
 							} else {
 								app.steal_msg[app.steal_msg_idx] = $"{emy_name_get(app, idx)}から貰えなかった";
 							}
-						} else if (!flag3) {
+						} else if (!receive) {
 							app.steal_msg[app.steal_msg_idx] = $"Could not steal from {emy_name_get(app, idx)}...";
 						} else {
 							app.steal_msg[app.steal_msg_idx] = $"{emy_name_get(app, idx)} has no items to get...";
 						}
 					} else if (gameSystem.japan) {
-						if (!flag3) {
+						if (!receive) {
 							app.steal_msg[app.steal_msg_idx] = $"{emy_name_get(app, idx)}は盗める物がない";
 						} else {
 							app.steal_msg[app.steal_msg_idx] = $"{emy_name_get(app, idx)}は貰える物がない";
 						}
-					} else if (!flag3) {
+					} else if (!receive) {
 						app.steal_msg[app.steal_msg_idx] = $"{emy_name_get(app, idx)} has no items to steal...";
 					} else {
 						app.steal_msg[app.steal_msg_idx] = $"{emy_name_get(app, idx)} has no items to get...";
@@ -225,9 +225,9 @@ public partial class gameSystem
 				}
 				app.steal_msg_idx++;
 				// With equipment effect 171 on the actor, an item taken by this attempt is added
-				// again with its own message. num4 stays -1 unless something was taken.
-				if (mode == 1 && num4 != -1 && soubi_kouka_chk(app, app.btl_act_que_tbl[0], 171) != 0) {
-					steal_item_set(app, num4, idx, num3, flag3);
+				// again with its own message. stolen_item stays -1 unless something was taken.
+				if (mode == 1 && stolen_item != -1 && soubi_kouka_chk(app, app.btl_act_que_tbl[0], 171) != 0) {
+					steal_item_set(app, stolen_item, idx, rare, receive);
 					app.steal_msg_idx++;
 				}
 			}
@@ -248,7 +248,7 @@ public partial class gameSystem
 	/// </summary>
 	private int nor_atk_tag_set(GameLib app, int act_chr_idx, int tag_idx)
 	{
-		bool flag = false;
+		bool tuika_dam = false;
 		btl_target_reset(app);
 		app.nor_atk_all_flg = false;
 		// Weapon parameter 20 is the percent chance to hit all targets.
@@ -298,21 +298,21 @@ public partial class gameSystem
 				}
 			}
 		}
-		int num2 = 0;
+		int tag_cnt = 0;
 		for (int k = 0; k < app.tag_set_idx_max; k++) {
 			if (app.btl_tag_set_tbl[k] != -1) {
 				atk_hit_chk(app, act_chr_idx, app.btl_tag_set_tbl[k], 0);
 				app.nor_atk_hit_flg[app.btl_tag_set_tbl[k]] = app.attack_hit_flg;
 				if (!app.btl_auto_flg_chg_chk_flg && app.sys_save[22] >= 1 && !app.btl_auto_flg) {
-					app.battle_efe_idx = (short)btl_nor_atk_efe_set(app, act_chr_idx, app.btl_tag_set_tbl[k] + 1, 0, Vector3.zero, num2);
+					app.battle_efe_idx = (short)btl_nor_atk_efe_set(app, act_chr_idx, app.btl_tag_set_tbl[k] + 1, 0, Vector3.zero, tag_cnt);
 				} else {
-					app.battle_efe_idx = (short)btl_nor_atk_efe_set(app, act_chr_idx, app.btl_tag_set_tbl[k] + 1, -7, Vector3.zero, num2);
+					app.battle_efe_idx = (short)btl_nor_atk_efe_set(app, act_chr_idx, app.btl_tag_set_tbl[k] + 1, -7, Vector3.zero, tag_cnt);
 				}
-				// num2 counts only filled target slots, so -1 gaps do not shift effect order.
-				num2++;
+				// tag_cnt counts only filled target slots, so -1 gaps do not shift effect order.
+				tag_cnt++;
 				if (app.nor_atk_hit_flg[app.btl_tag_set_tbl[k]]) {
-					int num3 = 0;
-					flag = false;
+					int tuika_wait = 0;
+					tuika_dam = false;
 					int wep_param_chk = get_wep_param_chk(app, app.scr_hensu[1855 + app.scr_hensu[1211 + act_chr_idx]], 11);
 					if (srnd(app) % 100 < wep_param_chk) {
 						if (!app.btl_auto_flg_chg_chk_flg && app.sys_save[22] >= 1 && !app.btl_auto_flg) {
@@ -322,40 +322,40 @@ public partial class gameSystem
 						// These flags are only ever set here. One bonus on any target sets them
 						// for the whole attack.
 						app.fa_tuika_dam_flg[1] = true;
-						flag = true;
+						tuika_dam = true;
 						// Each bonus effect starts 10 after the previous one that fired. All four
 						// firing gives 30, 40, 50, 60.
-						num3 += 10;
+						tuika_wait += 10;
 					}
 					wep_param_chk = get_wep_param_chk(app, app.scr_hensu[1855 + app.scr_hensu[1211 + act_chr_idx]], 12);
 					if (srnd(app) % 100 < wep_param_chk) {
 						if (!app.btl_auto_flg_chg_chk_flg && app.sys_save[22] >= 1 && !app.btl_auto_flg) {
 							efe_pos_set(app, app.btl_tag_set_tbl[k], 0);
-							app.battle_efe_idx = (short)effect_request(39, app.efe_pos[0], app.efe_pos[1], app.efe_pos[2], app.btl_tag_set_tbl[k] + 1, 30 + num3, btl_efe_size_get(app, app.btl_tag_set_tbl[k]), tag_pos_vec_get(app, act_chr_idx), tag_pos_vec_get(app, app.btl_tag_set_tbl[k]), 0, 1);
+							app.battle_efe_idx = (short)effect_request(39, app.efe_pos[0], app.efe_pos[1], app.efe_pos[2], app.btl_tag_set_tbl[k] + 1, 30 + tuika_wait, btl_efe_size_get(app, app.btl_tag_set_tbl[k]), tag_pos_vec_get(app, act_chr_idx), tag_pos_vec_get(app, app.btl_tag_set_tbl[k]), 0, 1);
 						}
 						app.fa_tuika_dam_flg[2] = true;
-						flag = true;
-						num3 += 10;
+						tuika_dam = true;
+						tuika_wait += 10;
 					}
 					wep_param_chk = get_wep_param_chk(app, app.scr_hensu[1855 + app.scr_hensu[1211 + act_chr_idx]], 13);
 					if (srnd(app) % 100 < wep_param_chk) {
 						if (!app.btl_auto_flg_chg_chk_flg && app.sys_save[22] >= 1 && !app.btl_auto_flg) {
 							efe_pos_set(app, app.btl_tag_set_tbl[k], 0);
-							app.battle_efe_idx = (short)effect_request(44, app.efe_pos[0], app.efe_pos[1], app.efe_pos[2], app.btl_tag_set_tbl[k] + 1, 30 + num3, btl_efe_size_get(app, app.btl_tag_set_tbl[k]), tag_pos_vec_get(app, act_chr_idx), tag_pos_vec_get(app, app.btl_tag_set_tbl[k]), 0, 1);
+							app.battle_efe_idx = (short)effect_request(44, app.efe_pos[0], app.efe_pos[1], app.efe_pos[2], app.btl_tag_set_tbl[k] + 1, 30 + tuika_wait, btl_efe_size_get(app, app.btl_tag_set_tbl[k]), tag_pos_vec_get(app, act_chr_idx), tag_pos_vec_get(app, app.btl_tag_set_tbl[k]), 0, 1);
 						}
 						app.fa_tuika_dam_flg[3] = true;
-						flag = true;
-						num3 += 10;
+						tuika_dam = true;
+						tuika_wait += 10;
 					}
 					wep_param_chk = get_wep_param_chk(app, app.scr_hensu[1855 + app.scr_hensu[1211 + act_chr_idx]], 14);
 					if (srnd(app) % 100 < wep_param_chk) {
 						if (!app.btl_auto_flg_chg_chk_flg && app.sys_save[22] >= 1 && !app.btl_auto_flg) {
 							efe_pos_set(app, app.btl_tag_set_tbl[k], 0);
-							app.battle_efe_idx = (short)effect_request(50, app.efe_pos[0], app.efe_pos[1], app.efe_pos[2], app.btl_tag_set_tbl[k] + 1, 30 + num3, btl_efe_size_get(app, app.btl_tag_set_tbl[k]), tag_pos_vec_get(app, act_chr_idx), tag_pos_vec_get(app, app.btl_tag_set_tbl[k]), 0, 1);
+							app.battle_efe_idx = (short)effect_request(50, app.efe_pos[0], app.efe_pos[1], app.efe_pos[2], app.btl_tag_set_tbl[k] + 1, 30 + tuika_wait, btl_efe_size_get(app, app.btl_tag_set_tbl[k]), tag_pos_vec_get(app, act_chr_idx), tag_pos_vec_get(app, app.btl_tag_set_tbl[k]), 0, 1);
 						}
 						app.fa_tuika_dam_flg[4] = true;
-						flag = true;
-						num3 += 10;
+						tuika_dam = true;
+						tuika_wait += 10;
 					}
 					wep_param_chk = jinkei_kouka_chk(app, act_chr_idx, 6, 0);
 					// The minus one means a formation value of 1 gives no chance, and 21 gives
@@ -363,13 +363,13 @@ public partial class gameSystem
 					if (srnd(app) % 100 < wep_param_chk - 1) {
 						if (!app.btl_auto_flg_chg_chk_flg && app.sys_save[22] >= 1 && !app.btl_auto_flg) {
 							efe_pos_set(app, app.btl_tag_set_tbl[k], 0);
-							app.battle_efe_idx = (short)effect_request(32, app.efe_pos[0], app.efe_pos[1], app.efe_pos[2], app.btl_tag_set_tbl[k] + 1, 30 + num3, btl_efe_size_get(app, app.btl_tag_set_tbl[k]), tag_pos_vec_get(app, act_chr_idx), tag_pos_vec_get(app, app.btl_tag_set_tbl[k]), 0, 1);
+							app.battle_efe_idx = (short)effect_request(32, app.efe_pos[0], app.efe_pos[1], app.efe_pos[2], app.btl_tag_set_tbl[k] + 1, 30 + tuika_wait, btl_efe_size_get(app, app.btl_tag_set_tbl[k]), tag_pos_vec_get(app, act_chr_idx), tag_pos_vec_get(app, app.btl_tag_set_tbl[k]), 0, 1);
 						}
 						app.fa_tuika_dam_flg[5] = true;
-						flag = true;
+						tuika_dam = true;
 					}
 					// One log line is written per target that got any bonus.
-					if (flag) {
+					if (tuika_dam) {
 						if (gameSystem.japan) {
 							btl_msg_log_set2(app, "追加ダメージの効果発動！", 56);
 						} else {
@@ -399,30 +399,30 @@ public partial class gameSystem
 			for (int i = 0; i < 12; i++) {
 				app.btl_req_wait_time_chk[i] = false;
 			}
-			int num = 0;
-			int num2 = app.btl_ply_max;
+			int sta_idx = 0;
+			int end_idx = app.btl_ply_max;
 			// Enemy targets scan slots 6 to 11, player targets 0 to btl_ply_max - 1. Skill target
 			// kind 14 extends the scan end to 11.
 			if (tag >= app.btl_ply_max) {
-				num = 6;
-				num2 = 12;
+				sta_idx = 6;
+				end_idx = 12;
 			}
 			if (skill_data_tbl[app.skillIdxSta][4] == 14) {
-				num2 = 12;
+				end_idx = 12;
 			}
-			int num3 = 0;
-			for (int j = num; j < num2; j++) {
-				int num4 = area_emy_idx_get(app, j);
-				if (num4 == -1) {
+			int wait = 0;
+			for (int j = sta_idx; j < end_idx; j++) {
+				int chr_idx = area_emy_idx_get(app, j);
+				if (chr_idx == -1) {
 					continue;
 				}
 				for (int k = 0; k < app.tag_set_idx_max; k++) {
 					// The check array stops a target listed twice from getting two delays.
-					if (app.btl_tag_set_tbl[k] == num4 && !app.btl_req_wait_time_chk[num4]) {
+					if (app.btl_tag_set_tbl[k] == chr_idx && !app.btl_req_wait_time_chk[chr_idx]) {
 						// Twelve slots give at most 66, which fits in sbyte.
-						app.btl_req_wait_time[num4] = (sbyte)num3;
-						app.btl_req_wait_time_chk[num4] = true;
-						num3 += 6;
+						app.btl_req_wait_time[chr_idx] = (sbyte)wait;
+						app.btl_req_wait_time_chk[chr_idx] = true;
+						wait += 6;
 						break;
 					}
 				}
