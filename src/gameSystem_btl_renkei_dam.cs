@@ -5,116 +5,116 @@ public partial class gameSystem : MonoBehaviour {
 
 	private long nor_atk_dam_chk_chk(gameSystem.GameLib app, int idx, int tag, long damage, int atk_num)
 	{
-		long num3;
-		long num2;
-		num2 = (num3 = damage);
+		long org_damage;
+		long total;
+		total = (org_damage = damage);
 		if ((app.btl_chr_flg2[idx] & 8192) != 0)
 		{
-			num2 *= 4L;
+			total *= 4L;
 		}
 		if (idx < app.btl_ply_max)
 		{
-			long num4 = this.soubi_kouka_chk(app, idx, 134);
-			if (num4 != 0L)
+			long rate = this.soubi_kouka_chk(app, idx, 134);
+			if (rate != 0L)
 			{
 				// Each bonus is a percentage of the already raised value, so bonuses compound: 200
 				// with 25 gives 250, then 10 more gives 275.
-				num2 += num2 * num4 / 100L;
+				total += total * rate / 100L;
 			}
-			num4 = this.soubi_kouka_chk(app, idx, 134);
-			if (this.srnd(app) % 100 < num4 / 100L)
+			rate = this.soubi_kouka_chk(app, idx, 134);
+			if (this.srnd(app) % 100 < rate / 100L)
 			{
-				num2 += num2 * num4 / 100L;
+				total += total * rate / 100L;
 			}
-			num4 = this.soubi_kouka_chk(app, idx, 243);
-			if (num4 != 0L)
+			rate = this.soubi_kouka_chk(app, idx, 243);
+			if (rate != 0L)
 			{
-				num2 += num2 * app.a_dam_jojo_up / 100L;
+				total += total * app.a_dam_jojo_up / 100L;
 			}
 			if (atk_num == 0)
 			{
-				num4 = this.get_wep_param_chk(app, app.scr_hensu[1855 + app.scr_hensu[1211 + idx]], 19);
-				if (num4 != -1L)
+				rate = this.get_wep_param_chk(app, app.scr_hensu[1855 + app.scr_hensu[1211 + idx]], 19);
+				if (rate != -1L)
 				{
-					num2 += num2 * num4 / 100L;
+					total += total * rate / 100L;
 				}
 			}
 			if (app.btl_chr_area[idx] < 3)
 			{
-				num4 = this.soubi_kouka_chk(app, idx, 183);
-				if (num4 != 0L)
+				rate = this.soubi_kouka_chk(app, idx, 183);
+				if (rate != 0L)
 				{
-					num2 += num2 * num4 / 100L;
+					total += total * rate / 100L;
 				}
 			}
-			num4 = this.labo_kyouka_dat_get(app, 0);
-			if (num4 != 0L)
+			rate = this.labo_kyouka_dat_get(app, 0);
+			if (rate != 0L)
 			{
-				num2 += num2 * num4 / 100L;
+				total += total * rate / 100L;
 			}
 		}
 		else if (app.scr_flg[142] != 0 && app.scr_hensu[269] * 3 + app.scr_hensu[270] == 2)
 		{
 			// Adding ten times the value makes the total 11 times, so 50 becomes 550.
-			num2 += num2 * 10L;
+			total += total * 10L;
 		}
 		if (tag >= app.btl_ply_max)
 		{
 			if ((app.btl_chr_flg2[tag] & 4194304) != 0)
 			{
-				long num4 = this.soubi_kouka_chk(app, idx, 12);
-				if (num4 != 0L)
+				long rate = this.soubi_kouka_chk(app, idx, 12);
+				if (rate != 0L)
 				{
-					num2 += num2 * num4 / 100L;
+					total += total * rate / 100L;
 				}
 			}
 			if (app.btl_mst_zoku[tag - app.btl_ply_max] == 0)
 			{
-				long num4 = this.jinkei_kouka_chk(app, idx, 44, 0);
-				if (num4 != 0L)
+				long rate = this.jinkei_kouka_chk(app, idx, 44, 0);
+				if (rate != 0L)
 				{
-					num2 += num2 * num4 / 100L;
+					total += total * rate / 100L;
 				}
 			}
 		}
 		if ((app.other_flg & 8) != 0)
 		{
-			long num4 = this.soubi_kouka_chk(app, idx, 11);
-			if (num4 != 0L)
+			long rate = this.soubi_kouka_chk(app, idx, 11);
+			if (rate != 0L)
 			{
-				num2 += num2 * num4 / 100L;
+				total += total * rate / 100L;
 			}
 		}
 		if (this.soubi_kouka_chk(app, idx, 96) != 0)
 		{
 			// Multiplies by the last digit of this value, so 1234 gives x4 and a last digit of 0
 			// gives a result of 1 rather than 0.
-			num2 *= (long)(app.btl_chr_hp_write[idx] % 10);
-			if (num2 == 0L)
+			total *= (long)(app.btl_chr_hp_write[idx] % 10);
+			if (total == 0L)
 			{
-				num2 = 1L;
+				total = 1L;
 			}
 		}
 		if (this.btl_flg_chk(app, idx, 1107296256, 2) != 0)
 		{
-			long num4 = this.soubi_kouka_chk(app, idx, 170);
-			if (num4 != 0L)
+			long rate = this.soubi_kouka_chk(app, idx, 170);
+			if (rate != 0L)
 			{
-				num2 += num2 * num4 / 100L;
+				total += total * rate / 100L;
 			}
 		}
 		if ((app.btl_chr_flg2[tag] & -2147483648) != 0)
 		{
-			long num4 = this.soubi_kouka_chk(app, idx, 169);
-			if (num4 != 0L)
+			long rate = this.soubi_kouka_chk(app, idx, 169);
+			if (rate != 0L)
 			{
-				num2 += num2 * num4 / 100L;
+				total += total * rate / 100L;
 			}
 		}
-		damage = this.damage_counter_stop(app, num2, 0);
+		damage = this.damage_counter_stop(app, total, 0);
 		// Any nonzero input damage ends at 1 or more after the cap is applied; an input of 0 stays
 		// 0.
-		if (num3 != 0L && damage <= 0L)
+		if (org_damage != 0L && damage <= 0L)
 		{
 			damage = 1L;
 		}
@@ -123,74 +123,74 @@ public partial class gameSystem : MonoBehaviour {
 
 	private int renkei_dam_set(gameSystem.GameLib app, int tag, int act_idx)
 	{
-		int num4 = 0;
+		int hit = 0;
 		app.dam_draw_position = 1;
 		// Draw offset for the first popup; it is 6 instead of 12 under the sys_save[22] setting
 		// outside auto battle, and later popups step by 10 or 5.
-		int num2 = 12;
+		int wait = 12;
 		if (!app.btl_auto_flg_chg_chk_flg && app.sys_save[22] >= 1 && !app.btl_auto_flg)
 		{
-			num2 = 6;
+			wait = 6;
 		}
 		for (int i = 0; i < app.btl_ply_max; i++)
 		{
 			if ((app.btl_chr_flg2[i] & 524288) != 0 && app.renkei_atk_chr_idx[i] == tag && i != act_idx)
 			{
-				long num3 = this.btl_damage_get(app, i, tag, 0, -1);
-				int num7 = 1;
+				long damage = this.btl_damage_get(app, i, tag, 0, -1);
+				int repeat_num = 1;
 				// A missed follow-up still draws a popup of 0 and does not set the return flag.
 				if (!app.renkei_atk_hit_flg[i])
 				{
-					num3 = 0L;
+					damage = 0L;
 				}
 				else
 				{
-					if (num3 <= 0L)
+					if (damage <= 0L)
 					{
-						num3 = 1L;
+						damage = 1L;
 					}
-					num4 = 1;
+					hit = 1;
 				}
-				int num5 = 2;
+				int dam_flg = 2;
 				if (app.renkei_atk_clr_flg[i])
 				{
-					num5 = 6;
+					dam_flg = 6;
 				}
-				long num6 = num3;
-				for (int j = 0; j < num7; j++)
+				long keep_damage = damage;
+				for (int j = 0; j < repeat_num; j++)
 				{
-					num3 = this.dam_draw_req_sub(app, tag, num3 * -1L, num2, num5);
-					if (num3 != 0L)
+					damage = this.dam_draw_req_sub(app, tag, damage * -1L, wait, dam_flg);
+					if (damage != 0L)
 					{
 						this.skl_combo_num_add(app, app.btl_act_que_tbl[0]);
 					}
 					if (!app.btl_auto_flg_chg_chk_flg && app.sys_save[22] >= 1 && !app.btl_auto_flg)
 					{
-						num2 += 10;
+						wait += 10;
 					}
 					else
 					{
-						num2 += 5;
+						wait += 5;
 					}
 					this.draw_pos_add(app);
 					// Restores the original amount so every repeat draws the same damage, not the
 					// value returned by the draw call.
-					num3 = num6;
+					damage = keep_damage;
 				}
 			}
 		}
 		// Returns 1 only if at least one follow-up attack hit.
-		return num4;
+		return hit;
 	}
 
 	private void btl_fuyuu_pos_reset(gameSystem.GameLib app, int chr_idx)
 	{
-		int num2 = app.scr_hensu[1211 + chr_idx];
+		int chr_no = app.scr_hensu[1211 + chr_idx];
 		int cg_no;
 		if (chr_idx < app.btl_ply_max)
 		{
-			cg_no = num2;
-			GSYS.cobj_data_obj[42 + num2].transform.localPosition = new Vector3(0f, 0f, 0f);
+			cg_no = chr_no;
+			GSYS.cobj_data_obj[42 + chr_no].transform.localPosition = new Vector3(0f, 0f, 0f);
 		}
 		else
 		{
@@ -207,11 +207,11 @@ public partial class gameSystem : MonoBehaviour {
 
 	private void btl_mini_pos_reset(gameSystem.GameLib app, int chr_idx)
 	{
-		int num3 = app.scr_hensu[1211 + chr_idx];
+		int chr_no = app.scr_hensu[1211 + chr_idx];
 		int cg_no;
 		if (chr_idx < app.btl_ply_max)
 		{
-			cg_no = num3;
+			cg_no = chr_no;
 			if (app.scr_hensu[1211 + chr_idx] >= 5)
 			{
 				app.scale_pow = 0;
@@ -229,10 +229,10 @@ public partial class gameSystem : MonoBehaviour {
 	private void btl_mini_dat_set(gameSystem.GameLib app, int idx, int mode)
 	{
 		// Shrink animation length; auto battle shortens it from 60 to 6.
-		int num = 60;
+		int scale_time = 60;
 		if (app.btl_auto_flg)
 		{
-			num = 6;
+			scale_time = 6;
 		}
 		if (mode == 0)
 		{
@@ -275,20 +275,20 @@ public partial class gameSystem : MonoBehaviour {
 				// Monsters of type 2 shrink to 60% instead of 30%.
 				if (idx >= app.btl_ply_max && app.monster_dat_tbl[idx - app.btl_ply_max][1] == 2)
 				{
-					this.btl_chr_scale_req_set(app, idx, (int)(app.btl_chr_scale_kp[idx, 0] * 60f), num, 0);
+					this.btl_chr_scale_req_set(app, idx, (int)(app.btl_chr_scale_kp[idx, 0] * 60f), scale_time, 0);
 				}
 				else
 				{
-					this.btl_chr_scale_req_set(app, idx, (int)(app.btl_chr_scale_kp[idx, 0] * 30f), num, 0);
+					this.btl_chr_scale_req_set(app, idx, (int)(app.btl_chr_scale_kp[idx, 0] * 30f), scale_time, 0);
 				}
 			}
 			else if (idx >= app.btl_ply_max && app.monster_dat_tbl[idx - app.btl_ply_max][1] == 2)
 			{
-				this.btl_chr_scale_req_set2(app, idx, app.btl_chr_scale_kp[idx, 0] * 0.6f * -1f, app.btl_chr_scale_kp[idx, 1] * 0.6f, app.btl_chr_scale[idx, 2], num, 0);
+				this.btl_chr_scale_req_set2(app, idx, app.btl_chr_scale_kp[idx, 0] * 0.6f * -1f, app.btl_chr_scale_kp[idx, 1] * 0.6f, app.btl_chr_scale[idx, 2], scale_time, 0);
 			}
 			else
 			{
-				this.btl_chr_scale_req_set2(app, idx, app.btl_chr_scale_kp[idx, 0] * 0.3f * -1f, app.btl_chr_scale_kp[idx, 1] * 0.3f, app.btl_chr_scale[idx, 2], num, 0);
+				this.btl_chr_scale_req_set2(app, idx, app.btl_chr_scale_kp[idx, 0] * 0.3f * -1f, app.btl_chr_scale_kp[idx, 1] * 0.3f, app.btl_chr_scale[idx, 2], scale_time, 0);
 			}
 		}
 		else
