@@ -17,15 +17,15 @@ public partial class gameSystem
 
 	private void menu_narabi_draw(GameLib app)
 	{
-		int num = this.leader_num_get(app);
-		string[] array2 = new string[]
+		int leader_num = this.leader_num_get(app);
+		string[] msg_tbl = new string[]
 		{
 			"前列は与えるダメージ、",
 			"受けるダメージが２０％",
 			"アップし、設定された　",
 			"絆エリアの効果が発動。"
 		};
-		string[] array3 = new string[]
+		string[] e_msg_tbl = new string[]
 		{
 			"Vanguard: Damage dealt/",
 			"damage received 20％ up.",
@@ -34,7 +34,7 @@ public partial class gameSystem
 		};
 		// Top-left corners (x, y) of the three formation slots, matching the windows drawn below.
 		// Slot 0 is the front row.
-		int[] array4 = new int[]
+		int[] slot_pos = new int[]
 		{
 			456,
 			184,
@@ -44,7 +44,7 @@ public partial class gameSystem
 			296
 		};
 		// Offsets of up to three companions inside a slot window, as (x, y) pairs.
-		int[] array5 = new int[]
+		int[] otomo_ofs = new int[]
 		{
 			84,
 			25,
@@ -98,60 +98,60 @@ public partial class gameSystem
 		}
 		if (gameSystem.japan)
 		{
-			for (int i = 0; i < array2.Length; i++)
+			for (int i = 0; i < msg_tbl.Length; i++)
 			{
-				this.drawString_sub(app, array2[i], 220, 106 + i * 38, 1);
+				this.drawString_sub(app, msg_tbl[i], 220, 106 + i * 38, 1);
 			}
 		}
 		else
 		{
-			for (int j = 0; j < array3.Length; j++)
+			for (int j = 0; j < e_msg_tbl.Length; j++)
 			{
-				this.drawString_sub(app, array3[j], 220, 106 + j * 38, 1);
+				this.drawString_sub(app, e_msg_tbl[j], 220, 106 + j * 38, 1);
 			}
 		}
-		for (int k = 0; k < num; k++)
+		for (int k = 0; k < leader_num; k++)
 		{
-			int num3 = app.scr_hensu[1211 + k];
+			int chr_no = app.scr_hensu[1211 + k];
 			if (app.selCurPos == k)
 			{
-				this.draw_ptn_sub2(app, 188, array4[k * 2] - 20, array4[k * 2 + 1] + 108 - 22, 100, 100, 0, 100, 100, 0, 0, 0, 0, 0, 0);
-				this.window_draw(app, array4[k * 2], array4[k * 2 + 1], 176, 216, 33554432, 0, 100, 100);
+				this.draw_ptn_sub2(app, 188, slot_pos[k * 2] - 20, slot_pos[k * 2 + 1] + 108 - 22, 100, 100, 0, 100, 100, 0, 0, 0, 0, 0, 0);
+				this.window_draw(app, slot_pos[k * 2], slot_pos[k * 2 + 1], 176, 216, 33554432, 0, 100, 100);
 			}
 			if (app.hard_key_now == k && app.sys_save[31] != 0 && app.selOptSta != 0)
 			{
-				this.window_draw(app, array4[k * 2], array4[k * 2 + 1], 176, 216, 262144, 0, 100, 100);
+				this.window_draw(app, slot_pos[k * 2], slot_pos[k * 2 + 1], 176, 216, 262144, 0, 100, 100);
 			}
-			int num4 = 0;
+			int key_no = 0;
 			// Slot touch keys 14 to 16 exist only with no dialog open, one of flags 74 or 37 set,
 			// and scr_hensu[1] at 90 or more.
 			if (app.dialogFlg == 0 && (app.scr_flg[74] != 0 || app.scr_flg[37] != 0) && app.scr_hensu[1] >= 90)
 			{
-				num4 = 14 + k;
+				key_no = 14 + k;
 			}
-			if (num4 != 0)
+			if (key_no != 0)
 			{
-				this.sys_key_req(num4, array4[k * 2], array4[k * 2 + 1], 176, 216, 1, 2);
+				this.sys_key_req(key_no, slot_pos[k * 2], slot_pos[k * 2 + 1], 176, 216, 1, 2);
 			}
-			if (num3 != -1)
+			if (chr_no != -1)
 			{
 				// 40-frame idle animation cycle; the picked team animates at double speed.
-				int num5 = app.sysTim % 40;
+				int ani_cnt = app.sysTim % 40;
 				if (app.selCurPos >= 0 && app.selCurPos == k)
 				{
-					num5 = app.sysTim * 2 % 40;
+					ani_cnt = app.sysTim * 2 % 40;
 				}
-				int pat_num = this.chr_pat_get(app, num3 + 2, 3, num5);
-				this.gchr_draw_chr(app, 0, array4[k * 2] + 16, array4[k * 2 + 1] + 89, (short)pat_num, 100, 100, 0, 0);
+				int pat_num = this.chr_pat_get(app, chr_no + 2, 3, ani_cnt);
+				this.gchr_draw_chr(app, 0, slot_pos[k * 2] + 16, slot_pos[k * 2 + 1] + 89, (short)pat_num, 100, 100, 0, 0);
 				for (int l = 0; l < 3; l++)
 				{
 					// Companion slots: 9 per set in scr_hensu[4455], 3 per team, -1 meaning empty.
 					// Example: set 1, team 2, companion 0 reads index 4365 + 9 + 6 = 4380.
-					if (app.scr_hensu[4365 + app.scr_hensu[4455] * 9 + num3 * 3 + l] != -1)
+					if (app.scr_hensu[4365 + app.scr_hensu[4455] * 9 + chr_no * 3 + l] != -1)
 					{
-						int num6 = this.otomon_para_get(app, app.scr_hensu[4365 + app.scr_hensu[4455] * 9 + num3 * 3 + l], 22, -1);
-						pat_num = this.chr_pat_get(app, num6, 3, num5);
-						this.gchr_draw_chr(app, (int)this.chr_ptn_idx_tbl[num6][1], array4[k * 2] + array5[l * 2], array4[k * 2 + 1] + array5[l * 2 + 1], (short)pat_num, 100, 100, 0, 0);
+						int otomo_chr = this.otomon_para_get(app, app.scr_hensu[4365 + app.scr_hensu[4455] * 9 + chr_no * 3 + l], 22, -1);
+						pat_num = this.chr_pat_get(app, otomo_chr, 3, ani_cnt);
+						this.gchr_draw_chr(app, (int)this.chr_ptn_idx_tbl[otomo_chr][1], slot_pos[k * 2] + otomo_ofs[l * 2], slot_pos[k * 2 + 1] + otomo_ofs[l * 2 + 1], (short)pat_num, 100, 100, 0, 0);
 					}
 				}
 			}
@@ -188,13 +188,13 @@ public partial class gameSystem
 			{
 				this.drawString_sub(app, "－－－－－", 223, 370, 1);
 			}
-			int num7 = 100;
-			int num8 = 4;
+			int col = 100;
+			int win_mode = 4;
 			if (app.dialogFlg == 0)
 			{
 				if (app.sys_save[31] != 0 && app.hard_key_now == 3 && app.selOptSta != 0)
 				{
-					num8 |= 16384;
+					win_mode |= 16384;
 					this.__setColor(app, 16776960);
 				}
 				if (app.scr_hensu[4675 + app.scr_hensu[4455] * 3 + app.scr_hensu[1211]] != -1)
@@ -203,11 +203,11 @@ public partial class gameSystem
 				}
 				else
 				{
-					num7 = 50;
+					col = 50;
 					this.__setColor(app, 8947848);
 				}
 			}
-			this.window_draw(app, 124, 428, 192, 64, num8, 0, num7, 100);
+			this.window_draw(app, 124, 428, 192, 64, win_mode, 0, col, 100);
 			if (gameSystem.japan)
 			{
 				this.drawString_sub(app, "内容確認", 220, 444, 1);
@@ -282,16 +282,16 @@ public partial class gameSystem
 	private void menu_senryaku_ctrl(GameLib app)
 	{
 		int num2 = this.tairetu_idx_get(app, 5);
-		int num3 = 0;
+		int tab_chg = 0;
 		// Touch on a tab is accepted only while none of the 1225-mask keys are held. Key index
 		// minus 20 gives tab 0 or 1.
 		if ((app.joyCnt & 1225L) == 0L && (app.joyTrg & 51539607552L) != 0L)
 		{
 			int num5;
-			int num4 = (num5 = this.get_sc_key_idx(app.joyTrg & 51539607552L)) - 20;
-			if (num4 != app.selOpt)
+			int tab = (num5 = this.get_sc_key_idx(app.joyTrg & 51539607552L)) - 20;
+			if (tab != app.selOpt)
 			{
-				app.selOpt = num4;
+				app.selOpt = tab;
 				this.snd_req_sub(app, 24, 1);
 				app.sub_cock_draw_cancel_flg = 0;
 				num5 = app.selOpt;
@@ -305,11 +305,11 @@ public partial class gameSystem
 				}[num5](app);
 				// Lets the tab-row key handling below also run this frame, even though selOptSta
 				// was just set to 1.
-				num3 = 1;
+				tab_chg = 1;
 				app.selOptSta = 1;
 			}
 		}
-		if (app.selOptSta == 0 || num3 != 0)
+		if (app.selOptSta == 0 || tab_chg != 0)
 		{
 			if ((app.joyCnt & 128L) != 0L)
 			{
@@ -320,14 +320,14 @@ public partial class gameSystem
 					app.selOpt += 2;
 				}
 				app.sub_cock_draw_cancel_flg = 0;
-				int num5 = app.selOpt;
+				int opt = app.selOpt;
 				app.selMnu = 18 + app.selOpt;
-				app.selEqu = num5;
+				app.selEqu = opt;
 				new gameSystem.Delegate[]
 				{
 					new gameSystem.Delegate(this.menu_narabi_init),
 					new gameSystem.Delegate(this.menu_tactics_init)
-				}[num5](app);
+				}[opt](app);
 				return;
 			}
 			if ((app.joyCnt & 64L) != 0L)
@@ -339,14 +339,14 @@ public partial class gameSystem
 					app.selOpt = 0;
 				}
 				app.sub_cock_draw_cancel_flg = 0;
-				int num5 = app.selOpt;
+				int opt = app.selOpt;
 				app.selMnu = 18 + app.selOpt;
-				app.selEqu = num5;
+				app.selEqu = opt;
 				new gameSystem.Delegate[]
 				{
 					new gameSystem.Delegate(this.menu_narabi_init),
 					new gameSystem.Delegate(this.menu_tactics_init)
-				}[num5](app);
+				}[opt](app);
 				return;
 			}
 			if ((app.joyCnt & 1L) != 0L)
@@ -444,32 +444,32 @@ public partial class gameSystem
 		this.window_draw(app, 0, 0, 960, 532, 1, 0, 100, 100);
 		for (int i = 0; i < 2; i++)
 		{
-			int num2 = 164 + i * 424;
-			int num3 = 528;
+			int x = 164 + i * 424;
+			int y = 528;
 			this.__setColor(app, 16777215);
-			int num4 = 100;
-			int num5 = 64;
+			int col = 100;
+			int win_mode = 64;
 			if (i == app.selOpt)
 			{
 				if (app.sys_save[31] != 0 && app.selOptSta == 0)
 				{
 					this.__setColor(app, 16776960);
-					num5 |= 16384;
+					win_mode |= 16384;
 				}
 				else
 				{
-					num5 |= 33554432;
+					win_mode |= 33554432;
 				}
 			}
-			this.sys_key_req(34 + i, num2, num3, 204, 52, 1, 2);
-			this.window_draw(app, num2, num3, 204, 52, num5, 0, num4, 100);
+			this.sys_key_req(34 + i, x, y, 204, 52, 1, 2);
+			this.window_draw(app, x, y, 204, 52, win_mode, 0, col, 100);
 			if (gameSystem.japan)
 			{
-				this.drawString_sub(app, this.menu_sel_ans_str_tbl[21][i], num2 + 102, num3 + 12, 1);
+				this.drawString_sub(app, this.menu_sel_ans_str_tbl[21][i], x + 102, y + 12, 1);
 			}
 			else
 			{
-				this.drawString_sub(app, this.e_menu_sel_ans_str_tbl[21][i], num2 + 102, num3 + 12, 1);
+				this.drawString_sub(app, this.e_menu_sel_ans_str_tbl[21][i], x + 102, y + 12, 1);
 			}
 		}
 		if (app.selOpt == 0)
@@ -494,7 +494,7 @@ public partial class gameSystem
 			}
 			// The sub-menu's return handler may remove a menu. A changed delegate_idx means this
 			// screen closed, so the parent menu's cursor state is restored.
-			int num = this.delegate_idx;
+			int old_delegate_idx = this.delegate_idx;
 			if (app.selOpt == 0)
 			{
 				this.menu_narabi_ret(app);
@@ -503,7 +503,7 @@ public partial class gameSystem
 			{
 				this.menu_tactics_ret(app);
 			}
-			if (num != this.delegate_idx)
+			if (old_delegate_idx != this.delegate_idx)
 			{
 				app.image_ptn[1] = this.get_ply_ptn(app, app.scr_hensu[1219]);
 				app.sftKeyChg2 = 0;
@@ -553,8 +553,7 @@ public partial class gameSystem
 				{
 					if ((app.joyOldOffTrg & 4177920L) != 0L)
 					{
-						int num2;
-						int idx = num2 = this.get_sc_key_idx(app.joyOldOffTrg & 4177920L);
+						int idx = this.get_sc_key_idx(app.joyOldOffTrg & 4177920L);
 						if (app.selSys != idx)
 						{
 							app.selSys = idx;
@@ -569,8 +568,7 @@ public partial class gameSystem
 				}
 				else if ((app.joyOldOffTrg & 49152L) != 0L)
 				{
-					int num2;
-					int idx = num2 = this.get_sc_key_idx(app.joyOldOffTrg & 49152L);
+					int idx = this.get_sc_key_idx(app.joyOldOffTrg & 49152L);
 					if (app.selAsk != idx)
 					{
 						app.selAsk = idx;
@@ -699,29 +697,29 @@ public partial class gameSystem
 				// Seven entries, four per row; the second row is shifted by half a step (86) to
 				// center its three items. Example: item 5 sits at x = 154 + 172 + 86 = 412, y =
 				// 236.
-				int num = 154 + i % 4 * 172 + i / 4 * 86;
-				int num2 = 96 + i / 4 * 140;
-				int num3 = 1;
-				int num4 = 100;
+				int x = 154 + i % 4 * 172 + i / 4 * 86;
+				int y = 96 + i / 4 * 140;
+				int win_mode = 1;
+				int col = 100;
 				if (i == app.selSys && app.sys_save[31] != 0)
 				{
-					num3 |= 16384;
+					win_mode |= 16384;
 				}
 				if ((i == 1 && app.ttlDsp == 0) || this.sub_menu_lock_chk(app, i) == 0)
 				{
 					// Unavailable entries are drawn at half alpha (50) with grey text.
-					num4 = num4 * 50 / 100;
+					col = col * 50 / 100;
 				}
-				this.window_draw(app, num, num2, 140, 100, num3, 0, num4, 100);
+				this.window_draw(app, x, y, 140, 100, win_mode, 0, col, 100);
 				int act_pat = 14 + i;
 				if (app.dialogFlg != 0)
 				{
 					act_pat = 0;
 				}
-				this.draw_menu_icon_button(app, (int)this.fld_menu_idx_tbl[10 + i], num + 46, num2 + 8, 100, act_pat, 100, num4, 10 + i, num, num2, 140, 100);
-				if (num4 == 100)
+				this.draw_menu_icon_button(app, (int)this.fld_menu_idx_tbl[10 + i], x + 46, y + 8, 100, act_pat, 100, col, 10 + i, x, y, 140, 100);
+				if (col == 100)
 				{
-					if ((num3 & 16384) == 0)
+					if ((win_mode & 16384) == 0)
 					{
 						this.__setColor(app, 16777215);
 					}
@@ -736,11 +734,11 @@ public partial class gameSystem
 				}
 				if (gameSystem.japan)
 				{
-					this.drawString_sub(app, gameSystem.fld_menu_name_tbl[10 + i], num + 70, num2 + 60, 1);
+					this.drawString_sub(app, gameSystem.fld_menu_name_tbl[10 + i], x + 70, y + 60, 1);
 				}
 				else
 				{
-					this.drawString_sub(app, gameSystem.e_fld_menu_name_tbl[10 + i], num + 70, num2 + 60, 1);
+					this.drawString_sub(app, gameSystem.e_fld_menu_name_tbl[10 + i], x + 70, y + 60, 1);
 				}
 			}
 		}
