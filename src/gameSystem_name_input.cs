@@ -45,25 +45,25 @@ public partial class gameSystem
     /// 4, a target x of 100 and a hero x of 103, the gap is -3 and no x bit is set.
     /// </summary>
     private int ply_next_pos_key_get2(GameLib app) {
-        int num = 0;
-        int num2 = app.gchr_spd[app.plyIdx];
+        int bits = 0;
+        int spd = app.gchr_spd[app.plyIdx];
         if (app.ply_next_pos_x >= 0) {
-            int num3 = (int)app.ply_next_pos_x - (int)app.gchr_x[app.plyIdx];
-            if (num3 <= -num2) {
-                num |= 0x80;
-            } else if (num3 >= num2) {
-                num |= 0x40;
+            int dx = (int)app.ply_next_pos_x - (int)app.gchr_x[app.plyIdx];
+            if (dx <= -spd) {
+                bits |= 0x80;
+            } else if (dx >= spd) {
+                bits |= 0x40;
             }
         }
         if (app.ply_next_pos_y >= 0) {
-            int num4 = (int)app.ply_next_pos_y - (int)app.gchr_y[app.plyIdx];
-            if (num4 <= -num2) {
-                num |= 1;
-            } else if (num4 >= num2) {
-                num |= 8;
+            int dy = (int)app.ply_next_pos_y - (int)app.gchr_y[app.plyIdx];
+            if (dy <= -spd) {
+                bits |= 1;
+            } else if (dy >= spd) {
+                bits |= 8;
             }
         }
-        return num;
+        return bits;
     }
 
     /// <summary>
@@ -73,7 +73,7 @@ public partial class gameSystem
     /// </summary>
     private void touch_pos_chg_key2(GameLib app, ref int mjoy, int spd) {
         int num2;
-        int num = -1;
+        int talk_id = -1;
         app.ply_next_pos_key = 0L;
         // A flick that has just ended with the finger already lifted reuses the last touch point,
         // so a tap that drifts into a flick still sets a target.
@@ -90,32 +90,32 @@ public partial class gameSystem
             // Characters and warp points are only checked while scr_flg[0x25] is 0. Otherwise only
             // the tile attribute decides the target code.
             if (app.scr_flg[0x25] == 0) {
-                num = this.chr_hit_chk(app, app.plyIdx, (short)x, (short)y, 0);
-                if (num < 0) {
+                talk_id = this.chr_hit_chk(app, app.plyIdx, (short)x, (short)y, 0);
+                if (talk_id < 0) {
                     if (atrb >= app.atrWlk[1]) {
-                        num = 0x270f;
+                        talk_id = 0x270f;
                     } else {
                         num2 = this.gctrl_worp_idx_search(app, app.plyIdx, (short)x, (short)y);
                         if (num2 >= 0) {
                             // Warp targets are coded as 1000 plus the warp index, so an index of
                             // 8999 or more would reach the 9999 code used for the attribute case.
-                            num = 0x3e8 + num2;
+                            talk_id = 0x3e8 + num2;
                         }
                     }
-                } else if ((app.scr_hensu[460] <= 0) && (num == 1)) {
+                } else if ((app.scr_hensu[460] <= 0) && (talk_id == 1)) {
                     if (atrb >= app.atrWlk[1]) {
-                        num = 0x270f;
+                        talk_id = 0x270f;
                     } else {
-                        num = -1;
+                        talk_id = -1;
                     }
                 }
             } else if (atrb >= app.atrWlk[1]) {
-                num = 0x270f;
+                talk_id = 0x270f;
             }
             // While ply_next_pos_wait is nonzero the tap is dropped, not queued, so it must be
             // tapped again later.
             if (app.ply_next_pos_wait == 0) {
-                this.ply_next_pos_set(app, x, y, num);
+                this.ply_next_pos_set(app, x, y, talk_id);
             } else {
                 this.touch_pos_x[0] = -1;
                 this.touch_pos_y[0] = -1;
@@ -362,11 +362,11 @@ public partial class gameSystem
     }
 
     private void name_input_ctrl1(GameLib app) {
-        bool flag = false;
+        bool touched = false;
         int selPos = app.selPos;
         if (((app.joyCnt & 0x4c9L) == 0L) && ((app.joyOldOffTrg & 0xc000L) != 0L)) {
             selPos = get_sc_key_idx(app.joyOldOffTrg & 49152L);
-            flag = true;
+            touched = true;
         }
         if ((app.joyTrg & 0x100L) != 0L) {
             this.snd_req_sub(app, 24, 1);
@@ -385,7 +385,7 @@ public partial class gameSystem
                     TextInput.Active = false;
                 }
             }
-        } else if (flag) {
+        } else if (touched) {
             if ((app.joyOldOffTrg & 0x4000L) != 0L) {
                 this.snd_req_sub(app, 24, 1);
                 if (app.selUse == 1) {
@@ -428,8 +428,8 @@ public partial class gameSystem
         this.window_draw(app, 0x11e, 0x80, 0x18c, 0x180, 1, 2, 0x64, 100);
         this.window_draw(app, 0x18c, 0xd8, 0xa8, 140, 0x20, 2, 0x64, 100);
         this.menu_bup_draw_sub(app, 400, 220, app.selGrp, 10, 0, 100, 0, -1, 0, 0, 0, 0);
-        int num = this.chr_pat_get(app, 2 + app.selGrp, 3, app.sysTim % 40);
-        this.gchr_draw_chr(app, 0, 0x13c, 0x10c, (short)num, 100, 100, 0, 0);
+        int pat = this.chr_pat_get(app, 2 + app.selGrp, 3, app.sysTim % 40);
+        this.gchr_draw_chr(app, 0, 0x13c, 0x10c, (short)pat, 100, 100, 0, 0);
         if (TextInput.Mode == 1) {
             if ((int)app.selPos == 0 && ((int)app.sys_save[0x1f] != 0)) {
                 this.window_draw(app, 0x174, 0x166, 0xda, 0x4a, 0x4000, 2, 0x64, 100);
@@ -509,22 +509,22 @@ public partial class gameSystem
     }
 
     private void name_input_ctrl2(GameLib app) {
-        bool flag = false;
+        bool touched = false;
         int selPos = app.selPos;
-        bool flag2 = false;
+        bool decided = false;
         if (((app.joyCnt & 0x4c9L) == 0L) && ((app.joyOldOffTrg & 0xc000L) != 0L)) {
             selPos = get_sc_key_idx(app.joyOldOffTrg & 49152L);
-            flag = true;
+            touched = true;
         }
         // A touch release takes priority over button presses in the same frame.
-        if (flag) {
+        if (touched) {
             if ((app.joyOldOffTrg & 0x4000L) != 0L) {
                 this.snd_req_sub(app, 24, 1);
                 TextInput.Mode = 1;
                 app.selPos = (short)1;
             } else if ((app.joyOldOffTrg & 0x8000L) != 0L) {
                 this.snd_req_sub(app, 24, 1);
-                flag2 = true;
+                decided = true;
             }
         } else if ((app.joyTrg & 0x100L) != 0L) {
             this.snd_req_sub(app, 24, 1);
@@ -533,7 +533,7 @@ public partial class gameSystem
             this.snd_req_sub(app, 24, 1);
             switch (app.selPos) {
                 case 1: {
-                        flag2 = true;
+                        decided = true;
                         break;
                     }
 
@@ -549,7 +549,7 @@ public partial class gameSystem
         }
         // With selGrp -1 the name is saved to show_chr and the flow returns to member selection,
         // so several members can be renamed in one pass.
-        if (flag2) {
+        if (decided) {
             if (app.selGrp != -1) {
                 app.name_input_end_chk = (sbyte)1;
                 if (app.genFlg == 0 && !app.name_menu_input_mode) {
@@ -622,12 +622,12 @@ public partial class gameSystem
             int dst_x = 0x68 + ((i % 2) * 0x184);
             int dst_y = 0x70 + (((i / 2) * 0x108) - 100);
             this.window_draw(app, dst_x, dst_y, 0x16c, 0xfc, 1, 0, 100, 100);
-            int num2 = 0;
+            int hilite = 0;
             int win_tmap_tbl_idx = 1;
             this.__setColor(app, 0xffffff);
             // A slot is highlighted when the hardware-key cursor, hard_key_now, equals 4 + i.
             if ((((int)app.sys_save[0x1f]) != 0) && (app.hard_key_now == (4 + i))) {
-                num2 |= 0x4000;
+                hilite |= 0x4000;
                 this.__setColor(app, 0xffff00);
             }
             // A nonzero sys_save[0x81 + i] draws the unlock-area panel instead of the slot.
@@ -637,21 +637,21 @@ public partial class gameSystem
                 // A positive scr_hensu[0xe70 + i] means the slot holds something. The value is
                 // 1-based, so value - 1 picks the image and the value itself gives the star count.
                 if (app.scr_hensu[0xe70 + i] > 0) {
-                    int num3 = this.ueki_time_get(app, i, 0);
-                    int num4 = this.ueki_time_get(app, i, 1);
-                    int num5 = this.ueki_time_get(app, i, 2);
+                    int hours = this.ueki_time_get(app, i, 0);
+                    int mins = this.ueki_time_get(app, i, 1);
+                    int secs = this.ueki_time_get(app, i, 2);
                     // Passes 0 instead of 18 + i while a submenu or dialog is open.
-                    this.draw_win_cur_area(app, dst_x + 0x34, dst_y + 0xbc, 0x108, 0x38, 4 | num2, 100, 100, ((((int)app.selSubMnu) != 0) || (app.dialogFlg != 0)) ? 0 : (18 + i));
+                    this.draw_win_cur_area(app, dst_x + 0x34, dst_y + 0xbc, 0x108, 0x38, 4 | hilite, 100, 100, ((((int)app.selSubMnu) != 0) || (app.dialogFlg != 0)) ? 0 : (18 + i));
                     // When all three parts are zero the timer has finished, and the slot offers
                     // its contents instead of an instant open.
-                    if (((num3 != 0) || (num4 != 0)) || (num5 != 0)) {
+                    if (((hours != 0) || (mins != 0)) || (secs != 0)) {
                         this.draw_ptn_sub(app, 0xf5 + (app.scr_hensu[0xe70 + i] - 1), dst_x + 0x7d, dst_y + 0x4b, 150, 150, 0);
                         // The instant-open cost is the first time part, rounded up by one when any
                         // smaller part is left. For example, parts 2, 0, 5 cost 3, and parts 2, 0,
                         // 0 cost 2.
-                        int num6 = num3;
-                        if ((num4 != 0) || (num5 != 0)) {
-                            num6++;
+                        int cost = hours;
+                        if ((mins != 0) || (secs != 0)) {
+                            cost++;
                         }
                         if (japan) {
                             this.drawString_sub(app, "すぐに開ける", (dst_x + 0x34) + 0x65, (dst_y + 0xbc) + 12, win_tmap_tbl_idx);
@@ -659,7 +659,7 @@ public partial class gameSystem
                             this.drawString_sub(app, "Open Now", (dst_x + 0x34) + 0x65, (dst_y + 0xbc) + 12, win_tmap_tbl_idx);
                         }
                         this.draw_ptn(app, 0x77, (dst_x + 0x34) + 0xca, (dst_y + 0xbc) + 12);
-                        this.draw_kazu_img(app, (long)num6, 1, (dst_x + 0x34) + 0xec, (dst_y + 0xbc) + 20, 0, 1, 0);
+                        this.draw_kazu_img(app, (long)cost, 1, (dst_x + 0x34) + 0xec, (dst_y + 0xbc) + 20, 0, 1, 0);
                     } else {
                         this.draw_ptn_sub(app, 0x138 + (app.scr_hensu[0xe70 + i] - 1), dst_x + 0x7d, (dst_y + 0x4b) - 10, 150, 150, 0);
                         if (japan) {
@@ -681,7 +681,7 @@ public partial class gameSystem
                     this.draw_kazu_img(app, 0L, 2, (dst_x + 0xf9) + 0x3d, (dst_y + 12) + 0xe, 0, 1, 0);
                     this.draw_ptn(app, 11, (dst_x + 0xf9) + 0x4b, (dst_y + 12) + 0xe);
                     this.draw_kazu_img(app, 0L, 2, (dst_x + 0xf9) + 0x59, (dst_y + 12) + 0xe, 0, 1, 0);
-                    this.window_draw(app, dst_x + 0x34, dst_y + 0xbc, 0x108, 0x38, 1 | num2, 0, 100, 100);
+                    this.window_draw(app, dst_x + 0x34, dst_y + 0xbc, 0x108, 0x38, 1 | hilite, 0, 100, 100);
                     if (japan) {
                         this.drawString_sub(app, "空き", (dst_x + 0x34) + 0x84, (dst_y + 0xbc) + 12, win_tmap_tbl_idx);
                     } else {
@@ -703,22 +703,22 @@ public partial class gameSystem
                 } else {
                     this.drawString_sub(app, "Unlock Area", dst_x + 0x2c + 0x8a, (dst_y + 12) + 8, 1);
                 }
-                this.draw_win_cur_area(app, dst_x + 0x34, dst_y + 0xbc, 0x108, 0x38, 4 | num2, 100, 100, ((((int)app.selSubMnu) != 0) || (app.dialogFlg != 0)) ? 0 : (18 + i));
+                this.draw_win_cur_area(app, dst_x + 0x34, dst_y + 0xbc, 0x108, 0x38, 4 | hilite, 100, 100, ((((int)app.selSubMnu) != 0) || (app.dialogFlg != 0)) ? 0 : (18 + i));
                 this.draw_ptn(app, 0xc0, (dst_x + 0x34) + 0x54, (dst_y + 0xbc) + 14);
                 // The unlock cost shown here is always 100.
                 this.draw_kazu_img(app, 100L, 1, (dst_x + 0x34) + 0x9c, (dst_y + 0xbc) + 20, 0, 1, 0);
             }
         }
-        int num7 = 0x100;
-        int num8 = 0x22a;
-        this.window_draw(app, num7, num8, 0xcc, 60, 1, 2, 100, 100);
-        this.draw_ptn(app, 0x77, num7 + 18, num8 + 14);
-        this.draw_kazu_img(app, this.get_have_item_num(app, 0xf3, 0), 1, num7 + 0x98, num8 + 20, 0, 1, 1);
-        num7 = 0x1f4;
-        num8 = 0x22a;
-        this.window_draw(app, num7, num8, 0xcc, 60, 1, 2, 100, 100);
-        this.draw_ptn(app, 0xc0, num7 + 18, num8 + 0x10);
-        this.draw_kazu_img(app, this.kakin_dat_get(app), 1, num7 + 0x98, num8 + 20, 0, 0, 0);
+        int win_x = 0x100;
+        int win_y = 0x22a;
+        this.window_draw(app, win_x, win_y, 0xcc, 60, 1, 2, 100, 100);
+        this.draw_ptn(app, 0x77, win_x + 18, win_y + 14);
+        this.draw_kazu_img(app, this.get_have_item_num(app, 0xf3, 0), 1, win_x + 0x98, win_y + 20, 0, 1, 1);
+        win_x = 0x1f4;
+        win_y = 0x22a;
+        this.window_draw(app, win_x, win_y, 0xcc, 60, 1, 2, 100, 100);
+        this.draw_ptn(app, 0xc0, win_x + 18, win_y + 0x10);
+        this.draw_kazu_img(app, this.kakin_dat_get(app), 1, win_x + 0x98, win_y + 20, 0, 0, 0);
         if (((int)app.selSubMnu) == 1) {
             if (japan) {
                 this.sel_window_draw(app, 5, 220, this.menu_sel_str_tbl[0x35], this.menu_sel_ans_str_tbl[0x35], 2, (short)app.selAsk, 14, 0);
