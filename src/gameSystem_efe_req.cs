@@ -5,76 +5,76 @@ using UnityEngine;
 public partial class gameSystem
 {
 	/// <summary>
-	/// num2 is the result for the negative x axis, and half of it for the y axis. Results run from
-	/// -num2 to num2 and are negative below the x axis.
+	/// pi is the result for the negative x axis, and half of it for the y axis. Results run from
+	/// -pi to pi and are negative below the x axis.
 	/// </summary>
 	public int _atan2(int y, int x)
 	{
-		int num = 0;
-		int num2 = 12867;
+		int ang = 0;
+		int pi = search_fixpi;
 		if (x == 0 && y == 0)
 		{
-			num = 0;
+			ang = 0;
 		}
 		else if (x == 0)
 		{
 			if (y > 0)
 			{
-				num = num2 / 2;
+				ang = pi / 2;
 			}
 			else
 			{
-				num = -num2 / 2;
+				ang = -pi / 2;
 			}
 		}
 		else if (y == 0 && x < 0)
 		{
-			num = num2;
+			ang = pi;
 		}
 		else
 		{
-			int num3 = fix_div(y, x);
+			int ratio = fix_div(y, x);
 			if (y > 0 && x > 0)
 			{
-				num = _atan(num3);
+				ang = _atan(ratio);
 			}
 			else if (y > 0 && x < 0)
 			{
-				num = _atan(num3) + num2;
+				ang = _atan(ratio) + pi;
 			}
 			else if (y < 0 && x < 0)
 			{
-				num = -(_atan(-num3) + num2);
+				ang = -(_atan(-ratio) + pi);
 			}
 			else
 			{
-				num = -_atan(-num3);
+				ang = -_atan(-ratio);
 			}
 		}
-		return num;
+		return ang;
 	}
 
 	public int search_deg4096(int x1, int y1, int x2, int y2)
 	{
-		int num;
-		int num3;
-		int num4 = 100;
-		// num5 is the input angle per output step, scaled by num4 = 100 so that integer division
+		int deg;
+		int ang;
+		int scale = 100;
+		// step is the input angle per output step, scaled by scale = 100 so that integer division
 		// keeps precision.
-		int num5 = search_fixpi * num4 / 128 / KEY_DIR_2;
-		num3 = _atan2((y2 - y1) * 10, (x2 - x1) * 10);
-		// Negative angles are wrapped up by a full turn, and num5 / 2 rounds to the nearest step.
+		int step = search_fixpi * scale / 128 / KEY_DIR_2;
+		ang = _atan2((y2 - y1) * 10, (x2 - x1) * 10);
+		// Negative angles are wrapped up by a full turn, and step / 2 rounds to the nearest step.
 		// The clamp keeps the result within 0..4095.
-		if (num3 < 0)
+		if (ang < 0)
 		{
-			num3 = search_fixpi * 2 + num3;
+			ang = search_fixpi * 2 + ang;
 		}
-		num = (num3 * num4 + num5 / 2) / num5;
-		if (num >= 4096)
+		deg = (ang * scale + step / 2) / step;
+		if (deg >= 4096)
 		{
-			num = 4095;
+			deg = 4095;
 		}
-		return num;
+		return deg;
 	}
 
 	public int get_distance(int x1, int y1, int x2, int y2)
@@ -91,13 +91,13 @@ public partial class gameSystem
 		long num = r - 1;
 		if (num > 0)
 		{
-			long num2;
+			long prev;
 			do
 			{
-				num2 = r;
+				prev = r;
 				r = (num / r + r) / 2;
 			}
-			while (num2 > r);
+			while (prev > r);
 		}
 		return (int)r;
 	}
@@ -175,9 +175,9 @@ public partial class gameSystem
 	{
 		// The start hint is used by this call only and is cleared at once. ani_link_req puts it
 		// back between chain entries.
-		int num = shared_data.efe_req_idx_start;
+		int start = shared_data.efe_req_idx_start;
 		shared_data.efe_req_idx_start = 0;
-		for (int i = num; i < 200; i++)
+		for (int i = start; i < 200; i++)
 		{
 			if (shared_data.efe_buff_data_efe_no[i] == -1)
 			{
@@ -297,10 +297,10 @@ public partial class gameSystem
 
 	private void draw_req_effect(int mode, int z_mode)
 	{
-		byte num = now_act_ply_obj_idx;
-		GameObject gameObject = now_act_ply_obj;
-		string text = now_ply_motion_name;
-		Vector3 vector = now_act_ply_pos;
+		byte keep_obj_idx = now_act_ply_obj_idx;
+		GameObject keep_obj = now_act_ply_obj;
+		string keep_motion_name = now_ply_motion_name;
+		Vector3 keep_pos = now_act_ply_pos;
 		// Occlusion culling is off while either request counter is non-zero.
 		if (req_efe_idx != 0 || req_efe_idx2 != 0)
 		{
@@ -334,32 +334,32 @@ public partial class gameSystem
 					now_ply_motion_name = now_ply_motion_name2;
 					now_act_ply_pos = now_act_ply_pos2;
 				}
-				int num2 = 1;
+				int motion_on = 1;
 				// Motion is disabled for this effect while its character still has
 				// btl_req_wait_time, or when the request passed mo_flg 0.
 				if ((efe_buff_data_mode[i] > 0 && gameLibWork.btl_req_wait_time[efe_buff_data_mode[i] - 1] != 0) || efe_buff_data_mo_flg[i] == 0)
 				{
-					num2 = 0;
+					motion_on = 0;
 				}
 				if (efe_buff_data_mode[i] - 1 < gameLibWork.btl_ply_max && efe_buff_data_mode[i] != 0 && efe_non_hanten_chk(shared_data.efe_buff_data_efe_no[i]) == 0)
 				{
 					// Party-side slots (mode 1..btl_ply_max) are drawn with rot 0 and x_vec -1
 					// unless efe_non_hanten_chk lists the effect; every other slot uses 180 and 1.
-					efe_particle_set_sub(shared_data.efe_buff_data_efe_no[i], (float)shared_data.efe_buff_data_x[i] / 100f, (float)shared_data.efe_buff_data_y[i] / 100f, (float)shared_data.efe_buff_data_z[i] / 100f, 0f, -1f, efe_buff_data_size[i], efe_buff_data_mk_wait[i] / -100f, efe_buff_hatudou_pos[i], efe_buff_target_pos[i], "", efe_buff_data_mode[i], num2 == 1);
+					efe_particle_set_sub(shared_data.efe_buff_data_efe_no[i], (float)shared_data.efe_buff_data_x[i] / 100f, (float)shared_data.efe_buff_data_y[i] / 100f, (float)shared_data.efe_buff_data_z[i] / 100f, 0f, -1f, efe_buff_data_size[i], efe_buff_data_mk_wait[i] / -100f, efe_buff_hatudou_pos[i], efe_buff_target_pos[i], "", efe_buff_data_mode[i], motion_on == 1);
 				}
 				else
 				{
-					efe_particle_set_sub(shared_data.efe_buff_data_efe_no[i], (float)shared_data.efe_buff_data_x[i] / 100f, (float)shared_data.efe_buff_data_y[i] / 100f, (float)shared_data.efe_buff_data_z[i] / 100f, 180f, 1f, efe_buff_data_size[i], efe_buff_data_mk_wait[i] / -100f, efe_buff_hatudou_pos[i], efe_buff_target_pos[i], "", efe_buff_data_mode[i], num2 == 1);
+					efe_particle_set_sub(shared_data.efe_buff_data_efe_no[i], (float)shared_data.efe_buff_data_x[i] / 100f, (float)shared_data.efe_buff_data_y[i] / 100f, (float)shared_data.efe_buff_data_z[i] / 100f, 180f, 1f, efe_buff_data_size[i], efe_buff_data_mk_wait[i] / -100f, efe_buff_hatudou_pos[i], efe_buff_target_pos[i], "", efe_buff_data_mode[i], motion_on == 1);
 				}
 				// Only the object index, object, motion name and position are put back, and only
 				// for act_mode slots. Otherwise the fired slot's snapshot stays current after this
 				// method.
 				if (efe_buff_data_act_mode[i] != 0)
 				{
-					now_act_ply_obj_idx = num;
-					now_act_ply_obj = gameObject;
-					now_ply_motion_name = text;
-					now_act_ply_pos = vector;
+					now_act_ply_obj_idx = keep_obj_idx;
+					now_act_ply_obj = keep_obj;
+					now_ply_motion_name = keep_motion_name;
+					now_act_ply_pos = keep_pos;
 				}
 				// Firing clears only the file number, so the slot is not fired again but stays
 				// occupied (efe_no != -1) until efe_kill frees it.
@@ -378,19 +378,19 @@ public partial class gameSystem
 
 	private int efe_non_hanten_chk(int efe_no)
 	{
-		int[] array = new int[4] { 101, 102, 103, 103 };
-		int num = 0;
+		int[] efe_tbl = new int[4] { 101, 102, 103, 103 };
+		int found = 0;
 		int i = 0;
-		int num2 = array.Length;
-		for (; i < num2; i++)
+		int len = efe_tbl.Length;
+		for (; i < len; i++)
 		{
-			if (array[i] == efe_no)
+			if (efe_tbl[i] == efe_no)
 			{
-				num = 1;
+				found = 1;
 				break;
 			}
 		}
-		return num;
+		return found;
 	}
 
 	private void effect_work_init()
@@ -415,17 +415,17 @@ public partial class gameSystem
 
 	private int one_draw_efe_chk(int no, int wait)
 	{
-		int num;
-		int num2 = 0;
-		for (num = 0; num < KEY_DIR_3; num++)
+		int i;
+		int found = 0;
+		for (i = 0; i < KEY_DIR_3; i++)
 		{
-			if (shared_data.one_draw_efe_idx[num * 2] == no && shared_data.one_draw_efe_idx[num * 2 + 1] == wait)
+			if (shared_data.one_draw_efe_idx[i * 2] == no && shared_data.one_draw_efe_idx[i * 2 + 1] == wait)
 			{
-				num2 = 1;
+				found = 1;
 				break;
 			}
 		}
-		return num2;
+		return found;
 	}
 
 	private void pos_mov_efe_chk(int efe_idx, int tag, int[] epos)
@@ -437,24 +437,24 @@ public partial class gameSystem
 			return;
 		}
 		tag--;
-		int num;
-		int num3 = mov_efe_tbl.Length;
-		for (num = 0; num < num3; num++)
+		int i;
+		int len = mov_efe_tbl.Length;
+		for (i = 0; i < len; i++)
 		{
-			if (mov_efe_tbl[num][0] != efe_idx)
+			if (mov_efe_tbl[i][0] != efe_idx)
 			{
 				continue;
 			}
-			if (mov_efe_tbl[num][1] == 0)
+			if (mov_efe_tbl[i][1] == 0)
 			{
 				if (tag >= gameLibWork.btl_ply_max)
 				{
 					// Rounds the area down to the first of its group of three: area 10 gives (10 -
 					// 6) / 3 * 3 = 3. Type 1 below takes the column instead: (10 - 6) % 3 = 1.
-					int num2 = (gameLibWork.btl_chr_area[tag] - 6) / 3 * 3;
-					epos[0] = (int)(btl_mon_pos_dat[num2, 0] * 100f);
-					epos[1] = (int)(btl_mon_pos_dat[num2, 1] * 100f);
-					epos[2] = (int)(btl_mon_pos_dat[num2, 2] * 100f);
+					int pos_idx = (gameLibWork.btl_chr_area[tag] - 6) / 3 * 3;
+					epos[0] = (int)(btl_mon_pos_dat[pos_idx, 0] * 100f);
+					epos[1] = (int)(btl_mon_pos_dat[pos_idx, 1] * 100f);
+					epos[2] = (int)(btl_mon_pos_dat[pos_idx, 2] * 100f);
 				}
 				else
 				{
@@ -463,14 +463,14 @@ public partial class gameSystem
 					epos[2] = 0;
 				}
 			}
-			else if (mov_efe_tbl[num][1] == 1)
+			else if (mov_efe_tbl[i][1] == 1)
 			{
 				if (tag >= gameLibWork.btl_ply_max)
 				{
-					int num2 = (gameLibWork.btl_chr_area[tag] - 6) % 3;
-					epos[0] = (int)(btl_mon_pos_dat[num2, 0] * 100f);
-					epos[1] = (int)(btl_mon_pos_dat[num2, 1] * 100f);
-					epos[2] = (int)(btl_mon_pos_dat[num2, 2] * 100f);
+					int pos_idx = (gameLibWork.btl_chr_area[tag] - 6) % 3;
+					epos[0] = (int)(btl_mon_pos_dat[pos_idx, 0] * 100f);
+					epos[1] = (int)(btl_mon_pos_dat[pos_idx, 1] * 100f);
+					epos[2] = (int)(btl_mon_pos_dat[pos_idx, 2] * 100f);
 				}
 				else
 				{
@@ -479,13 +479,13 @@ public partial class gameSystem
 					epos[2] = (int)(gameLibWork.btl_chr_pos_dat[tag, 2] * 100f);
 				}
 			}
-			else if (mov_efe_tbl[num][1] == 2)
+			else if (mov_efe_tbl[i][1] == 2)
 			{
 				epos[0] = -530;
 				epos[1] = 0;
 				epos[2] = 0;
 			}
-			else if (mov_efe_tbl[num][1] == 3)
+			else if (mov_efe_tbl[i][1] == 3)
 			{
 				if (tag < gameLibWork.btl_ply_max)
 				{
@@ -500,7 +500,7 @@ public partial class gameSystem
 					epos[2] = 0;
 				}
 			}
-			else if (mov_efe_tbl[num][1] == 4)
+			else if (mov_efe_tbl[i][1] == 4)
 			{
 				if (tag >= gameLibWork.btl_ply_max)
 				{
@@ -521,70 +521,70 @@ public partial class gameSystem
 
 	private int ani_link_req(int ani_no, int x, int y, int z, int mode, int wait, float size, Vector3 tag, Vector3 tag2, int a_tag, int mo_flg)
 	{
-		int num = -1;
-		int num2 = ani_no - 5100;
-		int num3 = 0;
-		int[] array = new int[3];
-		int num4 = mode;
-		int num5 = shared_data.efe_req_idx_start;
+		int ret = -1;
+		int row = ani_no - 5100;
+		int ent = 0;
+		int[] epos = new int[3];
+		int org_mode = mode;
+		int idx_start = shared_data.efe_req_idx_start;
 		// Table rows are (effect, wait) pairs ending at an effect of -1. A negative effect is
 		// played once per (effect, wait) pair and recorded in one_draw_efe_idx. Recording it
 		// writes btl_req_wait_time[mode - 1], so mode must be at least 1 there.
-		for (num3 = 0; anime_link_tbl[num2][num3 * 2] != -1; num3++)
+		for (ent = 0; anime_link_tbl[row][ent * 2] != -1; ent++)
 		{
-			int num6 = (int)anime_link_tbl[num2][num3 * 2];
-			if (num6 < 0)
+			int efe_no = (int)anime_link_tbl[row][ent * 2];
+			if (efe_no < 0)
 			{
-				num6 *= -1;
+				efe_no *= -1;
 			}
-			if (one_draw_efe_chk(num6, (int)anime_link_tbl[num2][num3 * 2 + 1]) == 0)
+			if (one_draw_efe_chk(efe_no, (int)anime_link_tbl[row][ent * 2 + 1]) == 0)
 			{
-				if ((int)anime_link_tbl[num2][num3 * 2] < 0)
+				if ((int)anime_link_tbl[row][ent * 2] < 0)
 				{
-					one_draw_efe_no_set(num6, (int)anime_link_tbl[num2][num3 * 2 + 1]);
+					one_draw_efe_no_set(efe_no, (int)anime_link_tbl[row][ent * 2 + 1]);
 					gameLibWork.btl_req_wait_time[mode - 1] = 0;
 				}
-				mode = num4;
-				array[0] = x;
-				array[1] = y;
-				array[2] = z;
+				mode = org_mode;
+				epos[0] = x;
+				epos[1] = y;
+				epos[2] = z;
 				if (a_tag == 0)
 				{
-					pos_mov_efe_chk(num6, mode, array);
+					pos_mov_efe_chk(efe_no, mode, epos);
 				}
 				else
 				{
-					pos_mov_efe_chk(num6, a_tag, array);
+					pos_mov_efe_chk(efe_no, a_tag, epos);
 				}
 				// Effects at or above 8192 are stored with an 8192 offset. They are skipped when
 				// mode - 1 equals btl_act_que_tbl[0]. pos_mov_efe_chk was given the number before
 				// the offset is removed.
-				if ((int)anime_link_tbl[num2][num3 * 2] >= 8192)
+				if ((int)anime_link_tbl[row][ent * 2] >= 8192)
 				{
-					num6 = anime_link_tbl[num2][num3 * 2] - 8192;
+					efe_no = anime_link_tbl[row][ent * 2] - 8192;
 					if (mode - 1 != gameLibWork.btl_act_que_tbl[0])
 					{
-						num = efe_req(0, num6, array[0], array[1], array[2], mode, (anime_link_tbl[num2][1 + num3 * 2] + wait * 100 / 60) * -1, 0, size, tag, tag2, mo_flg);
+						ret = efe_req(0, efe_no, epos[0], epos[1], epos[2], mode, (anime_link_tbl[row][1 + ent * 2] + wait * 100 / 60) * -1, 0, size, tag, tag2, mo_flg);
 					}
 				}
-				else if (anime_link_tbl[num2][1 + num3 * 2] < 0)
+				else if (anime_link_tbl[row][1 + ent * 2] < 0)
 				{
-					num = efe_req(0, num6, array[0], array[1], array[2], mode, anime_link_tbl[num2][1 + num3 * 2] * -1 + wait, 0, size, tag, tag2, mo_flg);
+					ret = efe_req(0, efe_no, epos[0], epos[1], epos[2], mode, anime_link_tbl[row][1 + ent * 2] * -1 + wait, 0, size, tag, tag2, mo_flg);
 				}
 				else
 				{
-					num = efe_req(0, num6, array[0], array[1], array[2], mode, (anime_link_tbl[num2][1 + num3 * 2] + wait * 100 / 60) * -1, 0, size, tag, tag2, mo_flg);
+					ret = efe_req(0, efe_no, epos[0], epos[1], epos[2], mode, (anime_link_tbl[row][1 + ent * 2] + wait * 100 / 60) * -1, 0, size, tag, tag2, mo_flg);
 				}
 			}
 			// Each entry's efe_req clears the start hint, so it is restored here and every entry
 			// in the chain scans from the same slot.
-			shared_data.efe_req_idx_start = (short)num5;
+			shared_data.efe_req_idx_start = (short)idx_start;
 			shared_data.effect_data_num++;
 		}
 		shared_data.efe_req_idx_start = 0;
 		// Returns the slot of the last request made, or -1 if every entry was skipped or no slot
 		// was free.
-		return num;
+		return ret;
 	}
 
 	private void efe_particle_set(int no, float x, float y, float z, float rot_y, float x_vec, float size, float wait, Vector3 tag, Vector3 tag2, string par_name)
@@ -678,7 +678,7 @@ public partial class gameSystem
 
 	private int sin_get(int ang)
 	{
-		int num = 1;
+		int ret = 1;
 		if (ang < 0)
 		{
 			ang += 360;
@@ -690,17 +690,17 @@ public partial class gameSystem
 		if (ang > 180)
 		{
 			ang -= 180;
-			num = -1;
+			ret = -1;
 		}
 		if (ang <= 90)
 		{
-			num *= (int)sin90_tbl[ang];
+			ret *= (int)sin90_tbl[ang];
 		}
 		else if (ang <= 180)
 		{
-			num *= (int)sin90_tbl[180 - ang];
+			ret *= (int)sin90_tbl[180 - ang];
 		}
-		return num;
+		return ret;
 	}
 
 	private void _fillRect(int x, int y, int sx, int sy)
@@ -740,7 +740,7 @@ public partial class gameSystem
 	private int file_read(String fname, sbyte[] data, int sta_idx, int data_size)
 	{
 		int f_size;
-		byte[] array = sysFile.fread_buff(fname, out f_size, japan);
+		byte[] file_data = sysFile.fread_buff(fname, out f_size, japan);
 		// A size of 0 returns -1 with data untouched. Otherwise the copy is clamped to the file
 		// size and that count is returned.
 		if (f_size == 0)
@@ -751,8 +751,8 @@ public partial class gameSystem
 		{
 			data_size = f_size;
 		}
-		Buffer.BlockCopy(array, 0, data, sta_idx, data_size);
-		array = null;
+		Buffer.BlockCopy(file_data, 0, data, sta_idx, data_size);
+		file_data = null;
 		return data_size;
 	}
 
@@ -830,16 +830,16 @@ public partial class gameSystem
 		{
 			return;
 		}
-		float num = 1f;
-		float num2 = 1f;
+		float scale_x = 1f;
+		float scale_y = 1f;
 		// Scale is applied only when the destination size differs from the source cut.
 		if (szx != dsx || szy != dsy)
 		{
-			num = (float)dsx / (float)szx;
-			num2 = (float)dsy / (float)szy;
+			scale_x = (float)dsx / (float)szx;
+			scale_y = (float)dsy / (float)szy;
 		}
 		Color color = new Color(1f, 1f, 1f, 1f);
-		drawImage(tex_idx, x, y, wx, wy, szx, szy, num, num2, 0f, 0, 0, color, color, color, color, 0, 0);
+		drawImage(tex_idx, x, y, wx, wy, szx, szy, scale_x, scale_y, 0f, 0, 0, color, color, color, color, 0, 0);
 	}
 
 	private void fillRectPolyAng(int x, int y, int z, int wh, int ht, int color, int flg, int ang)
@@ -883,17 +883,17 @@ public partial class gameSystem
 				point[i] *= 2;
 			}
 		}
-		int num = 100;
+		int alpha = 100;
 		int mode = Glb.Def.SPR_BLEND_NORMAL;
 		if (blend_mode == 1)
 		{
-			num = KEY_DIR_ANA_ALL;
+			alpha = KEY_DIR_ANA_ALL;
 		}
 		else if (blend_mode == 2)
 		{
 			mode = Glb.Def.SPR_BLEND_ADD;
 		}
-		Color color = new Color((float)(col[0] >> KEY_DIR_2 & 0xFF) / 255f, (float)(col[0] >> 8 & 0xFF) / 255f, (float)(col[0] & 0xFF) / 255f, (float)num / 100f);
+		Color color = new Color((float)(col[0] >> KEY_DIR_2 & 0xFF) / 255f, (float)(col[0] >> 8 & 0xFF) / 255f, (float)(col[0] & 0xFF) / 255f, (float)alpha / 100f);
 		fillTriangle(point[0], point[1], point[2], point[3], point[4], point[5], mode, color, color, color);
 	}
 
@@ -927,27 +927,27 @@ public partial class gameSystem
 
 	private void _setSoftLabel(GameLib app, int mode, String msg)
 	{
-		int num;
+		int i;
 		if (mode == 0)
 		{
 			app.soft_label[0] = msg;
 			// c_menu_return keeps its old value when msg matches no table entry.
-			for (num = 0; num < KEY_DIR_28; num++)
+			for (i = 0; i < KEY_DIR_28; i++)
 			{
-				if (msg == sftKeyTbl[num])
+				if (msg == sftKeyTbl[i])
 				{
-					app.c_menu_return[0] = (sbyte)num;
+					app.c_menu_return[0] = (sbyte)i;
 					break;
 				}
 			}
 			return;
 		}
 		app.soft_label[1] = msg;
-		for (num = 0; num < KEY_DIR_28; num++)
+		for (i = 0; i < KEY_DIR_28; i++)
 		{
-			if (msg == sftKeyTbl[num])
+			if (msg == sftKeyTbl[i])
 			{
-				app.c_menu_return[1] = (sbyte)num;
+				app.c_menu_return[1] = (sbyte)i;
 				break;
 			}
 		}
@@ -955,14 +955,14 @@ public partial class gameSystem
 
 	private void snd_req_sub(GameLib app, int no, int ch)
 	{
-		int num = 2;
+		int sw_idx = 2;
 		// Music is gated by sys_save[2] and other channels by sys_save[KEY_DIR_12]. Both need
 		// sys_save[KEY_DIR_6] to be 0.
 		if (ch != Slb.AudioTable.CH_BGM)
 		{
-			num = KEY_DIR_12;
+			sw_idx = KEY_DIR_12;
 		}
-		if (app.sys_save[num] != 0 && app.sys_save[KEY_DIR_6] == 0)
+		if (app.sys_save[sw_idx] != 0 && app.sys_save[KEY_DIR_6] == 0)
 		{
 			Slb.SndDrv.se_req(no, ch);
 		}
