@@ -48,10 +48,10 @@ public partial class gameSystem
 
 	private int drawDialog(GameLib app)
 	{
-		int num = 0;
+		int ret = 0;
 		if (app.dialogFlg != 0)
 		{
-			num = 1;
+			ret = 1;
 			this.dialog(app, "rewrite");
 			// A confirm press (bit 1024 of joyTrg or the release bit in joyOldOffTrg) closes the
 			// dialog. Until then the method returns 1 each frame so callers can tell a dialog is
@@ -147,10 +147,9 @@ public partial class gameSystem
 						}
 						if (usable == 0)
 						{
-							int num2 = app.mnuFlg;
 							// The mask -8321 clears exactly bits 128 and 8192 of mnuFlg and leaves
 							// every other menu bit alone.
-							app.mnuFlg = num2 & -8321;
+							app.mnuFlg &= -8321;
 							app.use_item_num = -1;
 							app.use_item_chr = -1;
 							app.item_use_mode = 0;
@@ -165,7 +164,7 @@ public partial class gameSystem
 				}
 			}
 		}
-		return num;
+		return ret;
 	}
 
 	private bool isChangeEulaQuestion(GameLib app, int selNum)
@@ -452,18 +451,18 @@ public partial class gameSystem
 
 	private int soft_all_chg_chk(GameLib app)
 	{
-		int num = 0;
+		int pending = 0;
 		// A value of -1 means no soft-key change is pending. The result is 1 only when both labels
 		// are waiting to change.
 		if (app.sftKeyChg != -1 && (int)app.sftKeyNum != app.sftKeyChg)
 		{
-			num++;
+			pending++;
 		}
 		if (app.sftKeyChg2 != -1 && (int)app.sftKeyNum2 != app.sftKeyChg2)
 		{
-			num++;
+			pending++;
 		}
-		if (num > 1)
+		if (pending > 1)
 		{
 			return 1;
 		}
@@ -473,15 +472,15 @@ public partial class gameSystem
 	private void dialog(GameLib app, string bstr)
 	{
 		string text = string.Empty;
-		int[] array = new int[]
+		int[] line_y = new int[]
 		{
 			310,
 			310,
 			310,
 			310
 		};
-		int num = 0;
-		int num2 = 16777215;
+		int ofs_y = 0;
+		int str_col = 16777215;
 		if (app.dialogFlg == 0)
 		{
 			app.now_not_flip_flg = true;
@@ -501,7 +500,7 @@ public partial class gameSystem
 		text = app.diaStr;
 		app.dialog_disp_flg = 1;
 		int num3 = 16;
-		int num4;
+		int str_x;
 		// When a sub-string is present, the block moves up 15 px, or 30 px once dia_sub_str[0] has
 		// content (more than one character in English).
 		if (app.diaSubStr.Length > 0)
@@ -509,22 +508,22 @@ public partial class gameSystem
 			num3 += 16;
 			if (gameSystem.japan)
 			{
-				num = -15;
+				ofs_y = -15;
 				if (app.dia_sub_str[0].Length > 0)
 				{
-					num = -30;
+					ofs_y = -30;
 				}
 			}
 			else
 			{
-				num = -15;
+				ofs_y = -15;
 				if (app.dia_sub_str[0].Length > 1)
 				{
-					num = -30;
+					ofs_y = -30;
 				}
 			}
 		}
-		int num5 = 0;
+		int str_type = 0;
 		int width;
 		// In phase 0 the dialog is drawn on a plain black screen and centred by width. Elsewhere
 		// it draws over the current scene at x 480.
@@ -545,7 +544,7 @@ public partial class gameSystem
 					width = subWidth;
 				}
 			}
-			num4 = (960 - width) / 2;
+			str_x = (960 - width) / 2;
 			this.__setColor(app, 16777215);
 		}
 		else
@@ -570,14 +569,14 @@ public partial class gameSystem
 				// The cursor picture changes every 4 frames through 5 patterns. For example,
 				// diaTim 13 gives pattern 403.
 				this.draw_ptn(app, 177, 902, 400 + app.diaTim / 4 % 5);
-				num4 = 480;
-				num5 = 5;
+				str_x = 480;
+				str_type = 5;
 				this.setHutiColor(app, 0);
-				num2 = 16776960;
+				str_col = 16776960;
 				if (app.dia_str_col_num != 0)
 				{
-					num5 = 1;
-					num2 = 16777215;
+					str_type = 1;
+					str_col = 16777215;
 				}
 				// Setting -1 skips both colour changes below, so sub-lines keep the main text
 				// colour.
@@ -589,14 +588,14 @@ public partial class gameSystem
 				this.back_mesh_draw(app);
 				this.window_draw(app, 0, 220, 960, 216, 1, 0, 100, 100);
 				this.draw_ptn(app, 177, 902, 400 + app.diaTim / 4 % 5);
-				num4 = 480;
-				num5 = 5;
+				str_x = 480;
+				str_type = 5;
 				this.setHutiColor(app, 0);
-				num2 = 16776960;
+				str_col = 16776960;
 				if (app.dia_str_col_num != 0)
 				{
-					num5 = 1;
-					num2 = 16777215;
+					str_type = 1;
+					str_col = 16777215;
 				}
 				app.dia_sub_str_col_num = -1;
 				this.sys_key_req(34, -this.screen_ofx, -this.screen_ofy, this.screen_width, this.screen_height, 1, 2);
@@ -606,14 +605,14 @@ public partial class gameSystem
 				this.back_mesh_draw(app);
 				this.window_draw(app, 0, 220, 960, 216, 1, 0, 100, 100);
 				this.draw_ptn(app, 177, 902, 400 + app.diaTim / 4 % 5);
-				num4 = 480;
-				num5 = 5;
+				str_x = 480;
+				str_type = 5;
 				this.setHutiColor(app, 0);
-				num2 = 16776960;
+				str_col = 16776960;
 				if (app.dia_str_col_num != 0)
 				{
-					num5 = 1;
-					num2 = 16777215;
+					str_type = 1;
+					str_col = 16777215;
 				}
 				app.dia_sub_str_col_num = -1;
 				this.sys_key_req(34, -this.screen_ofx, -this.screen_ofy, this.screen_width, this.screen_height, 1, 2);
@@ -623,14 +622,14 @@ public partial class gameSystem
 				this.back_mesh_draw(app);
 				this.window_draw(app, 0, 220, 960, 216, 1, 0, 100, 100);
 				this.draw_ptn(app, 177, 902, 400 + app.diaTim / 4 % 5);
-				num4 = 480;
-				num5 = 5;
+				str_x = 480;
+				str_type = 5;
 				this.setShadowColor(app, 0);
-				num2 = 16776960;
+				str_col = 16776960;
 				if (app.dia_str_col_num != 0)
 				{
-					num5 = 1;
-					num2 = 16777215;
+					str_type = 1;
+					str_col = 16777215;
 				}
 				app.dia_sub_str_col_num = -1;
 				this.sys_key_req(34, -this.screen_ofx, -this.screen_ofy, this.screen_width, this.screen_height, 1, 2);
@@ -638,12 +637,12 @@ public partial class gameSystem
 			app.diaTim++;
 		}
 		this.setFont(0, 30);
-		this.__setColor(app, num2);
+		this.__setColor(app, str_col);
 		// dialogFlg must be 1..4 because it indexes the four-entry array minus one.
-		this.drawString_sub(app, text, num4, array[app.dialogFlg - 1] + num, num5);
+		this.drawString_sub(app, text, str_x, line_y[app.dialogFlg - 1] + ofs_y, str_type);
 		if (num3 != 16)
 		{
-			this.drawString_sub(app, app.diaSubStr, num4, array[app.dialogFlg - 1] + 32 + num, num5);
+			this.drawString_sub(app, app.diaSubStr, str_x, line_y[app.dialogFlg - 1] + 32 + ofs_y, str_type);
 		}
 		if (app.dia_sub_str_col_num == 0)
 		{
@@ -659,7 +658,7 @@ public partial class gameSystem
 			{
 				// Sub-lines go two and three rows below the main text, at 374 and 406 before the
 				// offset.
-				this.drawString_sub(app, app.dia_sub_str[i], num4, array[app.dialogFlg - 1] + (i + 2) * 32 + num, num5);
+				this.drawString_sub(app, app.dia_sub_str[i], str_x, line_y[app.dialogFlg - 1] + (i + 2) * 32 + ofs_y, str_type);
 			}
 		}
 		if (app.diaTtlStr.Length > 0)
@@ -671,7 +670,7 @@ public partial class gameSystem
 
 	private void otomon_job_bonus_all_fast_set(GameLib app, int job)
 	{
-		int num = 0;
+		int total = 0;
 		// Only creatures whose bit (index + 1) is set in the 8-entry bitset at 3751 count toward
 		// the total.
 		for (int i = 0; i < 108; i++)
@@ -679,10 +678,10 @@ public partial class gameSystem
 			if (this.sint_bit_get(app, app.scr_hensu, 3751, 8, i + 1) != 0 && (int)this.otomon_para_tbl[i][14] == job)
 			{
 				// Each creature adds (value + 2) / 10. A value of 8 gives 1, and 18 gives 2.
-				num += ((int)app.scr_hensu[3759 + i] + 2) / 10;
+				total += ((int)app.scr_hensu[3759 + i] + 2) / 10;
 			}
 		}
-		app.scr_hensu[4705 + job] = (short)num;
+		app.scr_hensu[4705 + job] = (short)total;
 	}
 
 	private void otomon_job_bonus_fast_set(GameLib app, int otomon_idx)
@@ -694,28 +693,28 @@ public partial class gameSystem
 
 	private void otomon_job_bonus_reset(GameLib app, int otomon_idx)
 	{
-		int num = (int)this.otomon_para_tbl[otomon_idx][14];
+		int job = (int)this.otomon_para_tbl[otomon_idx][14];
 		// Compares the share before and after a one-step increase. For example, a value of 8 gives
 		// 0 before and 1 after, so the total is adjusted only when a step boundary is crossed.
-		int num2 = ((int)app.scr_hensu[3759 + otomon_idx] - 1 + 2) / 10;
-		int num3 = ((int)app.scr_hensu[3759 + otomon_idx] + 2) / 10;
-		if (num2 != num3)
+		int old_share = ((int)app.scr_hensu[3759 + otomon_idx] - 1 + 2) / 10;
+		int new_share = ((int)app.scr_hensu[3759 + otomon_idx] + 2) / 10;
+		if (old_share != new_share)
 		{
 			// If subtracting would drive the total below zero, it is rebuilt from all creatures
 			// instead.
-			if ((int)app.scr_hensu[4705 + num] - num2 < 0)
+			if ((int)app.scr_hensu[4705 + job] - old_share < 0)
 			{
-				this.otomon_job_bonus_all_fast_set(app, num);
+				this.otomon_job_bonus_all_fast_set(app, job);
 				return;
 			}
-			app.scr_hensu[4705 + num] -= (short)num2;
-			app.scr_hensu[4705 + num] += (short)num3;
+			app.scr_hensu[4705 + job] -= (short)old_share;
+			app.scr_hensu[4705 + job] += (short)new_share;
 		}
 	}
 
 	private int otomon_para_get(GameLib app, int otomon_idx, int get_para, int mode)
 	{
-		int num = (int)this.otomon_para_tbl[otomon_idx][get_para];
+		int val = (int)this.otomon_para_tbl[otomon_idx][get_para];
 		// For parameters 1..5, mode -1 returns the table value alone. Mode 0 adds the value at
 		// 4567 divided by 10, any other mode returns only that part, and 99 earns one extra point
 		// (99 gives 10).
@@ -725,15 +724,15 @@ public partial class gameSystem
 			{
 				if (mode == 0)
 				{
-					num += (int)(app.scr_hensu[4567 + otomon_idx] / 10);
+					val += (int)(app.scr_hensu[4567 + otomon_idx] / 10);
 				}
 				else
 				{
-					num = (int)(app.scr_hensu[4567 + otomon_idx] / 10);
+					val = (int)(app.scr_hensu[4567 + otomon_idx] / 10);
 				}
 				if (app.scr_hensu[4567 + otomon_idx] == 99)
 				{
-					num++;
+					val++;
 				}
 			}
 		}
@@ -741,39 +740,39 @@ public partial class gameSystem
 		{
 			// Growth is the stat_tbl row value times the creature's growth percentage. For
 			// example, base 100 plus 50 at 80% gives 140, and a value of 10 at 3759 then adds 14.
-			num += (int)this.stat_tbl[(int)app.scr_hensu[3759 + otomon_idx]][2] * this.lvup_par_tbl[(int)this.otomon_para_tbl[otomon_idx][16]] / 100;
-			int num2 = num;
-			num += num2 * (int)app.scr_hensu[3759 + otomon_idx] / 100;
+			val += (int)this.stat_tbl[(int)app.scr_hensu[3759 + otomon_idx]][2] * this.lvup_par_tbl[(int)this.otomon_para_tbl[otomon_idx][16]] / 100;
+			int base_val = val;
+			val += base_val * (int)app.scr_hensu[3759 + otomon_idx] / 100;
 			if (mode == 0)
 			{
-				num += num2 * (int)app.scr_hensu[4705 + (int)this.otomon_para_tbl[otomon_idx][14]] / 100;
-				num += (int)(app.scr_hensu[4567 + otomon_idx] * 2) + (int)app.scr_hensu[3759 + otomon_idx];
+				val += base_val * (int)app.scr_hensu[4705 + (int)this.otomon_para_tbl[otomon_idx][14]] / 100;
+				val += (int)(app.scr_hensu[4567 + otomon_idx] * 2) + (int)app.scr_hensu[3759 + otomon_idx];
 			}
 			else if (mode == 1)
 			{
 				// Mode 1 keeps only the bonus part: the job percentage of the pre-level value,
 				// plus twice the 4567 value.
-				num = num2 * (int)app.scr_hensu[4705 + (int)this.otomon_para_tbl[otomon_idx][14]] / 100;
-				num += (int)(app.scr_hensu[4567 + otomon_idx] * 2);
+				val = base_val * (int)app.scr_hensu[4705 + (int)this.otomon_para_tbl[otomon_idx][14]] / 100;
+				val += (int)(app.scr_hensu[4567 + otomon_idx] * 2);
 			}
 		}
 		else if (get_para == 19)
 		{
-			num += (int)this.stat_tbl[(int)app.scr_hensu[3759 + otomon_idx]][4] * this.lvup_par_tbl[(int)this.otomon_para_tbl[otomon_idx][18]] / 100;
-			int num2 = num;
-			num += num2 * (int)app.scr_hensu[3759 + otomon_idx] / 100;
+			val += (int)this.stat_tbl[(int)app.scr_hensu[3759 + otomon_idx]][4] * this.lvup_par_tbl[(int)this.otomon_para_tbl[otomon_idx][18]] / 100;
+			int base_val = val;
+			val += base_val * (int)app.scr_hensu[3759 + otomon_idx] / 100;
 			if (mode == 0)
 			{
-				num += num2 * (int)app.scr_hensu[4705 + (int)this.otomon_para_tbl[otomon_idx][14]] / 100;
-				num += (int)(app.scr_hensu[4567 + otomon_idx] * 2);
+				val += base_val * (int)app.scr_hensu[4705 + (int)this.otomon_para_tbl[otomon_idx][14]] / 100;
+				val += (int)(app.scr_hensu[4567 + otomon_idx] * 2);
 			}
 			else if (mode == 1)
 			{
-				num = num2 * (int)app.scr_hensu[4705 + (int)this.otomon_para_tbl[otomon_idx][14]] / 100;
-				num += (int)(app.scr_hensu[4567 + otomon_idx] * 2);
+				val = base_val * (int)app.scr_hensu[4705 + (int)this.otomon_para_tbl[otomon_idx][14]] / 100;
+				val += (int)(app.scr_hensu[4567 + otomon_idx] * 2);
 			}
 		}
-		return num;
+		return val;
 	}
 
 	private void game_data_init(GameLib app)
