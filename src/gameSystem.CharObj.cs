@@ -88,7 +88,7 @@ public partial class gameSystem : MonoBehaviour {
 	private bool lift_suc_chk(GameLib app , int num , int x, int y, int sizX, int sizY)
 	{
 		int i;
-		int num2;
+		int lift;
 		int move_cnt;
 		int f;
 		int x1 , y1, x2, y2;
@@ -102,8 +102,8 @@ public partial class gameSystem : MonoBehaviour {
 		move_cnt = app.scr_hensu[3896];
 		for (i = 0; i < move_cnt; i++) {
 			f=i;
-			num2=app.scr_hensu[3940+f];
-			if (num2 != 0 && num2 != num) {
+			lift=app.scr_hensu[3940+f];
+			if (lift != 0 && lift != num) {
 				w1 = app.scr_hensu[3900+f];
 				h1 = app.scr_hensu[3920+f];
 				w2 = w1+59;
@@ -315,7 +315,7 @@ public partial class gameSystem : MonoBehaviour {
 	/// </summary>
 	private int mov_flor_hit_chk(GameLib app , int num, int x, int y, int mode)
 	{
-		int num2;
+		int chr;
 		int left1;
 		int top1;
 		int left2;
@@ -327,16 +327,16 @@ public partial class gameSystem : MonoBehaviour {
 		left1 = app.gchr_x[num] + 59;
 		top1 = app.gchr_y[num] + 59;
 
-		for(num2=app.eveChrCnt-1;num2>=0;num2--) {
+		for(chr=app.eveChrCnt-1;chr>=0;chr--) {
 			// Skips the floor itself, ply_act_num and other floors. Also skips ply_sub_num unless
 			// bit 2 of scr_hensu[4084] is set, and index 0 while ply_efe_num is 1 with a count
 			// running.
-			if (num2 != num && num2 != app.ply_act_num && app.gchr_move_type [num2] != 5 && (num2 != app.ply_sub_num || (app.scr_hensu [4084] & 2) != 0) && (num2 != 0 || app.ply_efe_num != 1 || app.ply_efe_cnt <= 0)) {
-				if (gchr_chk_life (app, num2) && (app.gchr_flg [num2] & 0x0020) == 0) {
-					left2 = app.gchr_x [num2] + (60/2);
+			if (chr != num && chr != app.ply_act_num && app.gchr_move_type [chr] != 5 && (chr != app.ply_sub_num || (app.scr_hensu [4084] & 2) != 0) && (chr != 0 || app.ply_efe_num != 1 || app.ply_efe_cnt <= 0)) {
+				if (gchr_chk_life (app, chr) && (app.gchr_flg [chr] & 0x0020) == 0) {
+					left2 = app.gchr_x [chr] + (60/2);
 					// The foot point is the horizontal center, one move step above the bottom; if
 					// cel_move_cnt were 4, this is y+45.
-					top2 = app.gchr_y [num2] + (60-(60/cel_move_cnt));
+					top2 = app.gchr_y [chr] + (60-(60/cel_move_cnt));
 					if (left2 >= app.gchr_x [num] && left2 <= left1) {
 						if (top2 >= app.gchr_y [num] && top2 <= top1) {
 							if (mode != 0) {
@@ -345,17 +345,17 @@ public partial class gameSystem : MonoBehaviour {
 							app.now_mov_flg = 4;
 							// Flag 0x0080 is set only around the move call and is cleared after
 							// it, whatever its earlier value.
-							app.gchr_flg[num2] |= 0x0080;
-							if( app.plyIdx==num2 ) app.flo_ply_sub_flg = 2;
-							gctrl_gchr_move(app, num2, scrMuki, app.gchr_spd[num], 4, app.gchr_spd[num], 1);
-							app.gchr_flg[num2] &= ~0x0080;
-							if (num2 == 0 && ply_status_chk (app, 0))
+							app.gchr_flg[chr] |= 0x0080;
+							if( app.plyIdx==chr ) app.flo_ply_sub_flg = 2;
+							gctrl_gchr_move(app, chr, scrMuki, app.gchr_spd[num], 4, app.gchr_spd[num], 1);
+							app.gchr_flg[chr] &= ~0x0080;
+							if (chr == 0 && ply_status_chk (app, 0))
 							{
 								// ply_act_num is placed so that its bottom edge sits 8 pixels
 								// below the rider's top. With height 60 and rider y 300, t is 249
 								// and the bottom is 308.
-								t = app.gchr_y[num2] - (app.gchr_atr_size_y[app.ply_act_num] - 1)+8;
-								app.gchr_x [app.ply_act_num] = app.gchr_object_x[app.ply_act_num] = app.gchr_x[num2];
+								t = app.gchr_y[chr] - (app.gchr_atr_size_y[app.ply_act_num] - 1)+8;
+								app.gchr_x [app.ply_act_num] = app.gchr_object_x[app.ply_act_num] = app.gchr_x[chr];
 								app.gchr_y [app.ply_act_num] = app.gchr_object_y[app.ply_act_num] = (short)t;
 								if (app.ply_act_num < 2) {
 									// The fixed-point copies with 16 fraction bits are rewritten
@@ -365,7 +365,7 @@ public partial class gameSystem : MonoBehaviour {
 									app.ply_fmov_y [app.ply_act_num] = app.gchr_y [app.ply_act_num] << 16;
 								}
 							}
-							if (num2 == app.ply_sub_num) {
+							if (chr == app.ply_sub_num) {
 								app.ply_sub_mov_flg = 1;
 							}
 						}
@@ -594,7 +594,7 @@ public partial class gameSystem : MonoBehaviour {
 	{
 		int i;
 		int j;
-		int num2;
+		int chr;
 		int x2;
 
 		// The warp character's flags are set to 17 on every refused call.
@@ -626,18 +626,18 @@ public partial class gameSystem : MonoBehaviour {
 
 					// 壊れるワーププレートにメカぷれづの頭がかぶっているとき乗らない
 					if( num==app.plyIdx && app.scr_flg[KEY_DIR_23]!=0 && app.scr_hensu[4031]>0 ) {
-						for(num2=app.eveChrCnt-1;num2>=2;num2--) {
-							if( app.gchr_spc[num2]!=2 )		// メカぷれづでない
+						for(chr=app.eveChrCnt-1;chr>=2;chr--) {
+							if( app.gchr_spc[chr]!=2 )		// メカぷれづでない
 								continue;
-							if( gchr_chk_life(app , num2 )!=true )	// 生かされてない
+							if( gchr_chk_life(app , chr )!=true )	// 生かされてない
 								continue;
-							if( (app.gchr_flg[num2]&0x0020)!=0 )	// 当たり判定なしのフラグ
+							if( (app.gchr_flg[chr]&0x0020)!=0 )	// 当たり判定なしのフラグ
 								continue;
-							if (x >= app.gchr_x [num2] && x < app.gchr_x [num2] + app.gchr_atr_size_x [num2] && y >= app.gchr_y [num2] && y < app.gchr_y [num2] + app.gchr_atr_size_y [num2]) {
+							if (x >= app.gchr_x [chr] && x < app.gchr_x [chr] + app.gchr_atr_size_x [chr] && y >= app.gchr_y [chr] && y < app.gchr_y [chr] + app.gchr_atr_size_y [chr]) {
 								bool f = false;
 								// For each mecha facing, these player move directions are refused.
 								// Any other direction ends the mecha scan and the warp goes ahead.
-								switch( app.gchr_muki[num2]&3 ) {
+								switch( app.gchr_muki[chr]&3 ) {
 								case 0:
 									if( app.gchr_move_muki[num]==2||app.gchr_move_muki[num]==5||app.gchr_move_muki[num]==6 ) {
 										f = true;
@@ -667,26 +667,26 @@ public partial class gameSystem : MonoBehaviour {
 						}
 					}
 
-					num2 = app.worp_chr_idx;
+					chr = app.worp_chr_idx;
 					app.worp_on_flg = 1;
 					app.worp_hit_idx = i;
 					// Mode 4 records the hit without moving or setting up the warp character.
 					if (mode != 4) {
-						app.gchr_flg [num2] = 1;
-						app.gchr_make_x [num2] = app.gchr_old_x [num2] = app.gchr_object_x [num2] = app.gchr_x [num2] = app.worp_x [i];
-						app.gchr_make_y [num2] = app.gchr_old_y [num2] = app.gchr_object_y [num2] = app.gchr_y [num2] = app.worp_y [i];
-						app.gchr_muki [num2] = app.worp_muki [i];
+						app.gchr_flg [chr] = 1;
+						app.gchr_make_x [chr] = app.gchr_old_x [chr] = app.gchr_object_x [chr] = app.gchr_x [chr] = app.worp_x [i];
+						app.gchr_make_y [chr] = app.gchr_old_y [chr] = app.gchr_object_y [chr] = app.gchr_y [chr] = app.worp_y [i];
+						app.gchr_muki [chr] = app.worp_muki [i];
 						// Facings 4 to 7 are stored as 0 to 3, here and in makParDat[2].
-						if (app.gchr_muki [num2] > 3) {
-							app.gchr_muki [num2] -= 4;
+						if (app.gchr_muki [chr] > 3) {
+							app.gchr_muki [chr] -= 4;
 						}
-						if (num2 < 2) {
-							app.ply_fmov_x [num2] = app.gchr_x [num2] << 16;
-							app.ply_fmov_y [num2] = app.gchr_y [num2] << 16;
-							app.ply_fmov_muki [num2] = app.gchr_muki [num2];
+						if (chr < 2) {
+							app.ply_fmov_x [chr] = app.gchr_x [chr] << 16;
+							app.ply_fmov_y [chr] = app.gchr_y [chr] << 16;
+							app.ply_fmov_muki [chr] = app.gchr_muki [chr];
 						}
 						for (j = 0; j < 4; j++) {
-							app.gchr_height [num2] [j] = app.worp_height [i];
+							app.gchr_height [chr] [j] = app.worp_height [i];
 						}
 						// プレートの初期化
 						app.makParCnt = app.worp_para_cnt [i];
@@ -717,8 +717,8 @@ public partial class gameSystem : MonoBehaviour {
 							app.makParDat [0] = muki_pos_get (app , 0 , (short)app.makParDat [0] , (sbyte)app.makParDat [2] , x2);
 							app.makParDat [1] = muki_pos_get (app , 1 , (short)app.makParDat [1] , (sbyte)app.makParDat [2] , x2);
 						}
-						app.gchr_atr_size_x [num2] = app.worp_atr_size_x [i];
-						app.gchr_atr_size_y [num2] = app.worp_atr_size_y [i];
+						app.gchr_atr_size_x [chr] = app.worp_atr_size_x [i];
+						app.gchr_atr_size_y [chr] = app.worp_atr_size_y [i];
 						app.worpPosAddX = app.worp_x_ofs [i];
 						app.worpPosAddY = app.worp_y_ofs [i];
 						// A map name of 0 means none; any other value is stored minus 1.
@@ -729,7 +729,7 @@ public partial class gameSystem : MonoBehaviour {
 							app.worp_bit_bk = app.worp_bit_num [i];
 						}
 					}
-					return num2;
+					return chr;
 				}
 			}
 		}
