@@ -736,31 +736,31 @@ public partial class gameSystem
     }
     private void para_num_draw(
         gameSystem.GameLib app, 
-        int num, 
-        int num2, 
+        int val, 
+        int cmp_val, 
         int x, 
         int y, 
         int size)
     {
         int mode = 0;
-        // Draws the size of num - num2, with mode 1 for a fall and 2 for a rise. For example, 12
-        // against 15 draws 3 in mode 1. When the two are equal, num itself is drawn in mode 0.
-        if (num - num2 < 0)
+        // Draws the size of val - cmp_val, with mode 1 for a fall and 2 for a rise. For example, 12
+        // against 15 draws 3 in mode 1. When the two are equal, val itself is drawn in mode 0.
+        if (val - cmp_val < 0)
         {
             mode = 1;
-            num = num2 - num;
+            val = cmp_val - val;
         }
-        else if (num - num2 > 0)
+        else if (val - cmp_val > 0)
         {
             mode = 2;
-            num -= num2;
+            val -= cmp_val;
         }
-        this.draw_kazu_img(app, num, 1, x, y, mode, size, 0);
+        this.draw_kazu_img(app, val, 1, x, y, mode, size, 0);
     }
     private void para_num_str_draw(
         gameSystem.GameLib app, 
-        int num, 
-        int num2, 
+        int val, 
+        int cmp_val, 
         int x, 
         int y, 
         int size, 
@@ -769,24 +769,24 @@ public partial class gameSystem
     {
         // Only the magnitude of the difference is drawn, with 0 when equal. The caller's mode is
         // passed through.
-        if (num - num2 < 0)
+        if (val - cmp_val < 0)
         {
-            num = num2 - num;
+            val = cmp_val - val;
         }
-        else if (num - num2 > 0)
+        else if (val - cmp_val > 0)
         {
-            num -= num2;
+            val -= cmp_val;
         }
         else
         {
-            num = 0;
+            val = 0;
         }
-        this.draw_kazu_str_sub(app, num, 1, x, y, size, mode, ofx);
+        this.draw_kazu_str_sub(app, val, 1, x, y, size, mode, ofx);
     }
     private void para_num_img_draw(
         gameSystem.GameLib app, 
-        int num, 
-        int num2, 
+        int val, 
+        int cmp_val, 
         int x, 
         int y, 
         int size, 
@@ -794,22 +794,22 @@ public partial class gameSystem
     {
         int mode = 0;
         // Mode 7 marks a fall, mode 6 a rise and mode 0 equal, which draws as 0.
-        if (num - num2 < 0)
+        if (val - cmp_val < 0)
         {
             mode = 7;
-            num = num2 - num;
+            val = cmp_val - val;
         }
-        else if (num - num2 > 0)
+        else if (val - cmp_val > 0)
         {
             mode = 6;
-            num -= num2;
+            val -= cmp_val;
         }
         else
         {
             mode = 0;
-            num = 0;
+            val = 0;
         }
-        this.draw_kazu_img_sub(app, num, 1, x, y, 100, 100, mode, size, ofx, 0, 0);
+        this.draw_kazu_img_sub(app, val, 1, x, y, 100, 100, mode, size, ofx, 0, 0);
     }
     private void menu_bup_draw_sub(
         gameSystem.GameLib app, 
@@ -977,18 +977,18 @@ public partial class gameSystem
     private void wep_work_init(
         gameSystem.GameLib app)
     {
-        int num;
-        for (num = 0; num < 150; num++)
+        int rec;
+        for (rec = 0; rec < 150; rec++)
         {
-            app.scr_hensu[2040 + 8 * num] = -1;
+            app.scr_hensu[2040 + 8 * rec] = -1;
             for (int i = 1; i < 8; i++)
             {
-                app.scr_hensu[2040 + 8 * num + i] = 0;
+                app.scr_hensu[2040 + 8 * rec + i] = 0;
             }
         }
-        for (num = 0; num < 150; num++)
+        for (rec = 0; rec < 150; rec++)
         {
-            app.scr_hensu[1860 + num] = -1;
+            app.scr_hensu[1860 + rec] = -1;
         }
     }
     private int get_empty_wep_work(
@@ -997,11 +997,11 @@ public partial class gameSystem
         // Returns the 0-based number of the first free record, which is one below its 1-based
         // record number, or -1 when all 150 are in use.
         int result = -1;
-        for (int num = 0; num < 150; num++)
+        for (int rec = 0; rec < 150; rec++)
         {
-            if (app.scr_hensu[2040 + 8 * num] == -1)
+            if (app.scr_hensu[2040 + 8 * rec] == -1)
             {
-                result = num;
+                result = rec;
                 break;
             }
         }
