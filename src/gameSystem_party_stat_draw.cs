@@ -52,8 +52,8 @@ public partial class gameSystem {
 		int ox;
 		int ofs_x = 0;
 
-		int num = leader_num_get(app);
-		int num2 = sub_num_get(app);
+		int leader_num = leader_num_get(app);
+		int sub_num = sub_num_get(app);
 
 		// Maps mode 0, 1 and 2 to draw modes 5, 6 and 15. Any other mode throws
 		// IndexOutOfRangeException.
@@ -68,9 +68,9 @@ public partial class gameSystem {
 				shake = -100;
 			}
 
-			// Centres the panels by leader count. Example: num 3 gives 356 - 256 = 100, and num 1
-			// gives 356.
-			ox = 356 - (num - 1) * 128;
+			// Centres the panels by leader count. Example: leader_num 3 gives 356 - 256 = 100,
+			// and leader_num 1 gives 356.
+			ox = 356 - (leader_num - 1) * 128;
 			n = 6;
 			for (i = 0; i < n; i++) {
 				key_idx = app.scr_hensu [1211 + i];
@@ -142,20 +142,20 @@ public partial class gameSystem {
 		int x = 0;
 		int ox = 0;
 		int y = 0;
-		int num;
+		int act_idx;
 		int ptn = 0;
 		int shake;
 		int ofs_x = 0;
 
-		int num2 = leader_num_get(app);
-		int num3 = sub_num_get(app);
+		int leader_num = leader_num_get(app);
+		int sub_num = sub_num_get(app);
 
 		if (mode == 1) {
-			num = app.btl_act_que_tbl [0];
+			act_idx = app.btl_act_que_tbl [0];
 			// No panel is highlighted (-1) while the battle scroll is moving, or when the queue
 			// head is not a party member.
 			if (shared_data.btl_scr_ofs_x != shared_data.btl_scr_ofs_x_sub || app.btl_act_que_tbl [0] >= app.btl_ply_max) {
-				num = -1;
+				act_idx = -1;
 			}
 
 			// In mode 1 the loop covers only the battle players; other modes cover all six slots.
@@ -190,13 +190,13 @@ public partial class gameSystem {
 				}
 			}
 		} else if (mode == 7) {
-			ox = 356 - (num2 - 1) * 128;
-			num = -1;
+			ox = 356 - (leader_num - 1) * 128;
+			act_idx = -1;
 			t = 6;
 		} else {
-			num = app.selCurPos;
+			act_idx = app.selCurPos;
 			t = 6;
-			x = 356 - (num2 - 1) * 128;
+			x = 356 - (leader_num - 1) * 128;
 		}
 		for (int cnt = 0; cnt < t; cnt++) {
 			i = cnt;
@@ -221,7 +221,7 @@ public partial class gameSystem {
 			if (app.btl_pha == 9 || app.btl_pha == 8) {
 				// Phases 8 and 9 lay the panels out in a row, 252 px per btl_chr_area. Other
 				// phases stack them 42 px apart vertically.
-				ox = x = 356 - (num2 - 1) * 126;
+				ox = x = 356 - (leader_num - 1) * 126;
 				y = 528;
 			} else {
 				ox = x = -screen_ofx;
@@ -247,7 +247,7 @@ public partial class gameSystem {
 				}
 			} else if (i < app.btl_ply_max) {
 				/* パーティ */
-				if (app.act_chr_flg && num != -1 && i == num) {
+				if (app.act_chr_flg && act_idx != -1 && i == act_idx) {
 					dispFlg = true;
 				}
 			}
@@ -295,7 +295,7 @@ public partial class gameSystem {
 	}
 
 	private void ply_stat_one_draw (gameSystem.GameLib app, int x, int y, int party_idx, int mode, int act_flg) {
-		int i = 0, siz, num, num2, num3, j, k, apsd, chr_pha = 0, n, t;
+		int i = 0, siz, hp, sp, hp_max, j, k, apsd, chr_pha = 0, n, t;
 		int ofs = 0;
 		int party_idx2;
 		int jx = 0;
@@ -311,15 +311,15 @@ public partial class gameSystem {
 			t = n;
 
 			party_idx2 = tairetu_idx_get (app, n);
-			num = 0;
+			hp = 0;
 			if (n >= 0) {
 				// Mode 10 reads the save snapshot selected by menu_csr and uses save_item_chr_idx
 				// for the column, not party_idx.
 				if (mode == 10) {
 					i = app.save_item_chr_idx;
-					num = sint_get2 (app, app.sav_tmp_dat [(int)app.menu_csr], 24 + i, 89 + i);
-					num2 = app.sav_tmp_dat [(int)app.menu_csr] [32 + i];
-					num3 = sint_get2 (app, app.sav_tmp_dat [(int)app.menu_csr], 48 + i, 97 + i);
+					hp = sint_get2 (app, app.sav_tmp_dat [(int)app.menu_csr], 24 + i, 89 + i);
+					sp = app.sav_tmp_dat [(int)app.menu_csr] [32 + i];
+					hp_max = sint_get2 (app, app.sav_tmp_dat [(int)app.menu_csr], 48 + i, 97 + i);
 					apsd = app.sav_tmp_dat [(int)app.menu_csr] [56 + i];
 					party_idx2 = sav_tairetu_idx_get (app, n, (int)app.menu_csr);
 					chr_pha = app.sav_tmp_dat [(int)app.menu_csr] [40 + i];
@@ -327,9 +327,9 @@ public partial class gameSystem {
 					siz = 620 + n * 6;
 					ofs = app.sav_tmp_dat [(int)app.menu_csr] [64 + i];
 				} else if (mode != 1 && !app.battle_flg) {
-					num = sint_get2 (app, app.scr_hensu, 555 + n, 1276 + n);
-					num2 = app.scr_hensu [571 + n];
-					num3 = chr_para_get (app, n, 8);
+					hp = sint_get2 (app, app.scr_hensu, 555 + n, 1276 + n);
+					sp = app.scr_hensu [571 + n];
+					hp_max = chr_para_get (app, n, 8);
 					apsd = app.scr_hensu [579 + n] + app.scr_hensu [715 + n] + app.scr_hensu [891 + n];
 					chr_pha = app.scr_hensu [1201 + n];
 					k = app.scr_hensu [899 + n] + 1;
@@ -337,9 +337,9 @@ public partial class gameSystem {
 				} else {
 					// Battle values are indexed by slot (party_idx); menu values above are indexed
 					// by character id (n).
-					num = btl_chr_hpw_get (app, party_idx);
-					num2 = app.btl_chr_sp_write [party_idx];
-					num3 = btl_chr_hpmax_get (app, party_idx);
+					hp = btl_chr_hpw_get (app, party_idx);
+					sp = app.btl_chr_sp_write [party_idx];
+					hp_max = btl_chr_hpmax_get (app, party_idx);
 					apsd = app.btl_chr_sp_max [party_idx];
 					chr_pha = app.btl_chr_stat [party_idx];
 					k = app.scr_hensu [899 + n] + 1;
@@ -415,11 +415,11 @@ public partial class gameSystem {
 
 					// HP is shown only for formation positions 0-2.
 					if (mode != 10 && party_idx2 < 3 && mode != 5) {
-						stat_gage_draw (app, num, num3, x + 20 + wofs, y + 84, 0);
+						stat_gage_draw (app, hp, hp_max, x + 20 + wofs, y + 84, 0);
 						__setColor (app, 16776960);
 						drawString_sub (app, "HP", x + 20 + wofs, y + 64, 8);
 						__setColor (app, 16777215);
-						draw_kazu_str_sub (app, num, 1, x + 100 + wofs, y + 64, 0, 8, (int)font_size / 2);
+						draw_kazu_str_sub (app, hp, 1, x + 100 + wofs, y + 64, 0, 8, (int)font_size / 2);
 					}
 				} else if (mode != 7) {
 					// Entries with flag 0x080000 in btl_chr_flg are not drawn at all. Flag
@@ -428,7 +428,7 @@ public partial class gameSystem {
 						int ww = 0;
 						{
 							if ((app.btl_chr_flg2 [party_idx] & 0x200000) != 0) {
-								num = 0;
+								hp = 0;
 							}
 
 							int yy = 0, ww2 = 0;
@@ -450,19 +450,19 @@ public partial class gameSystem {
 									drawString_sub (app, get_chr_name (app, n), x + 88 + yy, y + 13 + ww2, 1);
 								}
 								if (party_idx2 < 3) {
-									stat_gage_draw (app, num, num3, x + 176 + yy, y + 30 + ww2, 0);
+									stat_gage_draw (app, hp, hp_max, x + 176 + yy, y + 30 + ww2, 0);
 									draw_ptn (app, 18, x + 176 + yy, y + 14 + ww2);
 									siz = 0;
 									// HP digit style: 3 when at or below zero, 1 when under a
 									// fifth of max. Example: max 250 gives a threshold of 50, so
 									// 49 uses style 1. A max below 5 makes the threshold 0, so
 									// style 1 never applies.
-									if (num <= 0) {
+									if (hp <= 0) {
 										siz = 3;
-									} else if (num3 / 5 > num) {
+									} else if (hp_max / 5 > hp) {
 										siz = 1;
 									}
-									draw_kazu_img (app, num, 1, x + 232 + yy, y + 12 + ww2, siz, 1);
+									draw_kazu_img (app, hp, 1, x + 232 + yy, y + 12 + ww2, siz, 1);
 								}
 							}
 							if (mode == 1) {
