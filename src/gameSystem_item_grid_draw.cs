@@ -63,7 +63,7 @@ public partial class gameSystem
 			}
 			// Skill lists read the shown character's entry at scr_hensu[1211 + show_chr]. That
 			// value is passed to skill_use_chk as fpx.
-			fpx = app.scr_hensu[(int)1211 + app.show_chr];
+			fpx = app.scr_hensu[1211 + app.show_chr];
 			fpy = app.show_chr;
 		}else if(draw_type == 6){
 			if(app.shop_sel_flg != 0){
@@ -379,7 +379,7 @@ public partial class gameSystem
 						}
 					}else{
 						if(draw_type == 0 || draw_type == 5 || draw_type == 9){
-							int mfs = (int)(font_size/2);
+							int mfs = font_size/2;
 							if(j != 9999){
 								
 								
@@ -506,8 +506,8 @@ public partial class gameSystem
 								skill_data_draw(app,px4,py4,app.show_chr,j,di,fpa,option,draw_opt3,app.selGrp);
 							}
 						}else if(draw_type == 13 || draw_type == 15 || draw_type == KEY_DIR_2 || draw_type == 14){
-							int ary1 = j;
-							int mfs = (int)(font_size/2);
+							int list_id = j;
+							int mfs = font_size/2;
 							if(draw_type == KEY_DIR_SC_DN || draw_type == 14){
 								cy = app.have_item_list[di];
 							}else{
@@ -517,7 +517,7 @@ public partial class gameSystem
 							// scr_hensu[675 + id - 180], with their parameter at 1855 + cy - 180.
 							// Lower ids unpack scr_hensu[1860 + cy].
 							if(j == 9999){
-								j = (int)246;
+								j = 246;
 							}else if(j >= 180){
 								
 								j = app.scr_hensu[675 + (j - 180)];
@@ -537,13 +537,13 @@ public partial class gameSystem
 								}else{
 									wep_name_draw(app,cy,px4 + USER_KEY_BUTTON_MAX, py4 + 7, 0,0);
 								}
-								wep_option_draw(app,px4 + 65, py4 + 75, (int)cx, 0,100);
+								wep_option_draw(app,px4 + 65, py4 + 75, cx, 0,100);
 								if(shared_data.now_col == 0xFFFF00){
 									__setColor(app,0xFFFFFF);
 								}
 								drawString_sub(app,"EXP",px4 + USER_KEY_BUTTON_MAX + 238, py4 + 7 + KEY_DIR_20, 0);
 								drawString_sub(app,"ATK",px4 + USER_KEY_BUTTON_MAX, py4 + 7 + KEY_DIR_20, 0);
-								draw_kazu_str_sub(app,get_wep_param(app,(int)cx,0),1,px4 + USER_KEY_BUTTON_MAX + 315, py4 + 7 + KEY_DIR_20, 0,0,mfs);
+								draw_kazu_str_sub(app,get_wep_param(app,cx,0),1,px4 + USER_KEY_BUTTON_MAX + 315, py4 + 7 + KEY_DIR_20, 0,0,mfs);
 								
 								draw_kazu_str_sub(app,wep_str_tbl[j - 80],1,px4 + USER_KEY_BUTTON_MAX + 105, py4 + 7 + KEY_DIR_20, 0,0,mfs);
 								
@@ -554,11 +554,11 @@ public partial class gameSystem
 									
 									draw_kazu_str_sub(app,awi,1,px4 + USER_KEY_BUTTON_MAX + 195, py4 + 7 + KEY_DIR_20, 0,0,mfs);
 								}
-								if(ary1 >= 180){
+								if(list_id >= 180){
 									draw_ptn(app,KEY_DIR_2,px4 + 8 + KEY_DIR_SHARP - KEY_DIR_9, py4 + KEY_DIR_2 + KEY_DIR_SHARP - KEY_DIR_9);
 								}
 								if(draw_type == KEY_DIR_1){
-									if(get_wep_param(app,(int)cx,14) != 0){
+									if(get_wep_param(app,cx,14) != 0){
 										draw_ptn(app,131,px4 + KEY_DIR_10,py4 + 72);
 									}else{
 										draw_ptn(app,160,px4 + KEY_DIR_10,py4 + 72);
@@ -567,13 +567,13 @@ public partial class gameSystem
 										}
 									}
 								}else if(draw_type == 16 || draw_type == 132 || draw_type == KEY_DIR_SC_DN){
-									if(get_wep_param(app,(int)cx,14) != 0){
+									if(get_wep_param(app,cx,14) != 0){
 										draw_ptn(app,131,px4 + KEY_DIR_10,py4 + 72);
 									}else{
 										draw_ptn(app,132,px4 + KEY_DIR_10,py4 + 72);
 									}
 								}else if(draw_type == 14){
-									if(get_wep_param(app,(int)cx,14) == 0){
+									if(get_wep_param(app,cx,14) == 0){
 										draw_ptn(app,132,px4 + KEY_DIR_10,py4 + 72);
 									}else if(app.lock_ani_time != 0 && app.lock_ani_wep_idx == cx){
 										// lock_ani_time must be 1 to 4 to index ttx. It drops by
@@ -605,7 +605,7 @@ public partial class gameSystem
 							int tmp_buy_flg = 0;
 							int dt_num;
 							int dt_num2;
-							int mfs = (int)(font_size/2);
+							int mfs = font_size/2;
 							icon = get_item_icon(cj);
 							menu_st_x = 70;
 							// Sell mode, or buy mode with scr_hensu[464] at 1, uses the weapon
