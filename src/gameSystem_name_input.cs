@@ -183,7 +183,7 @@ public partial class gameSystem
     /// </summary>
     private void name_input_init(GameLib app, int chr) {
         app.sftKeyChg = (short)3;
-        if (((int)chr) < 3) {
+        if (chr < 3) {
             app.show_chr = (sbyte)this.btl_narabi_idx_get(app, chr);
         } else {
             app.show_chr = (sbyte)chr;
@@ -326,8 +326,8 @@ public partial class gameSystem
         }
         if ((app.joyTrg & 0x100L) != 0L) {
             this.snd_req_sub(app, 24, 1);
-            app.scr_hensu[(int)437] = 1;
-            app.scr_hensu[(int)438] = 0;
+            app.scr_hensu[437] = 1;
+            app.scr_hensu[438] = 0;
             app.not_flip_cnt = (sbyte)1;
             this.shared_data.key_spr_not_draw = 0;
             // -65537 is ~0x10000, so this clears the flag set by name_input_ctrl.

@@ -584,7 +584,7 @@ public partial class gameSystem {
 					if ((item_dat_tbl [i] [0] & j) != 0) {
 						// Other kinds scan items 0-219 that are held (scr_flg count above zero)
 						// and store item numbers.
-						if (soubi_chr == -1 || (item_dat_tbl [i] [3] & (int)(1 << soubi_chr)) != 0) {
+						if (soubi_chr == -1 || (item_dat_tbl [i] [3] & (1 << soubi_chr)) != 0) {
 							app.have_item_list [app.have_item_list_max++] = (short)i;
 						}
 					}
@@ -623,7 +623,7 @@ public partial class gameSystem {
 			for (i = 0; i < 220; i++) {
 				if (app.scr_flg [720 + i] > 0) {
 					if ((item_dat_tbl [i] [0] & j) != 0) {
-						if ((item_dat_tbl [i] [3] & (int)(1 << soubi_chr)) != 0) {
+						if ((item_dat_tbl [i] [3] & (1 << soubi_chr)) != 0) {
 							if (mode > 1 || app.scr_hensu [soubi_idx_tbl [mode] + soubi_chr] < 0 ||
 								item_dat_tbl [i] [1] == item_dat_tbl [(ushort)app.scr_hensu [soubi_idx_tbl [mode] + soubi_chr]] [1]) {
 								app.have_item_list [app.have_item_list_max++] = (short)i;
