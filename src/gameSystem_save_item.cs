@@ -863,14 +863,14 @@ public partial class gameSystem
             }
             else if ((int) app.selVec == 3)
             {
-                // Mode 3 takes both key pairs; bits 1 and 64 step back and bits 8 and 128 step
-                // forward, wrapping at both ends.
-                if (((ulong) app.joyCnt & 65UL) > 0UL)
+                // Mode 3 takes both key pairs; bits 1 and 128 (up, left) step back and bits 8 and
+                // 64 (down, right) step forward, wrapping at both ends.
+                if (((ulong) app.joyCnt & 129UL) > 0UL)
                 {
                     if ((app.selNum = app.selNum - 1) < 0)
                         app.selNum = app.selMax - 1;
                 }
-                else if (((ulong) app.joyCnt & 136UL) > 0UL && (app.selNum = app.selNum + 1) >= app.selMax)
+                else if (((ulong) app.joyCnt & 72UL) > 0UL && (app.selNum = app.selNum + 1) >= app.selMax)
                     app.selNum = 0;
             }
             else if ((app.joyCnt & ((int) app.selVec != 0 ? 128L : 1L)) != 0L)
