@@ -70,7 +70,8 @@ public partial class gameSystem : MonoBehaviour
         for (i = 0; i < 9; i++)
         {
             deleteGameObjectRec(KEY_DIR_19 + i);
-            deleteTexRec(123 + i);
+            deleteTexRec(122 + i * 2);
+            deleteTexRec(123 + i * 2);
             if (!app.shadow_use_flg)
             {
                 deleteGameObjectRec(KEY_DIR_ANA_ALL + i);
