@@ -591,7 +591,7 @@ public partial class gameSystem
 			else if (mode != 99)
 			{
 				app.worp_ret = -1;
-				if (mode == 0 || (app.map_data[mapX][mapY] & 4095 & 8192) != 0)
+				if (mode == 0 || (app.map_data[mapX][mapY] & 8192) != 0)
 				{
 					target = gctrl_chr_idx_search(app, num, (short)chkX, (short)chkY, 128 | buttonFlg | mode);
 					if (target != -1)
