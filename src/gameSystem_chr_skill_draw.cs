@@ -595,8 +595,9 @@ public partial class gameSystem{
 					else      _drawString(e_otomon_name[nakama_idx], sx + name_len + 53, sy + 13);
 				}
 				else if(app.use_zoku_max == i){ // 最後の１つはBSシステム
-					// sysIcon has three entries, so chr must be 0..2 here.
-					var sysIcon = new int[]{27, 29, 28}; draw_ptn_sub2(app, sysIcon[chr], sx + 54, sy + 4, 100, 100, 0, 100, col, 0, 0, 0, 0, 0, 0);
+					// sysIcon has an entry for each character 0..4; 3 and 4 have no icon of their own and
+					// use the first (27).
+					var sysIcon = new int[]{27, 29, 28, 27, 27}; draw_ptn_sub2(app, sysIcon[chr], sx + 54, sy + 4, 100, 100, 0, 100, col, 0, 0, 0, 0, 0, 0);
 				}
 				else{
 					if(app.scr_hensu[1] >= 90 && (i == app.use_zoku_max + 1 + nakama_kazu_get(app, chr) || app.bcombo_ply_flg2 == true)){ // 遠隔操作機構ボタン作成時
@@ -678,7 +679,7 @@ public partial class gameSystem{
 					}
 					else{
 						if        (i == app.use_zoku_max){ // 最後の１つはBSシステム
-							var sysIcon = new int[]{27, 29, 28}; draw_ptn_sub2(app, sysIcon[chr], sx + 54, sy + 4, 100, 100, 0, 100, col, 0, 0, 0, 0, 0, 0);
+							var sysIcon = new int[]{27, 29, 28, 27, 27}; draw_ptn_sub2(app, sysIcon[chr], sx + 54, sy + 4, 100, 100, 0, 100, col, 0, 0, 0, 0, 0, 0);
 						}
 						else if(app.scr_hensu[1] >= 90 && i == app.use_zoku_max + 1 + nakama_kazu_get(app, chr)){ // 遠隔操作機構ボタン作成時
 							draw_ptn_sub2(app, 320 + chr, sx + 54, sy + 4, 100, 100, 0, 100, col, 0, 0, 0, 0, 0, 0);
