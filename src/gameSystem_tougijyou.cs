@@ -28,7 +28,10 @@ public partial class gameSystem
         {62,500},
         {72,800},
         {82,1000},
-        {92,1500}
+        {92,1500},
+        {102,2000},
+        {112,2500},
+        {122,3000}
 };
     private short[,] sel_btn_pos_tbl ={
                                            { -1,   8,  65 },
@@ -56,6 +59,7 @@ public partial class gameSystem
         "オール５体", "オール５体", "オール５体",
         "オール５体", "オール５体", "オール５体",
         "オール５体", "オール５体", "オール５体",
+        "オール５体", "オール５体", "オール５体",
         "オール５体", "オール５体", "オール５体"};
     private string[] e_tougijyou_emy_grp_name = {
         "Monster(5)", "Monster(5)", "Monster(5)",
@@ -66,6 +70,7 @@ public partial class gameSystem
         "Another(5)", "Another(5)", "Another(5)",
         "Another(5)", "Another(5)", "Another(5)",
 
+        "All(5)", "All(5)", "All(5)",
         "All(5)", "All(5)", "All(5)",
         "All(5)", "All(5)", "All(5)",
         "All(5)", "All(5)", "All(5)",
